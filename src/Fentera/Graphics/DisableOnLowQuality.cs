@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Fentera.Graphics
+{
+    public class DisableOnLowQuality : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fentera
+{
+	/// <summary>
+	/// Stat event marker; registered and looked up by exact type.
+	/// </summary>
+	public class PlayerStatEventOnModifyDefenceArmour : StatEvent
+	{
+		
+	}
+}

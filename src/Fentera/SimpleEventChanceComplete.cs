@@ -1,0 +1,10 @@
+namespace Fentera
+{
+	/// <summary>
+	/// Minigame event through IMinigameEvent; otherwise a plain SimpleEvent.
+	/// </summary>
+	public class SimpleEventChanceComplete : SimpleEvent, IMinigameEvent
+	{
+		
+	}
+}

@@ -1,0 +1,9 @@
+namespace Fentera
+{
+	/// <summary>
+	/// Minigame event through IMinigameEvent; otherwise a plain SimpleEvent.
+	/// </summary>
+	public class SimpleEventDiceSetup : SimpleEvent, IMinigameEvent
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Fentera
+{
+	/// <summary>
+	/// Plain SimpleEvent marker, registered under this exact type.
+	/// </summary>
+	public class SimpleEventOnActivateCard : SimpleEvent
+	{
+		
+	}
+}

@@ -1,0 +1,9 @@
+namespace Fentera
+{
+	/// <summary>
+	/// Plain SimpleEvent marker, registered under this exact type.
+	/// </summary>
+	public class SimpleEventOnAfterPlayerCompanionStep : SimpleEvent
+	{
+	}
+}

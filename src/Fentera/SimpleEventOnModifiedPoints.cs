@@ -1,0 +1,10 @@
+namespace Fentera
+{
+    /// <summary>
+    /// Holds no fields; the event type itself is the only information carried.
+    /// </summary>
+    public class SimpleEventOnModifiedPoints : SimpleEvent
+    {
+        public SimpleEventOnModifiedPoints() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Fentera
+{
+    /// <summary>
+    /// Holds no fields; it is also tagged IMinigameEvent like the other minigame events.
+    /// </summary>
+    public class SimpleEventPostDiceComplete : SimpleEvent, IMinigameEvent
+    {
+        public SimpleEventPostDiceComplete() { }
+    }
+}

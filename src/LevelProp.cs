@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Level prop.
+/// </summary>
+public class LevelProp : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Sits in the global namespace, so it names its base type fully qualified.
+/// </summary>
+public class SimpleEventOnSpiceApplied : Fentera.SimpleEvent
+{
+    public SimpleEventOnSpiceApplied() { }
+}

@@ -1,0 +1,25 @@
+/// <summary>
+/// Reads from the active challenge's card; null when no challenge or card is active.
+/// </summary>
+public class VoiceClipChallengeAnecdote : VoiceClipRef
+{
+    protected override IVoiceClip VoiceClip
+    {
+        get
+        {
+            Challenge challenge = Challenge.Instance;
+            if (challenge == null)
+            {
+                return null;
+            }
+
+            ChallengeCard challengeCard = challenge.ChallengeCard;
+            if (challengeCard == null)
+            {
+                return null;
+            }
+
+            return challengeCard.AnecdoteVoiceClip;
+        }
+    }
+}
