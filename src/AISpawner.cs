@@ -1,7 +1,6 @@
 using UnityEngine;
 using Fentera.Levels.Serialization;
 using System.Collections.Generic;
-using Ara;
 using UnityEngine.Assertions;
 using Fentera.Levels;
 using Fentera.AudioSystem;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using GameLogic;
 
 [Name("Bet Token")]
 public class BetTokenTask : ActionTaskCard

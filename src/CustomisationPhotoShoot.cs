@@ -1,9 +1,6 @@
 using Fentera.Localisation;
-using StateObjects;
-using MiscUtil.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 /// <summary>
 /// Posing tool: the inspector fields choose the look and an animation frame. The frame is sampled

@@ -1,6 +1,5 @@
 using Fentera;
 using Fentera.Localisation;
-using StateObjects;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

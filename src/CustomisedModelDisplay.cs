@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 
 /// <summary>
 /// Holds a male and a female model but shows only the one for the chosen gender. Customisation

@@ -1,9 +1,6 @@
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using InControl;
-using FrogPad.CoreUtils;
 
 /// <summary>
 /// Eases the animator's HeadX and HeadY parameters toward the right stick position.

@@ -7,9 +7,7 @@ using Fentera.BugReporter;
 using Fentera.Data;
 using Fentera.Platform;
 using NodeCanvas.Framework;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 public class IgnorableException : Exception

@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using NodeCanvas.StateMachines;
 
 public class GameState_Attract : GameState

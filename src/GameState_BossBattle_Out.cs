@@ -1,4 +1,3 @@
-using CaravanHall;
 using System;
 using System.Collections;
 using System.Collections.Generic;

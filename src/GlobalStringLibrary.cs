@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.Assertions;
 
 //! @brief contains references to all the global string libraries used by the game, in stack order.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Scene-wide access point to the 2D interface pieces; also runs in edit mode so editor code can

@@ -1,6 +1,5 @@
 using Fentera.Data;
 using Fentera.ParadoxUtility;
-using RalraTro.Utility;
 using ParadoxNotion.Design;
 using ProtoBuf;
 using System.Collections;

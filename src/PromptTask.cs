@@ -4,7 +4,6 @@ using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using NodeCanvas.Variables;
-using UnityEngine.UI;
 
 /// <summary>
 /// Shows the encounter prompt dialogue with confirm and cancel options, then runs the follow-up

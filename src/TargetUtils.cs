@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Devdog.General;
 using UnityEngine;
 
 public static class TargetUtils

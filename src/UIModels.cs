@@ -2,8 +2,6 @@ using UnityEngine;
 using Fentera;
 using Fentera.Extensions;
 using Fentera.Input;
-using Fabric;
-using DG.Tweening;
 
 
 /// <summary>

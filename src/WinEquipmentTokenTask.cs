@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Causes the current card that owns token tasks to win a token. The card must be either a

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using DG.Tweening;
 
 /// <summary>
 /// Causes the token owner that owns this token task to win a token depending on the current token level.

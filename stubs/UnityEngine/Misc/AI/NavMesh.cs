@@ -1,0 +1,19 @@
+// Stand-in for UnityEngine.AI.NavMesh (Unity engine): queries on the navigation mesh. There is no
+// nav mesh data, so all space counts as walkable and a line along it meets no edge.
+namespace UnityEngine.AI
+{
+    public static class NavMesh
+    {
+        public const int AllAreas = -1;
+
+        /// <summary>
+        /// False (the line is not blocked); the hit gives the length of the line traced.
+        /// </summary>
+        public static bool Raycast(Vector3 sourcePosition, Vector3 targetPosition, out NavMeshHit hit, int areaMask)
+        {
+            hit = new NavMeshHit();
+            hit.distance = Vector3.Distance(sourcePosition, targetPosition);
+            return false;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.AI.ObstacleAvoidanceType (Unity engine): how carefully an agent avoids
+// others.
+namespace UnityEngine.AI
+{
+    public enum ObstacleAvoidanceType
+    {
+        NoObstacleAvoidance = 0,
+        LowQualityObstacleAvoidance = 1,
+        MedQualityObstacleAvoidance = 2,
+        GoodQualityObstacleAvoidance = 3,
+        HighQualityObstacleAvoidance = 4
+    }
+}

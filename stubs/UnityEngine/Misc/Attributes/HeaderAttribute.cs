@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.HeaderAttribute (Unity engine): a heading shown above fields in the
+// inspector.
+using System;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+    public class HeaderAttribute : PropertyAttribute
+    {
+        public readonly string header;
+
+        public HeaderAttribute(string header)
+        {
+            this.header = header;
+        }
+    }
+}

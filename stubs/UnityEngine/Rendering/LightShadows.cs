@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.LightShadows (Unity engine): the kind of shadows a light casts.
+namespace UnityEngine
+{
+    public enum LightShadows
+    {
+        None = 0
+    }
+}

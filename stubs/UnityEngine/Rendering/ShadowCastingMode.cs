@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Rendering.ShadowCastingMode (Unity engine): whether a renderer casts
+// shadows.
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode
+    {
+        Off = 0,
+        On = 1
+    }
+}
