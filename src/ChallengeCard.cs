@@ -1,6 +1,5 @@
 using Fentera.Data;
 
-using NodeCanvas.Tasks.Actions;
 
 using System;
 using System.Collections.Generic;

@@ -2,11 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using NodeCanvas.StateMachines;
 
 public class GameState_Attract : GameState
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using NodeCanvas.Variables;
 
 /// <summary>
 /// Shows a confirm/cancel prompt on the current card and ends when the chosen follow-up task

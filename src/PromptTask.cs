@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using NodeCanvas.Variables;
 
 /// <summary>
 /// Shows the encounter prompt dialogue with confirm and cancel options, then runs the follow-up

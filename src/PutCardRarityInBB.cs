@@ -1,5 +1,4 @@
 using UnityEngine;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 

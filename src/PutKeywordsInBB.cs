@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 

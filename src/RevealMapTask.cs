@@ -7,8 +7,6 @@ using ParadoxNotion.Design;
 using UnityEngine;
 
 using NodeCanvas.Framework;
-using NodeCanvas.Tasks.Actions;
-using NodeCanvas.Tasks.Conditions;
 
 /// <summary>
 /// Reveals face-down encounter slots on the map. The set can be limited by count, by path

@@ -1,7 +1,6 @@
 using UnityEngine;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
-using NodeCanvas.Tasks;
 
 [Category("Card")]
 [Name("Set Card Title")]

@@ -2,7 +2,6 @@ using UnityEngine;
 using NodeCanvas.Framework;
 using System.Collections.Generic;
 using System;
-using NodeCanvas.BlackboardSystem;
 using ParadoxNotion.Design;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using NodeCanvas.Framework;
 using System.Collections.Generic;
-using NodeCanvas.BlackboardSystem;
 using ParadoxNotion.Design;
 
 /// <summary>

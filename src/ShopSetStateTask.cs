@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using NodeCanvas.BehaviourTrees;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using ParadoxNotion;

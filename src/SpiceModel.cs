@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using NodeCanvas.Tasks.Actions;
 
 public class SpiceModel : AnimatedProp
 {
