@@ -1,9 +1,6 @@
 using UnityEngine;
-using Fentera.Levels.Serialization;
 using System.Collections.Generic;
 using UnityEngine.Assertions;
-using Fentera.Levels;
-using Fentera.AudioSystem;
 using System.Collections;
 
 #pragma warning disable 0067

@@ -90,7 +90,7 @@ public class AISpawnerThief : AISpawner
 				stolen = (objective.DevStealEquipment || objective.StolenEquipmentCard != null) && !objective.HasStolenEquipmentBeenAssigned;
 			}
 
-			AI ai = t.Ref.ResolveAIPrefab<AI>();
+			AI ai = t.Ref.ResolveAIPrefab();
 			ThiefController c = ai.GetComponent<ThiefController>();
 			// This is set on the prefab before Spawn, so the instance is created with the chosen
 			// model.

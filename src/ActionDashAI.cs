@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fentera.Combat;
 using System.Collections;
 using System.Linq;
 using UnityEngine.AI;

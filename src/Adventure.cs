@@ -4,12 +4,12 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fentera;
 using Fentera.Data;
-using Fentera.Localization;
 using NodeCanvas.Framework;
 
 public interface IMapLayoutDataSource
 {
 	MapLayoutData GetMapLayoutData(Dungeon a_dungeon);
+	EncounterCard GetTransitionCardPrefab(Dungeon a_dungeon, MapLayoutData a_mapLayoutData);
 }
 
 public interface IEncounterSource
@@ -85,6 +85,7 @@ public class Adventure : MonoBehaviour, IMapLayoutDataSource, IEncounterSource, 
 	public static List<Card> CardsToRecirculate = new List<Card>();
 	public static List<Card> LastDealerCardInstances = new List<Card>();
 	
+	public IEnumerable<MapLayoutSet> AllMapLayoutSets { get { return m_dungeonData != null ? m_dungeonData.MapLayoutSets : new List<MapLayoutSet>(); } }
 	public Encounter SetupEncounterPrefab { get { return Encounter.ResolveEncounterPrefab(m_setupEncounterPrefab, m_setupEncounterLoad, this); } }
 	public int LevelIndex { get { return m_levelIndex; } }
     /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using NodeCanvas.Framework;
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
 
 public class AdventureCard : TrialCard
@@ -87,7 +88,7 @@ public class AdventureCard : TrialCard
 			yield return taskHolder;
 
 		// Encounter
-		Encounter encounter = this.Adventure.Encounter;
+		Encounter encounter = this.Adventure.SetupEncounterPrefab;
 		// An adventure may have no encounter. In that case nothing extra is yielded.
 		if(encounter != null)
 			yield return encounter;
@@ -108,7 +109,7 @@ public class AdventureCard : TrialCard
 			yield return cardHolder;
 
 		// Encounter
-		Encounter encounter = this.Adventure.Encounter;
+		Encounter encounter = this.Adventure.SetupEncounterPrefab;
 		if(encounter != null)
 			yield return encounter;
 	}

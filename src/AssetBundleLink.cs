@@ -99,7 +99,7 @@ public class AssetBundleLinkContainer
         }
     }
 
-    public AssetBundleLoadOperation ResolveAsync() 
+    public AssetBundleLoadAssetOperation ResolveAsync() 
     {
         if (IsNull)
         {

@@ -225,7 +225,8 @@ public class AssetManager : MonoBehaviour, IGlobalSingleton
     public enum AssetLoadWarningType
     {
         Error,
-        Conflict
+        Conflict,
+        MissingKey = Error
     }
 
     public interface IAssetLibrary

@@ -1,5 +1,6 @@
 using Fentera.Data;
 using Fentera;
+using Action = System.Action;
 using NodeCanvas.Framework;
 using ParadoxNotion.Serialization;
 using System.Collections.Generic;

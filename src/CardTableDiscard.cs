@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using Fentera;
+using Action = System.Action;
 using Fentera.Particles;
 using Fentera.Particles.Forces;
 using UnityEngine;

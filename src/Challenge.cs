@@ -9,7 +9,7 @@ using NodeCanvas.Framework;
 using UnityEngine;
 using Fentera;
 using ParadoxNotion.Serialization;
-using SplashScreenUI;
+using static SplashScreenUI;
 
 // Requirements checked for trial selection
 public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHolderProxy, ICardHolder, ICardHolderProxy, ICardSetHolder, IStringLibraryOwner, IEncounterSource, IValidatable, IPlayerDeckDataOwner
@@ -623,7 +623,7 @@ public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHol
     UpdateDifficulty(challenge);
 
     //Refresh rarity shaders
-    challenge.Card.UpdateRarityAppearance();
+    challenge.Card.UpdateRarityAppearance(false);
 
     return challenge;
   }
@@ -631,7 +631,7 @@ public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHol
   static void UpdateDifficulty(Challenge a_challenge)
   {
     CardRarity rarity = a_challenge.GetDifficulty();
-    Card.OverrideRarity(a_challenge.Card, rarity);
+    Card.OverrideRarity(a_challenge.Card, rarity, false);
   }
 
   public static void UpdateDifficulties(Challenge a_challenge, IEnumerable<Card> a_cardInstances)
@@ -1581,6 +1581,7 @@ public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHol
     Success,
     Fail,
     SuccessToken,
+    Failure = Fail,
   }
 
   public class DungeonPrefabAttribute : Attribute

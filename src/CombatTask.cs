@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Fentera;
+using Action = System.Action;
 using Fentera.EnvironmentalStates;
 using NodeCanvas.Framework;
 using ParadoxNotion.Design;

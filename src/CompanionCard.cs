@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using Fentera;
-using Fentera.App;
-using Fentera.AI;
-using Fentera.Level;
-using Fentera.Loot;
 
 public class CompanionCard : SpawnerCard, IEquippableCard
 {

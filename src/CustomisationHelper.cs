@@ -5,7 +5,6 @@ using Fentera;
 using Fentera.Cameras;
 using Fentera.Data;
 using UnityEngine;
-using Logger = Fentera.Logger;
 
 /// <summary>
 /// This manages the built-in Customisation state of the game, which supports

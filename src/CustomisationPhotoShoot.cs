@@ -1,4 +1,3 @@
-using Fentera.Localisation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 using Fentera;
-using Fentera.Localisation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Fentera.Utils;
 using Sapphire.PostProcess;
 using UnityEngine;
 

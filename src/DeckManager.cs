@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Fentera.Data.Text;
 
 /// <summary>
 /// A collection of static decks that represent data for a challenge.  Cards are physically stored

@@ -118,8 +118,6 @@ public class DeckTamperer : MonoBehaviour
 		// loop.
 		List<Card> cards = new List<Card>(a_tamperData.Cards);
 
-		HandLayout handLayout = Dealer.Instance.Model.PlayerHand.HandLayout;
-
 		foreach (Card card in cards)
 		{
 			// Temporary cards are destroyed rather than dealt and never add to UsedContainers.

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
-using Fentera.Loading;
 using NodeCanvas.Framework;
 using UnityEngine;
 using Agent = NodeCanvas.Framework.Agent;
@@ -25,7 +25,8 @@ public class Dungeon : MonoBehaviour, ICardHolder, ICardHolderProxy, ITaskHolder
     {
         Optional,
         Required,
-        Prohibited
+        Prohibited,
+        None = Prohibited
     }
 
     [Serializable]
@@ -356,7 +357,7 @@ public class Dungeon : MonoBehaviour, ICardHolder, ICardHolderProxy, ITaskHolder
 			DungeonSize size = Size;
 			if( size != null )
 			{
-				foreach( MapLayoutSet set in size.AllMapLayoutSets )
+				foreach( MapLayoutSet set in size.MapLayoutSets )
 				{
 					yield return set;
 				}

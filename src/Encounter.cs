@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Fentera;
+using Action = System.Action;
 using NodeCanvas.Framework;
 
 /// <summary>
@@ -12,7 +13,7 @@ using NodeCanvas.Framework;
 /// reverse order of starting.
 /// </summary>
 [Serializable]
-public class Encounter : GraphOwner<EncounterTree>, ISerializationCallbackReceiver, IStringLibraryOwner, ICardProcessorOwner, IKeywordOwner, IStringLibraryProxy, ICardHolderProxy, ICardTaskSystem, IValidatable
+public class Encounter : GraphOwner<EncounterTree>, ISerializationCallbackReceiver, IStringLibraryOwner, ICardProcessorOwner, IKeywordOwner, IStringLibraryProxy, ICardHolderProxy, ICardTaskSystem, IValidatable, ITaskHolderProxy
 {
 	public class PrefabLoad
 	{
@@ -706,6 +707,16 @@ public class Encounter : GraphOwner<EncounterTree>, ISerializationCallbackReceiv
 	public IEnumerable<ICardHolderProxy> GetCardHolderProxies()
 	{
 		yield break;
+	}
+
+	public IEnumerable<ITaskHolder> GetTaskHolders()
+	{
+		return TaskHolderProxy.Make(this).GetTaskHolders();
+	}
+
+	public IEnumerable<ITaskHolderProxy> GetTaskHolderProxies()
+	{
+		return TaskHolderProxy.Make(this).GetTaskHolderProxies();
 	}
 
 	public Card Card

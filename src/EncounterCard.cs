@@ -62,7 +62,8 @@ public class EncounterCard : Card, IEncounterSource
 		CantRepeat,
 		CanRepeat,
 		ModifiedCantRepeat,
-		ModifiedCanRepeat
+		ModifiedCanRepeat,
+		None = CantRepeat
 	}
 
 	public delegate void EncounterCardDelegate(EncounterCard a_encounterCard);

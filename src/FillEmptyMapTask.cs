@@ -92,7 +92,7 @@ public class FillEmptyMapTask : ActionTask, ICardHolder
 				if (slot == null)
 				{
 					MapSlotData data = new MapSlotData();
-					data.AllowedCategories = Category.Encounter;
+					data.AllowedCategories = MapLayoutSlot.Category.Encounter;
 
 					slot = layout.CreateSlot(x, y, data);
 					emptySlots.Add(slot);

@@ -63,7 +63,7 @@ public class FortuneBorderCardTemplateComponent : CardTemplateComponent
         if (fortuneCard != null)
         {
             // Every type other than Gain uses the pain sprites.
-            if (fortuneCard.Type == FortuneCard.FortuneCardType.Gain)
+            if (fortuneCard.Type == FortuneCard.FortuneType.Gain)
             {
                 this.m_topSprite.spriteName = this.m_topSpriteNameGain;
                 this.m_centreSprite.spriteName = this.m_centreSpriteNameGain;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fentera;
-using Fentera.Analytics;
+using Action = System.Action;
 using Fentera.BugReporter;
 using Fentera.Data;
 using Fentera.Platform;

@@ -1,6 +1,3 @@
-using Fentera.Rules;
-using Fentera.Data.Converter;
-using Fentera.FSM;
 using UnityEngine;
 
 public class GameCardContainer : MonoBehaviour

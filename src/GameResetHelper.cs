@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Fentera.Analytics;
 using NodeCanvas.Framework;
 
 public class GameResetHelper : MonoBehaviour
@@ -24,7 +23,7 @@ public class GameResetHelper : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            Scene scene = SceneManager.GetSceneAt(i);
+            UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneAt(i);
             Debug.Log("  SCENE : " + scene.name);
 
             GameObject[] objs = scene.GetRootGameObjects();

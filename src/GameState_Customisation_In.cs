@@ -1,11 +1,6 @@
-using Fentera.Animation;
 using Fentera.Cameras;
-using Fentera.Components.UI2D;
-using Fentera.Data.Environment;
 using Fentera.EnvironmentalStates;
 using Fentera.Graphics;
-using Fentera.StatsTracking;
-using Fentera.StatsTracking.Events;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -29,6 +24,7 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
     {
         CardTable,
         ChallengeMap,
+        Combat,
     }
 
     [SerializeField]

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fentera;
 using Fentera.UI;
 using Fentera.Environment;
-using Fentera.AI;
 using Fentera.Graphics;
 using Fentera.Cameras;
 using Fentera.PostProcess;
@@ -13,8 +12,6 @@ using Fentera.EnvironmentalStates;
 using UnityEngine.SceneManagement;
 using Fentera.Data;
 using UnityStandardAssets.ImageEffects;
-using Fentera.Challenges;
-using Fentera.Audio;
 
 public class GameState_Level_In : GameState, ITransition, IUISelectionObject, ISpawnDelay
 {
@@ -689,7 +686,7 @@ public class GameState_Level_In : GameState, ITransition, IUISelectionObject, IS
 			// be active before anything below is instantiated.
 			for (int i = 0; i < sceneCount; i++)
 			{
-				Scene scene = SceneManager.GetSceneAt(i);
+				UnityEngine.SceneManagement.Scene scene = SceneManager.GetSceneAt(i);
 
 				if (scene.name == LevelManager.Instance.LastLoadedSceneName)
 				{

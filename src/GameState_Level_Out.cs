@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Fentera;
+using Action = System.Action;
 using Fentera.Graphics;
-using Fentera.Audio;
-using Fentera.LevelLoading;
 using Fentera.EnvironmentalStates;
 using Fentera.Cameras;
 

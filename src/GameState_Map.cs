@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Fentera;
-using Fentera.Audio;
 using Fentera.EnvironmentalStates;
 
 public class GameState_Map : GameState, ITransition

@@ -1,4 +1,3 @@
-using Fentera.Rules;
 using System.Collections.Generic;
 using UnityEngine;
 

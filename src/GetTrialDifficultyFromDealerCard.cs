@@ -2,7 +2,6 @@ using NodeCanvas.Framework;
 using ParadoxNotion.Design;
 using System.Collections.Generic;
 using UnityEngine;
-using Fentera.Collections;
 
 [Category("Adventure"), Name("Get Trial Difficulty From Dealer Card")]
 public class GetTrialDifficultyFromDealerCard : ActionTask

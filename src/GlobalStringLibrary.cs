@@ -26,7 +26,7 @@ public class GlobalStringLibrary : StringLibrary
             // Challenge libraries are left out while AssetManager does not yet exist.
             if(iconMap != null)
             {
-                foreach(ChallengeStringLibrary current in iconMap.GetAssets<ChallengeStringLibrary>())
+                foreach(ChallengeStringLibrary current in iconMap.ChallengeStringLibraries.Assets)
                 {
                     yield return current;
                 }

@@ -178,6 +178,14 @@ public class GlobalStrings : MonoBehaviour, IStringLibraryOwner
 	{
 		get{ return m_instance;}
 	}
+
+	/// <summary>
+	/// A link to the text under a_key in the global string library.
+	/// </summary>
+	public static StringLink Get(string a_key)
+	{
+		return new StringLink(a_key);
+	}
 	
 	public StringLink Companion
 	{

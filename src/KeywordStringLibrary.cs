@@ -1,4 +1,3 @@
-using Fentera.DeveloperConsole;
 using UnityEngine;
 
 /// <summary>

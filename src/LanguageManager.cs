@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Fentera.DeveloperConsole;
 using Fentera.Settings.Models;
 using UnityEngine;
 
@@ -28,6 +27,9 @@ public class LanguageManager : MonoBehaviour
 	/// English or en-US for an unknown code.
 	/// </summary>
 	public static string DefaultLanguage = "en";
+
+	public const string c_chinese = "zh";
+	public const string c_japanese = "ja";
 	
 	/// <summary>
 	/// Static, so observers outlive any manager instance. Add accepts duplicates, and a duplicate

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Fentera.Cellar;
 using Fentera.Cameras;
 using System.Collections.Generic;
 using System.Linq;

@@ -156,6 +156,29 @@ public partial class LevelPool : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Waits until the AI of every template of the spawners has loaded. With a_doPreload the loads
+	/// are started here first; otherwise they were started already.
+	/// </summary>
+	private IEnumerator WaitForSpawnersToLoad(List<AISpawner> a_spawners, bool a_doPreload)
+	{
+		if (a_doPreload)
+		{
+			foreach (AISpawner spawner in a_spawners)
+			{
+				spawner.Preload();
+			}
+		}
+
+		foreach (AISpawner spawner in a_spawners)
+		{
+			foreach (AISpawner.Template template in spawner.AllTemplates)
+			{
+				yield return StartCoroutine(template.Ref.WaitForPreload());
+			}
+		}
+	}
+
+	/// <summary>
 	/// Creates a full AI object pool. Prefabs still contain references to their unspawned copies.
 	/// </summary>
 	public void Cache(List<AISpawner> a_spawners)

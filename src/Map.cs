@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
 using NodeCanvas.Framework;
 
@@ -1257,7 +1258,7 @@ public class Map : MonoBehaviour
         return distance <= m_visibilityRange;
     }
 
-    public void RefreshVisibility(Action a_callback)
+    public void RefreshVisibility(Action a_callback = null)
     {
         SetVisibility(m_visibilityRange, a_callback);
     }

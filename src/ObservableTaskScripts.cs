@@ -1,5 +1,4 @@
 using Fentera.Data;
-using Fentera.ParadoxUtility;
 using ParadoxNotion.Design;
 using ProtoBuf;
 using System.Collections;

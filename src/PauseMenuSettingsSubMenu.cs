@@ -4,11 +4,10 @@ using System.Collections;
 using UnityEngine;
 
 using Fentera;
-using Fentera.Localisation;
+using Action = System.Action;
 using Fentera.Settings;
 using Fentera.Settings.Models;
 using Fentera.Quality;
-using Fentera.Services;
 
 public class PauseMenuSettingsSubMenu : PauseSubMenu
 {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using NodeCanvas.Framework;
 using UnityEngine;
 using Fentera;
+using Action = System.Action;
 
 #region Exposed classes and enums
 

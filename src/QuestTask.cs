@@ -157,7 +157,7 @@ public class QuestTask : ActionTask, ICardHolder, IKeywordOwner
             if (m_questSlot == null)
             {
                 MapSlotData data = new MapSlotData();
-                data.AllowedCategories = CardCategory.Quest;
+                data.AllowedCategories = MapLayoutSlot.Category.Quest;
                 // Coordinates are rounded, e.g. (2.6, 3.4) creates the slot at (3, 3). The new
                 // slot only accepts quest cards.
                 m_questSlot = Map.Instance.MapLayout.CreateSlot(Mathf.RoundToInt(m_targetGridPosition.value.x), Mathf.RoundToInt(m_targetGridPosition.value.y), data);
@@ -825,7 +825,7 @@ public class QuestTask : ActionTask, ICardHolder, IKeywordOwner
         var posX = Mathf.RoundToInt(gridPos.x + chosenSpot.x);
         var posY = Mathf.RoundToInt(gridPos.y + chosenSpot.y);
         MapSlotData data = new MapSlotData();
-        data.AllowedCategories = CardCategory.Quest;
+        data.AllowedCategories = MapLayoutSlot.Category.Quest;
         return mapLayout.CreateSlot(posX, posY, data);
     }
 

@@ -12,7 +12,7 @@ public class ShaderPropertyTweenHelper : MonoBehaviour
         // Without a ShaderPropertyTween on this object, Start does nothing and nothing animates.
         if (propertyTween != null)
         {
-            propertyTween.LerpToValue(m_targetValue, m_duration, delay:m_delay);
+            propertyTween.LerpToValue(m_targetValue, m_duration, a_delay:m_delay);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Fentera.Localisation;
 
 using ParticleSystem = UnityEngine.ParticleSystem;
 

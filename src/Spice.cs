@@ -7,6 +7,7 @@ using ParadoxNotion;
 using ParadoxNotion.Serialization;
 using ParadoxNotion.Services;
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
 
 /// <summary>

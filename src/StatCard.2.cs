@@ -5,7 +5,6 @@ using UnityEngine;
 
 using Fentera;
 using Data = Fentera.Data;
-using Fentera.Localisation;
 
 /// <summary>
 /// Queues stat changes and shows at most one per ShowChangeInterval, as floating text, an effect

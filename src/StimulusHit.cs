@@ -25,7 +25,7 @@ public class StimulusHit : Stimulus
 	/// <summary>
 	/// Takes the id from the effect, so a_effect must not be null here.
 	/// </summary>
-	public StimulusHit(CombatEffectHit a_effect, Vector3 a_direction, bool a_blocked, bool a_blockBreaker)
+	public StimulusHit(CombatEffectHit a_effect, Vector3 a_direction, bool a_blocked = false, bool a_blockBreaker = false)
 	{
 		m_id = a_effect.HitId;
 		m_effect = a_effect;

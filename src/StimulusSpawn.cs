@@ -9,7 +9,7 @@ public class StimulusSpawn : Stimulus
 	/// <summary>
 	/// Holds the destination passed in. It cannot change afterwards.
 	/// </summary>
-	public StimulusSpawn(Transform a_destination)
+	public StimulusSpawn(Transform a_destination = null)
 	{
 		m_destination = a_destination;
 	}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Fentera.Data;
-using Fentera.Scriptables;
 
 public class TokenManager : MonoBehaviour
 {

@@ -273,7 +273,7 @@ public class TokenOwner : MonoBehaviour, ICardHolderProxy, IStringLibraryOwner, 
     {
         foreach (var data in m_tokenDataCollection)
         {
-            foreach(var card in data.Rewards.Add.Cards)
+            foreach(var card in data.Rewards.Add.Select(a_entry => a_entry.Card))
             {
                 yield return card;
             }

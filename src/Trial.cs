@@ -1,4 +1,5 @@
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
 using System;
 using System.Collections;
@@ -764,7 +765,7 @@ public abstract class Trial : MonoBehaviour, IKeywordOwner, IValidatable, ITaskH
             if(outcomeOptions.Count == 0)
             {
                 log += "\nChecking universal assets:";
-                List<TrialOutcome> trialOutcomes = AssetManager.Instance.TrialOutcomes.Assets;
+                List<TrialOutcome> trialOutcomes = new List<TrialOutcome>(AssetManager.Instance.TrialOutcomes.Assets);
                 for (int i = 0; i < trialOutcomes.Count; i++)
                 {
                     TrialOutcome outcome = trialOutcomes[i];

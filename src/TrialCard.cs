@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Fentera.Extras;
 using System.Collections.Generic;
 using NodeCanvas.Framework;
 using ParadoxNotion;

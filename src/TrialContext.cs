@@ -2,7 +2,6 @@ using UnityEngine;
 
 using NodeCanvas.Framework;
 
-using Fentera.Localization;
 using Fentera.UI;
 
 public abstract class TrialContext : MonoBehaviour

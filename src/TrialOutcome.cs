@@ -1,5 +1,4 @@
 using Fentera.Data;
-using Fentera.Localization;
 using Fentera.UI;
 using NodeCanvas.Framework;
 using ParadoxNotion;
@@ -239,6 +238,14 @@ public abstract class TrialOutcome : MonoBehaviour, IAsset, ISerializationCallba
 
 	//------------------------------------------------------------------
 	// public methods: init
+
+	/// <summary>
+	/// Makes an instance of this outcome under a_parent.
+	/// </summary>
+	public TrialOutcome Instantiate( Transform a_parent )
+	{
+		return ObjectUtils.Instantiate( this, a_parent, true );
+	}
 
 	public void Init( TrialCard a_trialCard, int a_difficulty, Action a_callback )
 	{

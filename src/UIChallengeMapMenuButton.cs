@@ -79,7 +79,7 @@ public class UIChallengeMapMenuButton : MonoBehaviour
     {
         // With a controller, hovering selects the button, so moving the cursor switches sections.
         // Otherwise hover only shows or hides the button.
-        if (InputManager.ActiveDeviceClass == InControl.InputDeviceClass.Controller)
+        if (Fentera.InputManager.ActiveDeviceClass == InControl.InputDeviceClass.Controller)
         {
             OnButtonSelect(a_selectable);
         }

@@ -2,6 +2,7 @@ using System.Collections;
 using System;
 using UnityEngine;
 using Fentera;
+using Action = System.Action;
 using Fentera.Data;
 
 /// <summary>

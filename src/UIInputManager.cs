@@ -1,7 +1,6 @@
 using UnityEngine;
 using InControl;
 using Fentera;
-using Fentera.Extensions;
 using Fentera.Settings;
 using InputManager = Fentera.InputManager;
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using Fentera;
-using Fentera.Extensions;
-using Fentera.Input;
 
 
 /// <summary>

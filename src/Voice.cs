@@ -129,7 +129,11 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     ChallengeSplash,
     WallAdjacent,
     WallLayout,
-    ShadowExit
+    ShadowExit,
+    KallasSecretGoodEnd,
+    KallasSecretBadEnd,
+    PendulumPleased,
+    PendulumShowCowgirlToTheDoor
   }
 
   [SerializeField]

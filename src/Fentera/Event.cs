@@ -6,6 +6,60 @@ using UnityEngine;
 namespace Fentera
 {
   /// <summary>
+  /// An event kind, a child of the EventManager. Listeners subscribe to it, and Trigger hands them
+  /// to the kind's process queue (Event&lt;T1&gt;).
+  /// </summary>
+  public abstract class Event : MonoBehaviour
+  {
+	  [SerializeField] bool m_showFailedTriggers = false;
+
+	  List<IEventListener> m_listeners = new List<IEventListener>();
+	  Type m_cachedType;
+
+	  public List<IEventListener> Listeners { get { return m_listeners; } }
+
+	  /// <summary>Lists the listeners that can't trigger too, to show them.</summary>
+	  public bool ShowFailedTriggers { get { return m_showFailedTriggers; } }
+
+	  /// <summary>The concrete event type, which the listeners' bindings name.</summary>
+	  public Type CachedType
+	  {
+		  get
+		  {
+			  if (m_cachedType == null)
+			  {
+				  m_cachedType = GetType();
+			  }
+			  return m_cachedType;
+		  }
+	  }
+
+	  public abstract EventProcessQueue ProcessQueue { get; }
+
+	  public void Subscribe(IEventListener a_listener)
+	  {
+		  m_listeners.Add(a_listener);
+	  }
+
+	  public void Unsubscribe(IEventListener a_listener)
+	  {
+		  m_listeners.Remove(a_listener);
+	  }
+
+	  public void Trigger(NodeCanvas.Framework.Agent a_agent, Action<NodeCanvas.Framework.Agent> a_callback)
+	  {
+		  OnTrigger(a_agent, a_callback);
+	  }
+
+	  protected abstract void OnTrigger(NodeCanvas.Framework.Agent a_agent, Action<NodeCanvas.Framework.Agent> a_callback);
+
+	  public virtual string GetDebugInfo()
+	  {
+		  return string.Empty;
+	  }
+  }
+
+  /// <summary>
   /// Runs one trigger at a time through a process queue of type T1. The component stays enabled
   /// only while that queue exists, so Update ticks only then.
   /// </summary>

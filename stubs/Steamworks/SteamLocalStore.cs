@@ -1,6 +1,7 @@
-// Part of the Steamworks stand-in (not a Steamworks.NET type): the leaderboards kept on this machine,
-// in a JSON file in the engine's persistent data folder. A leaderboard's handle is its place in the
-// list plus one.
+// Part of the Steamworks stand-in (not a Steamworks.NET type): the leaderboards and the stored user
+// stats kept on this machine, in a JSON file in the engine's persistent data folder, and the items of
+// the local workshop, which are those listed in that file (none unless the file lists some). A
+// leaderboard's handle is its place in the list plus one.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -12,6 +13,8 @@ namespace Steamworks
 		private const string k_fileName = "SteamLocalStats.json";
 
 		public List<Leaderboard> Leaderboards = new List<Leaderboard>();
+		public Dictionary<string, int> Stats = new Dictionary<string, int>();
+		public List<WorkshopItem> WorkshopItems = new List<WorkshopItem>();
 
 		private static string FilePath
 		{
@@ -70,6 +73,13 @@ namespace Steamworks
 			public string PersonaName;
 			public int Score;
 			public int[] Details;
+		}
+
+		public sealed class WorkshopItem
+		{
+			public ulong PublishedFileId;
+			public string Title;
+			public List<string> Tags = new List<string>();
 		}
 	}
 }

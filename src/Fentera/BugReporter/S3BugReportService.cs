@@ -12,6 +12,7 @@ using Amazon.S3.Model;
 using Amazon.Runtime;
 namespace Fentera.BugReporter
 {
+    using Action = System.Action;
     /// <summary>
     /// Copies a report's files into a folder under persistentDataPath, gzips the log, then uploads
     /// each file to S3 under the build number.

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Fentera.PostProcess
 {
+    using Graphics = UnityEngine.Graphics;
     [ExecuteInEditMode]
     [RequireComponent(typeof(Camera))]
     public class WorldDarkenCaravan : MonoBehaviour

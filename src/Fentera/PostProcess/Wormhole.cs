@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Fentera.PostProcess
 {
+    using Graphics = UnityEngine.Graphics;
   /// <summary>
   /// Camera image effect that draws the tunnel and blends from a frozen start frame to the live
   /// scene. With ExecuteInEditMode it also renders outside play mode, so sound objects are only

@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Fentera.PostProcess
 {
+    using Graphics = UnityEngine.Graphics;
     /// <summary>
     /// Image effect that blits the camera image through the shader, picking pass N for N active
     /// lights (0 to 4). It runs in edit mode too, so material setup and teardown must also work

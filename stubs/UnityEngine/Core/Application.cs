@@ -1,8 +1,9 @@
 // Stand-in for UnityEngine.Application (Unity engine): the running player. persistentDataPath is
 // the folder named by the environment variable GAME_DATA_PATH, else one under the user's home
-// (made on first use). logMessageReceived hears every Debug message. Quit asks the frame loop to
-// end: at the end of that frame the MonoBehaviours get OnApplicationQuit, isPlaying turns false and
-// EngineLoop.QuitRequested tells the loop's owner to stop.
+// (made on first use); streamingAssetsPath is the folder named by GAME_STREAMING_ASSETS_PATH, else
+// StreamingAssets beside the program. logMessageReceived hears every Debug message. Quit asks the
+// frame loop to end: at the end of that frame the MonoBehaviours get OnApplicationQuit, isPlaying
+// turns false and EngineLoop.QuitRequested tells the loop's owner to stop.
 using System;
 using System.Globalization;
 using System.IO;
@@ -16,6 +17,8 @@ namespace UnityEngine
 
         private const string k_dataPathVariable = "GAME_DATA_PATH";
         private const string k_defaultDataFolder = ".game-data";
+        private const string k_streamingAssetsPathVariable = "GAME_STREAMING_ASSETS_PATH";
+        private const string k_defaultStreamingAssetsFolder = "StreamingAssets";
 
         private static bool s_isPlaying = true;
         private static ThreadPriority s_backgroundLoadingPriority;
@@ -37,6 +40,20 @@ namespace UnityEngine
                     path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), k_defaultDataFolder);
                 }
                 Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        /// <summary>The folder of the files shipped beside the program, read as they are (not made here).</summary>
+        public static string streamingAssetsPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable(k_streamingAssetsPathVariable);
+                if (string.IsNullOrEmpty(path))
+                {
+                    path = Path.Combine(AppContext.BaseDirectory, k_defaultStreamingAssetsFolder);
+                }
                 return path;
             }
         }

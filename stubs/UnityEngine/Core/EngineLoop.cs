@@ -1,7 +1,8 @@
 // Part of the Unity engine stand-in, with no engine counterpart: the engine's player loop, which the
 // start and the tests drive. RunFrame runs one frame of fixed length FrameTime: Start for the
 // behaviours not yet started, FixedUpdate (once per FrameTime of scaled time), Update, the
-// coroutines whose wait is over, the Invokes that are due, LateUpdate, the end-of-frame coroutines,
+// coroutines whose wait is over, the Invokes that are due, the animation update (OnAnimatorMove to
+// the behaviours on the object of each enabled Animator), LateUpdate, the end-of-frame coroutines,
 // the Destroys asked for, the scene loads and unloads asked for, then the clock moves on. (Awake and
 // OnEnable are sent when objects are made, added or activated, not here.) Reset clears everything
 // for a clean test; CreatePrefab makes a prefab, which lies in no scene.
@@ -68,6 +69,7 @@ namespace UnityEngine
                 SendToStarted("Update");
                 Scheduler.ResumeDue();
                 Scheduler.RunDueInvokes();
+                SendAnimatorMove();
                 SendToStarted("LateUpdate");
                 Scheduler.ResumeEndOfFrame();
 
@@ -182,6 +184,30 @@ namespace UnityEngine
                 if (behaviour.m_started && !behaviour.IsDestroyed && behaviour.isActiveAndEnabled)
                 {
                     Messages.Send(behaviour, a_message);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The animation update: each Animator enabled on an active object sends OnAnimatorMove to
+        /// the started, enabled behaviours on its object.
+        /// </summary>
+        private static void SendAnimatorMove()
+        {
+            foreach (Object found in Registry.FindAll(typeof(Animator), false))
+            {
+                Animator animator = (Animator)found;
+                if (animator.IsDestroyed || !animator.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                foreach (Component component in animator.gameObject.m_components.ToArray())
+                {
+                    MonoBehaviour behaviour = component as MonoBehaviour;
+                    if (behaviour != null && behaviour.m_started && !behaviour.IsDestroyed && behaviour.isActiveAndEnabled)
+                    {
+                        Messages.Send(behaviour, "OnAnimatorMove");
+                    }
                 }
             }
         }

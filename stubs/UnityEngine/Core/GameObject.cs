@@ -241,6 +241,12 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The components of the type on this object and its active children, depth first.</summary>
+        public T[] GetComponentsInChildren<T>()
+        {
+            return GetComponentsInChildren<T>(false);
+        }
+
         /// <summary>The components of the type on this object and its children, depth first.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {

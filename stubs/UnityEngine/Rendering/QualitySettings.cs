@@ -4,5 +4,7 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static float shadowDistance { get; set; } = 150f;
+
+        public static int vSyncCount { get; set; } = 1;
     }
 }

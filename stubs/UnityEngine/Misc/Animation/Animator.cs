@@ -2,7 +2,8 @@
 // triggers, by name or by hash), layer weights, culling mode, speed and controller as set. There
 // is no state machine: a trigger stays set until reset, and the current state of a layer is the
 // one last given to Play, whose normalized time advances with game time when the controller holds
-// a clip of the state's name (its length is then known).
+// a clip of the state's name (its length is then known). No root motion is simulated: the frame's
+// deltaPosition and deltaRotation are zero and identity; the frame loop sends OnAnimatorMove.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -53,6 +54,18 @@ namespace UnityEngine
         {
             get { return m_speed; }
             set { m_speed = value; }
+        }
+
+        /// <summary>The root motion of the last animation update: none.</summary>
+        public Vector3 deltaPosition
+        {
+            get { return Vector3.zero; }
+        }
+
+        /// <summary>The root rotation of the last animation update: none.</summary>
+        public Quaternion deltaRotation
+        {
+            get { return Quaternion.identity; }
         }
 
         /// <summary>

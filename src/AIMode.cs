@@ -1,0 +1,8 @@
+/// <summary>
+/// How an AI fights its target: up close or from range.
+/// </summary>
+public enum AIMode
+{
+	Melee,
+	Ranged,
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// What the boss battle brings with it: the equipment the player fights it with, its music, and
+/// the combat encounter it runs. It also keeps which endings the player has reached.
+/// </summary>
+public class BossBattleHelper : MonoBehaviour
+{
+	private const string k_goodEndingKey = "BossBattleGoodEndings";
+	private const string k_badEndingKey = "BossBattleBadEndings";
+
+	private static BossBattleHelper m_instance;
+	public static BossBattleHelper Instance { get { return m_instance; } }
+
+	[SerializeField] private EquipmentCard m_weapon1H;
+	[SerializeField] private EquipmentCard m_weapon2H;
+	[SerializeField] private EquipmentCard m_weaponDW;
+	[SerializeField] private EquipmentCard m_shield;
+	[SerializeField] private EquipmentCard m_armour;
+	[SerializeField] private EquipmentCard m_helm;
+	[SerializeField] private EquipmentCard m_artifact;
+
+	[SerializeField] private string m_musicConfig;
+
+	[SerializeField] private CombatEncounter.Data m_combatData = new CombatEncounter.Data();
+
+	public EquipmentCard Weapon1H { get { return m_weapon1H; } }
+	public EquipmentCard Weapon2H { get { return m_weapon2H; } }
+	public EquipmentCard WeaponDW { get { return m_weaponDW; } }
+	public EquipmentCard Shield { get { return m_shield; } }
+	public EquipmentCard Armour { get { return m_armour; } }
+	public EquipmentCard Helm { get { return m_helm; } }
+	public EquipmentCard Artifact { get { return m_artifact; } }
+
+	/// <summary>
+	/// Every equipment card of the battle.
+	/// </summary>
+	public List<EquipmentCard> Cards
+	{
+		get { return new List<EquipmentCard> { m_weapon1H, m_weapon2H, m_weaponDW, m_shield, m_armour, m_helm, m_artifact }; }
+	}
+
+	/// <summary>
+	/// The music configuration the encounter music loads for the battle.
+	/// </summary>
+	public string MusicConfig { get { return m_musicConfig; } }
+
+	void Awake()
+	{
+		m_instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (m_instance == this)
+		{
+			m_instance = null;
+		}
+	}
+
+	/// <summary>
+	/// Makes the battle's combat encounter and has the level pool cached and built, then calls
+	/// a_callback.
+	/// </summary>
+	public void InitLevel(Action a_callback)
+	{
+		CombatEncounterDescriptor.Create();
+		CombatEncounterDescriptor.Instance.CombatEncounterData = m_combatData;
+		CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(() =>
+		{
+			if (LevelPool.Instance == null)
+			{
+				GameObject gameObject = new GameObject("Level Pool");
+				gameObject.AddComponent<LevelPool>();
+			}
+			StartCoroutine(LevelPool.Instance.CacheAndBuild(a_callback, false));
+		});
+	}
+
+	/// <summary>
+	/// Starts the fight, with the combat and equipment stats counting.
+	/// </summary>
+	public void EnterCombat()
+	{
+		CombatStats.Instance.Init();
+		CombatStats.Instance.Attach();
+		EquipmentStats.Instance.Attach();
+		CombatEncounter.Instance.Begin();
+	}
+
+	/// <summary>
+	/// Counts the ending reached in the profile.
+	/// </summary>
+	public void SaveEnding(bool a_goodEnding)
+	{
+		KeyData keyData = ProfileManager.Instance.Profile.KeyData;
+		string key = a_goodEnding ? k_goodEndingKey : k_badEndingKey;
+		keyData.SetInt(key, keyData.GetInt(key) + 1);
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Carries the combat settings (CombatTask.CombatData) through the pre-combat events.
+/// </summary>
+public class CombatDataAgent : ValueTypeAgent<CombatTask.CombatData>
+{
+}

@@ -1,0 +1,6 @@
+namespace Fentera
+{
+	public class CardEventPostEncounter : CardEvent
+	{
+	}
+}

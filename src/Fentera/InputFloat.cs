@@ -1,0 +1,10 @@
+namespace Fentera
+{
+    /// <summary>
+    /// The one-way inputs that InputManager.GetFloat reads.
+    /// </summary>
+    public enum InputFloat
+    {
+        Scroll
+    }
+}

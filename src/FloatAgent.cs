@@ -1,0 +1,6 @@
+/// <summary>
+/// Carries a float through an event.
+/// </summary>
+public class FloatAgent : ValueTypeAgent<float>
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Finds card prefabs by their card id.
+/// </summary>
+public interface ICardQuery
+{
+	Card GetCardById(string a_cardId);
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Anything that refers to card sets.
+/// </summary>
+public interface ICardSetHolder
+{
+	IEnumerable<CardSet> GetCardSets();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A scene an encounter loads ahead of being played.
+/// </summary>
+public interface IPreloadScene
+{
+}

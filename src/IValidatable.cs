@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks content that the content checks walk and validate.
+/// </summary>
+public interface IValidatable
+{
+}

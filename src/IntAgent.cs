@@ -1,0 +1,6 @@
+/// <summary>
+/// Carries an int through an event.
+/// </summary>
+public class IntAgent : ValueTypeAgent<int>
+{
+}

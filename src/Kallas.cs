@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks the controller of Kallas, the final boss.
+/// </summary>
+public class Kallas : MonoBehaviour
+{
+}

@@ -1,0 +1,112 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A blessing or a curse: a card that, equipped by the player, adds its Modifier to the player's
+/// combat (Modifiers).
+/// </summary>
+public class ModifierCard : Card, IModifierOwner, IMetaModifierOwner
+{
+	public enum ModifierType
+	{
+		Blessing,
+		Curse
+	}
+
+	[SerializeField]
+	private Fentera.Data.CardData m_cardData = null;
+
+	[SerializeField]
+	private ModifierType m_type = ModifierType.Blessing;
+
+	[SerializeField]
+	private ModifierRef m_modifier = null;
+
+	/// <summary>
+	/// Premium blessings fill the reward deck.
+	/// </summary>
+	[SerializeField]
+	private bool m_premium;
+
+	/// <summary>
+	/// Uses the full-colour card template.
+	/// </summary>
+	[SerializeField]
+	private bool m_fullColour;
+
+	[SerializeField]
+	private List<MetaModifier> m_metaModifiers = new List<MetaModifier>();
+
+	public override Fentera.Data.CardData CardData
+	{
+		get
+		{
+			return m_cardData;
+		}
+		protected set
+		{
+			m_cardData = value;
+		}
+	}
+
+	public override CardType CardType
+	{
+		get
+		{
+			return m_type == ModifierType.Blessing ? CardType.Blessing : CardType.Curse;
+		}
+	}
+
+	public ModifierType Type
+	{
+		get
+		{
+			return m_type;
+		}
+	}
+
+	public ModifierRef Modifier
+	{
+		get
+		{
+			return m_modifier;
+		}
+	}
+
+	public bool Premium
+	{
+		get
+		{
+			return m_premium;
+		}
+	}
+
+	public bool FullColour
+	{
+		get
+		{
+			return m_fullColour;
+		}
+	}
+
+	public List<MetaModifier> MetaModifiers
+	{
+		get
+		{
+			return m_metaModifiers;
+		}
+	}
+
+	protected override void Start()
+	{
+		base.Start();
+		// The meta modifiers listen for this card being equipped and unequipped from now on.
+		MetaModifier.Subscribe(this);
+	}
+
+	protected override void OnDestroy()
+	{
+		MetaModifier.Unsubscribe(this);
+		base.OnDestroy();
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The start screen's news panel.
+/// </summary>
+public class NewsFeedWidget : MonoBehaviour
+{
+}
