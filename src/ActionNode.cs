@@ -189,7 +189,7 @@ public class ActionNode : JunctionNode, ITaskAssignable<ActionTask>
 
 		if (a_actionTask != null)
 		{
-			var iconNames = a_actionTask.IconNames;
+			var iconNames = new List<string>(a_actionTask.IconNames).ToArray();
 			for (int i = 0; i < iconNames.Length; i++)
 			{
 				string currIconName = iconNames[i];
@@ -253,7 +253,7 @@ public class ActionNode : JunctionNode, ITaskAssignable<ActionTask>
 	}
 	#endregion
 
-	public override string DebugValidate(Encounter a_encounterPrefab)
+	public override string DebugValidate(GraphOwner a_encounterPrefab)
 	{
 		string problemStr = base.DebugValidate(a_encounterPrefab);
 

@@ -46,6 +46,14 @@ public class AnimatorProxy : MonoBehaviour
 		Animator.ResetTrigger(a_trigger);
 	}
 
+	/// <summary>
+	/// Puts the animator back to its default state and parameters.
+	/// </summary>
+	public void ResetAnimator()
+	{
+		Animator.Rebind();
+	}
+
 	public void SetFloat(int a_id, float a_value)
 	{
 		Animator.SetFloat(a_id, a_value);

@@ -307,9 +307,9 @@ public class AssetManager : MonoBehaviour, IGlobalSingleton
     AssetLibrary<Trait> m_traits = new AssetLibrary<Trait>("traits");
     AssetLibrary<TraitCategory> m_traitCategories = new AssetLibrary<TraitCategory>("traitcategories");
     AssetLibrary<ChallengeSet> m_challengeSets = new AssetLibrary<ChallengeSet>("challengesets");
-    AssetLibrary<GlobalBlackboard> m_challengeBlackboards = new AssetLibrary<GlobalBlackboard>("challengebbs");
-    AssetLibrary<GlobalBlackboard> m_encounterBlackboards = new AssetLibrary<GlobalBlackboard>("encounterbbs");
-    AssetLibrary<GlobalBlackboard> m_otherGlobalBlackboards = new AssetLibrary<GlobalBlackboard>("otherglobalbbs");
+    AssetLibrary<GlobalBlackboardAsset> m_challengeBlackboards = new AssetLibrary<GlobalBlackboardAsset>("challengebbs");
+    AssetLibrary<GlobalBlackboardAsset> m_encounterBlackboards = new AssetLibrary<GlobalBlackboardAsset>("encounterbbs");
+    AssetLibrary<GlobalBlackboardAsset> m_otherGlobalBlackboards = new AssetLibrary<GlobalBlackboardAsset>("otherglobalbbs");
     AssetLibrary<CardSet> m_cardSets = new AssetLibrary<CardSet>("cardsets");
     AssetLibrary<Addon> m_addons = new AssetLibrary<Addon>("addons");
     AssetLibrary<AddonSet> m_addonSets = new AssetLibrary<AddonSet>("addonsets");
@@ -373,17 +373,17 @@ public class AssetManager : MonoBehaviour, IGlobalSingleton
         get { return m_challengeSets; }
     }
 
-    public AssetLibrary<GlobalBlackboard> ChallengeBlackboards
+    public AssetLibrary<GlobalBlackboardAsset> ChallengeBlackboards
     {
         get { return m_challengeBlackboards; }
     }
 
-    public AssetLibrary<GlobalBlackboard> EncounterBlackboards
+    public AssetLibrary<GlobalBlackboardAsset> EncounterBlackboards
     {
         get { return m_encounterBlackboards; }
     }
 
-    public AssetLibrary<GlobalBlackboard> OtherGlobalBlackboards
+    public AssetLibrary<GlobalBlackboardAsset> OtherGlobalBlackboards
     {
         get { return m_otherGlobalBlackboards; }
     }

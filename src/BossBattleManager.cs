@@ -1286,7 +1286,7 @@ public class BossBattleManager : LevelTriggerable, ITransition
 
         if (a_challengeStatus == Challenge.StatusType.Success || a_challengeStatus == Challenge.StatusType.SuccessToken)
         {
-            TokenManager.Instance.InitialiseRunInProgress(challenge.ChallengeCard);
+            TokenManager.Instance.InitialiseRunInProgress(challenge.ChallengeCard, a_challengeStatus != Challenge.StatusType.SuccessToken);
         }
 
         // Equipped card stats are added before CanUnlock is checked. They are cleared once tokens

@@ -1058,16 +1058,25 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		return a_profileData.SeenCards.Contains(value);
 	}
 	
-	public static Card Create(Fentera.Data.CardData a_cardData, CardContainer a_targetContainer, bool a_addToContainer)
+	public static Card Create(Fentera.Data.CardData a_cardData, CardContainer a_targetContainer, bool a_addToContainer = true)
 	{
 		Card cardById = CardManager.Instance.GetCardById(a_cardData.Id);
 		return CreateInternal(cardById, a_targetContainer, a_addToContainer, a_cardData);
 	}
 	
-	public static Card Create(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer, Fentera.Data.CardData a_cardData = null)
+	public static Card Create(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer = true, Fentera.Data.CardData a_cardData = null)
 	{
 		Card cardById = CardManager.Instance.GetCardById(a_cardPrefab.CardData.Id);
 		return CreateInternal(cardById, a_targetContainer, a_addToContainer, a_cardData);
+	}
+
+	/// <summary>
+	/// Create as a coroutine step: the card is made in a_targetContainer and handed to a_callback.
+	/// </summary>
+	public static System.Collections.IEnumerator Create(Card a_cardPrefab, CardContainer a_targetContainer, Action<Card> a_callback)
+	{
+		a_callback(Create(a_cardPrefab, a_targetContainer, true));
+		yield break;
 	}
 
 	private static Card CreateInternal(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer, Fentera.Data.CardData a_cardData = null)
@@ -1214,6 +1223,27 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		CardBatchDeal cardBatchDeal = new CardBatchDeal(a_batchDealData);
 		BatchDeals.Add(cardBatchDeal);
 		return cardBatchDeal;
+	}
+
+	/// <summary>
+	/// A coroutine that deals every card of a_fromContainer to a_toContainer, a_duration long and
+	/// a_interval apart, triggering a_effect on each card as it is dealt. With a_wait it ends when
+	/// the last card has arrived, else at once.
+	/// </summary>
+	public static System.Collections.IEnumerator DealAllWithTransition(CardContainer a_fromContainer, CardContainer a_toContainer, bool a_wait, string a_effect, float a_duration, float a_interval)
+	{
+		CardBatchDeal batchDeal = Deal(new CardBatchDeal.Data
+		{
+			Cards = new List<Card>(a_fromContainer.Cards),
+			ToContainer = a_toContainer,
+			OnDealAction = c => c.TriggerEffect(a_effect),
+			Duration = a_duration,
+			Interval = a_interval
+		});
+		while (a_wait && !batchDeal.Done)
+		{
+			yield return null;
+		}
 	}
 	
 	public static CardContainer Discard(Card a_card, float a_duration, Action<Card, CardContainer> a_callback = null)
@@ -1901,7 +1931,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		Back(null, false, a_callback);
 	}
 	
-	public void Back(CardContainer a_container, bool a_insert, Action<Card, CardContainer> a_callback)
+	public void Back(CardContainer a_container, bool a_insert, Action<Card, CardContainer> a_callback = null)
 	{
 		ContainerHistory containerHistory = ApplyBack(a_container);
 		if (containerHistory != null)
@@ -1983,6 +2013,15 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		}
 	}
 	
+	/// <summary>
+	/// Readies this card to stand for the reward of a_data in a reward display: it lies face down
+	/// until the player reveals it.
+	/// </summary>
+	public void SetupTokenCard(Token.Data a_data)
+	{
+		Flipped = true;
+	}
+
 	public void SetMark(CardMark a_mark)
 	{
 		CardData.MarkId = a_mark.AssetId;
@@ -2262,7 +2301,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		yield return this;
 		if (m_blackboard != null)
 		{
-			yield return m_blackboard;
+			yield return new BlackboardCardHolder(m_blackboard);
 		}
 	}
 
@@ -2332,7 +2371,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	{
 		if (m_blackboard != null)
 		{
-			yield return m_blackboard;
+			yield return new BlackboardCardHolder(m_blackboard);
 		}
 	}
 

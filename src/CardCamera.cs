@@ -32,6 +32,7 @@ public class CardCamera : MonoBehaviour
     public FixedCamera ExitCustomisationMapCamera { get { return m_exitCustomisationMapCamera; } }
     public GenericAnimatedCamera IntroCamera { get { return m_introCamera; } }
     public GenericAnimatedCamera EndlessIntroCamera { get { return m_endlessIntroCamera; } }
+    public AnimatorProxy Animator { get { return m_animator; } }
     public float EaseDuration { get { return m_easeDuration; } set { m_easeDuration = value; } }
 	/// <summary>
 	/// During a blend the active camera is a temporary CameraBlend rather than a stack entry.
@@ -69,6 +70,8 @@ public class CardCamera : MonoBehaviour
     [SerializeField] private FixedCamera m_exitCustomisationMapCamera;
     [SerializeField] private GenericAnimatedCamera m_introCamera;
     [SerializeField] private GenericAnimatedCamera m_endlessIntroCamera;
+
+    [SerializeField] private AnimatorProxy m_animator;
 
     [SerializeField] private string m_defaultColorProfile;
 

@@ -66,6 +66,36 @@ public partial class CardInfoTraits : CardInfoComponent
         }
     }
 
+    /// <summary>
+    /// The traits shown for a card. A card the player has not seen shows only the unseen traits
+    /// that CardManager binds to its card type. A seen card shows its own traits, then, while it
+    /// still gives a token, the token traits bound to its card type.
+    /// </summary>
+    private IEnumerable<Card.CardTrait> GetCardTraits(Card a_card)
+    {
+        if (!Card.IsSeen(a_card, ProfileManager.Instance.Profile))
+        {
+            foreach (Card.CardTrait cardTrait in CardManager.Instance.GetUnseenTraits(a_card))
+            {
+                yield return cardTrait;
+            }
+            yield break;
+        }
+
+        foreach (Card.CardTrait cardTrait in a_card.CardTraits)
+        {
+            yield return cardTrait;
+        }
+
+        if (a_card.CanGiveTokens)
+        {
+            foreach (Card.CardTrait cardTrait in CardManager.Instance.GetTokenCardTraits(a_card))
+            {
+                yield return cardTrait;
+            }
+        }
+    }
+
     protected void DisplayTrait(Card a_card, Card.CardTrait a_cardTrait, CardInfoTrait a_prefab)
     {
         CardInfoTrait traitContainer = ObjectUtils.Instantiate(a_prefab, Table.transform) as CardInfoTrait;

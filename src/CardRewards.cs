@@ -13,6 +13,17 @@ public class CardRewards : ICardHolder, IValidatable
 	public List<Entry> Remove = new List<Entry>();
 	public List<Entry> Unpin = new List<Entry>();
 
+	/// <summary>
+	/// The fortune tokens of a fortune's reward, each naming the card it brings; null when the
+	/// reward has none.
+	/// </summary>
+	public List<FortuneToken> List;
+
+	/// <summary>
+	/// The Id of the fortune token that shuffles rather than bringing a card.
+	/// </summary>
+	public const string SHUFFLE_ID = "SHUFFLE";
+
 	public int TotalRewards
 	{
 		get

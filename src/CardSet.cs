@@ -17,7 +17,7 @@ public class CardSet : MonoBehaviour, IAsset, IValidatable, ISerializationCallba
         get { return name.StartsWith( "cardset_", System.StringComparison.OrdinalIgnoreCase ) ? name.Substring( 8 ) : name; }
     }
 
-    public IEnumerable<Card> Cards
+    public List<Card> Cards
     {
         get{ return m_cardLinks.Resolve(); }
     }

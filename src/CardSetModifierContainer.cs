@@ -367,7 +367,7 @@ public class CardSetModifierContainer : CardContainer
             // rest. Ties keep their input order.
             foreach (var entry in a_rewards.Add.OrderBy(e => GetOrder(e.Card)))
             {
-                var enumerator = DeckManager.Instance.CreateEntry(entry.Card);
+                var enumerator = Card.Create(entry.Card, m_dealingContainer, (card) => { });
                 while (enumerator.MoveNext())
                 {
                     yield return null;
@@ -408,7 +408,7 @@ public class CardSetModifierContainer : CardContainer
                 {
                     CurseToken curseToken = token as CurseToken;
 
-					ModifierCardEntry entry = TableManager.Instance.ModifierTable.Find( ( e ) => e.Id == curseToken.CardId );
+					ModifierCard entry = CardManager.Instance.GetCardById( curseToken.CardId ) as ModifierCard;
 
                     // Create the card
                     var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
@@ -417,8 +417,7 @@ public class CardSetModifierContainer : CardContainer
                         {
                             Entry = new CardRewards.Entry()
                             {
-                                Card = entry,
-                                Fortune = null
+                                Card = entry
                             }
                         });
                     });
@@ -439,7 +438,7 @@ public class CardSetModifierContainer : CardContainer
 
                     EncounterToken encounterToken = token as EncounterToken;
 
-					EncounterCardEntry entry = TableManager.Instance.EncounterTable.Find( ( e ) => e.Id == encounterToken.CardId );
+					EncounterCard entry = CardManager.Instance.GetCardById( encounterToken.CardId ) as EncounterCard;
 
                     // Create the card
                     var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
@@ -448,8 +447,7 @@ public class CardSetModifierContainer : CardContainer
                         {
                             Entry = new CardRewards.Entry()
                             {
-                                Card = entry,
-                                Fortune = null
+                                Card = entry
                             }
                         });
                     });

@@ -1435,7 +1435,7 @@ public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHol
   public IEnumerable<ICardHolder> GetCardHolders()
   {
     if (m_blackboard != null)
-      yield return m_blackboard;
+      yield return new BlackboardCardHolder(m_blackboard);
     if (m_dungeonPrefab != null)
       yield return m_dungeonPrefab;
     if (m_tutorialDungeonPrefab != null)

@@ -10,6 +10,14 @@ public class DeckBuilderFilter : IStringLibraryOwner
 	private IStringLibraryReader m_name;
 	private StringLibrary m_stringLibrary;
 	private List<DeckBuilderFilter> m_subFilters = new List<DeckBuilderFilter>();
+	private System.Func<Card, bool> m_filterFunc;
+
+	/// <summary>
+	/// A filter with no name or sub-filters yet, for an object initializer to fill.
+	/// </summary>
+	public DeckBuilderFilter()
+	{
+	}
 
 	public DeckBuilderFilter( IStringLibraryReader a_stringLibReader, StringLibrary a_stringLib )
 	{
@@ -26,6 +34,21 @@ public class DeckBuilderFilter : IStringLibraryOwner
 		get
 		{
 			return m_name;
+		}
+		set
+		{
+			m_name = value;
+		}
+	}
+
+	/// <summary>
+	/// Set-only. When set, it is this filter's own check in place of OnCheck.
+	/// </summary>
+	public System.Func<Card, bool> FilterFunc
+	{
+		set
+		{
+			m_filterFunc = value;
 		}
 	}
 
@@ -61,7 +84,7 @@ public class DeckBuilderFilter : IStringLibraryOwner
 
 	public bool Check( Card a_card )
 	{
-		if( OnCheck( a_card ) )
+		if( m_filterFunc != null ? m_filterFunc( a_card ) : OnCheck( a_card ) )
 		{
 			return true;
 		}

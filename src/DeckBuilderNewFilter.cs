@@ -2,6 +2,10 @@ using System.Collections.Generic;
 
 public class DeckBuilderNewFilter : DeckBuilderFilter {
 
+	/// <summary>
+	/// A filter named by the global New text, as the deck builder modes make it.
+	/// </summary>
+	public DeckBuilderNewFilter() : base( GlobalStrings.Instance.New, null ) {}
 	public DeckBuilderNewFilter( IStringLibraryReader a_stringLibReader, StringLibrary a_stringLib ) : base( a_stringLibReader, a_stringLib ) {}
 	public DeckBuilderNewFilter( IStringLibraryReader a_stringLibReader, StringLibrary a_stringLib, List<DeckBuilderFilter> a_subFilters ) : base( a_stringLibReader, a_stringLib, a_subFilters )  {}
 

@@ -2,6 +2,10 @@ using System.Collections.Generic;
 
 public class DeckBuilderTokenFilter : DeckBuilderFilter {
 
+	/// <summary>
+	/// A filter named by the global Token text, as the deck builder modes make it.
+	/// </summary>
+	public DeckBuilderTokenFilter() : base( GlobalStrings.Instance.Token, null ) {}
 	public DeckBuilderTokenFilter( IStringLibraryReader a_stringLibReader, StringLibrary a_stringLib ) : base( a_stringLibReader, a_stringLib ) {}
 	/// <summary>
 	/// A null sub-filter list becomes an empty one so that Check can iterate it.

@@ -36,6 +36,8 @@ public class DeckManager : MonoBehaviour
     [SerializeField] private CardContainer m_gainDeck = null;
     [SerializeField] private CardContainer m_painDeck = null;
     [SerializeField] private CardSetModifierContainer m_cardSetModifierContainer = null;
+    [SerializeField] private CardContainer m_offscreenContainerFortune = null;
+    [SerializeField] private CardContainer m_fortune = null;
     [SerializeField] private CardContainer m_dealerDeck = null;
     [SerializeField] private CardContainer m_tokenContainer = null;
     [SerializeField] private CardContainer m_reserveDeck = null;
@@ -322,6 +324,28 @@ public class DeckManager : MonoBehaviour
         get
         {
             return m_cardSetModifierContainer;
+        }
+    }
+
+    /// <summary>
+    /// Where a fortune's cards wait offscreen before they are dealt
+    /// </summary>
+    public CardContainer OffscreenContainerFortune
+    {
+        get
+        {
+            return m_offscreenContainerFortune;
+        }
+    }
+
+    /// <summary>
+    /// Where the fortune deck resides
+    /// </summary>
+    public CardContainer Fortune
+    {
+        get
+        {
+            return m_fortune;
         }
     }
 

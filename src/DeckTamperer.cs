@@ -25,7 +25,7 @@ public class DeckTamperer : MonoBehaviour
 		m_tamperQueue.Enqueue(a_tamperData);
 	}
 
-	public IEnumerator Tamper(bool a_waitOnEndAnimation, TamperType a_tamperType, Action a_callback = null)
+	public IEnumerator Tamper(bool a_waitOnEndAnimation = true, TamperType a_tamperType = TamperType.Default, Action a_callback = null)
 	{
 		// The "attach" event reparents this deck to the dealer, so its local transform is saved
 		// here and restored after the end animation.

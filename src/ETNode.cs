@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using NodeCanvas;
 using NodeCanvas.Framework;
 using ParadoxNotion.Serialization;
 

@@ -691,11 +691,11 @@ public class Encounter : GraphOwner<EncounterTree>, ISerializationCallbackReceiv
 	public IEnumerable<ICardHolder> GetCardHolders()
 	{
 		// Yields nothing when there is no blackboard.
-		if (Blackboard != null)
+		if (blackboard is Blackboard)
 		{
-			foreach (Node node in Blackboard.core.Nodes)
+			foreach (Variable variable in ((Blackboard)blackboard).variables.Values)
 			{
-				ICardHolder holder = node.Value as ICardHolder;
+				ICardHolder holder = variable.value as ICardHolder;
 				if (holder != null)
 				{
 					yield return holder;

@@ -46,7 +46,7 @@ public class EncounterDeckBuilderMode : BrowserDeckBuilderMode<EncounterCard>
     {
       DeckBuilderFilter allFilter = new DeckBuilderFilter()
       {
-        Text = GlobalStrings.Get(GlobalStringLibrary.DECKBUILDER_ALL),
+        Name = GlobalStrings.Get(GlobalStringLibrary.DECKBUILDER_ALL),
         FilterFunc = (b_card) => true,
       };
 

@@ -42,7 +42,7 @@ public class EquipmentDeckBuilderMode : BrowserDeckBuilderMode<EquipmentCard>
     {
       DeckBuilderFilter allFilter = new DeckBuilderFilter()
       {
-        Text = GlobalStrings.Get(GlobalStringLibrary.DECKBUILDER_ALL),
+        Name = GlobalStrings.Get(GlobalStringLibrary.DECKBUILDER_ALL),
         FilterFunc = (b_card) => true,
       };
 

@@ -23,6 +23,12 @@ public class FortuneCard : Card
 	[SerializeField]
 	private StringLink m_subTitle = new StringLink();
 
+	/// <summary>
+	/// The effect that plays on each reward card of this fortune as it is dealt into view.
+	/// </summary>
+	[SerializeField]
+	private string m_revealSound = string.Empty;
+
 	private Fortune m_fortune;
 
 	public override Fentera.Data.CardData CardData
@@ -62,6 +68,14 @@ public class FortuneCard : Card
 				m_fortune = GetComponent<Fortune>();
 			}
 			return m_fortune;
+		}
+	}
+
+	public string RevealSound
+	{
+		get
+		{
+			return m_revealSound;
 		}
 	}
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UI.DungeonAct;
 
 public class GameState_ChallengeSetup : GameState
 {

@@ -506,9 +506,9 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
                     AIRef ai = templates[0].Ref;
 
                     // Templates with no asset assigned are skipped.
-                    if (ai.Asset)
+                    if (ai)
                     {
-                        yield return StartCoroutine(ai.LoadAsync());
+                        yield return StartCoroutine(ai.WaitForPreload());
                     }
                 }
             }

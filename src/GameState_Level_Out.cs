@@ -250,7 +250,7 @@ public class GameState_Level_Out : GameState, ITransition, IEndRunGameState
             externalUIModel.Show();
         }
 
-        deckManager.HideDecksAndSpreads(forceHide: false);
+        deckManager.HideDecksAndSpreads(false);
 
         yield return null;
 

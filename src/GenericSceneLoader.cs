@@ -70,7 +70,7 @@ public class GenericSceneLoader
     // a_scene - Scene
     // a_isAdditive - additive?
     // a_allowSceneActivation - whether the loaded scene may activate
-    public IEnumerator Load(Scene a_scene, bool a_isAdditive, bool a_allowSceneActivation)
+    public IEnumerator Load(Scene a_scene, bool a_isAdditive, bool a_allowSceneActivation = false)
     {
         // One flag and one operation are shared by every scene, so they track only the latest Load
         // or Unload call.

@@ -123,7 +123,7 @@ public class GetAdventureMapSizesTask : ActionTask
 					num++;
 				}
 			}
-			List<DungeonSizeFit.Combo> combos = DungeonSizeFit.GetCombos(list, num);
+			List<DungeonSizeFit.Combo> combos = DungeonSizeFit.GetCombos(list, num, 0);
 			// Random.Range with ints excludes the upper bound, so every combo index is reachable.
 			int num5 = UnityEngine.Random.Range(0, combos.Count);
 			m_target.value = new List<int>(combos[num5].MapSizes);

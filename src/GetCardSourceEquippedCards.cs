@@ -6,8 +6,9 @@ public class GetCardSourceEquippedCards : GetCardSource
     public override bool AllowFallback => false;
 
     /// <summary>
-    /// Order is equipment deck, battle hand, utility list, then trial sheet. These panels are not
-    /// picked per type, so each card is filtered by a_cardType.
+    /// Order is equipment deck, battle hand (the companion hand), the inventory (equipped equipment
+    /// and utility cards), then the trial deck. These piles are not picked per type, so each card
+    /// is filtered by a_cardType.
     /// </summary>
     public override IEnumerable<Card> GetSourceCards(CardType a_cardType)
     {
@@ -21,7 +22,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in dm.BattleHandPanel.GetEquippedReadono())
+        foreach (var item in dm.PlayerCompanionHand.Container.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -29,7 +30,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in dm.EquippedUtilityCardListPanel.GetEquippedReadono())
+        foreach (var item in dm.InventoryContainer.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -37,7 +38,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in DeckManager.Instance.SideBarTrialSheetPanel.GetEquippedReadono())
+        foreach (var item in DeckManager.Instance.PlayerTrialDeck.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {

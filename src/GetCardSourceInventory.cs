@@ -10,7 +10,7 @@ public class GetCardSourceInventory : GetCardSource
     public override bool AllowFallback => false;
 
     /// <summary>
-    /// Yields exactly what GetCardSourceEquippedCards yields: the same four panels in the same
+    /// Yields exactly what GetCardSourceEquippedCards yields: the same four piles in the same
     /// order, each filtered by a_cardType.
     /// </summary>
     public override IEnumerable<Card> GetSourceCards(CardType a_cardType)
@@ -25,7 +25,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in dm.BattleHandPanel.GetEquippedReadono())
+        foreach (var item in dm.PlayerCompanionHand.Container.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -33,7 +33,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in dm.EquippedUtilityCardListPanel.GetEquippedReadono())
+        foreach (var item in dm.InventoryContainer.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -41,7 +41,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in DeckManager.Instance.SideBarTrialSheetPanel.GetEquippedReadono())
+        foreach (var item in DeckManager.Instance.PlayerTrialDeck.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {

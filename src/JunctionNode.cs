@@ -70,7 +70,7 @@ public class JunctionNode : ConditionNode
 		}
 	}
 
-	public override string DebugValidate(Encounter a_encounterPrefab)
+	public override string DebugValidate(GraphOwner a_encounterPrefab)
 	{
 		string problemStr = base.DebugValidate(a_encounterPrefab);
 

@@ -156,7 +156,7 @@ public class LevelManager : MonoBehaviour, IGlobalSingleton
 	/// <param name="a_scene">Scene file name.</param>
 	/// <param name="a_isAdditive">If set to <c>true</c> is additive.</param>
 	/// <param name="a_allowSceneActivation">If set to <c>true</c> allow scene activation.</param>
-	public AssetBundleLoadLevelOperation PreLoadLevelAsync(Scene a_scene, bool a_isAdditive, bool a_allowSceneActivation)
+	public AssetBundleLoadLevelOperation PreLoadLevelAsync(Scene a_scene, bool a_isAdditive, bool a_allowSceneActivation = false)
 	{
         ContentReference sceneRef = a_scene.SceneReference;
 

@@ -53,7 +53,7 @@ public class LoadoutDeckBuilderMode : BrowserDeckBuilderMode<Card>
 
 				// Only equipment cards can be loadouts, so lets check for those first.
 				// If this is an equipment card, then lets check if they are allowed to be in this dungeon.
-				if( equipmentCard != null && PlayerDeckUtils.CheckRequirements( equipmentCard, PlayerDeckDataOwner, Source ) == null )
+				if( equipmentCard != null && PlayerDeckUtils.CheckRequirements( equipmentCard, PlayerDeckDataOwner, Source, RarityRules ) == null )
 				{
 					yield return equipmentCard;
 				}

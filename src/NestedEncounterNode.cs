@@ -46,7 +46,7 @@ public class NestedEncounterNode : EncounterNode
 		}
 	}
 
-	public override string DebugValidate(Encounter a_encounterPrefab)
+	public override string DebugValidate(GraphOwner a_encounterPrefab)
 	{
 		string problemStr = base.DebugValidate(a_encounterPrefab);
 

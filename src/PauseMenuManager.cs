@@ -109,7 +109,7 @@ public class PauseMenuManager : MonoBehaviour
         {
             UIManager.Instance.TriggerEffect("pause_close");
             UIInputManager.DisableCursor = m_previousDisabledCursor;
-            MusicManager.Instance.Pop();
+            MusicManager.Instance.Pop(null);
             MenuManager.Instance.PopAll(m_pauseMenu.Menu.Priority);
         }
         else if (a_state == StateType.Pause || a_state == StateType.Settings)

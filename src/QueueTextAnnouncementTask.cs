@@ -60,7 +60,7 @@ public class QueueTextAnnouncementTask : QueueAnnouncementTask
         }
     }
 
-    public override string StringBBValidate(Encounter a_encounterPrefab)
+    public override string StringBBValidate(GraphOwner a_encounterPrefab)
     {
         var result = base.StringBBValidate(a_encounterPrefab);
         return result;

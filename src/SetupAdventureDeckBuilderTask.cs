@@ -104,7 +104,7 @@ public class SetupAdventureDeckBuilderTask : ActionTask
 
 	private TrialCard GetCheatCard(AdventureDeckBuilder.Data a_data)
 	{
-		return GetCardSource.GetCard(sources: GetCardSources.Instance.DefaultAndDiscard, a_type: CardType.Trial, a_check: (c) => CheckCheatCard(a_data, c)) as TrialCard;
+		return GetCardSource.GetCard(a_source: GetCardSources.Instance.DefaultAndDiscard, a_cardType: CardType.Trial, a_conditions: (c) => CheckCheatCard(a_data, c), a_useFallback: false) as TrialCard;
 	}
 
 	private bool CheckCheatCard(AdventureDeckBuilder.Data a_data, Card a_card)

@@ -690,7 +690,7 @@ public class ShardManager : MonoBehaviour
     }
 
     //Player has left the challenge but still wants to keep the shard OR PlayerDeath
-    public IEnumerator LoseBet( System.Action a_callback )
+    public IEnumerator LoseBet( System.Action a_callback = null )
     {
         // Does nothing while the place-bet animation is still running or when there is no bet.
         if (m_placeBetProcess == null)
@@ -910,7 +910,7 @@ public class ShardManager : MonoBehaviour
     }
 
     //If the player dies or run is successful, activate pending
-    public IEnumerator ActivatePending( PlayerDeathType a_deathType )
+    public IEnumerator ActivatePending( PlayerDeathType a_deathType = PlayerDeathType.None )
     {
         yield break;
     }

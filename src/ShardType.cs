@@ -114,7 +114,7 @@ public class ShardType : MonoBehaviour, IAsset, ISerializationCallbackReceiver, 
         {
             foreach (TokenOwner owner in Rewards)
             {
-                foreach (Card card in owner.AllRewardCards)
+                foreach (Card card in owner.GetRewardCards())
                     yield return card;
             }
         }

@@ -262,6 +262,40 @@ public class Token : MonoBehaviour
         public LocalStringLibrary Library;
         public CardRewards Rewards = new CardRewards();
 
+        /// <summary>
+        /// The one reward of this data: the first Add entry of Rewards, else the first Remove
+        /// entry, else the first Unpin entry (null when Rewards is empty). Setting it makes it the
+        /// only Add entry.
+        /// </summary>
+        public CardRewards.Entry Entry
+        {
+            get
+            {
+                if (Rewards.Add.Count > 0)
+                    return Rewards.Add[0];
+                if (Rewards.Remove.Count > 0)
+                    return Rewards.Remove[0];
+                if (Rewards.Unpin.Count > 0)
+                    return Rewards.Unpin[0];
+                return null;
+            }
+            set
+            {
+                Rewards.Add = new List<CardRewards.Entry> { value };
+            }
+        }
+
+        /// <summary>
+        /// Set-only: the Remove entries of Rewards.
+        /// </summary>
+        public List<CardRewards.Entry> Remove
+        {
+            set
+            {
+                Rewards.Remove = value;
+            }
+        }
+
         public Data()
         {
 

@@ -248,7 +248,7 @@ public class TokenManager : MonoBehaviour
 		}
 	}
 
-	public IEnumerator LoseBet(Action a_callback)
+	public IEnumerator LoseBet(Action a_callback = null)
 	{
 		while(m_placeBetProcess != null)
 		{
@@ -591,7 +591,7 @@ public class TokenManager : MonoBehaviour
 	// <summary>
 	// Sends the lost tokens back to their card and removes them :: call from controller.
 	// </summary>
-	public IEnumerator PlayLoseBetAnimation(List<Token> a_tokenList, Card a_card, Action a_callback)
+	public IEnumerator PlayLoseBetAnimation(List<Token> a_tokenList, Card a_card, Action a_callback = null)
 	{
         Debug.Log("TokenManager: PlayLoseBetAnimation for " + a_card);
 
@@ -696,7 +696,7 @@ public class TokenManager : MonoBehaviour
 		}
 	}
 
-	public IEnumerator PlayLoseBetAnimation(Card a_card, Action a_callback)
+	public IEnumerator PlayLoseBetAnimation(Card a_card, Action a_callback = null)
 	{
 		// GetTokenInstances returns a copy. ClearBet removes challenge tokens from
 		// m_challengeTokens while iterating this list, and iterating m_challengeTokens itself
@@ -944,7 +944,7 @@ public class TokenManager : MonoBehaviour
 			{
 				if(card.TokenOwner.TokenInstance != null)
 				{
-					dealerAnimation = a_float ? Dealer.Animation.ChallengeTokenHover : Dealer.Animation.ChallengeTokenReturn;
+					dealerAnimation = a_float ? Dealer.Animation.RaiseChallengeTokens : Dealer.Animation.LowerChallengeTokens;
 
 					Token goldToken = card.TokenOwner.TokenInstance;
 					goldToken.AnimatedProp.Animator.SetTrigger( a_float ? "hover" : "idle" );
@@ -962,7 +962,7 @@ public class TokenManager : MonoBehaviour
 			{
 				if(card.ChallengeRewardToken.TokenInstance != null)
 				{
-					dealerAnimation = a_float ? Dealer.Animation.ChallengeTokenHover : Dealer.Animation.ChallengeTokenReturn;
+					dealerAnimation = a_float ? Dealer.Animation.RaiseChallengeTokens : Dealer.Animation.LowerChallengeTokens;
 
 					Token silverToken = card.ChallengeRewardToken.TokenInstance;
 					silverToken.AnimatedProp.Animator.SetTrigger( a_float ? "hover" : "idle" );
@@ -1099,7 +1099,7 @@ public class TokenManager : MonoBehaviour
 		Pending.Clear();
 	}
 
-	public IEnumerator ActivatePending(PlayerDeathType a_deathType)
+	public IEnumerator ActivatePending(PlayerDeathType a_deathType = PlayerDeathType.None)
 	{
 		if(AnyPendingActivations)
 		{

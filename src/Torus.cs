@@ -75,6 +75,15 @@ public partial class Torus : MonoBehaviour
         a_rotation = sectionRotation;
     }
 
+    /// <summary>
+    /// The point of the (a_P, a_Q) knot at parameter a_time and its direction of travel there.
+    /// </summary>
+    static void CalculateTorus(float a_time, float a_P, float a_Q, float a_scale, out Vector3 a_point, out Vector3 a_tangent)
+    {
+        a_point = CalculateTorusPoint(a_time, a_P, a_Q, a_scale);
+        a_tangent = CalculateTorusTangent(a_time, a_P, a_Q, a_scale);
+    }
+
     static Vector3 CalculateTorusPoint(float a_time, float a_P, float a_Q, float a_scale)
     {
         // (2 + sin) / 2 keeps the radius between 0.5 and 1.5 times a_scale. With integer P and Q

@@ -336,7 +336,7 @@ public class Trait : MonoBehaviour, IKeywordOwner, IStringLibraryOwner, IStringL
     /// </summary>
     /// <param name="a_blackboard">The parent blackboard for all nested ones.</param>
     /// <param name="a_nestedBlackboards">The child blackboards. May be modified by this method (but the list will not be replaced.)</param>
-    public void UpdateBBFields(IBlackboard a_blackboard, List<IBlackboard> a_nestedBlackboards)
+    public void UpdateBBFields(IBlackboard a_blackboard = null, List<IBlackboard> a_nestedBlackboards = null)
     {
         // NodeCanvas binds the BBParameter fields found on this trait to the given blackboard and
         // its nested ones.

@@ -18,7 +18,7 @@ public abstract class TraitResource : MonoBehaviour, IStringLibraryOwner
     /// Binds this component's BBParameter fields to the given blackboard and its nested
     /// blackboards.
     /// </summary>
-    public void UpdateBBFields(IBlackboard a_blackboard, List<IBlackboard> a_nestedBlackboards)
+    public void UpdateBBFields(IBlackboard a_blackboard, List<IBlackboard> a_nestedBlackboards = null)
     {
         BBParameter.SetBBFields(this, a_blackboard, a_nestedBlackboards);
     }

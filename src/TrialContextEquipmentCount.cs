@@ -1,5 +1,5 @@
 using Fentera;
-using Equipment;
+using static Equipment;
 using NodeCanvas.Framework;
 using ParadoxNotion.Serialization;
 using System;

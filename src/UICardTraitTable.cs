@@ -27,15 +27,18 @@ public class UICardTraitTable : UITraitTable
     }
 
     /// <summary>
-    /// Lazy sequence consumed by CreateIcons, giving one icon per trait with that trait's level.
+    /// Lazy sequence consumed by CreateIcons, giving one icon per trait of the card.
     /// </summary>
     IEnumerable<IconData> GetIconData(Card a_card)
     {
-        foreach(var item in a_card.Traits) {
+        // No card (Set(null)) gives no icons.
+        if(a_card == null) {
+            yield break;
+        }
+        foreach(var item in a_card.CardTraits) {
             yield return new IconData
             {
-                m_tokenData = new TokenData(item.Item),
-                m_level = item.Level
+                CardTrait = item
             };
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for BetterList<T> (NGUI): a growable list read by index with its item count in size.
+// Stand-in for BetterList<T> (NGUI): a growable list read by index or in a foreach, with its item
+// count in size.
 using System.Collections.Generic;
 
 public class BetterList<T>
@@ -13,6 +14,11 @@ public class BetterList<T>
     public T this[int a_index]
     {
         get { return m_items[a_index]; }
+    }
+
+    public IEnumerator<T> GetEnumerator()
+    {
+        return m_items.GetEnumerator();
     }
 
     public void Add(T a_item)

@@ -17,6 +17,26 @@ namespace NodeCanvas.Framework
         [NonSerialized]
         private List<Variable> m_variables = new List<Variable>();
 
+        /// <summary>
+        /// The variables by name.
+        /// </summary>
+        public Dictionary<string, Variable> variables
+        {
+            get
+            {
+                Dictionary<string, Variable> result = new Dictionary<string, Variable>();
+                for (int i = 0; i < m_variables.Count; i++)
+                {
+                    if (m_variables[i] != null)
+                    {
+                        m_variables[i].owner = this;
+                        result[m_variables[i].name] = m_variables[i];
+                    }
+                }
+                return result;
+            }
+        }
+
         public Variable GetVariable(string a_name, Type a_type)
         {
             for (int i = 0; i < m_variables.Count; i++)

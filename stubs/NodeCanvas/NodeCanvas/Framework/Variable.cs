@@ -36,6 +36,14 @@ namespace NodeCanvas.Framework
         internal abstract object objectValue { get; set; }
 
         /// <summary>
+        /// The value as an object.
+        /// </summary>
+        public object value
+        {
+            get { return objectValue; }
+        }
+
+        /// <summary>
         /// The blackboard that holds the variable; the target of a property binding is looked up on
         /// its GameObject.
         /// </summary>

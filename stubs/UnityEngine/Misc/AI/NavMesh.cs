@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.AI.NavMesh (Unity engine): queries on the navigation mesh. There is no
-// nav mesh data, so all space counts as walkable and a line along it meets no edge.
+// nav mesh data, so all space counts as walkable: a line along it meets no edge and a point
+// sampled is on it.
 namespace UnityEngine.AI
 {
     public static class NavMesh
@@ -14,6 +15,17 @@ namespace UnityEngine.AI
             hit = new NavMeshHit();
             hit.distance = Vector3.Distance(sourcePosition, targetPosition);
             return false;
+        }
+
+        /// <summary>
+        /// True: the given point is itself on the mesh, so the hit is that point at distance 0.
+        /// </summary>
+        public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+        {
+            hit = new NavMeshHit();
+            hit.position = sourcePosition;
+            hit.distance = 0f;
+            return true;
         }
     }
 }

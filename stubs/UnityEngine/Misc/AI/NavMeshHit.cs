@@ -3,6 +3,7 @@ namespace UnityEngine.AI
 {
     public struct NavMeshHit
     {
+        public Vector3 position { get; set; }
         public float distance { get; set; }
     }
 }

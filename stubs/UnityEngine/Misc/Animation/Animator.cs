@@ -44,6 +44,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Puts the animator back to its start: parameters and played states start again from
+        /// nothing.
+        /// </summary>
+        public void Rebind()
+        {
+            m_floats.Clear();
+            m_bools.Clear();
+            m_states.Clear();
+        }
+
         public AnimatorCullingMode cullingMode
         {
             get { return m_cullingMode; }

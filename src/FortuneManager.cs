@@ -1,0 +1,43 @@
+using UnityEngine;
+
+/// <summary>
+/// The fortune whose reward cards a card set modifier container shows, and the timing of their
+/// deal into view: each card takes CardTransitionTime, CardTransitionDelay after the one before,
+/// and CurrentFortune's reveal sound plays on it.
+/// </summary>
+public class FortuneManager : MonoBehaviour
+{
+    public const float CardTransitionTime = Card.DefaultDealDuration;
+
+    public const float CardTransitionDelay = 0.1f;
+
+    private static FortuneManager m_instance = null;
+
+    [SerializeField] private FortuneCard m_currentFortune = null;
+
+    public static FortuneManager Instance
+    {
+        get
+        {
+            return m_instance;
+        }
+    }
+
+    public FortuneCard CurrentFortune
+    {
+        get
+        {
+            return m_currentFortune;
+        }
+    }
+
+    private void Awake()
+    {
+        m_instance = this;
+    }
+
+    private void OnDestroy()
+    {
+        m_instance = null;
+    }
+}
