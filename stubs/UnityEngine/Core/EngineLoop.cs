@@ -105,9 +105,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Destroys every object (scene objects with their OnDisable and OnDestroy), forgets the
-        /// scenes (leaving one empty one), the coroutines, Invokes, registered resources and the
-        /// PlayerPrefs read so far, and sets the clock back to zero. FrameTime and the files in the
-        /// data folder stay as they are.
+        /// scenes (leaving one empty one), the coroutines, Invokes, registered resources, the loaded
+        /// and registered asset bundles and the PlayerPrefs read so far, and sets the clock back to
+        /// zero. FrameTime and the files in the data folder stay as they are.
         /// </summary>
         public static void Reset()
         {
@@ -123,6 +123,7 @@ namespace UnityEngine
             Registry.Clear();
             SceneManager.Reset();
             Resources.Clear();
+            AssetBundle.Clear();
             PlayerPrefs.ClearCache();
             Time.Reset();
             s_fixedTimeOwed = 0.0;

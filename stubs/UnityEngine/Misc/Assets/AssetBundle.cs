@@ -54,6 +54,15 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Forgets the loaded bundles and the registered assets (EngineLoop.Reset).
+        /// </summary>
+        internal static void Clear()
+        {
+            s_registered.Clear();
+            s_loadedPaths.Clear();
+        }
+
+        /// <summary>
         /// The bundle at the path, or null when nothing stands there or it is loaded already (as
         /// in the engine, a bundle can't be loaded twice before it is unloaded).
         /// </summary>
