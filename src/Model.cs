@@ -122,17 +122,18 @@ public class Model : MonoBehaviour
 	/// </summary>
 	public void Init(Component a_owner)
 	{
-		if (a_owner != null)
-		{
-			SetLayer(a_owner.gameObject.layer);
-		}
-
 		foreach (PrefabAttach prefabAttach in m_prefabAttaches)
 		{
 			if (prefabAttach.m_prefab != null && prefabAttach.Instance == null)
 			{
 				prefabAttach.Instance = Instantiate(prefabAttach.m_prefab, FindAttachNode(prefabAttach.m_attachTo), false);
 			}
+		}
+
+		// After the parts are made, so that they take the layer too.
+		if (a_owner != null)
+		{
+			SetLayer(a_owner.gameObject.layer);
 		}
 	}
 

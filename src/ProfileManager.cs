@@ -16,7 +16,7 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     /// <summary>
     /// The number of save slots a new collection gets.
     /// </summary>
-    private const int k_slotCount = 3;
+    public const int k_slotCount = 3;
 
     /// <summary>
     /// What the platform shows of the player outside a challenge.

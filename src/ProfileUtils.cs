@@ -66,6 +66,11 @@ public static class ProfileUtils
 
     public static int GetNumFreeSlots(ProfileCollectionData a_collection)
     {
+        if (a_collection == null)
+        {
+            return ProfileManager.k_slotCount;
+        }
+
         return a_collection.Slots.Count - GetUsedSlotCount(a_collection);
     }
 

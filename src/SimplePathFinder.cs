@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// A* search over the path nodes of a layout, which sit on a grid and connect to their four
-/// neighbours. A node can be walked through when its slot is complete and not blocked by a
-/// spice; the origin and the target can always be stood on.
+/// neighbours, unless a wall stands between them. A node can be walked through when its slot is
+/// complete and not blocked by a spice; the origin and the target can always be stood on.
 /// </summary>
 [Serializable]
 public class SimplePathFinder
@@ -98,7 +98,24 @@ public class SimplePathFinder
 	private static bool IsNeighbour(SimplePathNode a_from, SimplePathNode a_to)
 	{
 		Vector2 delta = a_to.GridPosition - a_from.GridPosition;
-		return Mathf.Abs(Mathf.Abs(delta.x) + Mathf.Abs(delta.y) - 1f) < 0.01f;
+		return Mathf.Abs(Mathf.Abs(delta.x) + Mathf.Abs(delta.y) - 1f) < 0.01f && !IsWalled(a_from, a_to);
+	}
+
+	/// <summary>
+	/// An impassable wall of the layout stands on the wall place halfway between the two nodes.
+	/// </summary>
+	private static bool IsWalled(SimplePathNode a_from, SimplePathNode a_to)
+	{
+		Vector3 between = (a_from.transform.position + a_to.transform.position) * 0.5f;
+		float tolerance = (a_to.transform.position - a_from.transform.position).sqrMagnitude * 0.01f;
+		foreach (MapLayoutMapWall wall in a_from.transform.parent.GetComponentsInChildren<MapLayoutMapWall>(true))
+		{
+			if (wall.Impassable && (wall.transform.position - between).sqrMagnitude < tolerance)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 
 	private static bool IsPassable(SimplePathNode a_node)

@@ -66,11 +66,15 @@ public class TrialBossManager
 		return supports;
 	}
 
+	/// <summary>
+	/// The first faction entry that a_faction names; a value of several factions (the trial task
+	/// may pick All) takes the first entry among them.
+	/// </summary>
 	FactionMonsters Find(CreatureType a_faction)
 	{
 		for (int i = 0; i < m_factions.Count; i++)
 		{
-			if (m_factions[i].Faction == a_faction)
+			if ((m_factions[i].Faction & a_faction) != 0)
 			{
 				return m_factions[i];
 			}

@@ -181,6 +181,13 @@ namespace Fentera.Cameras
             m_gameplayRotation = transform.rotation;
             m_activeCamera = m_gameplayView;
             m_targetCamera = m_gameplayView;
+
+            // The level's default camera is the base of the gameplay view; it goes with the level.
+            Level level = Level.Instance;
+            if (level != null && level.DefaultCameraPrefab != null)
+            {
+                Add(Instantiate(level.DefaultCameraPrefab, level.transform, false));
+            }
         }
 
         private void OnDestroy()

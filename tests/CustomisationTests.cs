@@ -1,0 +1,148 @@
+using UnityEngine;
+using Xunit;
+
+public class CustomisationTests
+{
+    private static GameObject Asset<T>(string a_name, out T a_component) where T : Component
+    {
+        GameObject prefab = EngineLoop.CreatePrefab(a_name);
+        a_component = prefab.AddComponent<T>();
+        return prefab;
+    }
+
+    /// <summary>
+    /// The customisation scene's male model: a rig with its animator and an armour tabard that
+    /// takes the outfit colour, with the male look's sets in the bundle folder.
+    /// </summary>
+    private static CustomisationModel MakeModel(AssetBundleTests.BundleFolder a_folder, out MeshRenderer a_tabard, out Material[] a_colours, out Model[] a_heads)
+    {
+        a_colours = new[] { new Material((Shader)null) { name = "red" }, new Material((Shader)null) { name = "blue" } };
+        string[] colourLinks = new string[2];
+        for (int i = 0; i < 2; i++)
+        {
+            PlayerColourSet colourSet;
+            a_folder.Register("player_colour", "Colour" + i, Asset("Colour" + i, out colourSet));
+            TestEngine.Set(colourSet, "m_armorMaterial", a_colours[i]);
+            colourLinks[i] = "player_colour:Colour" + i;
+        }
+
+        a_heads = new Model[3];
+        string[] ethnicityLinks = new string[3];
+        for (int i = 0; i < 3; i++)
+        {
+            Asset("Head" + i, out a_heads[i]);
+            PlayerEthnicitySet ethnicitySet;
+            a_folder.Register("player_ethnicity", "Ethnicity" + i, Asset("Ethnicity" + i, out ethnicitySet));
+            TestEngine.Set(ethnicitySet, "m_headModelPrefab", a_heads[i]);
+            ethnicityLinks[i] = "player_ethnicity:Ethnicity" + i;
+        }
+
+        GameObject hair = EngineLoop.CreatePrefab("Braids");
+        hair.AddComponent<MeshRenderer>();
+        PlayerStyleSet styleSet;
+        a_folder.Register("player_style", "Style0", Asset("Style0", out styleSet));
+        styleSet.m_playerStyles = new[] { new Model.PrefabAttach { m_prefab = hair, m_attachTo = "head" } };
+
+        PlayerGenderSet genderSet;
+        a_folder.Register("player_gender_male", "Male", Asset("Male", out genderSet));
+        TestEngine.Set(genderSet, "m_colourSets", colourLinks);
+        TestEngine.Set(genderSet, "m_ethnicitySets", ethnicityLinks);
+        TestEngine.Set(genderSet, "m_styleSets", new[] { "player_style:Style0" });
+
+        PlayerCounterTests.MakePlayer(0, a_player =>
+            TestEngine.Set(a_player.AddComponent<PlayerCustomisation>(), "m_maleGenderSet", "player_gender_male:Male"));
+
+        GameObject root = new GameObject("male model");
+        root.SetActive(false);
+        GameObject rig = new GameObject("rig");
+        rig.transform.SetParent(root.transform, false);
+        Model model = rig.AddComponent<Model>();
+        rig.AddComponent<Animator>();
+        rig.AddComponent<AnimatorProxy>();
+        rig.AddComponent<PlayerSkin>();
+        new GameObject("head").transform.SetParent(rig.transform, false);
+        GameObject tabard = new GameObject("tabard");
+        tabard.transform.SetParent(rig.transform, false);
+        a_tabard = tabard.AddComponent<MeshRenderer>();
+        a_tabard.sharedMaterials = new[] { new Material((Shader)null) { name = "grey" } };
+        tabard.AddComponent<PlayerColourTexture>();
+        CustomisationModel customisationModel = root.AddComponent<CustomisationModel>();
+        TestEngine.Set(customisationModel, "m_model", model);
+        root.SetActive(true);
+        return customisationModel;
+    }
+
+    [Fact]
+    public void ModelRefreshAppliesOnlyChangedChoicesUntilANewOriginRedoesEverything()
+    {
+        TestEngine.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        {
+            AssetBundleTests.StartManager();
+            MeshRenderer tabard;
+            Material[] colours;
+            Model[] heads;
+            CustomisationModel model = MakeModel(folder, out tabard, out colours, out heads);
+            Material grey = tabard.sharedMaterial;
+
+            model.Init(PlayerGender.Male, PlayerEthnicity.African, null, new Inventory.Data());
+
+            // As the customisation display does when a card is chosen: origin, then the rest.
+            CustomisationValues values = new CustomisationValues();
+            values.SetDefaults((int)PlayerGender.Male, (int)PlayerEthnicity.Asian);
+            values.SetValue(CustomisationCard.CustomisationType.Style, 0);
+            values.SetValue(CustomisationCard.CustomisationType.Colour, 1);
+            model.IsDirty = true;
+            model.SetEthnicity(PlayerEthnicity.Asian);
+            model.Refresh(values);
+            Assert.Same(colours[1], tabard.sharedMaterial);
+            Model asianHead = FindHead(model, heads[1]);
+            Assert.NotNull(asianHead);
+            PlayerSkin skin = model.Model.GetComponent<PlayerSkin>();
+            Assert.Single(skin.HelmSkinGroup.Renderers);
+            Assert.StartsWith("Braids", skin.HelmSkinGroup.Renderers[0].name);
+            Assert.Same(model.Model.FindAttachNode("head"), skin.HelmSkinGroup.Renderers[0].transform.parent);
+
+            // The same choices again change nothing.
+            tabard.sharedMaterials = new[] { grey };
+            model.Refresh(values);
+            Assert.Same(grey, tabard.sharedMaterial);
+
+            values.SetValue(CustomisationCard.CustomisationType.Colour, 0);
+            model.Refresh(values);
+            Assert.Same(colours[0], tabard.sharedMaterial);
+
+            // A new origin swaps the head and applies every choice again.
+            tabard.sharedMaterials = new[] { grey };
+            model.IsDirty = true;
+            model.SetEthnicity(PlayerEthnicity.African);
+            model.Refresh(values);
+            Assert.Same(colours[0], tabard.sharedMaterial);
+            Assert.Single(skin.HelmSkinGroup.Renderers);
+            Model africanHead = FindHead(model, heads[0]);
+            Assert.True(africanHead.gameObject.activeSelf);
+            Assert.False(asianHead.gameObject.activeSelf);
+            Assert.Equal(PlayerEthnicity.African, model.Ethnicity);
+
+            // Going back shows the head made before.
+            model.IsDirty = true;
+            model.SetEthnicity(PlayerEthnicity.Asian);
+            model.Refresh(values);
+            Assert.Same(asianHead, FindHead(model, heads[1]));
+            Assert.True(asianHead.gameObject.activeSelf);
+            Assert.False(africanHead.gameObject.activeSelf);
+        }
+    }
+
+    private static Model FindHead(CustomisationModel a_model, Model a_prefab)
+    {
+        foreach (Model candidate in a_model.Model.GetComponentsInChildren<Model>(true))
+        {
+            if (candidate.name.StartsWith(a_prefab.name))
+            {
+                return candidate;
+            }
+        }
+        return null;
+    }
+}

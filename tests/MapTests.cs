@@ -1,0 +1,315 @@
+using System.Collections.Generic;
+using Fentera.Data;
+using NodeCanvas.Framework;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The map of a dungeon level as the game builds it (Map.CreateLayout from the level's layout
+/// data) and plays on it: steps, visibility, saving, spices.
+/// </summary>
+public class MapTests
+{
+    /// <summary>
+    /// A 3 x 2 layout with no slot on (0, 1); the player enters on (1, 1).
+    ///   (0,0) (1,0) (2,0)
+    ///     -   (1,1) (2,1)
+    /// </summary>
+    static MapLayoutData LayoutData()
+    {
+        MapLayoutData data = new MapLayoutData();
+        data.GridWidth = 3;
+        data.GridHeight = 2;
+        data.SlotData = new[]
+        {
+            new MapSlotData { X = 0, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter },
+            new MapSlotData { X = 1, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter | MapLayoutSlot.Category.Transition },
+            new MapSlotData { X = 2, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter },
+            new MapSlotData { X = 1, Y = 1, AllowedCategories = MapLayoutSlot.Category.Unmarked },
+            new MapSlotData { X = 2, Y = 1, AllowedCategories = MapLayoutSlot.Category.Quest },
+        };
+        data.EntrySlotIndex = 3;
+        return data;
+    }
+
+    [Fact]
+    public void LayoutDataBuildsSlotsOnTheirCellsWithTheEntrysNeighboursLinked()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        Map map = AdventureScene.Map();
+        MapLayoutData data = LayoutData();
+
+        map.CreateLayout(null, data, false);
+
+        MapLayout layout = map.MapLayout;
+        Assert.Equal(5, layout.Slots.Count);
+        for (int i = 0; i < data.SlotData.Length; i++)
+        {
+            MapLayoutSlot slot = layout.GetSlot(data.SlotData[i].X, data.SlotData[i].Y);
+            Assert.Same(slot, MapLayout.GetSlot(layout, i));
+            Assert.Equal(data.SlotData[i].AllowedCategories, slot.AllowedCategories);
+            Assert.Same(data.SlotData[i], slot.PrefillData);
+            Assert.Equal(slot.GridPosition, slot.SimplePathNode.GridPosition);
+        }
+        Assert.Null(layout.GetSlot(0, 1));
+
+        MapLayoutSlot entry = layout.GetSlot(1, 1);
+        Assert.Same(entry, layout.Entry);
+        Assert.Same(entry, map.LastSelectedSlot);
+
+        // Grid x runs right, grid y runs toward the player (down the table).
+        Assert.True(layout.GetSlot(0, 0).transform.position.x < layout.GetSlot(1, 0).transform.position.x);
+        Assert.True(layout.GetSlot(1, 0).transform.position.z > entry.transform.position.z);
+        Assert.Equal(layout.GetSlot(1, 0).transform.position.x, entry.transform.position.x, 4);
+
+        Assert.Same(layout.GetSlot(1, 0).Selectable, entry.Selectable.selectOnUp);
+        Assert.Same(layout.GetSlot(2, 1).Selectable, entry.Selectable.selectOnRight);
+        Assert.Null(entry.Selectable.selectOnLeft);
+        Assert.Null(entry.Selectable.selectOnDown);
+    }
+
+    [Fact]
+    public void PlayerCanStepOnlyToANeighbouringSlotWithCardsAcrossClearedSlots()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayout layout = map.MapLayout;
+
+        Card.Create(fortune, layout.GetSlot(1, 0), true);
+        Card.Create(fortune, layout.GetSlot(2, 0), true);
+        Card.Create(fortune, layout.GetSlot(0, 0), true);
+
+        Assert.True(layout.GetSlot(1, 0).CanMoveTo);
+        Assert.False(layout.GetSlot(2, 1).CanMoveTo);
+        Assert.False(layout.GetSlot(2, 0).CanMoveTo);
+        Assert.False(layout.Entry.CanMoveTo);
+
+        map.LastSelectedSlot = layout.GetSlot(1, 0);
+        Assert.True(layout.GetSlot(2, 0).CanMoveTo);
+        Assert.True(layout.GetSlot(0, 0).CanMoveTo);
+        Assert.False(layout.GetSlot(1, 0).CanMoveTo);
+
+        // Two steps away across a cleared slot, but not through one with an unplayed encounter.
+        map.LastSelectedSlot = layout.GetSlot(2, 0);
+        SimplePath path = map.FindActionablePath(layout.GetSlot(2, 0).SimplePathNode, layout.GetSlot(0, 0).SimplePathNode);
+        Assert.True(path.Successful);
+        Assert.Equal(2, path.Distance);
+        Assert.Same(layout.GetSlot(1, 0).SimplePathNode, path.Nodes[0]);
+    }
+
+    static MapLayoutMapWall Wall(MapLayout a_layout, MapWall.Direction a_direction, int a_index)
+    {
+        foreach (MapLayoutMapWall wall in a_layout.GetComponentsInChildren<MapLayoutMapWall>(true))
+        {
+            if (wall.Direction == a_direction && wall.Index == a_index)
+            {
+                return wall;
+            }
+        }
+        return null;
+    }
+
+    static void RunVisibilityTask(int a_range)
+    {
+        Blackboard blackboard = AdventureScene.Create<Blackboard>("board");
+        blackboard.SetValue("range", a_range);
+        MapVisibilityTask task = new MapVisibilityTask();
+        task.m_range = new BBParameter<int> { name = "range" };
+        bool? ended = null;
+        task.ExecuteAction(Agent.Null, blackboard, null, success => ended = success);
+        EngineLoop.RunFrames(60);
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void VisibilityRangeHidesSlotsTheirCardsAndLoneWallsFurtherThanItsStepsFromThePlayer()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayout layout = map.MapLayout;
+        Card near = Card.Create(fortune, layout.GetSlot(1, 0), true);
+        Card far = Card.Create(fortune, layout.GetSlot(0, 0), true);
+        Spice spice = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), layout.GetSlot(2, 0));
+        List<bool> farChanges = new List<bool>();
+        layout.GetSlot(0, 0).OnSlotVisibilityChangeEvent += farChanges.Add;
+        // Under (0, 0) lies no slot; between (1, 0) and (2, 0) stands a wall place of two slots.
+        MapLayoutMapWall loneWall = Wall(layout, MapWall.Direction.Horizontal, 0);
+        MapLayoutMapWall sharedWall = Wall(layout, MapWall.Direction.Vertical, 1);
+        Assert.True(loneWall.Visible);
+
+        RunVisibilityTask(1);
+
+        Assert.True(layout.GetSlot(0, 0).Hidden);
+        Assert.True(layout.GetSlot(2, 0).Hidden);
+        Assert.False(layout.GetSlot(1, 0).Hidden);
+        Assert.False(layout.GetSlot(2, 1).Hidden);
+        Assert.Null(far.CardTemplate);
+        Assert.NotNull(near.CardTemplate);
+        Assert.Equal(new List<bool> { false }, farChanges);
+        Assert.False(loneWall.Visible);
+        Assert.False(loneWall.gameObject.activeSelf);
+        Assert.True(sharedWall.Visible);
+        Assert.Equal(1, spice.Save().HideCounter);
+
+        map.LastSelectedSlot = layout.GetSlot(1, 0);
+        RunVisibilityTask(1);
+
+        Assert.False(layout.GetSlot(0, 0).Hidden);
+        Assert.NotNull(far.CardTemplate);
+        Assert.Equal(new List<bool> { false, true }, farChanges);
+        Assert.True(loneWall.Visible);
+        Assert.True(layout.Entry.Hidden == false);
+        Assert.True(layout.GetSlot(2, 1).Hidden);
+        Assert.Equal(0, spice.Save().HideCounter);
+    }
+
+    [Fact]
+    public void SavedLayoutLoadsBackWithItsCardsVisibilityAndExit()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
+        EquipmentCard sword = AdventureScene.CardPrefab<EquipmentCard>("sword");
+        Map map = AdventureScene.Map();
+        MapLayoutData data = LayoutData();
+        data.HorizontalWallData = new[] { new MapWallData(), new MapWallData(), new MapWallData { Visible = true, WallModel = "ruin" } };
+        map.CreateLayout(null, data, false);
+        MapLayout layout = map.MapLayout;
+        Card.Create(fortune, layout.GetSlot(2, 0), true);
+        Card.Create(sword, layout.GetSlot(2, 0), true);
+        layout.ExitSlot = layout.GetSlot(2, 0);
+        RunVisibilityTask(1);
+
+        MapLayoutData saved = layout.Save();
+        MapData mapData = new MapData { ExitSlotIndex = MapLayout.GetSlotIndex(layout, layout.ExitSlot) };
+        Object.Destroy(layout.gameObject);
+        EngineLoop.RunFrames(1);
+        map.CreateLayout(mapData, saved, true);
+        EngineLoop.RunFrames(1);
+
+        MapLayout loaded = map.MapLayout;
+        Assert.NotSame(layout, loaded);
+        Assert.Equal(5, loaded.Slots.Count);
+        Assert.Same(loaded.GetSlot(1, 1), loaded.Entry);
+        MapLayoutSlot exit = loaded.GetSlot(2, 0);
+        Assert.Same(exit, loaded.ExitSlot);
+        Assert.Null(exit.PrefillData);
+        Assert.Equal(MapLayoutSlot.Category.Encounter, exit.AllowedCategories);
+        Assert.Equal(new[] { "fortune", "sword" }, exit.Cards.ConvertAll(c => c.CardData.Id).ToArray());
+        Assert.True(exit.Hidden);
+        Assert.Null(exit.Cards[0].CardTemplate);
+        Assert.False(loaded.GetSlot(1, 0).Hidden);
+        Assert.Equal("ruin", Wall(loaded, MapWall.Direction.Horizontal, 2).SaveMapWallData().WallModel);
+    }
+
+    [Fact]
+    public void SlotAppliesItsSpicesOfTheTriggerInTurnAndAStoppingSpiceHaltsThePlayer()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        AdventureScene.Player().Health.Init(10f);
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayoutSlot slot = map.MapLayout.GetSlot(1, 0);
+        Spice trap = Spice.Create(AdventureScene.SpicePrefab("trap", Spice.ActivationTriggerType.PreMove, false, false), slot);
+        Spice wall = Spice.Create(AdventureScene.SpicePrefab("thorns", Spice.ActivationTriggerType.PreMove, true, true), slot);
+        Spice shrine = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), slot);
+        Assert.True(slot.SpiceBlocked);
+
+        // As Map.EngageSlot does for the slot the player moves to.
+        List<Spice> engaged = new List<Spice>();
+        List<Spice> preMove = slot.GetSpices(Spice.ActivationTriggerType.PreMove, engaged);
+        Assert.Equal(new List<Spice> { trap, wall }, preMove);
+        List<bool> goOn = new List<bool>();
+        slot.ApplySpices(preMove, goOn.Add, () => goOn.Add(true), engaged);
+        EngineLoop.RunFrames(2);
+
+        Assert.Equal(new List<bool> { false }, goOn);
+        Assert.Equal(new List<Spice> { trap, wall }, engaged);
+        Assert.True(trap == null);
+        Assert.Equal(new List<Spice> { wall, shrine }, slot.Spices);
+        Assert.Empty(slot.GetSpices(Spice.ActivationTriggerType.PreMove, engaged));
+        Assert.Equal(new List<Spice> { shrine }, slot.GetSpices(Spice.ActivationTriggerType.PostMove, engaged));
+
+        // The next engagement meets the repeatable spice again.
+        Assert.Equal(new List<Spice> { wall }, slot.GetSpices(Spice.ActivationTriggerType.PreMove, new List<Spice>()));
+        goOn.Clear();
+        slot.ApplySpices(new List<Spice> { shrine }, goOn.Add, () => goOn.Add(false), engaged);
+        EngineLoop.RunFrames(2);
+        Assert.Equal(new List<bool> { true }, goOn);
+        Assert.Equal(new List<Spice> { wall }, slot.Spices);
+    }
+
+    [Fact]
+    public void AWallBetweenTwoSlotsBarsTheStepUntilItIsRemoved()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
+        MapWall wallPrefab = AdventureScene.Prefab<MapWall>("ruin", w => TestEngine.Set(w, "m_id", "ruin"));
+        AssetManager.Instance.MapWalls.Add(wallPrefab);
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayout layout = map.MapLayout;
+        MapLayoutSlot ahead = layout.GetSlot(1, 0);
+        Card.Create(fortune, ahead, true);
+        Assert.True(ahead.CanMoveTo);
+
+        // The wall place between (1, 0) and the entry (1, 1).
+        Blackboard blackboard = AdventureScene.Create<Blackboard>("board");
+        blackboard.SetValue("place", Wall(layout, MapWall.Direction.Horizontal, 1));
+        blackboard.SetValue("type", new MapWallLink(wallPrefab));
+        AddMapWallTask add = new AddMapWallTask();
+        add.m_mapWallLocation = new BBParameter<MapLayoutMapWall> { name = "place" };
+        add.m_mapWallType = new BBParameter<MapWallLink> { name = "type" };
+        Assert.Equal(NodeCanvas.Status.Success, add.ExecuteAction(Agent.Null, blackboard, null));
+        EngineLoop.RunFrames(2);
+
+        Assert.True(layout.HasWalls());
+        Assert.False(ahead.CanMoveTo);
+        SimplePath around = map.FindActionablePath(layout.Entry.SimplePathNode, ahead.SimplePathNode);
+        Assert.Equal(3, around.Distance);
+
+        RemoveMapWallTask remove = new RemoveMapWallTask();
+        remove.m_mapWallLocation = new BBParameter<MapLayoutMapWall> { name = "place" };
+        Assert.Equal(NodeCanvas.Status.Success, remove.ExecuteAction(Agent.Null, blackboard, null));
+        EngineLoop.RunFrames(2);
+        Assert.False(layout.HasWalls());
+        Assert.True(ahead.CanMoveTo);
+    }
+
+    [Fact]
+    public void SlotAddedToALoadedLayoutJoinsItsPathsAndWalls()
+    {
+        TestEngine.Fresh();
+        AdventureScene.CardManagers();
+        FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayout layout = map.MapLayout;
+        MapLayoutMapWall wallAbove = Wall(layout, MapWall.Direction.Horizontal, 0);
+
+        // As FillEmptyMapTask and QuestTask add a slot on an empty cell.
+        MapSlotData data = new MapSlotData { AllowedCategories = MapLayoutSlot.Category.Encounter };
+        MapLayoutSlot added = layout.CreateSlot(0, 1, data);
+        Assert.Same(added, layout.GetSlot(0, 1));
+        Assert.Same(data, added.PrefillData);
+        Assert.Equal(layout.GetSlot(0, 0).transform.position.x, added.transform.position.x, 4);
+        Assert.Equal(layout.Entry.transform.position.z, added.transform.position.z, 4);
+        Card.Create(fortune, added, true);
+        Assert.True(added.CanMoveTo);
+
+        // (0, 0) is out of range, but the wall above the new slot stays in sight with it.
+        RunVisibilityTask(1);
+        Assert.True(layout.GetSlot(0, 0).Hidden);
+        Assert.False(added.Hidden);
+        Assert.True(wallAbove.Visible);
+    }
+}

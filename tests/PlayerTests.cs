@@ -1,0 +1,237 @@
+using NodeCanvas;
+using NodeCanvas.Framework;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The player through a run of a challenge as the game drives it: the EatTask of the encounters,
+/// the food used at each step on the map (PlayerCounter), the death checks of the map and the
+/// dungeon, the forfeit of the pause menu (Game.Forfeit), and the stats held back in combat.
+/// </summary>
+public class PlayerTests
+{
+    /// <summary>
+    /// Stands in for the end-of-run state: records that the game went there.
+    /// </summary>
+    private class PostState : GameState_Post
+    {
+        public int Entered;
+
+        protected override void OnEnter()
+        {
+            Entered++;
+        }
+
+        protected override void OnExit()
+        {
+        }
+    }
+
+    private static PostState s_postState;
+
+    /// <summary>
+    /// A fresh engine with the game, a challenge in its dungeon and the player, the run started.
+    /// Eating takes 2 food for 5 health, starving costs 10; poison takes a stack every 2 steps, half
+    /// the health with it, and eating heals half as much while poisoned.
+    /// </summary>
+    private static Player StartRun(int a_food, float a_health)
+    {
+        TestEngine.Fresh();
+
+        GameObject gameObject = new GameObject("Game");
+        gameObject.SetActive(false);
+        Game game = gameObject.AddComponent<Game>();
+        GameObject postObject = new GameObject("GameState_Post");
+        postObject.transform.SetParent(gameObject.transform);
+        s_postState = postObject.AddComponent<PostState>();
+        TestEngine.Set(game, "m_gameStates", new GameState[] { s_postState });
+        gameObject.SetActive(true);
+
+        PoisonData poison = (PoisonData)ScriptableObject.CreateInstance(typeof(PoisonData));
+        poison.PoisonStepsPerStack = 2;
+        poison.PoisonDamagePercent = 0.5f;
+        poison.PoisonFoodHealingModifier = 0.5f;
+
+        GameObject challengeObject = new GameObject("Challenge");
+        challengeObject.SetActive(false);
+        Challenge challenge = challengeObject.AddComponent<Challenge>();
+        TestEngine.Set(challenge, "m_startingMaxHealth", 100f);
+        TestEngine.Set(challenge, "m_startingHealth", a_health);
+        TestEngine.Set(challenge, "m_startingFood", a_food);
+        TestEngine.Set(challenge, "m_eatAmount", (BBParameter<int>)2);
+        TestEngine.Set(challenge, "m_healthFromEating", (BBParameter<float>)5f);
+        TestEngine.Set(challenge, "m_healthFromStarving", (BBParameter<float>)(-10f));
+        TestEngine.Set(challenge, "m_poisonData", poison);
+        Dungeon dungeon = new GameObject("Dungeon").AddComponent<Dungeon>();
+        TestEngine.Set(dungeon, "m_dungeonDifficultyLink", new DungeonDifficultyLink());
+        TestEngine.Set(challenge, "m_dungeon", dungeon);
+        challengeObject.SetActive(true);
+
+        Player player = new GameObject("Player").AddComponent<Player>();
+        EngineLoop.RunFrame();
+        player.Reset();
+        return player;
+    }
+
+    private static Status Eat()
+    {
+        Blackboard blackboard = new GameObject("board").AddComponent<Blackboard>();
+        return new EatTask().ExecuteAction(Agent.Null, blackboard, null);
+    }
+
+    [Fact]
+    public void TheEatTaskEatsTheChallengesFoodForHealthAndLessWhilePoisoned()
+    {
+        Player player = StartRun(5, 50f);
+
+        Assert.Equal(Status.Success, Eat());
+        Assert.Equal(3, player.Food.Get());
+        Assert.Equal(55f, player.Health.Get());
+
+        // The two steps of food take a stack (half of 55), then the half-heal of the stack left.
+        player.AddPoisonStacks(2);
+        Assert.Equal(Status.Success, Eat());
+        Assert.Equal(1, player.Food.Get());
+        Assert.Equal(1, player.Poison.Get());
+        Assert.Equal(30f, player.Health.Get());
+
+        // Too little food: nothing eaten, the task still ends.
+        Assert.Equal(Status.Success, Eat());
+        Assert.Equal(1, player.Food.Get());
+        Assert.Equal(30f, player.Health.Get());
+    }
+
+    [Fact]
+    public void EachStepUsesFoodThenStarvesAndPoisonTakesAStackOfHealthEveryFewSteps()
+    {
+        Player player = StartRun(1, 50f);
+        int starved = 0;
+        int poisoned = 0;
+        player.OnStarve += () => starved++;
+        player.OnPoison += () => poisoned++;
+
+        player.UseFuel();
+        Assert.Equal(0, player.Food.Get());
+        Assert.Equal(0, starved);
+        player.UseFuel();
+        Assert.Equal(1, starved);
+        Assert.Equal(40f, player.Health.Get());
+
+        player.Food.Init(10);
+        player.AddPoisonStacks(0);
+        Assert.Equal(0, poisoned);
+        player.AddPoisonStacks(2);
+        Assert.Equal(1, poisoned);
+        Assert.True(player.IsPoisoned);
+
+        player.UseFuel();
+        Assert.Equal(40f, player.Health.Get());
+        player.UseFuel();
+        Assert.Equal(1, player.Poison.Get());
+        Assert.Equal(20f, player.Health.Get());
+        player.UseFuel();
+        player.UseFuel();
+        Assert.False(player.IsPoisoned);
+        Assert.Equal(10f, player.Health.Get());
+        Assert.Equal(0, player.PoisonCounter.Get());
+
+        // Not poisoned: the steps count for nothing.
+        player.UseFuel();
+        Assert.Equal(0, player.PoisonCounter.Get());
+        Assert.Equal(10f, player.Health.Get());
+        Assert.Equal(1, starved);
+    }
+
+    [Fact]
+    public void AnEncounterShorteningThePoisonStepsTakesTheStacksAlreadyDue()
+    {
+        Player player = StartRun(10, 80f);
+        player.AddPoisonStacks(2);
+        player.UseFuel();
+        int poisoned = 0;
+        player.OnPoison += () => poisoned++;
+
+        SetPoisonStepsPerStack task = new SetPoisonStepsPerStack();
+        task.Modifiable = SetModifiableFloatTaskTemplate.ModifiableType.Base;
+        task.Operation = ParadoxNotion.OperationMethod.Set;
+        task.valueB = 1f;
+        task.valueC = 0f;
+        Blackboard blackboard = new GameObject("board").AddComponent<Blackboard>();
+        Assert.Equal(Status.Success, task.ExecuteAction(Agent.Null, blackboard, null));
+
+        Assert.Equal(1, player.PoisonStepsPerStack_Value);
+        Assert.Equal(1, poisoned);
+        Assert.Equal(1, player.Poison.Get());
+        Assert.Equal(0, player.PoisonCounter.Get());
+        Assert.Equal(40f, player.Health.Get());
+    }
+
+    [Fact]
+    public void TheRunEndsOnlyOnceThePlayerCannotGoOnWithHowItEnded()
+    {
+        Player player = StartRun(0, 10f);
+        int callbacks = 0;
+
+        Assert.False(player.TryEndRun(PlayerDeathType.Starvation, () => callbacks++));
+        Assert.Equal(0, callbacks);
+        Assert.Equal(0, s_postState.Entered);
+
+        // Starved to death on the map: the map's check ends the run.
+        player.UseFuel();
+        Assert.False(player.CanContinueRun());
+        Assert.True(player.TryEndRun(PlayerDeathType.Starvation, () => callbacks++));
+        Assert.Equal(1, callbacks);
+        Assert.Equal(PlayerDeathType.Starvation, player.DeathType);
+        Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
+        Assert.Equal(1, s_postState.Entered);
+        Game.Instance.ActiveGameState = null;
+
+        // The next run starts afresh; the pause menu's forfeit ends it.
+        player.Reset();
+        Assert.True(player.CanContinueRun());
+        Assert.Equal(PlayerEndRunType.Challenge, player.EndRunType);
+        Game.Instance.Forfeit();
+        Assert.True(player.Forfeit);
+        Assert.Equal(PlayerDeathType.Forfeit, player.DeathType);
+        Assert.Equal(PlayerEndRunType.Forfeit, player.EndRunType);
+        Assert.Equal(2, s_postState.Entered);
+        Game.Instance.ActiveGameState = null;
+
+        // Killed in combat, and out of combat.
+        player.Reset();
+        player.SetStatsCombatMode(true);
+        player.Health.Set(0f);
+        Assert.Equal(PlayerDeathType.Combat, player.DeathType);
+        player.SetStatsCombatMode(false);
+        Assert.Equal(PlayerDeathType.Wounds, player.DeathType);
+        Assert.True(player.TryEndRun());
+        Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
+    }
+
+    [Fact]
+    public void ScoreAndStatsGainedInCombatCountOnlyOnceTheQueueIsApplied()
+    {
+        Player player = StartRun(5, 50f);
+        int scored = 0;
+        bool applied = false;
+
+        player.SetStatsCombatMode(true);
+        player.AddScore(ScoreCategoryEnum.CompletedTrialCards, "trial", 30, true, null, () => scored++);
+        player.AddScore(ScoreCategoryEnum.TrialX, "bonus", 5, false, null, null);
+        player.Food.Set(8);
+        player.Health.Set(30f);
+        Assert.Equal(1, scored);
+        Assert.Equal(5, player.Food.Get());
+        Assert.Equal(30f, player.Health.Get());
+
+        player.SetStatsCombatMode(false);
+        player.ApplyQueuedStats(() => applied = true);
+        Assert.True(applied);
+        Assert.Equal(8, player.Food.Get());
+        Assert.Equal(35, player.Save().Points);
+        ScoreData.Entry entry = Assert.Single(player.RunScore.Entries);
+        Assert.Equal(ScoreCategoryEnum.CompletedTrialCards, entry.Category);
+        Assert.Equal("trial", entry.Id);
+        Assert.Equal(30, entry.Value);
+    }
+}

@@ -1,0 +1,191 @@
+using System;
+using System.IO;
+using System.Threading;
+using Fentera.Data;
+using Fentera.Platform;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The profile collection as GameState_Init, GameState_Profile and the slot selector drive it:
+/// through the platform to the profile file of the persistent data folder and back.
+/// </summary>
+public class ProfileManagerTests
+{
+    private static string ProfilePath
+    {
+        get { return Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"); }
+    }
+
+    /// <summary>
+    /// A fresh engine with no profile file, as on a machine the game has never run on.
+    /// </summary>
+    private static void FreshMachine()
+    {
+        TestEngine.Fresh();
+        File.Delete(ProfilePath);
+    }
+
+    /// <summary>
+    /// A new session: a fresh engine, a ProfileManager, and the collection loaded as
+    /// GameState_Init loads it.
+    /// </summary>
+    private static ProfileManager StartSession()
+    {
+        TestEngine.Fresh();
+        ProfileManager profileManager = new GameObject("ProfileManager").AddComponent<ProfileManager>();
+        profileManager.LoadAsync();
+        RunUntil(() => profileManager.IsProfileLoaded);
+        return profileManager;
+    }
+
+    private static void WaitForSaves()
+    {
+        IPlatform platform = PlatformLocator.GetCurrentPlatform();
+        RunUntil(() => !platform.PerformingAsyncIO);
+    }
+
+    /// <summary>
+    /// Runs frames until a_done (the file work runs on a worker thread), failing after five seconds.
+    /// </summary>
+    private static void RunUntil(Func<bool> a_done)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(5);
+        while (!a_done())
+        {
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            EngineLoop.RunFrame();
+            Thread.Sleep(1);
+        }
+    }
+
+    [Fact]
+    public void FirstLaunchCreatesACollectionThatIsSavedToTheDataFolderAndLoadsBackNextSession()
+    {
+        FreshMachine();
+        ProfileManager profileManager = StartSession();
+        Assert.Null(profileManager.ProfileCollection);
+        Assert.True(ProfileUtils.IsNewGame(profileManager.ProfileCollection));
+
+        // GameState_Init: no collection, so a new one.
+        profileManager.Reset();
+        profileManager.Profile.SeenCards.Add("sword");
+        profileManager.Profile.AdventuresComplete = 3;
+        profileManager.Profile.EncounterHistory["ambush"] = 2;
+        profileManager.SaveAsync();
+        WaitForSaves();
+        Assert.True(File.Exists(ProfilePath));
+
+        profileManager = StartSession();
+        Assert.NotNull(profileManager.ProfileCollection);
+        Assert.Equal(3, profileManager.ProfileCollection.Slots.Count);
+        Assert.False(ProfileUtils.IsNewGame(profileManager.ProfileCollection));
+        Assert.Null(profileManager.Profile);
+
+        profileManager.LoadMostRecentSave();
+        Assert.Equal(0, profileManager.SaveSlot);
+        Assert.Equal(new[] { "sword" }, profileManager.Profile.SeenCards);
+        Assert.Equal(3, profileManager.Profile.AdventuresComplete);
+        Assert.Equal(2, profileManager.Profile.EncounterHistory["ambush"]);
+    }
+
+    [Fact]
+    public void LoadMostRecentSaveTakesTheSlotLastSavedAsMostRecentElseTheFirstFilledSlot()
+    {
+        FreshMachine();
+        ProfileManager profileManager = StartSession();
+        // The start screen's New Game: a machine without a collection has every slot free.
+        Assert.Equal(3, ProfileUtils.GetNumFreeSlots(profileManager.ProfileCollection));
+
+        // The slot selector picks slot 1; GameState_Profile plays it, a new profile.
+        profileManager.SaveSlot = 1;
+        profileManager.SetPlayerProfile(profileManager.SaveSlot);
+        Assert.Equal(2, ProfileUtils.GetNumFreeSlots(profileManager.ProfileCollection));
+        profileManager.Profile.AdventuresComplete = 1;
+        profileManager.SaveAsync();
+        WaitForSaves();
+
+        profileManager = StartSession();
+        Assert.Equal(1, ProfileUtils.GetUsedSlotCount(profileManager.ProfileCollection));
+        Assert.Equal(0, ProfileUtils.GetFirstEmptySlot(profileManager.ProfileCollection));
+        profileManager.LoadMostRecentSave();
+        Assert.Equal(1, profileManager.SaveSlot);
+        Assert.Equal(1, profileManager.Profile.AdventuresComplete);
+
+        profileManager.SaveSlot = 2;
+        profileManager.SetPlayerProfile(profileManager.SaveSlot);
+        profileManager.Profile.AdventuresComplete = 2;
+        profileManager.SaveAsync(true);
+        WaitForSaves();
+
+        profileManager = StartSession();
+        Assert.Equal(2, ProfileUtils.GetUsedSlotCount(profileManager.ProfileCollection));
+        profileManager.LoadMostRecentSave();
+        Assert.Equal(2, profileManager.SaveSlot);
+        Assert.Equal(2, profileManager.Profile.AdventuresComplete);
+        Assert.Same(profileManager.ProfileCollection.Slots[2], profileManager.SaveSlotData);
+    }
+
+    [Fact]
+    public void RunInProgressSavedWithTheProfileComesBackIntoThePlayerUntilCleared()
+    {
+        FreshMachine();
+        ProfileManager profileManager = StartSession();
+        profileManager.Reset();
+
+        Player player = new GameObject("Player").AddComponent<Player>();
+        player.MaxHealth.Init(new ModifiableFloat(80f));
+        player.Health.Init(55f);
+        player.Food.Init(7);
+        player.Gold.Init(12);
+        player.AddPoisonStacks(2);
+        player.AddScore(ScoreCategoryEnum.CompletedAdventureCards, "chest", 40, true, null, null);
+        EngineLoop.RunFrame();
+
+        // What SaveProgress keeps of the player, with its companion's card in the card's own data.
+        SaveData saveData = new SaveData();
+        saveData.PlayerData = player.Save();
+        saveData.CompanionCardData = new CompanionCardData { Id = "hound", DisabledSteps = 3 };
+        profileManager.Profile.SaveData = saveData;
+        profileManager.SaveAsync(true);
+        WaitForSaves();
+
+        profileManager = StartSession();
+        profileManager.LoadMostRecentSave();
+        SaveData loaded = profileManager.Profile.SaveData;
+        Assert.NotNull(loaded);
+        CompanionCardData companion = Assert.IsType<CompanionCardData>(loaded.CompanionCardData);
+        Assert.Equal("hound", companion.Id);
+        Assert.Equal(3, companion.DisabledSteps);
+
+        player = new GameObject("Player").AddComponent<Player>();
+        player.Load(loaded.PlayerData);
+        Assert.Equal(80f, (float)player.MaxHealth.Get());
+        Assert.Equal(55f, player.Health.Get());
+        Assert.Equal(7, player.Food.Get());
+        Assert.Equal(12, player.Gold.Get());
+        Assert.Equal(2, player.Poison.Get());
+        Assert.Equal(40, player.RunScore.Entries[0].Value);
+        Assert.Equal(PlayerDeathType.None, player.DeathType);
+
+        // The run ends: the next save keeps no run to take up.
+        profileManager.ClearProgress();
+        profileManager.SaveAsync(true);
+        WaitForSaves();
+        profileManager = StartSession();
+        profileManager.LoadMostRecentSave();
+        Assert.Null(profileManager.Profile.SaveData);
+    }
+
+    [Fact]
+    public void AnUnreadableProfileFileLoadsAsNoCollection()
+    {
+        FreshMachine();
+        File.WriteAllText(ProfilePath, "{ \"Slots\": [ { \"ProfileData\": ");
+
+        ProfileManager profileManager = StartSession();
+        Assert.True(profileManager.IsProfileLoaded);
+        Assert.Null(profileManager.ProfileCollection);
+        Assert.True(ProfileUtils.IsNewGame(profileManager.ProfileCollection));
+    }
+}
