@@ -48,7 +48,11 @@ public class PauseMenu : MonoBehaviour
     {
         m_settingsMenu.Show(false);
         if (SkipToSettings)
+        {
+            // Closed here, not through DoCloseMenu: the next opening shows the pause screen.
+            SkipToSettings = false;
             MenuManager.Instance.PauseMenuManager.SetState(PauseMenuManager.State.StateName.None);
+        }
         else
             m_pauseScreen.SetActive(true);
     }

@@ -92,9 +92,10 @@ public class Transition : MonoBehaviour
         if (m_visibleKnown && show == m_visible)
             return 0f;
 
+        // Never shown before, it starts from hidden.
+        m_fromAlpha = m_visibleKnown ? Alpha : 0f;
         m_visibleKnown = true;
         m_visible = show;
-        m_fromAlpha = Alpha;
 
         if (show && m_deactivateOnHide && !gameObject.activeSelf)
             gameObject.SetActive(true);

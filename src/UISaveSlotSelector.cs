@@ -43,18 +43,16 @@ public class UISaveSlotSelector : MonoBehaviour
     }
 
     /// <summary>
-    /// Labels each slot as empty or in use, from the profile collection.
+    /// Labels each slot as empty or in use, from the profile collection; with no collection yet
+    /// (a new machine) every slot is empty.
     /// </summary>
     public void Init()
     {
-        int index = 0;
-        foreach (SlotData slot in ProfileManager.Instance.ProfileCollection.Slots)
+        Fentera.Data.ProfileCollectionData collection = ProfileManager.Instance.ProfileCollection;
+        for (int index = 0; index < m_slotLabels.Length; ++index)
         {
-            if (index >= m_slotLabels.Length)
-                break;
-
-            UIUtils.SetLabelText(m_slotLabels[index], slot.ProfileData == null ? m_emptySlotText : m_filledSlotText, index + 1);
-            ++index;
+            bool filled = collection != null && index < collection.Slots.Count && collection.Slots[index].ProfileData != null;
+            UIUtils.SetLabelText(m_slotLabels[index], filled ? m_filledSlotText : m_emptySlotText, index + 1);
         }
     }
 

@@ -96,13 +96,14 @@ public class UISelectableGroup : MonoBehaviour, IUISelectionObject
     }
 
     /// <summary>
-    /// Where the group's hover starts: the last hovered member (with history) or the default.
+    /// Where the group's hover starts: the last hovered member (with history, while it can still be
+    /// hovered) or the default.
     /// </summary>
     public UISelectable LastHovered
     {
         get
         {
-            if (m_useHistory && m_lastHovered != null && m_lastHovered.Group == this)
+            if (m_useHistory && m_lastHovered != null && m_lastHovered.Group == this && m_lastHovered.IsValid)
                 return m_lastHovered;
             return DefaultSelectable;
         }
