@@ -66,17 +66,6 @@ namespace InControl
         }
 
         /// <summary>
-        /// Held at the last update: some binding gave a value above zero.
-        /// </summary>
-        public bool IsPressed
-        {
-            get
-            {
-                return m_isPressed;
-            }
-        }
-
-        /// <summary>
         /// Pressed at the last update and not at the one before.
         /// </summary>
         public bool WasPressed

@@ -44,7 +44,6 @@ namespace UnityEngine
         }
 
         public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
-        public static Color operator *(float b, Color a) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
 
         public static bool operator ==(Color lhs, Color rhs)
         {

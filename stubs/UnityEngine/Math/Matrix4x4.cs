@@ -54,17 +54,6 @@ namespace UnityEngine
             return m;
         }
 
-        /// <summary>Transforms a point, with the projective divide by w.</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            float x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            float y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            float z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            float w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
-
         /// <summary>Transforms a point by the upper 3x4 part (no projection).</summary>
         public Vector3 MultiplyPoint3x4(Vector3 point)
         {

@@ -15,19 +15,6 @@ namespace UnityEngine.AI
         private int m_avoidancePriority = 50;
         private ObstacleAvoidanceType m_obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
 
-        public Vector3 destination
-        {
-            get { return m_destination; }
-        }
-
-        /// <summary>
-        /// Straight-line distance from the agent to its destination (every path is straight here).
-        /// </summary>
-        public float remainingDistance
-        {
-            get { return Vector3.Distance(transform.position, m_destination); }
-        }
-
         public bool isStopped
         {
             get { return m_isStopped; }

@@ -138,12 +138,6 @@ namespace UnityEngine
             m_layerWeights[layerIndex] = weight;
         }
 
-        public float GetLayerWeight(int layerIndex)
-        {
-            float weight;
-            return m_layerWeights.TryGetValue(layerIndex, out weight) ? weight : (layerIndex == 0 ? 1f : 0f);
-        }
-
         /// <summary>
         /// Makes the named state the current one of the layer, starting at the normalized time.
         /// </summary>

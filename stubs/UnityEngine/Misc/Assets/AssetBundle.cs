@@ -127,11 +127,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            return (T)LoadAsset(name, typeof(T));
-        }
-
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             Object asset = LoadAsset(name, type);

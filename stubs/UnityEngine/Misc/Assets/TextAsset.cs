@@ -6,11 +6,6 @@ namespace UnityEngine
     {
         private readonly byte[] m_bytes;
 
-        public TextAsset(string text)
-        {
-            m_bytes = System.Text.Encoding.UTF8.GetBytes(text ?? string.Empty);
-        }
-
         internal TextAsset(byte[] a_bytes)
         {
             m_bytes = a_bytes;

@@ -13,14 +13,6 @@ namespace UnityEngine.Audio
         private readonly Dictionary<string, AudioMixerSnapshot> m_snapshots = new Dictionary<string, AudioMixerSnapshot>();
         private AudioMixerSnapshot m_currentSnapshot;
 
-        /// <summary>
-        /// Stand-in only: the snapshot last transitioned to, or null before any transition.
-        /// </summary>
-        public AudioMixerSnapshot CurrentSnapshot
-        {
-            get { return m_currentSnapshot; }
-        }
-
         public bool SetFloat(string name, float value)
         {
             m_parameters[name] = value;

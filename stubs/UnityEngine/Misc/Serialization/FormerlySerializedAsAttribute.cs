@@ -14,9 +14,5 @@ namespace UnityEngine.Serialization
             m_oldName = oldName;
         }
 
-        public string oldName
-        {
-            get { return m_oldName; }
-        }
     }
 }

@@ -1,0 +1,790 @@
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+/// <summary>
+/// Combat: actors and their actions, targetables, hits and combat effects, the AI's targets and
+/// attack slots, the end of a fight, companions' health.
+/// </summary>
+public class CombatTests
+{
+    // ------------------------------------------------------------------ scene building
+
+    /// <summary>
+    /// The scene-wide managers of a fight, as the level holds them, with combat effects on as the
+    /// level's start turns them on.
+    /// </summary>
+    private static AIManager MakeManagers()
+    {
+        CombatEffect.CanProcess = true;
+        new GameObject("Combat Manager").AddComponent<CombatManager>();
+        // Instantiated from a prefab, as the level does, so its serialized data is filled in.
+        GameObject prefab = EngineLoop.CreatePrefab("AI Manager");
+        prefab.AddComponent<AIManager>();
+        return Object.Instantiate(prefab).GetComponent<AIManager>();
+    }
+
+    /// <summary>
+    /// A combatant as its prefab holds it: targetable, health, controller with a model, nav agent
+    /// and actor, whose actions (see AddAction) go under its "Behaviour" child, highest priority
+    /// first. Returned inactive, so that the caller can set more fields before it wakes.
+    /// </summary>
+    private static GameObject MakeCombatant(string a_name, TeamType a_team, float a_health, Vector3 a_position, bool a_ai = true)
+    {
+        return a_ai ? MakeCombatant<AIController>(a_name, a_team, a_health, a_position) : MakeCombatant<Controller>(a_name, a_team, a_health, a_position);
+    }
+
+    private static GameObject MakeCombatant<T>(string a_name, TeamType a_team, float a_health, Vector3 a_position) where T : Controller
+    {
+        GameObject body = new GameObject(a_name);
+        body.SetActive(false);
+        body.transform.position = a_position;
+
+        Targetable targetable = body.AddComponent<Targetable>();
+        TestEngine.Set(targetable, "m_initialTeam", a_team);
+
+        Destroyable destroyable = body.AddComponent<Destroyable>();
+        destroyable.MaxHealth = a_health;
+        TestEngine.Set(destroyable, "m_onDestroyActivate", new Transform[0]);
+        TestEngine.Set(destroyable, "m_onDestroyDeactivate", new Transform[0]);
+
+        GameObject effects = new GameObject("Effects");
+        effects.transform.SetParent(body.transform, false);
+        EffectSet effectSet = effects.AddComponent<EffectSet>();
+
+        GameObject model = new GameObject("Model");
+        model.transform.SetParent(body.transform, false);
+        model.AddComponent<Animator>();
+        model.AddComponent<AnimatorProxy>();
+        model.AddComponent<Model>();
+
+        Controller controller = body.AddComponent<T>();
+        TestEngine.Set(controller, "m_effectSet", effectSet);
+        TestEngine.Set(controller, "m_animateDeath", false);
+
+        body.AddComponent<NavMeshAgent>();
+
+        body.AddComponent<Actor>();
+        GameObject behaviour = new GameObject("Behaviour");
+        behaviour.transform.SetParent(body.transform, false);
+        return body;
+    }
+
+    private static Transform Child(GameObject a_body, string a_name)
+    {
+        foreach (Transform child in a_body.transform)
+        {
+            if (child.name == a_name)
+            {
+                return child;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>Adds an action under the body's "Behaviour" child, or under a behaviour tree prefab.</summary>
+    private static T AddAction<T>(GameObject a_owner, params string[] a_stimuli) where T : Fentera.Action
+    {
+        GameObject node = new GameObject(typeof(T).Name);
+        Transform behaviour = Child(a_owner, "Behaviour");
+        node.transform.SetParent(behaviour != null ? behaviour : a_owner.transform, false);
+        T action = node.AddComponent<T>();
+        TestEngine.Set(action, "m_stimuli", a_stimuli);
+        return action;
+    }
+
+    /// <summary>A combat effect under a_parent, as the prefabs of attacks and attributes hold them.</summary>
+    private static T AddEffect<T>(Transform a_parent, CombatEffect.StatType a_stat, float a_amount) where T : CombatEffect
+    {
+        GameObject node = new GameObject(typeof(T).Name);
+        node.transform.SetParent(a_parent, false);
+        T effect = node.AddComponent<T>();
+        TestEngine.Set(effect, "m_stat", a_stat);
+        TestEngine.Set(effect, "m_amount", a_amount);
+        return effect;
+    }
+
+    private static ActionDashAI AddDash(GameObject a_body, float a_damage)
+    {
+        ActionDashAI dash = AddAction<ActionDashAI>(a_body);
+        TestEngine.Set(dash, "m_distance", 1.0f);
+        Transform effects = new GameObject("DashEffects").transform;
+        effects.SetParent(dash.transform, false);
+        AddEffect<CombatEffectHit>(effects, CombatEffect.StatType.Health, -a_damage);
+        TestEngine.Set(dash, "m_effects", effects);
+        return dash;
+    }
+
+    /// <summary>The animator's part: entering a state, or firing an event of the playing clip.</summary>
+    private static void PlayState(GameObject a_body, string a_state)
+    {
+        a_body.GetComponent<Controller>().Model.Animator.Play(a_state, 0, 0.0f);
+    }
+
+    private static void FireAnimationEvent(GameObject a_body, string a_event)
+    {
+        Animator animator = a_body.GetComponent<Controller>().Model.Animator;
+        AnimatorEvents.Get(animator).AnimatorEvent(new AnimationEvent { stringParameter = a_event });
+    }
+
+    /// <summary>
+    /// The game in its level play state, as in a level run on its own (Game.IsDevRun, which the
+    /// caller sets and clears).
+    /// </summary>
+    private static void StartLevelPlay()
+    {
+        GameObject game = new GameObject("Game");
+        game.SetActive(false);
+        GameObject play = new GameObject("Play");
+        play.transform.SetParent(game.transform, false);
+        GameState_Level_Play playState = play.AddComponent<GameState_Level_Play>();
+        Game gameComponent = game.AddComponent<Game>();
+        TestEngine.Set(gameComponent, "m_gameStates", new GameState[] { playState });
+        TestEngine.Set(gameComponent, "m_initialGameState", playState);
+        game.SetActive(true);
+    }
+
+    /// <summary>
+    /// Leaves level play as the game does (its OnExit gives the cursor back) and clears the dev run.
+    /// </summary>
+    private static void EndLevelPlay()
+    {
+        if (Game.Instance != null)
+        {
+            Game.Instance.ActiveGameState = null;
+        }
+        Game.IsDevRun = false;
+    }
+
+    // ------------------------------------------------------------------ jobs
+
+    [Fact]
+    public void AnAIDashesAtTheNearestEnemyAndItsHitTakesTheEnemysHealth()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f), false);
+        GameObject farEnemy = MakeCombatant("far", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, -20.0f), false);
+        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, 0.0f));
+        ogre.transform.rotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
+        ActionDashAI dash = AddDash(ogre, 30.0f);
+        player.SetActive(true);
+        farEnemy.SetActive(true);
+        ogre.SetActive(true);
+
+        EngineLoop.RunFrames(3);
+        AIController ai = ogre.GetComponent<AIController>();
+        Assert.Same(player.GetComponent<Targetable>(), ai.Target);
+        Assert.True(dash.IsRunning);
+        Assert.True(Vector3.Dot(ogre.transform.forward, Vector3.forward) > 0.999f);
+
+        PlayState(ogre, "Dash");
+        EngineLoop.RunFrames(45);
+        Assert.InRange(ogre.transform.position.z, 0.99f, 1.01f);
+
+        FireAnimationEvent(ogre, "hit");
+        Assert.Equal(70.0f, player.GetComponent<Destroyable>().CurrentHealth);
+        Assert.Equal("CombatEffectHit", player.GetComponent<Controller>().LastHitBy.Effect.HitId);
+        FireAnimationEvent(ogre, "hit");
+        Assert.Equal(70.0f, player.GetComponent<Destroyable>().CurrentHealth);
+
+        AITarget slots = player.GetComponent<Targetable>().AITarget;
+        Assert.Same(ai, slots.MeleeAttacker);
+        PlayState(ogre, "Idle");
+        EngineLoop.RunFrame();
+        Assert.Null(slots.MeleeAttacker);
+        Assert.Same(ai, slots.LastMeleeAttacker);
+    }
+
+    [Fact]
+    public void ALethalHitRunsTheDeathActionOverTheHitReactionUntilTheBodyIsReanimated()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashAI dash = AddDash(ogre, 30.0f);
+        GameObject victim = MakeCombatant("victim", TeamType.Player, 50.0f, new Vector3(0.0f, 0.0f, 2.0f));
+        victim.transform.rotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
+        GameObject weapon = new GameObject("Weapon");
+        weapon.transform.SetParent(victim.transform, false);
+        GameObject corpse = new GameObject("Corpse");
+        corpse.transform.SetParent(victim.transform, false);
+        corpse.SetActive(false);
+        Destroyable destroyable = victim.GetComponent<Destroyable>();
+        TestEngine.Set(destroyable, "m_onDestroyDeactivate", new[] { weapon.transform });
+        TestEngine.Set(destroyable, "m_onDestroyActivate", new[] { corpse.transform });
+        ActionDead dead = AddAction<ActionDead>(victim, "StimulusDeath");
+        TestEngine.Set(dead, "m_attachmentsToHide", new string[0]);
+        ActionHit hitReaction = AddAction<ActionHit>(victim, "StimulusHit");
+        MeshRenderer renderer = Child(victim, "Model").gameObject.AddComponent<MeshRenderer>();
+        ogre.SetActive(true);
+        victim.SetActive(true);
+        EngineLoop.RunFrames(2);
+
+        CombatEffect.Apply(dash, new CombatTarget(victim.GetComponent<Targetable>()), ogre.transform);
+        CombatEffect.Apply(dash, new CombatTarget(victim.GetComponent<Targetable>()), ogre.transform);
+        EngineLoop.RunFrame();
+        Assert.True(destroyable.IsDead);
+        Assert.True(dead.IsRunning);
+        Assert.False(hitReaction.IsRunning);
+        // The hit reaction never began: it would have turned the victim to the blow.
+        Assert.True(Vector3.Dot(victim.transform.forward, Vector3.right) > 0.999f);
+        Assert.False(weapon.activeSelf);
+        Assert.True(corpse.activeSelf);
+        Assert.False(victim.GetComponent<NavMeshAgent>().enabled);
+        Assert.Null(victim.GetComponent<AIController>().Target);
+        // Without a ragdoll the body fades out after a while.
+        EngineLoop.RunFrames(120);
+        Assert.True(renderer.enabled);
+        EngineLoop.RunFrames(120);
+        Assert.False(renderer.enabled);
+
+        // Reanimation happens only during level play of a fight that is still on.
+        Game.IsDevRun = true;
+        try
+        {
+            StartLevelPlay();
+            CombatEncounterDescriptor.Create();
+            CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(null);
+            int reanimated = 0;
+            destroyable.OnReanimated += d => reanimated++;
+
+            destroyable.CanReanimate = -1;
+            destroyable.Reanimate(0.0f);
+            EngineLoop.RunFrame();
+            Assert.True(dead.IsRunning);
+
+            destroyable.CanReanimate = 0;
+            destroyable.Reanimate(0.5f);
+            EngineLoop.RunFrames(20);
+            Assert.True(dead.IsRunning);
+            EngineLoop.RunFrames(20);
+            Assert.False(dead.IsRunning);
+            Assert.Equal(1, reanimated);
+            Assert.Equal(50.0f, destroyable.CurrentHealth);
+            Assert.True(weapon.activeSelf);
+            Assert.False(corpse.activeSelf);
+            Assert.True(victim.GetComponent<NavMeshAgent>().enabled);
+            Assert.True(renderer.enabled);
+        }
+        finally
+        {
+            EndLevelPlay();
+        }
+    }
+
+    [Fact]
+    public void TheActorRunsTheFirstActionThatCanBeginAndLetsAStimulusActionPlayOut()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        // The bandit's behaviour comes from a tree prefab, highest priority first.
+        GameObject tree = EngineLoop.CreatePrefab("Bandit Tree");
+        tree.AddComponent<BehaviourTree>();
+        AddDash(tree, 10.0f);
+        ActionModeBandit playersOnlyPrefab = AddAction<ActionModeBandit>(tree);
+        GameObject condition = new GameObject("ConditionTeam");
+        condition.transform.SetParent(playersOnlyPrefab.transform, false);
+        TestEngine.Set(condition.AddComponent<ConditionTeam>(), "m_team", TeamType.Player);
+        AddAction<ActionModeBandit>(tree);
+        AddAction<ActionHit>(tree, "StimulusHit");
+        GameObject bandit = MakeCombatant("bandit", TeamType.Enemy, 100.0f, Vector3.zero);
+        TestEngine.Set(bandit.GetComponent<Actor>(), "m_behaviourTreePrefab", tree.GetComponent<BehaviourTree>());
+        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
+        ActionDashAI playerDash = AddDash(player, 10.0f);
+        player.GetComponent<AIController>().CanAttackTarget = false;
+        bandit.SetActive(true);
+        Fentera.Action[] actions = bandit.transform.GetComponentInChildren<BehaviourTree>().Actions;
+        ActionDashAI dash = (ActionDashAI)actions[0];
+        ActionModeBandit playersOnly = (ActionModeBandit)actions[1];
+        ActionModeBandit mode = (ActionModeBandit)actions[2];
+        ActionHit hitReaction = (ActionHit)actions[3];
+        EngineLoop.RunFrames(3);
+
+        // With nobody to dash at, and not on the player's team, the lowest action runs.
+        Assert.True(mode.IsRunning);
+        Assert.False(playersOnly.IsRunning);
+        Assert.False(dash.IsRunning);
+
+        // A target lets the dash begin; it takes over from the lower action and keeps running.
+        player.SetActive(true);
+        EngineLoop.RunFrames(3);
+        Assert.True(dash.IsRunning);
+        Assert.False(mode.IsRunning);
+
+        // A hit starts the action that names it, which plays out although the dash, higher in the
+        // tree, could begin.
+        CombatEffect.Apply(playerDash, new CombatTarget(bandit.GetComponent<Targetable>()), player.transform);
+        EngineLoop.RunFrame();
+        PlayState(bandit, "Hit");
+        EngineLoop.RunFrames(5);
+        Assert.True(hitReaction.IsRunning);
+        Assert.False(dash.IsRunning);
+
+        // Once its animation is over the actor chooses again.
+        PlayState(bandit, "Idle");
+        EngineLoop.RunFrames(2);
+        Assert.False(hitReaction.IsRunning);
+        Assert.True(dash.IsRunning);
+    }
+
+    [Fact]
+    public void AnAITargetsTheNearestVisibleLivingEnemyInSightAndLetsGoWhenItMayNotAttack()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject goblin = MakeCombatant("goblin", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashAI dash = AddDash(goblin, 10.0f);
+        GameObject ally = MakeCombatant("ally", TeamType.Enemy, 100.0f, new Vector3(1.0f, 0.0f, 0.0f), false);
+        GameObject hidden = MakeCombatant("hidden", TeamType.Player, 100.0f, new Vector3(2.0f, 0.0f, 0.0f), false);
+        GameObject dead = MakeCombatant("dead", TeamType.Player, 100.0f, new Vector3(3.0f, 0.0f, 0.0f), false);
+        GameObject near = MakeCombatant("near", TeamType.Player, 100.0f, new Vector3(5.0f, 0.0f, 0.0f), false);
+        GameObject second = MakeCombatant("second", TeamType.Player, 100.0f, new Vector3(-10.0f, 0.0f, 0.0f), false);
+        GameObject outOfSight = MakeCombatant("outOfSight", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 21.0f), false);
+        TestEngine.Set(goblin.GetComponent<AIController>(), "m_sightRadius", 20.0f);
+        foreach (GameObject body in new[] { ally, hidden, dead, near, second, outOfSight })
+        {
+            body.SetActive(true);
+        }
+        hidden.GetComponent<Targetable>().Hidden = true;
+        EngineLoop.RunFrame();
+        dead.GetComponent<Destroyable>().ForceKill(null);
+        goblin.SetActive(true);
+        EngineLoop.RunFrames(2);
+
+        AIController ai = goblin.GetComponent<AIController>();
+        Targetable self = goblin.GetComponent<Targetable>();
+        Assert.True(self.IsAlly(ally.GetComponent<Targetable>()));
+        Assert.False(self.CanAttack(ally.GetComponent<Targetable>()));
+        Assert.False(self.CanAttack(hidden.GetComponent<Targetable>()));
+        Assert.False(self.CanAttack(dead.GetComponent<Targetable>()));
+        Assert.Same(near.GetComponent<Targetable>(), ai.Target);
+        Assert.True(near.GetComponent<Targetable>().AITarget.AI.Contains(ai));
+
+        near.GetComponent<Targetable>().Hidden = true;
+        EngineLoop.RunFrame();
+        Assert.Same(second.GetComponent<Targetable>(), ai.Target);
+        Assert.False(near.GetComponent<Targetable>().AITarget.AI.Contains(ai));
+
+        ai.CanAttackTarget = false;
+        EngineLoop.RunFrame();
+        Assert.Null(ai.Target);
+        Assert.False(second.GetComponent<Targetable>().AITarget.AI.Contains(ai));
+
+        // An enemy out of sight that the AI hurts becomes its target.
+        ai.CanAttackTarget = true;
+        second.GetComponent<Targetable>().Hidden = true;
+        EngineLoop.RunFrame();
+        Assert.Null(ai.Target);
+        CombatEffect.Apply(dash, new CombatTarget(outOfSight.GetComponent<Targetable>()), goblin.transform);
+        EngineLoop.RunFrame();
+        Assert.Same(outOfSight.GetComponent<Targetable>(), ai.Target);
+    }
+
+    [Fact]
+    public void TheMeleeSlotGoesToTheNearestInnerAIAndAfterItsAttackToAnotherOneABeatLater()
+    {
+        TestEngine.Fresh();
+        AIManager manager = MakeManagers();
+        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, Vector3.zero, false);
+        player.SetActive(true);
+        GameObject a = MakeCombatant("a", TeamType.Enemy, 100.0f, new Vector3(2.0f, 0.0f, 0.0f));
+        GameObject b = MakeCombatant("b", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, 3.0f));
+        GameObject c = MakeCombatant("c", TeamType.Enemy, 100.0f, new Vector3(-3.5f, 0.0f, 0.0f));
+        GameObject outer = MakeCombatant("outer", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, -6.0f));
+        GameObject archer = MakeCombatant("archer", TeamType.Enemy, 100.0f, new Vector3(12.0f, 0.0f, 0.0f));
+        archer.GetComponent<AIController>().Mode = AIMode.Ranged;
+        TestEngine.Set(player.GetComponent<Targetable>().AITarget, "m_aiAllowedInInnerCircle", 2);
+        foreach (GameObject body in new[] { a, b, c, outer, archer })
+        {
+            body.SetActive(true);
+        }
+        EngineLoop.RunFrames(3);
+
+        Targetable target = player.GetComponent<Targetable>();
+        AITarget slots = target.AITarget;
+        AIController aiA = a.GetComponent<AIController>();
+        AIController aiB = b.GetComponent<AIController>();
+        AIController aiArcher = archer.GetComponent<AIController>();
+        Assert.Equal(2, slots.MeleeInner.size);
+        Assert.Equal(2, slots.MeleeOuter.size);
+        Assert.True(slots.Ranged.Contains(aiArcher));
+        Assert.True(manager.CanCombatantAttack(target, aiA));
+        Assert.False(manager.CanCombatantAttack(target, aiB));
+        Assert.False(manager.CanCombatantAttack(target, outer.GetComponent<AIController>()));
+        // The ranged slot holder waits while a melee attacker with an actor holds its slot.
+        Assert.Same(aiArcher, slots.RangedAttacker);
+        Assert.False(manager.CanCombatantAttack(target, aiArcher));
+
+        manager.OnCombatantMeleeAttack(target, aiA, true);
+        manager.TriggerNextAttackTime(target, aiA, false);
+        Assert.True(manager.CanCombatantAttack(target, aiArcher));
+        EngineLoop.RunFrames(50);
+        Assert.Null(slots.MeleeAttacker);
+        EngineLoop.RunFrames(80);
+        Assert.Same(aiB, slots.MeleeAttacker);
+        Assert.True(manager.CanCombatantAttack(target, aiB));
+        Assert.False(manager.CanCombatantAttack(target, aiA));
+    }
+
+    [Fact]
+    public void ModifierEffectsChangeTheStatsTheyNameAndRemovingThemTakesBackTheMaximumAndTheDrain()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        Game.IsDevRun = true;
+        try
+        {
+            StartLevelPlay();
+            GameObject body = MakeCombatant("hero", TeamType.Player, 100.0f, Vector3.zero);
+            GameObject modifiers = new GameObject("Modifiers");
+            modifiers.transform.SetParent(body.transform, false);
+            GameObject node = new GameObject("Modifier");
+            node.transform.SetParent(modifiers.transform, false);
+            Modifier modifier = node.AddComponent<Modifier>();
+            AddEffect<CombatEffect>(node.transform, CombatEffect.StatType.Health, -30.0f);
+            AddEffect<CombatEffect>(node.transform, CombatEffect.StatType.MaxHealth, 10.0f);
+            AddEffect<CombatEffect>(node.transform, CombatEffect.StatType.WraithDrain, 2.0f);
+            AddEffect<CombatEffect>(node.transform, CombatEffect.StatType.Health, 5.0f);
+            body.SetActive(true);
+            EngineLoop.RunFrames(3);
+
+            Destroyable destroyable = body.GetComponent<Destroyable>();
+            Controller controller = body.GetComponent<Controller>();
+            Assert.Equal(85.0f, destroyable.CurrentHealth);
+            Assert.Equal(110.0f, destroyable.CurrentMaxHealth);
+            Assert.Equal(2, controller.WraithDrain);
+
+            modifier.Remove();
+            Assert.Equal(85.0f, destroyable.CurrentHealth);
+            Assert.Equal(100.0f, destroyable.CurrentMaxHealth);
+            Assert.Equal(0, controller.WraithDrain);
+        }
+        finally
+        {
+            EndLevelPlay();
+        }
+    }
+
+    [Fact]
+    public void AttributesRaiseTheMaximumWhicheverStartsFirstAndNothingIsAppliedWhileCombatEffectsAreOff()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        // The attributes of one brute start before its health does, those of the other after.
+        GameObject early = new GameObject("Attributes");
+        early.AddComponent<AIAttributes>();
+        AddEffect<CombatEffect>(early.transform, CombatEffect.StatType.MaxHealth, 50.0f);
+        GameObject first = MakeCombatant("first", TeamType.Enemy, 100.0f, Vector3.zero);
+        early.transform.SetParent(first.transform, false);
+        GameObject second = MakeCombatant("second", TeamType.Enemy, 100.0f, Vector3.zero);
+        GameObject late = new GameObject("Attributes");
+        late.transform.SetParent(second.transform, false);
+        late.AddComponent<AIAttributes>();
+        AddEffect<CombatEffect>(late.transform, CombatEffect.StatType.MaxHealth, 50.0f);
+        GameObject copy = Object.Instantiate(second);
+        first.SetActive(true);
+        second.SetActive(true);
+        EngineLoop.RunFrames(2);
+        foreach (GameObject brute in new[] { first, second })
+        {
+            Assert.Equal(150.0f, brute.GetComponent<Destroyable>().CurrentHealth);
+            Assert.Equal(150.0f, brute.GetComponent<Destroyable>().CurrentMaxHealth);
+        }
+
+        CombatEffect.CanProcess = false;
+        try
+        {
+            copy.SetActive(true);
+            EngineLoop.RunFrames(2);
+            Assert.Equal(100.0f, copy.GetComponent<Destroyable>().CurrentHealth);
+            Assert.Equal(100.0f, copy.GetComponent<Destroyable>().CurrentMaxHealth);
+        }
+        finally
+        {
+            CombatEffect.CanProcess = true;
+        }
+    }
+
+    [Fact]
+    public void AHeldBlockStopsABlockableHitFromTheFrontButNotFromBehindOrABlockBreaker()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashAI dash = AddDash(ogre, 10.0f);
+        GameObject knight = MakeCombatant("knight", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f), false);
+        knight.transform.rotation = Quaternion.Euler(0.0f, 180.0f, 0.0f);
+        AddAction<ActionHit>(knight, "StimulusHit");
+        ogre.SetActive(true);
+        knight.SetActive(true);
+        EngineLoop.RunFrames(2);
+        Controller controller = knight.GetComponent<Controller>();
+        Destroyable health = knight.GetComponent<Destroyable>();
+        Animator animator = controller.Model.Animator;
+        CombatTarget target = new CombatTarget(knight.GetComponent<Targetable>());
+        controller.Blocking = true;
+
+        CombatEffect.Apply(dash, target, ogre.transform);
+        EngineLoop.RunFrame();
+        Assert.Equal(100.0f, health.CurrentHealth);
+        Assert.Same(dash.CombatEffects[0], controller.LastHitBy.Effect);
+        Assert.True(animator.GetBool("HitBlocked"));
+        Assert.False(animator.GetBool("Hit"));
+
+        // Blocking is no use with the back turned, nor against an AI that shrugs off hits.
+        knight.transform.rotation = Quaternion.identity;
+        CombatEffect.Apply(dash, target, ogre.transform);
+        Assert.Equal(90.0f, health.CurrentHealth);
+        knight.transform.rotation = Quaternion.Euler(0.0f, 180.0f, 0.0f);
+        ogre.GetComponent<AIController>().IgnoreHits = 1;
+        CombatEffect.Apply(dash, target, ogre.transform);
+        Assert.Equal(80.0f, health.CurrentHealth);
+        ogre.GetComponent<AIController>().IgnoreHits = 0;
+
+        TestEngine.Set(dash.CombatEffects[0], "m_blockBreaker", true);
+        CombatEffect.Apply(dash, target, ogre.transform);
+        Assert.Equal(70.0f, health.CurrentHealth);
+
+        // An AI that ignores hits takes none.
+        ogre.GetComponent<AIController>().IgnoreHits = 1;
+        CombatEffect.Apply(dash, new CombatTarget(ogre.GetComponent<Targetable>()), knight.transform);
+        Assert.Equal(100.0f, ogre.GetComponent<Destroyable>().CurrentHealth);
+    }
+
+    [Fact]
+    public void AFightIsWonWhenItsObjectivesAreMetAsItsDataRequiresOrWhenItsTimeRunsOut()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject player = MakeCombatant<PlayerController>("player", TeamType.Player, 100.0f, Vector3.zero);
+        Collider playerCollider = player.AddComponent<BoxCollider>();
+        player.SetActive(true);
+        CombatObjectiveExitTrigger exit = new CombatObjectiveExitTrigger();
+        int completed = 0;
+        try
+        {
+            CombatEncounter.OnComplete += e => completed++;
+            CombatEncounter any = BeginFight(CombatEncounter.ObjectiveRequirementType.Any, 0.0f, exit, new CombatObjectiveThief());
+            CombatEncounter all = BeginFight(CombatEncounter.ObjectiveRequirementType.All, 1.0f, exit, new CombatObjectiveThief());
+            exit.Prepare(() => { });
+            GameObject door = new GameObject("Exit");
+            door.SetActive(false);
+            door.AddComponent<BoxCollider>();
+            TestEngine.Set(door.AddComponent<ExitTrigger>(), "m_enableOnComplete", new GameObject[0]);
+            door.SetActive(true);
+            EngineLoop.RunFrames(10);
+            Assert.False(any.IsComplete);
+            Assert.False(all.IsComplete);
+
+            // The player reaches the exit: one of the two objectives is met.
+            door.SendMessage("OnTriggerEnter", playerCollider, default(SendMessageOptions));
+            EngineLoop.RunFrames(2);
+            Assert.True(any.IsComplete);
+            Assert.True(any.EncounterCompleteContext.Success);
+            Assert.False(any.AllowInput);
+            float elapsed = any.TimeElapsed;
+            Assert.False(all.IsComplete);
+            Assert.Equal(1, completed);
+
+            EngineLoop.RunFrames(50);
+            Assert.True(all.IsComplete);
+            Assert.Equal(2, completed);
+            Assert.InRange(all.TimeElapsed, 1.0f, 1.02f);
+            Assert.Equal(elapsed, any.TimeElapsed);
+        }
+        finally
+        {
+            exit.OnExitCombat();
+            CombatEncounter.CombatEncounterEvents.Instance.Dispose();
+        }
+    }
+
+    [Fact]
+    public void AFightIsLostWhenThePlayerDiesAndStaysLost()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject player = MakeCombatant<PlayerController>("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
+        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashAI dash = AddDash(ogre, 150.0f);
+        player.SetActive(true);
+        ogre.SetActive(true);
+        int completed = 0;
+        int failed = 0;
+        try
+        {
+            CombatEncounter.OnComplete += e => completed++;
+            CombatEncounter.OnFailed += e => failed++;
+            CombatEncounter fight = BeginFight(CombatEncounter.ObjectiveRequirementType.All, 0.5f);
+            EngineLoop.RunFrames(10);
+
+            CombatEffect.Apply(dash, new CombatTarget(player.GetComponent<Targetable>()), ogre.transform);
+            EngineLoop.RunFrame();
+            Assert.True(fight.IsComplete);
+            Assert.Equal(1, failed);
+            Assert.False(fight.EncounterCompleteContext.Success);
+            Assert.False(fight.AllowInput);
+            Assert.Same(player, fight.EncounterCompleteContext.FinalObject);
+            float elapsed = fight.TimeElapsed;
+
+            EngineLoop.RunFrames(40);
+            Assert.Equal(0, completed);
+            Assert.Equal(1, failed);
+            Assert.Equal(elapsed, fight.TimeElapsed);
+        }
+        finally
+        {
+            CombatEncounter.CombatEncounterEvents.Instance.Dispose();
+        }
+    }
+
+    /// <summary>Makes and begins a fight as the combat task and the level's start do.</summary>
+    private static CombatEncounter BeginFight(CombatEncounter.ObjectiveRequirementType a_requirement, float a_duration, params CombatObjective[] a_objectives)
+    {
+        CombatEncounter.Data data = new CombatEncounter.Data();
+        data.ObjectiveRequirement = a_requirement;
+        data.Duration = a_duration;
+        data.Objectives.AddRange(a_objectives);
+        CombatEncounterDescriptor.Create();
+        CombatEncounterDescriptor.Instance.CombatEncounterData = data;
+        CombatEncounter encounter = CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(null);
+        encounter.AllowInput = true;
+        encounter.Begin();
+        return encounter;
+    }
+
+    [Fact]
+    public void ACompanionFightsWithTheHealthOfItsCardAndTheCardKeepsWhatIsLeft()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject cardPrefab = EngineLoop.CreatePrefab("Companion Card");
+        cardPrefab.AddComponent<LocalStringLibrary>();
+        TestEngine.Set(cardPrefab.AddComponent<CompanionStats>(), "m_maxHealth", 80.0f);
+        TestEngine.Set(cardPrefab.AddComponent<CompanionCard>(), "m_stats", cardPrefab.GetComponent<CompanionStats>());
+        CompanionCard card = Object.Instantiate(cardPrefab).GetComponent<CompanionCard>();
+        CompanionStats stats = card.Stats;
+        stats.Init();
+        stats.Health.Set(60.0f);
+
+        GameObject spawnerPrefab = EngineLoop.CreatePrefab("Companion Spawner");
+        spawnerPrefab.AddComponent<AISpawnerSimple>();
+        Transform spawnPoint = new GameObject("Spawn Point").transform;
+        AISpawner spawner = AISpawner.Create(spawnerPrefab.GetComponent<AISpawner>(), card, TeamType.Player, spawnPoint, Vector3.zero, Quaternion.identity);
+        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashAI dash = AddDash(ogre, 25.0f);
+        ogre.SetActive(true);
+
+        // Spawned as the spawner does it: made, then initialised in the same frame.
+        GameObject body = MakeCombatant("companion", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
+        AI ai = body.AddComponent<AI>();
+        Companion companion = body.AddComponent<Companion>();
+        body.SetActive(true);
+        ai.Init(null, spawner);
+        ai.OnSpawned();
+        companion.OnSpawned();
+        EngineLoop.RunFrames(3);
+        Destroyable destroyable = body.GetComponent<Destroyable>();
+        Assert.Equal(60.0f, destroyable.CurrentHealth);
+        Assert.Equal(80.0f, destroyable.CurrentMaxHealth);
+        Assert.Contains(companion, CombatManager.Instance.Companions);
+
+        CombatEffect.Apply(dash, new CombatTarget(body.GetComponent<Targetable>()), ogre.transform);
+        EngineLoop.RunFrame();
+        foreach (Companion fighter in CombatManager.Instance.Companions)
+        {
+            fighter.OnCleanup();
+        }
+        Assert.Equal(35.0f, stats.Health.Get());
+        Assert.Equal(80.0f, (float)stats.MaxHealth.Get());
+
+        Object.Destroy(body);
+        EngineLoop.RunFrame();
+        Assert.Empty(CombatManager.Instance.Companions);
+    }
+
+    [Fact]
+    public void AMinotaurDashStrikesOnceEveryoneStandingInItsPath()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        GameObject minotaur = MakeCombatant("minotaur", TeamType.Enemy, 100.0f, Vector3.zero);
+        ActionDashMinotaur dash = AddAction<ActionDashMinotaur>(minotaur);
+        Transform effects = new GameObject("DashEffects").transform;
+        effects.SetParent(dash.transform, false);
+        AddEffect<CombatEffectHit>(effects, CombatEffect.StatType.Health, -10.0f);
+        TestEngine.Set(dash, "m_effects", effects);
+        TestEngine.Set(dash, "m_environmentHitLight", AddEffect<CombatEffectHit>(dash.transform, CombatEffect.StatType.Health, 0.0f));
+        TestEngine.Set(dash, "m_environmentHitHeavy", AddEffect<CombatEffectHit>(dash.transform, CombatEffect.StatType.Health, 0.0f));
+        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 3.0f), false);
+        GameObject ally = MakeCombatant("ally", TeamType.Enemy, 100.0f, new Vector3(0.5f, 0.0f, 1.5f), false);
+        GameObject beside = MakeCombatant("beside", TeamType.Player, 100.0f, new Vector3(2.5f, 0.0f, 3.5f), false);
+        GameObject above = MakeCombatant("above", TeamType.Player, 100.0f, new Vector3(0.0f, 3.0f, 4.0f), false);
+        GameObject hidden = MakeCombatant("hidden", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f), false);
+        GameObject behind = MakeCombatant("behind", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, -3.5f), false);
+        foreach (GameObject body in new[] { player, ally, beside, above, hidden, behind })
+        {
+            body.SetActive(true);
+        }
+        hidden.GetComponent<Targetable>().Hidden = true;
+        minotaur.SetActive(true);
+
+        EngineLoop.RunFrames(3);
+        Assert.True(dash.IsRunning);
+        PlayState(minotaur, "Dash");
+        EngineLoop.RunFrames(45);
+        Assert.InRange(minotaur.transform.position.z, 4.99f, 5.01f);
+
+        Assert.Equal(90.0f, player.GetComponent<Destroyable>().CurrentHealth);
+        Assert.Equal(90.0f, ally.GetComponent<Destroyable>().CurrentHealth);
+        foreach (GameObject body in new[] { beside, above, hidden, behind })
+        {
+            Assert.Equal(100.0f, body.GetComponent<Destroyable>().CurrentHealth);
+        }
+        Assert.Equal(100.0f, minotaur.GetComponent<Destroyable>().CurrentHealth);
+    }
+
+    [Fact]
+    public void ThePlayersFightStatsCountTheDamageTakenAndThePoisonPickedUpWhileAttached()
+    {
+        TestEngine.Fresh();
+        MakeManagers();
+        CombatStats.Instance.Init();
+        CombatStats.Instance.Attach();
+        Game.IsDevRun = true;
+        try
+        {
+            GameObject player = MakeCombatant<PlayerController>("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
+            GameObject curse = new GameObject("Curse");
+            curse.transform.SetParent(player.transform, false);
+            GameObject node = new GameObject("Modifier");
+            node.transform.SetParent(curse.transform, false);
+            node.AddComponent<Modifier>();
+            AddEffect<CombatEffect>(node.transform, CombatEffect.StatType.PoisonStacks, 2.0f);
+            GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
+            ActionDashAI dash = AddDash(ogre, 30.0f);
+            AddEffect<CombatEffect>(Child(dash.gameObject, "DashEffects"), CombatEffect.StatType.PoisonStacks, 1.0f);
+            player.SetActive(true);
+            ogre.SetActive(true);
+            StartLevelPlay();
+            EngineLoop.RunFrames(3);
+
+            CombatEffect.Apply(dash, new CombatTarget(player.GetComponent<Targetable>()), ogre.transform);
+            CombatEffect.Apply(dash, new CombatTarget(ogre.GetComponent<Targetable>()), player.transform);
+            CombatStats.Data stats = CombatStats.Instance.Save();
+            Assert.Equal(30.0f, stats.DamageTaken);
+            Assert.Equal(3, stats.NumPoisonStacks);
+            Assert.Equal(0, stats.Kills);
+
+            CombatStats.Instance.Detatch();
+            CombatEffect.Apply(dash, new CombatTarget(player.GetComponent<Targetable>()), ogre.transform);
+            Assert.Equal(30.0f, CombatStats.Instance.Save().DamageTaken);
+        }
+        finally
+        {
+            CombatStats.Instance.Detatch();
+            EndLevelPlay();
+        }
+    }
+}
