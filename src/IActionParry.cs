@@ -4,11 +4,9 @@
 /// </summary>
 public interface IActionParry
 {
-	ICombatEffectContainer Container { get; }
 	float? ParryTime { get; }
 	bool CanCounter { get; }
 	bool CanBePaused { get; }
-	bool IsPushBack { get; }
 	void Counter(bool a_pause);
 	void CounterCancel();
 }

@@ -3,5 +3,4 @@
 /// </summary>
 public interface ICardQuery
 {
-	Card GetCardById(string a_cardId);
 }

@@ -1,9 +1,6 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// An object whose texts may also come from string libraries other than its own.
 /// </summary>
 public interface IStringLibraryProxy
 {
-    IEnumerable<StringLibrary> ProxyStringLibraries { get; }
 }

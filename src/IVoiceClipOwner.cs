@@ -1,10 +1,7 @@
-using System.Collections.Generic;
-
 /// <summary>
 /// Something that carries voice clips, so they can be found, loaded from the profile and
 /// evaluated.
 /// </summary>
 public interface IVoiceClipOwner
 {
-    IEnumerable<IVoiceClip> VoiceClips { get; }
 }

@@ -67,7 +67,10 @@ public class MotionController : MonoBehaviour
 		float progress = m_target.Duration > 0.0f ? Mathf.Clamp01((Time.time - m_startTime) / m_target.Duration) : 1.0f;
 		float eased = Mathf.SmoothStep(0.0f, 1.0f, progress);
 
-		moved.position = Vector3.Lerp(m_fromPosition, m_target.ToPosition, eased);
+		// A target with a flight path flies along it (its own easing); otherwise straight.
+		moved.position = m_target.FlightPath != null
+			? m_target.FlightPath.Evaluate(m_fromPosition, m_target.ToPosition, progress)
+			: Vector3.Lerp(m_fromPosition, m_target.ToPosition, eased);
 		moved.rotation = Quaternion.Slerp(m_fromRotation, m_target.ToRotation, eased);
 		moved.localScale = Vector3.Lerp(m_fromScale, m_target.ToScale, eased);
 

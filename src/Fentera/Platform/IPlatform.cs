@@ -13,7 +13,6 @@ namespace Fentera.Platform
         event PlatformUserDelegate OnSignIn;
         event PlatformUserDelegate OnSignOut;
         event PlatformProfileDelegate OnProfileLoaded;
-        event PlatformProfileDelegate OnProfileSaved;
         event PlatformProfileDelegate OnProfileDeleted;
 
         /// <summary>
