@@ -43,6 +43,27 @@ public class CardContainerTests
     }
 
     [Fact]
+    public void DealtCardFliesAlongTheFlightPathItsDealNames()
+    {
+        CardFixture.Setup();
+        UtilityCard prefab = CardFixture.Prefab<UtilityCard>("torch");
+        CardContainer deck = CardFixture.Container("Deck", Vector3.zero);
+        CardContainer hand = CardFixture.Container("Hand", new Vector3(10f, 0f, 0f));
+        Card card = CardFixture.Create(prefab, deck, 1)[0];
+        EngineLoop.RunFrame();
+        FlightPath arc = new GameObject("Arc").AddComponent<FlightPath>();
+        TestEngine.Set(arc, "m_height", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 3f), new Keyframe(1f, 0f)));
+
+        Card.Deal(new Card.DealData { Card = card, ToContainer = hand, Duration = 1f, FlightPath = arc });
+        CardFixture.Run(0.5f);
+
+        Assert.True(card.transform.position.y > 2f);
+        CardFixture.Run(0.6f);
+        Assert.Equal(new Vector3(10f, 0f, 0f), card.transform.position);
+        Assert.Empty(CardFixture.Errors);
+    }
+
+    [Fact]
     public void CardSentBackWithInsertReturnsToTheIndexItLeft()
     {
         CardFixture.Setup();
