@@ -1,8 +1,9 @@
 // Part of the Unity engine stand-in, with no engine counterpart: the engine's player loop, which the
 // start and the tests drive. RunFrame runs one frame of fixed length FrameTime: Start for the
 // behaviours not yet started, FixedUpdate (once per FrameTime of scaled time), Update, the
-// coroutines whose wait is over, the Invokes that are due, the animation update (OnAnimatorMove to
-// the behaviours on the object of each enabled Animator), LateUpdate, the end-of-frame coroutines,
+// coroutines whose wait is over, the Invokes that are due, the animation update (each enabled
+// Animator and Animation on an active object advances what it plays and sends the events it passes,
+// then OnAnimatorMove goes to the behaviours on the object of each Animator), LateUpdate, the end-of-frame coroutines,
 // the Destroys asked for, the scene loads and unloads asked for, then the clock moves on. (Awake and
 // OnEnable are sent when objects are made, added or activated, not here.) Reset clears everything
 // for a clean test; CreatePrefab makes a prefab, which lies in no scene.
@@ -69,7 +70,7 @@ namespace UnityEngine
                 SendToStarted("Update");
                 Scheduler.ResumeDue();
                 Scheduler.RunDueInvokes();
-                SendAnimatorMove();
+                UpdateAnimations();
                 SendToStarted("LateUpdate");
                 Scheduler.ResumeEndOfFrame();
 
@@ -190,14 +191,28 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The animation update: each Animator enabled on an active object sends OnAnimatorMove to
-        /// the started, enabled behaviours on its object.
+        /// The animation update: each Animator and Animation enabled on an active object advances
+        /// what it plays by the frame's deltaTime, sending the animation events it passes; each
+        /// Animator then sends OnAnimatorMove to the started, enabled behaviours on its object.
         /// </summary>
-        private static void SendAnimatorMove()
+        private static void UpdateAnimations()
         {
+            foreach (Object found in Registry.FindAll(typeof(Animation), false))
+            {
+                Animation animation = (Animation)found;
+                if (!animation.IsDestroyed && animation.isActiveAndEnabled)
+                {
+                    animation.UpdateAnimation(Time.deltaTime);
+                }
+            }
             foreach (Object found in Registry.FindAll(typeof(Animator), false))
             {
                 Animator animator = (Animator)found;
+                if (animator.IsDestroyed || !animator.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                animator.UpdateAnimation(Time.deltaTime);
                 if (animator.IsDestroyed || !animator.isActiveAndEnabled)
                 {
                     continue;

@@ -1,9 +1,16 @@
 // Stand-in for UnityEngine.Animator (Unity engine): keeps its parameters (floats, bools and
-// triggers, by name or by hash), layer weights, culling mode, speed and controller as set. There
-// is no state machine: a trigger stays set until reset, and the current state of a layer is the
-// one last given to Play, whose normalized time advances with game time when the controller holds
-// a clip of the state's name (its length is then known). No root motion is simulated: the frame's
-// deltaPosition and deltaRotation are zero and identity; the frame loop sends OnAnimatorMove.
+// triggers, by name or by hash), layer weights, culling mode, speed and controller as set. The
+// controller's state machine is an asset, so it is not run: the current state of a layer is the
+// one last given to Play, and a trigger leads to the state of its own name when the controller
+// holds a clip of that name (as a transition from any state would); other triggers stay set until
+// reset. In the frame's animation update a played state advances through the clip of its name
+// (deltaTime x speed) and sends each event of the clip whose time it passes, as the engine does:
+// the event's functionName message, with the event, to the behaviours on the animator's object.
+// An event at time 0 fires on the state's first update, one at the clip's end before the state is
+// left; a state is left when its clip has played to its end (as with an exit-time transition) or
+// when another state is played on its layer. A state with no clip of its name stays where it was
+// played. No root motion is simulated: the frame's deltaPosition and deltaRotation are zero and
+// identity; the frame loop sends OnAnimatorMove.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,13 +26,14 @@ namespace UnityEngine
         private float m_speed = 1f;
 
         /// <summary>
-        /// A state started by Play: its name, where it started and when.
+        /// A state started by Play: its name, its clip and how far into the clip it is, in seconds.
         /// </summary>
         private class PlayedState
         {
             public string Name;
-            public float StartNormalizedTime;
-            public float StartTime;
+            public AnimationClip Clip;
+            public float Time;
+            public bool Updated;
         }
 
         /// <summary>
@@ -38,9 +46,7 @@ namespace UnityEngine
             set
             {
                 m_controller = value;
-                m_floats.Clear();
-                m_bools.Clear();
-                m_states.Clear();
+                Rebind();
             }
         }
 
@@ -125,6 +131,11 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
+            if (FindClip(name) != null)
+            {
+                Play(name, 0, 0f);
+                return;
+            }
             m_bools[StringToHash(name)] = true;
         }
 
@@ -139,19 +150,21 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Makes the named state the current one of the layer, starting at the normalized time.
+        /// Makes the named state the current one of the layer, starting at the normalized time;
+        /// the state that was playing there is left.
         /// </summary>
         public void Play(string stateName, int layer, float normalizedTime)
         {
             PlayedState state = new PlayedState();
             state.Name = stateName;
-            state.StartNormalizedTime = normalizedTime;
-            state.StartTime = Time.time;
+            state.Clip = FindClip(stateName);
+            state.Time = state.Clip != null ? normalizedTime * state.Clip.length : normalizedTime;
             m_states[layer] = state;
         }
 
         /// <summary>
-        /// The layer's current state: the one last played, or a state of no name before any Play.
+        /// The layer's current state as of the last animation update: the one last played, or a
+        /// state of no name before any Play and once the played state has been left.
         /// </summary>
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -160,26 +173,63 @@ namespace UnityEngine
             {
                 return new AnimatorStateInfo(string.Empty, 0f);
             }
+            return new AnimatorStateInfo(state.Name, NormalizedTime(state));
+        }
 
-            float length = 0f;
-            if (m_controller != null)
+        /// <summary>
+        /// The animation update of one frame: each played state advances through its clip, sends
+        /// the events it passes, and is left once it has played to its end.
+        /// </summary>
+        internal void UpdateAnimation(float a_deltaTime)
+        {
+            foreach (KeyValuePair<int, PlayedState> pair in new List<KeyValuePair<int, PlayedState>>(m_states))
             {
-                foreach (AnimationClip clip in m_controller.animationClips)
+                PlayedState state = pair.Value;
+                if (state.Clip == null)
                 {
-                    if (clip != null && clip.name == state.Name)
-                    {
-                        length = clip.length;
-                        break;
-                    }
+                    continue;
+                }
+                if (state.Updated && state.Time >= state.Clip.length)
+                {
+                    m_states.Remove(pair.Key);
+                    continue;
+                }
+
+                float from = state.Time;
+                bool first = !state.Updated;
+                state.Updated = true;
+                state.Time = Mathf.Min(from + a_deltaTime * m_speed, state.Clip.length);
+                state.Clip.SendEvents(gameObject, from, state.Time, first);
+            }
+        }
+
+        private static float NormalizedTime(PlayedState a_state)
+        {
+            if (a_state.Clip == null)
+            {
+                return a_state.Time;
+            }
+            if (a_state.Clip.length > 0f)
+            {
+                return a_state.Time / a_state.Clip.length;
+            }
+            return a_state.Updated ? 1f : 0f;
+        }
+
+        private AnimationClip FindClip(string a_name)
+        {
+            if (m_controller == null)
+            {
+                return null;
+            }
+            foreach (AnimationClip clip in m_controller.animationClips)
+            {
+                if (clip != null && clip.name == a_name)
+                {
+                    return clip;
                 }
             }
-
-            float normalizedTime = state.StartNormalizedTime;
-            if (length > 0f)
-            {
-                normalizedTime += (Time.time - state.StartTime) * m_speed / length;
-            }
-            return new AnimatorStateInfo(state.Name, normalizedTime);
+            return null;
         }
     }
 }
