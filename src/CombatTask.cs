@@ -503,6 +503,9 @@ public class CombatTask : ObservableTask, IKeywordOwner, ICardHolderProxy
         this.ValidateSpawnerCards();
         foreach (SpawnerCard combatSpawnerCard in Encounter.CombatSpawnerCards)
             this.m_combatData.SpawnerCards.Add(combatSpawnerCard);
+        // The fight's AI load while the level does; the level pool waits for them (InitLevel).
+        foreach (AISpawner spawner in this.m_combatData.EnemySpawners.Concat(this.m_combatData.FriendlySpawners))
+            spawner.Preload();
         this.m_combatData.Duration = m_duration;
         this.m_combatData.ShowTutorialHints = m_showTutorialHints;
         Encounter.Instance.IsStairCombatEncounter = this.m_isStairCombatEncounter;

@@ -310,6 +310,10 @@ public class GameState_Level_In : GameState, ITransition, IUISelectionObject, IS
 			//Just wait for bundles to load
 			yield return new WaitForSeconds(3f);
 		}
+
+		// A level run on its own begins its fight here; an encounter's begins in its
+		// OnStartupComplete.
+		combat.Begin();
 			
 		if(CombatEncounter.Instance != null && 
 		   CombatEncounter.OnTransitionInComplete != null)
