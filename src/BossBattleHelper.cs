@@ -61,26 +61,21 @@ public class BossBattleHelper : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Makes the battle's combat encounter and has the level pool cached and built, then calls
-	/// a_callback.
+	/// Makes the battle's combat encounter, whose end leads to GameState_BossBattle_Out, then calls
+	/// a_callback. The level pool is built by BossBattleManager.Init.
 	/// </summary>
 	public void InitLevel(Action a_callback)
 	{
 		CombatEncounterDescriptor.Create();
 		CombatEncounterDescriptor.Instance.CombatEncounterData = m_combatData;
-		CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(() =>
-		{
-			if (LevelPool.Instance == null)
-			{
-				GameObject gameObject = new GameObject("Level Pool");
-				gameObject.AddComponent<LevelPool>();
-			}
-			StartCoroutine(LevelPool.Instance.CacheAndBuild(a_callback, false));
-		});
+		CombatEncounter.OnComplete += OnCombatEnded;
+		CombatEncounter.OnFailed += OnCombatEnded;
+		GameState_BossBattle_Out.OnComplete += OnBattleOut;
+		CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(a_callback);
 	}
 
 	/// <summary>
-	/// Starts the fight, with the combat and equipment stats counting.
+	/// Starts the fight, with the combat and equipment stats counting, in level play.
 	/// </summary>
 	public void EnterCombat()
 	{
@@ -88,6 +83,33 @@ public class BossBattleHelper : MonoBehaviour
 		CombatStats.Instance.Attach();
 		EquipmentStats.Instance.Attach();
 		CombatEncounter.Instance.Begin();
+		Game.Instance.SetActiveGameState<GameState_Level_Play>();
+	}
+
+	private void OnCombatEnded(CombatEncounter a_encounter)
+	{
+		CombatEncounter.OnComplete -= OnCombatEnded;
+		CombatEncounter.OnFailed -= OnCombatEnded;
+		EquipmentStats.Instance.Detatch();
+		CombatStats.Instance.Detatch();
+		Game.Instance.SetActiveGameState<GameState_BossBattle_Out>();
+	}
+
+	/// <summary>
+	/// A won battle ends the game with its credits; otherwise the player is back on the challenge
+	/// map.
+	/// </summary>
+	private void OnBattleOut(PlayerDeathType a_deathType)
+	{
+		GameState_BossBattle_Out.OnComplete -= OnBattleOut;
+		if (a_deathType == PlayerDeathType.None)
+		{
+			Game.Instance.SetActiveGameState<GameState_EndCredits>();
+		}
+		else
+		{
+			Game.Instance.SetActiveGameState<GameState_ChallengeMap>();
+		}
 	}
 
 	/// <summary>

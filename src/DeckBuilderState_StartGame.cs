@@ -43,7 +43,15 @@ public class DeckBuilderState_StartGame : DeckBuilderState
 
         // Don't reset camera since the effect happens before the game transition - this is just a cleaner way to handle it!
         GameState_ChallengeMap.RemoveCameraOnExit = false;
-        Game.Instance.SetActiveGameState<GameState_ChallengeSetup>();
+        // The final challenge is the battle with Kallas, fought from the deck builder.
+        if (Challenge.Instance.KallasBossBattle)
+        {
+            Game.Instance.SetActiveGameState<GameState_BossBattle_In>();
+        }
+        else
+        {
+            Game.Instance.SetActiveGameState<GameState_ChallengeSetup>();
+        }
 
         base.OnEnter();
     }
