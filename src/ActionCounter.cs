@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The counter move. On Begin it looks for an enemy in reach whose attack on this actor has its
 /// parry window open: an attack that can be countered is countered (and paused when it allows it),
-/// any other is blocked. The animation plays either way; its "transition" event lets the next
-/// action follow, and the action ends when the state exits.
+/// any other is blocked. The actor holds a block (Controller.Blocking) while the counter runs. The
+/// animation plays either way; its "transition" event lets the next action follow, and the action
+/// ends when the state exits.
 /// </summary>
 public class ActionCounter : Fentera.Action, IActionTransition
 {
@@ -44,6 +45,7 @@ public class ActionCounter : Fentera.Action, IActionTransition
 
 		m_mode = CounterMode.None;
 		m_canTransition = false;
+		m_controller.Blocking = true;
 		m_countered = FindParry();
 
 		if (m_countered != null)
@@ -98,6 +100,10 @@ public class ActionCounter : Fentera.Action, IActionTransition
 		m_countered = null;
 		m_mode = CounterMode.None;
 		m_canTransition = false;
+		if (m_controller != null)
+		{
+			m_controller.Blocking = false;
+		}
 
 		base.Complete();
 	}
