@@ -1,9 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's spawn into a level, started by a StimulusSpawn. The player waits in the spawn
-/// pose until the level-in state calls SpawnAll; an equipment showcase first sets which piece is
-/// shown appearing (SetSpawnAnims). The action ends when the spawn state exits.
+/// The player's spawn into a level, started by a StimulusSpawn. The player comes in wearing and
+/// using what it has: its equipment, blessings, curses, rule changes and utilities are made as
+/// the spawn begins (a level run on its own makes them in GameState_Level_In). The player waits in
+/// the spawn pose until the level-in state calls SpawnAll; an equipment showcase first sets which
+/// piece is shown appearing (SetSpawnAnims). The action ends when the spawn state exits.
 /// </summary>
 public class ActionSpawn : Fentera.Action
 {
@@ -30,6 +32,20 @@ public class ActionSpawn : Fentera.Action
 		if (!base.Begin())
 		{
 			return false;
+		}
+
+		PlayerController player = m_controller as PlayerController;
+		if (player != null)
+		{
+			player.Inventory.CreateArmour();
+			player.Inventory.CreateHelm();
+			player.Inventory.CreateShield();
+			player.Inventory.CreateWeapon();
+			player.Inventory.CreateNonVisibleEquipment();
+			player.Modifiers.CreateBlessings();
+			player.Modifiers.CreateCurses();
+			player.RuleChanges.CreateRuleChanges();
+			player.Utilities.CreateUtilityModifiers();
 		}
 
 		StimulusSpawn spawn = Stimulus as StimulusSpawn;
