@@ -3,8 +3,9 @@ using UnityEngine;
 /// <summary>
 /// The player's combat moves for one stance (one-handed, dual wielding, ...). It sits under the
 /// player; the player controller switches between them when the stance changes. It counts the
-/// player's combo: each blow that deals damage adds one, and the combo drops back to zero when no
-/// blow lands for a while.
+/// player's combo: each blow that deals damage adds one and puts off the AIs' next attacks on the
+/// player (AIManager.TimeComboCounterAIDelay), and the combo drops back to zero when no blow lands
+/// for a while.
 /// </summary>
 public class PlayerCombat : MonoBehaviour
 {
@@ -33,6 +34,12 @@ public class PlayerCombat : MonoBehaviour
 	{
 		m_comboCounter++;
 		m_lastComboTime = Time.time;
+
+		// The AIs fighting the player hold back their next attacks while its combo runs.
+		if (AIManager.Instance != null)
+		{
+			AIManager.Instance.DelayNextAttack(GetComponentInParent<Targetable>(), AIManager.Instance.TimeComboCounterAIDelay);
+		}
 	}
 
 	/// <summary>

@@ -70,8 +70,8 @@ namespace Fentera
 		}
 
 		/// <summary>
-		/// True when every condition owned by this action passes and, for an IActionCondition, its
-		/// own check passes too.
+		/// True when every condition owned by this action passes, a polite AI's attack has its turn
+		/// (AIManager.CanCombatantAttack) and, for an IActionCondition, its own check passes too.
 		/// </summary>
 		internal bool CanBegin()
 		{
@@ -82,6 +82,13 @@ namespace Fentera
 				{
 					return false;
 				}
+			}
+
+			// A polite AI attacks in its turn only: while it holds its target's attack slot.
+			AIController ai = this is IActionAICombat ? Actor.GetComponent<AIController>() : null;
+			if (ai != null && ai.PoliteCombat && AIManager.Instance != null && !AIManager.Instance.CanCombatantAttack(ai.Target, ai))
+			{
+				return false;
 			}
 
 			IActionCondition actionCondition = this as IActionCondition;
