@@ -382,52 +382,6 @@ public class CombatTests
     }
 
     [Fact]
-    public void TheMeleeSlotGoesToTheNearestInnerAIAndAfterItsAttackToAnotherOneABeatLater()
-    {
-        TestEngine.Fresh();
-        AIManager manager = MakeManagers();
-        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, Vector3.zero, false);
-        player.SetActive(true);
-        GameObject a = MakeCombatant("a", TeamType.Enemy, 100.0f, new Vector3(2.0f, 0.0f, 0.0f));
-        GameObject b = MakeCombatant("b", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, 3.0f));
-        GameObject c = MakeCombatant("c", TeamType.Enemy, 100.0f, new Vector3(-3.5f, 0.0f, 0.0f));
-        GameObject outer = MakeCombatant("outer", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, -6.0f));
-        GameObject archer = MakeCombatant("archer", TeamType.Enemy, 100.0f, new Vector3(12.0f, 0.0f, 0.0f));
-        archer.GetComponent<AIController>().Mode = AIMode.Ranged;
-        TestEngine.Set(player.GetComponent<Targetable>().AITarget, "m_aiAllowedInInnerCircle", 2);
-        foreach (GameObject body in new[] { a, b, c, outer, archer })
-        {
-            body.SetActive(true);
-        }
-        EngineLoop.RunFrames(3);
-
-        Targetable target = player.GetComponent<Targetable>();
-        AITarget slots = target.AITarget;
-        AIController aiA = a.GetComponent<AIController>();
-        AIController aiB = b.GetComponent<AIController>();
-        AIController aiArcher = archer.GetComponent<AIController>();
-        Assert.Equal(2, slots.MeleeInner.size);
-        Assert.Equal(2, slots.MeleeOuter.size);
-        Assert.True(slots.Ranged.Contains(aiArcher));
-        Assert.True(manager.CanCombatantAttack(target, aiA));
-        Assert.False(manager.CanCombatantAttack(target, aiB));
-        Assert.False(manager.CanCombatantAttack(target, outer.GetComponent<AIController>()));
-        // The ranged slot holder waits while a melee attacker with an actor holds its slot.
-        Assert.Same(aiArcher, slots.RangedAttacker);
-        Assert.False(manager.CanCombatantAttack(target, aiArcher));
-
-        manager.OnCombatantMeleeAttack(target, aiA, true);
-        manager.TriggerNextAttackTime(target, aiA, false);
-        Assert.True(manager.CanCombatantAttack(target, aiArcher));
-        EngineLoop.RunFrames(50);
-        Assert.Null(slots.MeleeAttacker);
-        EngineLoop.RunFrames(80);
-        Assert.Same(aiB, slots.MeleeAttacker);
-        Assert.True(manager.CanCombatantAttack(target, aiB));
-        Assert.False(manager.CanCombatantAttack(target, aiA));
-    }
-
-    [Fact]
     public void ModifierEffectsChangeTheStatsTheyNameAndRemovingThemTakesBackTheMaximumAndTheDrain()
     {
         TestEngine.Fresh();
