@@ -1,0 +1,36 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The pause menu over a fight: Pause (as UIInputManager raises it for the button) opens it and
+/// the game goes to GameState_Level_Pause; Pause again closes it and the fight goes back to level
+/// play.
+/// </summary>
+public class LevelPauseTests
+{
+    [Fact]
+    public void PauseOpensThePauseMenuOverTheFightAndPauseAgainGoesBackToLevelPlay()
+    {
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.BuildFight();
+            scene.BeginEncounter();
+            PauseMenuManager pause = MenuManager.Instance.PauseMenuManager;
+
+            // The Pause binding (issue 17's) leads here, once the menus are still.
+            CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the play menu is in");
+            UIInputManager.OnInputButton(InputButton.Pause);
+            CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the pause menu opens");
+            Assert.True(CombatScene.InState<GameState_Level_Pause>());
+            Assert.Equal(PauseMenuManager.StateType.Pause, pause.CurrentState);
+            Assert.Same(MenuManager.Instance.PauseMenuManager.GetComponentInChildren<PauseMenu>().Menu, MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause));
+
+            UIInputManager.OnInputButton(InputButton.Pause);
+            CombatScene.RunUntil(() => pause.CurrentState == PauseMenuManager.StateType.Closed && !MenuManager.Instance.IsTransitioning, 120, "the pause menu closes");
+            Assert.True(CombatScene.InState<GameState_Level_Play>());
+            Assert.Null(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause));
+            CombatScene.AssertNoErrors();
+        }
+    }
+}
