@@ -1,0 +1,41 @@
+using InControl;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The end of a won fight: the last enemy falls, the player plays its level-out while
+/// GameState_Level_Out waits, the level is unloaded and the card table comes back, and the game
+/// returns to the map with the combat task's success on the encounter's blackboard.
+/// </summary>
+public class LevelOutTests
+{
+    [Fact]
+    public void KillingTheLastEnemyWinsTheFightAndTheGameLeavesTheLevelBackToTheMap()
+    {
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.BuildFight();
+            scene.BeginEncounter();
+            Destroyable skeleton = Object.FindObjectOfType<AI>().GetComponent<Destroyable>();
+            ActionMelee attack = CombatScene.PlayerAction<ActionMelee>();
+            ActionLevelOut levelOut = CombatScene.PlayerAction<ActionLevelOut>();
+
+            while (!skeleton.IsDead)
+            {
+                CombatScene.Click(Mouse.LeftButton);
+                CombatScene.RunUntil(() => !attack.IsRunning, 120, "the attack plays out");
+            }
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Level_Out>(), 60, "the fight ends");
+            Assert.True(CombatEncounter.Instance.EncounterCompleteContext.Success);
+            Assert.True(levelOut.IsRunning);
+
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Map>(), 3000, "the game is back on the map");
+            Assert.False(levelOut.IsRunning);
+            Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName(CombatScene.LevelSceneName).isLoaded);
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("CardTable").isLoaded);
+            Assert.True(((NodeCanvas.Framework.Variable<bool>)scene.Blackboard.GetVariable("success", typeof(bool))).value);
+            CombatScene.AssertNoErrors();
+        }
+    }
+}
