@@ -6,7 +6,10 @@ using UnityEngine;
 /// turns to it and plays its animation; the animation's "hit" event applies the attack's combat
 /// effects to the target. The "transition" event lets a following action start, and
 /// "point_of_no_return" marks where the swing can no longer be dropped. The action ends when the
-/// animation state exits.
+/// animation state exits. A finisher strikes a prone target (TargetUtils.FindProneTarget): the
+/// target's animator is told its last hit is a finisher and from which side it comes
+/// (LastHitWasFinisher, FinisherDirection), which its death plays; a finisher on Kallas wins the
+/// boss battle's stage and plays its finisher camera, and its "transition" moves the battle on.
 /// </summary>
 public class ActionMelee : Fentera.Action, IActionTransition, IActionTarget, ICombatEffectContainer
 {
@@ -27,6 +30,7 @@ public class ActionMelee : Fentera.Action, IActionTransition, IActionTarget, ICo
 	[SerializeField] private CombatSource m_combatSource = CombatSource.Melee;
 	[SerializeField] private bool m_isBlockable = true;
 	[SerializeField] private bool m_isInterceptable = true;
+	[SerializeField] private bool m_finisher;
 
 	private Controller m_controller;
 	private Targetable m_targetable;
@@ -61,7 +65,13 @@ public class ActionMelee : Fentera.Action, IActionTransition, IActionTarget, ICo
 		m_hasReachedPointOfNoReturn = false;
 
 		Transform actorTransform = ActorTransform;
-		m_target = TargetUtils.FindTarget(m_targetable, actorTransform.forward, m_range, m_angle, false, null, m_mode);
+		m_target = m_finisher
+			? TargetUtils.FindProneTarget(m_targetable, actorTransform.forward, m_range, m_angle)
+			: TargetUtils.FindTarget(m_targetable, actorTransform.forward, m_range, m_angle, false, null, m_mode);
+		if (m_finisher && m_target != null)
+		{
+			BeginFinisher();
+		}
 		if (m_target != null)
 		{
 			Vector3 direction = m_target.transform.position - actorTransform.position;
@@ -125,10 +135,36 @@ public class ActionMelee : Fentera.Action, IActionTransition, IActionTarget, ICo
 				break;
 			case "transition":
 				m_canTransition = true;
+				if (IsBossFinisher)
+				{
+					BossBattleManager.Instance.PlayerFinisherStageTransition();
+				}
 				break;
 			case "point_of_no_return":
 				m_hasReachedPointOfNoReturn = true;
 				break;
+		}
+	}
+
+	private bool IsBossFinisher
+	{
+		get { return m_finisher && m_target != null && BossBattleManager.Instance != null && m_target.GetComponent<Kallas>() != null; }
+	}
+
+	private void BeginFinisher()
+	{
+		bool flipped = false;
+		if (IsBossFinisher)
+		{
+			BossBattleManager.Instance.BossStageFightWon();
+			flipped = BossBattleManager.Instance.BossProneFinisherBegin();
+		}
+
+		AnimatorProxy targetAnimator = m_target.Controller != null ? m_target.Controller.Animator : null;
+		if (targetAnimator != null)
+		{
+			targetAnimator.Animator.SetBool("LastHitWasFinisher", true);
+			targetAnimator.SetFloat(Animator.StringToHash("FinisherDirection"), flipped ? 1.0f : 0.0f);
 		}
 	}
 
