@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Something in a level that the level's triggers notify, by the trigger's id.
+/// Something in a level that the level's triggers (LevelTrigger) notify, by the trigger's id.
 /// </summary>
 public class LevelTriggerable : MonoBehaviour
 {
