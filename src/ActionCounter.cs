@@ -122,7 +122,8 @@ public class ActionCounter : Fentera.Action, IActionTransition
 	}
 
 	/// <summary>
-	/// The attack aimed at this actor, by an enemy in reach, whose parry window opened first.
+	/// The attack aimed at this actor, by an enemy in reach, whose parry window opened first; an
+	/// attack that cannot be intercepted is not met.
 	/// </summary>
 	private IActionParry FindParry()
 	{
@@ -139,7 +140,8 @@ public class ActionCounter : Fentera.Action, IActionTransition
 
 			IActionParry parry = actor.GetRunningAction<IActionParry>();
 			IActionTarget aimed = actor.GetRunningAction<IActionTarget>();
-			if (parry == null || parry.ParryTime == null || aimed == null || aimed.Target != m_targetable)
+			ICombatEffectContainer attack = parry as ICombatEffectContainer;
+			if (parry == null || parry.ParryTime == null || aimed == null || aimed.Target != m_targetable || (attack != null && !attack.IsInterceptable))
 			{
 				continue;
 			}

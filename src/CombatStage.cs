@@ -1,7 +1,7 @@
 /// <summary>
-/// When a container's effects run. Start: as the action starts. None: whenever applied.
-/// DoNotExecute: the container is only a holder of lasting attributes, its effects never run as
-/// part of an attack.
+/// The stage a container names for its effects: Start for an actor's attacks, None for modifiers,
+/// equipment and applicants, DoNotExecute for an AI's attributes, which AIAttributes applies
+/// itself, once, as the AI starts. Nothing in the combat code reads it.
 /// </summary>
 public enum CombatStage
 {
