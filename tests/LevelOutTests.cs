@@ -1,11 +1,13 @@
+using System.Collections.Generic;
 using InControl;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The end of a won fight: the last enemy falls, the player plays its level-out while
-/// GameState_Level_Out waits, the level is unloaded and the card table comes back, and the game
-/// returns to the map with the combat task's success on the encounter's blackboard.
+/// GameState_Level_Out waits, the artifact's uses in the fight are spent, the level is unloaded and
+/// the card table comes back, and the game returns to the map with the combat task's success on
+/// the encounter's blackboard.
 /// </summary>
 public class LevelOutTests
 {
@@ -20,6 +22,14 @@ public class LevelOutTests
             Destroyable skeleton = Object.FindObjectOfType<AI>().GetComponent<Destroyable>();
             ActionMelee attack = CombatScene.PlayerAction<ActionMelee>();
             ActionLevelOut levelOut = CombatScene.PlayerAction<ActionLevelOut>();
+            Destroyable player = PlayerController.Instance.GetComponent<Destroyable>();
+
+            // The amulet is used once in the fight: it heals, and the use is spent at its end.
+            List<float> heals = new List<float>();
+            player.OnHealed += (a_destroyable, a_heal) => heals.Add(a_heal.Amount);
+            CombatScene.Press(Key.Q);
+            CombatScene.RunUntil(() => heals.Count > 0, 60, "the amulet heals");
+            Assert.Single(heals);
 
             while (!skeleton.IsDead)
             {
@@ -34,6 +44,7 @@ public class LevelOutTests
             Assert.False(levelOut.IsRunning);
             Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName(CombatScene.LevelSceneName).isLoaded);
             Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("CardTable").isLoaded);
+            Assert.Equal(1, scene.Amulet.ArtifactQuantity);
             Assert.True(((NodeCanvas.Framework.Variable<bool>)scene.Blackboard.GetVariable("success", typeof(bool))).value);
             CombatScene.AssertNoErrors();
         }
