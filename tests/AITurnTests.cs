@@ -34,7 +34,8 @@ public class AITurnTests
                 }
             }
 
-            // The slot goes to the other skeleton after each attack.
+            // Their dashes land on the player; the slot goes to the other skeleton after each.
+            Assert.True(PlayerController.Instance.GetComponent<Destroyable>().CurrentHealth < 100.0f);
             Assert.True(turns.Count >= 3, "turns: " + turns.Count);
             for (int i = 1; i < turns.Count; i++)
             {

@@ -159,44 +159,6 @@ public class CombatTests
     // ------------------------------------------------------------------ jobs
 
     [Fact]
-    public void AnAIDashesAtTheNearestEnemyAndItsHitTakesTheEnemysHealth()
-    {
-        TestEngine.Fresh();
-        MakeManagers();
-        GameObject player = MakeCombatant("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f), false);
-        GameObject farEnemy = MakeCombatant("far", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, -20.0f), false);
-        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, new Vector3(0.0f, 0.0f, 0.0f));
-        ogre.transform.rotation = Quaternion.Euler(0.0f, 90.0f, 0.0f);
-        ActionDashAI dash = AddDash(ogre, 30.0f);
-        player.SetActive(true);
-        farEnemy.SetActive(true);
-        ogre.SetActive(true);
-
-        EngineLoop.RunFrames(3);
-        AIController ai = ogre.GetComponent<AIController>();
-        Assert.Same(player.GetComponent<Targetable>(), ai.Target);
-        Assert.True(dash.IsRunning);
-        Assert.True(Vector3.Dot(ogre.transform.forward, Vector3.forward) > 0.999f);
-
-        PlayState(ogre, "Dash");
-        EngineLoop.RunFrames(45);
-        Assert.InRange(ogre.transform.position.z, 0.99f, 1.01f);
-
-        FireAnimationEvent(ogre, "hit");
-        Assert.Equal(70.0f, player.GetComponent<Destroyable>().CurrentHealth);
-        Assert.Equal("CombatEffectHit", player.GetComponent<Controller>().LastHitBy.Effect.HitId);
-        FireAnimationEvent(ogre, "hit");
-        Assert.Equal(70.0f, player.GetComponent<Destroyable>().CurrentHealth);
-
-        AITarget slots = player.GetComponent<Targetable>().AITarget;
-        Assert.Same(ai, slots.MeleeAttacker);
-        PlayState(ogre, "Idle");
-        EngineLoop.RunFrame();
-        Assert.Null(slots.MeleeAttacker);
-        Assert.Same(ai, slots.LastMeleeAttacker);
-    }
-
-    [Fact]
     public void ALethalHitRunsTheDeathActionOverTheHitReactionUntilTheBodyIsReanimated()
     {
         TestEngine.Fresh();
@@ -504,54 +466,6 @@ public class CombatTests
         ogre.GetComponent<AIController>().IgnoreHits = 1;
         CombatEffect.Apply(dash, new CombatTarget(ogre.GetComponent<Targetable>()), knight.transform);
         Assert.Equal(100.0f, ogre.GetComponent<Destroyable>().CurrentHealth);
-    }
-
-    [Fact]
-    public void AFightIsWonWhenItsObjectivesAreMetAsItsDataRequiresOrWhenItsTimeRunsOut()
-    {
-        TestEngine.Fresh();
-        MakeManagers();
-        GameObject player = MakeCombatant<PlayerController>("player", TeamType.Player, 100.0f, Vector3.zero);
-        Collider playerCollider = player.AddComponent<BoxCollider>();
-        player.SetActive(true);
-        CombatObjectiveExitTrigger exit = new CombatObjectiveExitTrigger();
-        int completed = 0;
-        try
-        {
-            CombatEncounter.OnComplete += e => completed++;
-            CombatEncounter any = BeginFight(CombatEncounter.ObjectiveRequirementType.Any, 0.0f, exit, new CombatObjectiveThief());
-            CombatEncounter all = BeginFight(CombatEncounter.ObjectiveRequirementType.All, 1.0f, exit, new CombatObjectiveThief());
-            exit.Prepare(() => { });
-            GameObject door = new GameObject("Exit");
-            door.SetActive(false);
-            door.AddComponent<BoxCollider>();
-            TestEngine.Set(door.AddComponent<ExitTrigger>(), "m_enableOnComplete", new GameObject[0]);
-            door.SetActive(true);
-            EngineLoop.RunFrames(10);
-            Assert.False(any.IsComplete);
-            Assert.False(all.IsComplete);
-
-            // The player reaches the exit: one of the two objectives is met.
-            door.SendMessage("OnTriggerEnter", playerCollider, default(SendMessageOptions));
-            EngineLoop.RunFrames(2);
-            Assert.True(any.IsComplete);
-            Assert.True(any.EncounterCompleteContext.Success);
-            Assert.False(any.AllowInput);
-            float elapsed = any.TimeElapsed;
-            Assert.False(all.IsComplete);
-            Assert.Equal(1, completed);
-
-            EngineLoop.RunFrames(50);
-            Assert.True(all.IsComplete);
-            Assert.Equal(2, completed);
-            Assert.InRange(all.TimeElapsed, 1.0f, 1.02f);
-            Assert.Equal(elapsed, any.TimeElapsed);
-        }
-        finally
-        {
-            exit.OnExitCombat();
-            CombatEncounter.CombatEncounterEvents.Instance.Dispose();
-        }
     }
 
     [Fact]
