@@ -101,6 +101,16 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		}
 	}
 
+	/// <summary>
+	/// A trait of a card with its level: how many times the card carries the trait.
+	/// </summary>
+	public class LeveledTrait
+	{
+		public CardTrait Item;
+
+		public int Level;
+	}
+
 	public delegate void ArtFillDelgate(float a_value);
 
 	public delegate void BoolDelegate(bool a_bool);
@@ -707,6 +717,17 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		}
 	}
 
+	/// <summary>
+	/// The visible traits, one entry a trait, each with its level.
+	/// </summary>
+	public IEnumerable<LeveledTrait> Traits
+	{
+		get
+		{
+			return CardTraits.GroupBy(t => t.Trait).Select(g => new LeveledTrait { Item = g.First(), Level = g.Count() });
+		}
+	}
+
 	public CardMark Mark
 	{
 		get
@@ -1064,10 +1085,13 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		return CreateInternal(cardById, a_targetContainer, a_addToContainer, a_cardData);
 	}
 	
-	public static Card Create(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer = true, Fentera.Data.CardData a_cardData = null)
+	/// <summary>
+	/// A unique card gets an InstanceId of its own, even when it is made from a_cardData.
+	/// </summary>
+	public static Card Create(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer = true, Fentera.Data.CardData a_cardData = null, bool unique = false)
 	{
 		Card cardById = CardManager.Instance.GetCardById(a_cardPrefab.CardData.Id);
-		return CreateInternal(cardById, a_targetContainer, a_addToContainer, a_cardData);
+		return CreateInternal(cardById, a_targetContainer, a_addToContainer, a_cardData, unique);
 	}
 
 	/// <summary>
@@ -1079,7 +1103,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		yield break;
 	}
 
-	private static Card CreateInternal(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer, Fentera.Data.CardData a_cardData = null)
+	private static Card CreateInternal(Card a_cardPrefab, CardContainer a_targetContainer, bool a_addToContainer, Fentera.Data.CardData a_cardData = null, bool a_unique = false)
 	{
 		Card card = (Card)Instantiate(a_cardPrefab);
 		card.name = a_cardPrefab.name;
@@ -1108,6 +1132,10 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 			cardData.InstanceId = Guid.NewGuid().ToString();
 		}
 		card.Load(cardData);
+		if (a_unique)
+		{
+			card.CardData.InstanceId = Guid.NewGuid().ToString();
+		}
 		card.gameObject.SetActive(true);
 		if (card.m_blackboard != null)
 		{

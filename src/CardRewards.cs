@@ -111,6 +111,11 @@ public class CardRewards : ICardHolder, IValidatable
 
 		[SerializeField]
 		private CardLink CardLink = new CardLink();
+
+		/// <summary>
+		/// The fortune that brings this reward; none for a token's reward.
+		/// </summary>
+		public FortuneCard Fortune;
 	}
 
 	public static void ApplyRewards(IEnumerable<CardRewards> a_rewards)

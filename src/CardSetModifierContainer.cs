@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using ModifierCardEntry = ModifierCard;
+using EncounterCardEntry = EncounterCard;
 
 /// <summary>
 /// A pile that lays out reward cards and reveals each one when it is selected. When Add is chosen,
@@ -367,7 +369,7 @@ public class CardSetModifierContainer : CardContainer
             // rest. Ties keep their input order.
             foreach (var entry in a_rewards.Add.OrderBy(e => GetOrder(e.Card)))
             {
-                var enumerator = Card.Create(entry.Card, m_dealingContainer, (card) => { });
+                var enumerator = DeckManager.Instance.CreateEntry(entry.Card);
                 while (enumerator.MoveNext())
                 {
                     yield return null;
@@ -408,7 +410,7 @@ public class CardSetModifierContainer : CardContainer
                 {
                     CurseToken curseToken = token as CurseToken;
 
-					ModifierCard entry = CardManager.Instance.GetCardById( curseToken.CardId ) as ModifierCard;
+					ModifierCardEntry entry = TableManager.Instance.ModifierTable.Find( ( e ) => e.Id == curseToken.CardId );
 
                     // Create the card
                     var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
@@ -417,7 +419,8 @@ public class CardSetModifierContainer : CardContainer
                         {
                             Entry = new CardRewards.Entry()
                             {
-                                Card = entry
+                                Card = entry,
+                                Fortune = null
                             }
                         });
                     });
@@ -438,7 +441,7 @@ public class CardSetModifierContainer : CardContainer
 
                     EncounterToken encounterToken = token as EncounterToken;
 
-					EncounterCard entry = CardManager.Instance.GetCardById( encounterToken.CardId ) as EncounterCard;
+					EncounterCardEntry entry = TableManager.Instance.EncounterTable.Find( ( e ) => e.Id == encounterToken.CardId );
 
                     // Create the card
                     var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
@@ -447,7 +450,8 @@ public class CardSetModifierContainer : CardContainer
                         {
                             Entry = new CardRewards.Entry()
                             {
-                                Card = entry
+                                Card = entry,
+                                Fortune = null
                             }
                         });
                     });

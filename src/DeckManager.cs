@@ -769,6 +769,14 @@ public class DeckManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Creates a card of a_card in the offscreen container, a step at a time
+    /// </summary>
+    public IEnumerator CreateEntry(Card a_card)
+    {
+        return Card.Create(a_card, OffscreenContainer, (card) => { });
+    }
+
+    /// <summary>
     /// Hides every deck, hand, map slot with its spices, the player counter, the pins and the
     /// tokens when tf is true, and shows them when tf is false. Events are silenced at the start of
     /// hiding and unsilenced only at the end of showing, so each call with true needs a later call

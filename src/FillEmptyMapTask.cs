@@ -110,7 +110,7 @@ public class FillEmptyMapTask : ActionTask, ICardHolder
 		// empty slots create 3 more cards.
 		for (int i = 1; i < emptySlots.Count; i++)
 		{
-			Card newCard = Card.Create(m_encounterCardPrefab.Resolve(), UI3D.Instance.CardZoom.Container);
+			Card newCard = Card.Create(m_encounterCardPrefab.Resolve(), UI3D.Instance.CardZoom.Container, unique: true);
             newCard.CardData.InstantiatedOnDemand = true;
             m_cards.Add(newCard);
 		}

@@ -6,9 +6,8 @@ public class GetCardSourceEquippedCards : GetCardSource
     public override bool AllowFallback => false;
 
     /// <summary>
-    /// Order is equipment deck, battle hand (the companion hand), the inventory (equipped equipment
-    /// and utility cards), then the trial deck. These piles are not picked per type, so each card
-    /// is filtered by a_cardType.
+    /// Order is equipment deck, battle hand, utility list, then trial sheet. These panels are not
+    /// picked per type, so each card is filtered by a_cardType.
     /// </summary>
     public override IEnumerable<Card> GetSourceCards(CardType a_cardType)
     {

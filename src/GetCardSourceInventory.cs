@@ -10,7 +10,7 @@ public class GetCardSourceInventory : GetCardSource
     public override bool AllowFallback => false;
 
     /// <summary>
-    /// Yields exactly what GetCardSourceEquippedCards yields: the same four piles in the same
+    /// Yields exactly what GetCardSourceEquippedCards yields: the same four panels in the same
     /// order, each filtered by a_cardType.
     /// </summary>
     public override IEnumerable<Card> GetSourceCards(CardType a_cardType)

@@ -1,9 +1,11 @@
 /// <summary>
-/// What a trait table shows as one icon: a card trait, drawn at Scale.
+/// What a trait table shows as one icon: a trait's token data at its level, drawn at Scale.
 /// </summary>
 public class IconData
 {
-	public Card.CardTrait CardTrait;
+	public TokenData m_tokenData;
+
+	public int m_level;
 
 	public float Scale = 1f;
 
@@ -13,7 +15,7 @@ public class IconData
 
 	public IconData(Card.CardTrait a_cardTrait, float a_scale)
 	{
-		CardTrait = a_cardTrait;
+		m_tokenData = new TokenData(a_cardTrait);
 		Scale = a_scale;
 	}
 }

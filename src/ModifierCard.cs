@@ -57,6 +57,8 @@ public class ModifierCard : Card, IModifierOwner, IMetaModifierOwner
 		}
 	}
 
+	public string Id => CardData.Id;
+
 	public ModifierType Type
 	{
 		get

@@ -27,18 +27,15 @@ public class UICardTraitTable : UITraitTable
     }
 
     /// <summary>
-    /// Lazy sequence consumed by CreateIcons, giving one icon per trait of the card.
+    /// Lazy sequence consumed by CreateIcons, giving one icon per trait with that trait's level.
     /// </summary>
     IEnumerable<IconData> GetIconData(Card a_card)
     {
-        // No card (Set(null)) gives no icons.
-        if(a_card == null) {
-            yield break;
-        }
-        foreach(var item in a_card.CardTraits) {
+        foreach(var item in a_card.Traits) {
             yield return new IconData
             {
-                CardTrait = item
+                m_tokenData = new TokenData(item.Item),
+                m_level = item.Level
             };
         }
     }

@@ -45,7 +45,7 @@ public abstract class UITraitTable : MonoBehaviour
     protected TraitIcon CreateIcon(IconData a_data, Transform a_parent)
     {
         TraitIcon icon = Instantiate(m_iconPrefab, a_parent != null ? a_parent : m_grid.transform);
-        icon.Set(a_data.CardTrait.Trait, a_data.CardTrait.Resource);
+        icon.Set(a_data.m_tokenData.CardTrait.Trait, a_data.m_tokenData.CardTrait.Resource);
         icon.transform.localScale = Vector3.one * a_data.Scale;
         return icon;
     }
