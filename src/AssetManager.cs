@@ -226,6 +226,9 @@ public class AssetManager : MonoBehaviour, IGlobalSingleton
     {
         Error,
         Conflict,
+        /// <summary>
+        /// Error as Mod names it: the asset added to a library without a key.
+        /// </summary>
         MissingKey = Error
     }
 

@@ -1581,6 +1581,9 @@ public class Challenge : MonoBehaviour, ISerializationCallbackReceiver, ITaskHol
     Success,
     Fail,
     SuccessToken,
+    /// <summary>
+    /// Fail as TokenManager names it: its lose container takes a failed challenge's card.
+    /// </summary>
     Failure = Fail,
   }
 

@@ -26,7 +26,7 @@ public class Dungeon : MonoBehaviour, ICardHolder, ICardHolderProxy, ITaskHolder
         Optional,
         Required,
         Prohibited,
-        None = Prohibited
+        None
     }
 
     [Serializable]

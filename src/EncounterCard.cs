@@ -63,7 +63,7 @@ public class EncounterCard : Card, IEncounterSource
 		CanRepeat,
 		ModifiedCantRepeat,
 		ModifiedCanRepeat,
-		None = CantRepeat
+		None
 	}
 
 	public delegate void EncounterCardDelegate(EncounterCard a_encounterCard);

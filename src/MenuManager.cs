@@ -43,6 +43,7 @@ public class MenuManager : MonoBehaviour
     [SerializeField] private Menu m_deckBuilderSelectModeMenu;
     [SerializeField] private Transition m_loadSpinner;
     [SerializeField] private Dialogue m_encounterPromptDialoguePrefab;
+    [SerializeField] private Dialogue m_apprenticeModePromptDialoguePrefab;
     [SerializeField] private Dialogue m_keyboardMouseTutorialPrefab;
     [SerializeField] private ControlTutorial[] m_controllerTutorials = new ControlTutorial[0];
     [SerializeField] private PauseMenuManager m_pauseMenuManager;
@@ -75,6 +76,7 @@ public class MenuManager : MonoBehaviour
     public Menu DeckBuilderSelectModeMenu { get { return m_deckBuilderSelectModeMenu; } }
     public Transition LoadSpinner { get { return m_loadSpinner; } }
     public Dialogue EncounterPromptDialoguePrefab { get { return m_encounterPromptDialoguePrefab; } }
+    public Dialogue ApprenticeModePromptDialoguePrefab { get { return m_apprenticeModePromptDialoguePrefab; } }
     public PauseMenuManager PauseMenuManager { get { return m_pauseMenuManager; } }
     public EndRunMenuManager EndRunMenuManager { get { return m_endRunMenuManager; } }
     public AddonContentPrePurchaseUI AddonPrePurchase { get { return m_addonPrePurchase; } }

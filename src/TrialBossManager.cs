@@ -22,10 +22,11 @@ public class TrialBossManager
 	private List<FactionMonsters> m_factions = new List<FactionMonsters>();
 
 	/// <summary>
-	/// How many supports join the boss at each difficulty (the last entry serves any harder one).
+	/// How many supports join the boss at each difficulty (the last entry serves any harder one),
+	/// as the card manager's asset sets them.
 	/// </summary>
 	[SerializeField]
-	private int[] m_supportCounts = new int[] { 1, 1, 1, 2, 2, 2, 3, 3, 3, 3 };
+	private int[] m_supportCounts = new int[0];
 
 	/// <summary>
 	/// The boss of a_faction for a_difficulty (0 to Trial.MaxDifficulty, spread evenly over the

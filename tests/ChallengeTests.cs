@@ -199,6 +199,7 @@ public class ChallengeTests
             new TrialBossManager.FactionMonsters { Faction = CreatureType.Ogre, BossVariants = bosses.ToList(), Supports = new List<MonsterCard> { ogre } },
             new TrialBossManager.FactionMonsters { Faction = CreatureType.Goblin, Supports = new List<MonsterCard> { goblin } },
         });
+        TestEngine.Set(bossManager, "m_supportCounts", new[] { 1, 1, 2, 2, 3 });
         TestEngine.Set(CardManager.Instance, "m_trialBossManager", bossManager);
         AdventureScene.Create<BossNames>("BossNames");
 
