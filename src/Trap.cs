@@ -7,23 +7,20 @@ public class Trap : MonoBehaviour
 {
 	[SerializeField] private TrapPhase[] m_trapPhases;
 
-	/// <summary>
-	/// The seconds one cycle lasts for the trap's components: their alpha runs from 0 to 1 over it.
-	/// A cycle ends when both this time has passed and the phases are done, so 0 leaves the phases
-	/// alone to set its length.
-	/// </summary>
-	[SerializeField] private float m_cycleDuration;
-
 	public static bool LevelHasTraps;
 
 	private readonly List<TrapComponentBase> m_components = new List<TrapComponentBase>();
 	private float m_cycleStartTime;
-	private bool m_cycleRunning;
+
+	/// <summary>
+	/// The seconds the last cycle took: its phases set the length. 0 until a cycle has ended.
+	/// </summary>
+	private float m_cycleLength;
 
 	/// <summary>
 	/// The parts on or under the trap, which register themselves in their Awake. Each cycle they
-	/// are triggered at its start, updated with its progress every frame and told when it ends,
-	/// whether or not their objects are active.
+	/// are triggered at its start and told when it ends; in between they are updated with its
+	/// progress.
 	/// </summary>
 	public List<TrapComponentBase> Components
 	{
@@ -45,7 +42,6 @@ public class Trap : MonoBehaviour
 		while (true)
 		{
 			m_cycleStartTime = Time.time;
-			m_cycleRunning = true;
 			for (int i = 0; i < m_components.Count; i++)
 			{
 				m_components[i].OnTrigger();
@@ -59,13 +55,7 @@ public class Trap : MonoBehaviour
 				yield return StartCoroutine(trapPhase.ProcessPhase());
 			}
 
-			// Update runs before coroutines resume, so with a duration the components have had
-			// alpha 1 by the time the cycle completes.
-			while (Time.time - m_cycleStartTime < m_cycleDuration)
-			{
-				yield return null;
-			}
-			m_cycleRunning = false;
+			m_cycleLength = Time.time - m_cycleStartTime;
 			for (int i = 0; i < m_components.Count; i++)
 			{
 				m_components[i].OnCycleComplete();
@@ -76,15 +66,18 @@ public class Trap : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A cycle's progress is measured against the length of the one before, so the components
+	/// follow the phases from the second cycle on.
+	/// </summary>
 	private void Update()
 	{
-		if (!m_cycleRunning)
+		if (m_cycleLength <= 0.0f)
 		{
 			return;
 		}
 
-		// A cycle with no duration is at its end at once.
-		float alpha = m_cycleDuration > 0.0f ? Mathf.Clamp01((Time.time - m_cycleStartTime) / m_cycleDuration) : 1.0f;
+		float alpha = Mathf.Clamp01((Time.time - m_cycleStartTime) / m_cycleLength);
 		for (int i = 0; i < m_components.Count; i++)
 		{
 			m_components[i].OnUpdate(alpha);
