@@ -6,15 +6,7 @@ using System;
 [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Method)]
 public class DebugCategoryAttribute : Attribute
 {
-    private readonly string m_category;
-
     public DebugCategoryAttribute(string a_category)
     {
-        m_category = a_category;
-    }
-
-    public string Category
-    {
-        get { return m_category; }
     }
 }

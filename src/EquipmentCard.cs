@@ -17,13 +17,7 @@ public class EquipmentCard : Card, IPurchasable, IMetaModifierOwner
 	public enum EquipmentStatType
 	{
 		None,
-		Kills,
-		DamageDealt,
-		DamageBlocked,
-		Bashes,
-		AbilityUses,
-		ArtifactUses,
-		Combats
+		DamageBlocked
 	}
 
 	/// <summary>

@@ -18,7 +18,6 @@ public class MapLayoutSlot : CardContainer
 	[Flags]
 	public enum Category
 	{
-		None = 0,
 		Encounter = 1 << 0,
 		Transition = 1 << 1,
 		Unmarked = 1 << 2,

@@ -22,30 +22,22 @@ using Action = System.Action;
 public class Player : MonoBehaviour
 {
     /// <summary>
-    /// What a score change is put down to: its category and the card (or "generic") it was scored
-    /// for, on behalf of the source that scored it.
+    /// What a score change is put down to: its category, on behalf of the source that scored it.
     /// </summary>
     public class ScoreSource : IStatModSource
     {
         private readonly ScoreCategoryEnum m_category;
-        private readonly string m_id;
         private readonly IStatModSource m_source;
 
-        public ScoreSource(ScoreCategoryEnum a_category, string a_id, IStatModSource a_source)
+        public ScoreSource(ScoreCategoryEnum a_category, IStatModSource a_source)
         {
             m_category = a_category;
-            m_id = a_id;
             m_source = a_source;
         }
 
         public ScoreCategoryEnum Category
         {
             get { return m_category; }
-        }
-
-        public string Id
-        {
-            get { return m_id; }
         }
 
         /// <summary>
@@ -781,7 +773,7 @@ public class Player : MonoBehaviour
             {
                 a_callback();
             }
-        }, new ScoreSource(a_category, a_id, a_source));
+        }, new ScoreSource(a_category, a_source));
     }
     #endregion
 

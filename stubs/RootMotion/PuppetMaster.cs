@@ -11,7 +11,6 @@ namespace RootMotion.Dynamics
 		public enum Mode
 		{
 			Active,
-			Kinematic,
 			Disabled,
 		}
 

@@ -8,17 +8,6 @@ namespace Fentera.EnvironmentalStates
 	/// </summary>
 	public class EnvironmentState : ScriptableObject
 	{
-		/// <summary>
-		/// The vertex colour channel that marks where the secondary (sand) layer shows.
-		/// </summary>
-		public enum VertexColorChannel
-		{
-			Red,
-			Green,
-			Blue,
-			Alpha,
-		}
-
 		[Header("Identity")]
 		public string Name;
 		public EnvironmentStateType Type;
@@ -72,7 +61,10 @@ namespace Fentera.EnvironmentalStates
 		[Header("Secondary layer")]
 		public float SecondaryLevel;
 		public float SecondaryTiling = 1f;
-		public VertexColorChannel SecondaryChannel;
+		/// <summary>
+		/// The index of the vertex colour channel that marks where the secondary (sand) layer shows.
+		/// </summary>
+		public int SecondaryChannel;
 		public Texture GlobalSecondaryMap;
 		public Texture GlobalSecondaryMetallicMap;
 		public Texture GlobalSecondaryNormalMap;

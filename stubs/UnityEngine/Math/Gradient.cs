@@ -19,40 +19,6 @@ namespace UnityEngine
             new GradientAlphaKey(1f, 1f),
         };
 
-        /// <summary>A copy of the colour keys in time order; setting stores a sorted copy.</summary>
-        public GradientColorKey[] colorKeys
-        {
-            get { return (GradientColorKey[])m_ColorKeys.Clone(); }
-            set
-            {
-                GradientColorKey[] keys = value != null ? (GradientColorKey[])value.Clone() : new GradientColorKey[0];
-                float[] times = new float[keys.Length];
-                for (int i = 0; i < keys.Length; i++)
-                {
-                    times[i] = keys[i].time;
-                }
-                Array.Sort(times, keys);
-                m_ColorKeys = keys;
-            }
-        }
-
-        /// <summary>A copy of the alpha keys in time order; setting stores a sorted copy.</summary>
-        public GradientAlphaKey[] alphaKeys
-        {
-            get { return (GradientAlphaKey[])m_AlphaKeys.Clone(); }
-            set
-            {
-                GradientAlphaKey[] keys = value != null ? (GradientAlphaKey[])value.Clone() : new GradientAlphaKey[0];
-                float[] times = new float[keys.Length];
-                for (int i = 0; i < keys.Length; i++)
-                {
-                    times[i] = keys[i].time;
-                }
-                Array.Sort(times, keys);
-                m_AlphaKeys = keys;
-            }
-        }
-
         public Color Evaluate(float time)
         {
             Color result = Color.white;

@@ -37,12 +37,6 @@ namespace UnityEngine
             set { m_fieldOfView = value; }
         }
 
-        public bool orthographic
-        {
-            get { return m_orthographic; }
-            set { m_orthographic = value; }
-        }
-
         /// <summary>Half the height of the view in world units (orthographic projection).</summary>
         public float orthographicSize
         {

@@ -1,6 +1,6 @@
 // Stand-in for NodeCanvas.Framework.Blackboard (NodeCanvas library, the game's version): a component
 // holding named, typed variables. Save and Load turn the variables' values into JSON text and back;
-// ResetToDefault puts back the values the variables were made with. The engine serializes the
+// ResetToDefault puts back the variables' default values. The engine serializes the
 // variables as JSON text, so a copy made by Instantiate gets copies of them.
 using System;
 using System.Collections.Generic;

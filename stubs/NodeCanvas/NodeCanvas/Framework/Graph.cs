@@ -40,9 +40,6 @@ namespace NodeCanvas.Framework
         private bool m_isRunning;
 
         [NonSerialized]
-        private bool m_isPaused;
-
-        [NonSerialized]
         private Action<bool> m_onFinish;
 
         [NonSerialized]
@@ -105,16 +102,11 @@ namespace NodeCanvas.Framework
         }
 
         /// <summary>
-        /// Seconds the graph has run (paused time left out), from the frame loop.
+        /// Seconds the graph has run, from the frame loop.
         /// </summary>
         public float elapsedTime
         {
             get { return m_elapsedTime; }
-        }
-
-        public bool isRunning
-        {
-            get { return m_isRunning; }
         }
 
         public UnityEngine.Object baseObject
@@ -173,23 +165,6 @@ namespace NodeCanvas.Framework
             return connection;
         }
 
-        /// <summary>
-        /// Takes a_connection out of the graph and tells its source node (OnChildDisconnected).
-        /// </summary>
-        public void RemoveConnection(Connection a_connection)
-        {
-            Node source = a_connection.sourceNode;
-            int index = source.outConnections.IndexOf(a_connection);
-            if (index < 0)
-            {
-                return;
-            }
-            source.outConnections.RemoveAt(index);
-            a_connection.targetNode.inConnections.Remove(a_connection);
-            source.OnChildDisconnected(index);
-            UpdateNodeIDs(autoSort);
-        }
-
         public List<T> GetAllNodesOfType<T>() where T : Node
         {
             return _nodes.OfType<T>().ToList();
@@ -220,14 +195,12 @@ namespace NodeCanvas.Framework
 
         /// <summary>
         /// Starts a run on a_agent with a_blackboard: the graph becomes the owner system of its
-        /// tasks and is ticked each frame until Stop, which calls a_callback. Starting a paused
-        /// graph resumes it.
+        /// tasks and is ticked each frame until Stop, which calls a_callback.
         /// </summary>
         public void StartGraph(Agent a_agent, IBlackboard a_blackboard, Action<bool> a_callback)
         {
             if (m_isRunning)
             {
-                m_isPaused = false;
                 return;
             }
             a_agent = a_agent ?? Agent.Null;
@@ -244,7 +217,6 @@ namespace NodeCanvas.Framework
             m_blackboard = a_blackboard;
             m_onFinish = a_callback;
             m_elapsedTime = 0f;
-            m_isPaused = false;
             m_isRunning = true;
             SendTaskOwnerDefaults();
             MonoManager.current.onUpdate += UpdateGraph;
@@ -260,7 +232,6 @@ namespace NodeCanvas.Framework
                 return;
             }
             m_isRunning = false;
-            m_isPaused = false;
             MonoManager.current.onUpdate -= UpdateGraph;
             Node[] nodes = _nodes.ToArray();
             for (int i = 0; i < nodes.Length; i++)
@@ -276,27 +247,11 @@ namespace NodeCanvas.Framework
         }
 
         /// <summary>
-        /// Holds the run (its time stops) and tells every node (OnGraphPaused).
-        /// </summary>
-        public void Pause()
-        {
-            if (!m_isRunning || m_isPaused)
-            {
-                return;
-            }
-            m_isPaused = true;
-            for (int i = 0; i < _nodes.Count; i++)
-            {
-                _nodes[i].OnGraphPaused();
-            }
-        }
-
-        /// <summary>
         /// One frame of the run.
         /// </summary>
         public void UpdateGraph()
         {
-            if (m_isRunning && !m_isPaused)
+            if (m_isRunning)
             {
                 m_elapsedTime += Time.deltaTime;
             }

@@ -138,6 +138,10 @@ namespace NodeCanvas.Framework
         {
         }
 
+        /// <summary>
+        /// The library calls it when the graph is paused; nothing in the game pauses a graph, so
+        /// the stand-in has no pause and never calls it.
+        /// </summary>
         public virtual void OnGraphPaused()
         {
         }
@@ -150,7 +154,8 @@ namespace NodeCanvas.Framework
         }
 
         /// <summary>
-        /// Called when Graph.RemoveConnection takes out connection a_index away.
+        /// The library calls it when the editor takes out connection a_index; the game takes out
+        /// no connection, so the stand-in never calls it.
         /// </summary>
         public virtual void OnChildDisconnected(int a_index)
         {

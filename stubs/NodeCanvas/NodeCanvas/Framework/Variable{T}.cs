@@ -1,5 +1,5 @@
 // Stand-in for NodeCanvas.Framework.Variable<T> (NodeCanvas library): a blackboard variable of type
-// T. It keeps the value it was made with, which ResetToDefault puts back.
+// T. ResetToDefault puts back the default value that its serialized data holds (else default(T)).
 using System;
 using NodeCanvas.Framework.Internal;
 using ParadoxNotion.Serialization;
@@ -18,13 +18,6 @@ namespace NodeCanvas.Framework
 
         public Variable()
         {
-        }
-
-        public Variable(string a_name, T a_value)
-        {
-            name = a_name;
-            _value = a_value;
-            _defaultValue = JSONSerializer.Serialize(typeof(T), a_value);
         }
 
         public override Type varType

@@ -16,12 +16,6 @@ namespace UnityEngine
             set { s_current = value; }
         }
 
-        public EventType type
-        {
-            get { return m_type; }
-            set { m_type = value; }
-        }
-
         /// <summary>
         /// The event's type even where the GUI would filter it out: there is no filtering here.
         /// </summary>
