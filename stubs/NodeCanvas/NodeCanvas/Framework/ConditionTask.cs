@@ -40,7 +40,9 @@ namespace NodeCanvas.Framework
         }
 
         /// <summary>
-        /// Whether the condition could pass at all; true by default.
+        /// Whether the condition could pass at all; true by default (the conditions that override
+        /// it give their live check). A run takes only live checks (CheckCondition), and no code of
+        /// the game asks whether a condition could pass, so the stand-in never calls it.
         /// </summary>
         protected virtual bool OnCheckPossibility()
         {
