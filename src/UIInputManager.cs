@@ -106,13 +106,14 @@ public class UIInputManager : MonoBehaviour
             }
         }
         
-        // The button the stick already navigated to is skipped, so the same direction does not
-        // reach OnNavigate twice in one frame.
+        // The button the stick already navigated to is skipped, and its press consumed, so the
+        // same direction does not reach OnNavigate twice for one press.
         for(int i = 0; i < (int)InputButton.Count; i++)
         {
             InputButton inputButton = (InputButton)i;
             if(navigatedButton == inputButton)
             {
+                InputManager.Instance.ButtonConsumer.SetObjectToConsumeButtonPress(inputButton, this);
                 continue;
             }
             

@@ -6,7 +6,7 @@ using UnityEngine;
 /// object they are given (a group, a selectable or any other IUISelectionObject, which then names
 /// its whole category).
 /// Navigation and scrolling come from UIInputManager; selecting and cancelling from the
-/// selectables themselves.
+/// selectables themselves, which the interface camera sends the keys to as the hovered object.
 /// </summary>
 public class UISelection
 {
@@ -304,6 +304,9 @@ public class UISelection
         m_hoveredObject = a_selectable;
         if (a_force)
             m_lockedObject = null;
+
+        // The interface camera sends the keys to what is hovered.
+        UICamera.hoveredObject = a_selectable != null ? a_selectable.gameObject : null;
 
         if (previous != null)
             previous.RaiseHover(false);

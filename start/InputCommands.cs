@@ -3,10 +3,12 @@ using InControl;
 using UnityEngine;
 
 /// <summary>
-/// The start's input commands, one a line: "press NAME" or "release NAME" sets the input stand-in
-/// (InControl.InputManager.SetKeyPressed, SetMouseButtonPressed), NAME being one of the game's input
-/// actions (an InputButton: its first key or mouse binding) or else an InControl Key; a number runs
-/// that many frames. Blank lines do nothing.
+/// The start's input commands, one a line: "press NAME" or "release NAME" sets the input stand-ins
+/// (InControl.InputManager.SetKeyPressed, SetMouseButtonPressed, Input.SetKey), NAME being one of
+/// the game's input actions (an InputButton: its first key or mouse binding) or else a key, by its
+/// InControl Key or engine KeyCode name (a key with both names is pressed for both, as one key of
+/// the keyboard is); a number runs that many frames; "show" prints what the screen would show
+/// (ScreenReport). Blank lines do nothing.
 /// </summary>
 public static class InputCommands
 {
@@ -32,22 +34,28 @@ public static class InputCommands
             return true;
         }
 
+        if (words.Length == 1 && words[0] == "show")
+        {
+            Console.Write(ScreenReport.Describe());
+            return true;
+        }
+
         if (words.Length == 2 && (words[0] == "press" || words[0] == "release"))
         {
             if (!SetPressed(words[1], words[0] == "press"))
             {
-                a_error = "No input action or key named " + words[1] + " (a line: press NAME, release NAME or a number of frames)";
+                a_error = "No input action or key named " + words[1] + " (a line: press NAME, release NAME, show or a number of frames)";
                 return false;
             }
             return true;
         }
 
-        a_error = "Not a command: " + a_line + " (a line: press NAME, release NAME or a number of frames)";
+        a_error = "Not a command: " + a_line + " (a line: press NAME, release NAME, show or a number of frames)";
         return false;
     }
 
     /// <summary>
-    /// Presses or releases the key, or the first key or mouse button bound to the action.
+    /// Presses or releases the first key or mouse button bound to the action, or else the key.
     /// </summary>
     private static bool SetPressed(string a_name, bool a_pressed)
     {
@@ -73,12 +81,18 @@ public static class InputCommands
                 }
             }
         }
+        bool known = false;
         if (IsName(typeof(Key), a_name))
         {
             InControl.InputManager.SetKeyPressed((Key)Enum.Parse(typeof(Key), a_name), a_pressed);
-            return true;
+            known = true;
         }
-        return false;
+        if (IsName(typeof(KeyCode), a_name))
+        {
+            Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), a_name), a_pressed);
+            known = true;
+        }
+        return known;
     }
 
     private static bool IsName(Type a_enum, string a_name)

@@ -107,7 +107,7 @@ namespace UnityEngine
         /// <summary>
         /// Destroys every object (scene objects with their OnDisable and OnDestroy), forgets the
         /// scenes (leaving one empty one), the coroutines, Invokes, registered resources, the loaded
-        /// and registered asset bundles and the PlayerPrefs read so far, and sets the clock back to
+        /// and registered asset bundles, the PlayerPrefs read so far and the keys held, and sets the clock back to
         /// zero. FrameTime and the files in the data folder stay as they are.
         /// </summary>
         public static void Reset()
@@ -126,6 +126,7 @@ namespace UnityEngine
             Resources.Clear();
             AssetBundle.Clear();
             PlayerPrefs.ClearCache();
+            Input.Clear();
             Time.Reset();
             s_fixedTimeOwed = 0.0;
             s_quitRequested = false;

@@ -10,6 +10,7 @@ namespace UnityEngine
         Escape = 27,
         Space = 32,
         Delete = 127,
-        KeypadPlus = 270
+        KeypadPlus = 270,
+        Mouse0 = 323
     }
 }
