@@ -3,8 +3,8 @@
 // the next frame (null or any other value), WaitForSeconds (scaled time), WaitForSecondsRealtime,
 // WaitForEndOfFrame, another Coroutine, a nested enumerator (started at once as a coroutine of the
 // same behaviour, then waited for) or an AsyncOperation. A coroutine waiting for another resumes at
-// once when that one ends; one that is stopped never ends, so what waits for it stays waiting, as in
-// the engine. An exception from the enumerator is logged and stops the coroutine.
+// once when that one ends, and goes straight on when it yields one that has already ended; one that
+// is stopped never ends, so what waits for it stays waiting, as in the engine. An exception from the enumerator is logged and stops the coroutine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,46 +88,52 @@ namespace UnityEngine
             get { return IsRunning && m_wait == WaitKind.EndOfFrame; }
         }
 
-        /// <summary>Runs the enumerator up to its next yield, or to its end.</summary>
+        /// <summary>
+        /// Runs the enumerator up to its next yield, or to its end; a yield of a coroutine that has
+        /// already ended goes on at once.
+        /// </summary>
         internal void Resume()
         {
-            if (!IsRunning)
+            bool goOn = true;
+            while (goOn && IsRunning)
             {
-                return;
-            }
-            m_child = null;
-            m_operation = null;
+                m_child = null;
+                m_operation = null;
 
-            bool more;
-            object yielded = null;
-            try
-            {
-                more = m_routine.MoveNext();
-                if (more)
+                bool more;
+                object yielded = null;
+                try
                 {
-                    yielded = m_routine.Current;
+                    more = m_routine.MoveNext();
+                    if (more)
+                    {
+                        yielded = m_routine.Current;
+                    }
                 }
-            }
-            catch (Exception exception)
-            {
-                Debug.LogException(exception);
-                Stop();
-                return;
-            }
+                catch (Exception exception)
+                {
+                    Debug.LogException(exception);
+                    Stop();
+                    return;
+                }
 
-            if (!IsRunning)
-            {
-                return;
+                if (!IsRunning)
+                {
+                    return;
+                }
+                if (!more)
+                {
+                    Finish();
+                    return;
+                }
+                goOn = WaitFor(yielded);
             }
-            if (!more)
-            {
-                Finish();
-                return;
-            }
-            WaitFor(yielded);
         }
 
-        private void WaitFor(object a_yielded)
+        /// <summary>
+        /// Keeps what the yield waits for; true when that is a coroutine that has already ended.
+        /// </summary>
+        private bool WaitFor(object a_yielded)
         {
             m_frame = Time.frameCount;
             m_wait = WaitKind.NextFrame;
@@ -154,7 +160,7 @@ namespace UnityEngine
             }
             else if (coroutine != null)
             {
-                WaitForChild(coroutine);
+                return WaitForChild(coroutine);
             }
             else if (operation != null)
             {
@@ -163,12 +169,16 @@ namespace UnityEngine
             }
             else if (enumerator != null)
             {
-                WaitForChild(Scheduler.Start(m_owner, enumerator));
+                return WaitForChild(Scheduler.Start(m_owner, enumerator));
             }
+            return false;
         }
 
-        /// <summary>Waits for a running coroutine; one that has already ended lets this go on next frame.</summary>
-        private void WaitForChild(Coroutine a_child)
+        /// <summary>
+        /// Waits for a running coroutine; true for one that has already ended (a stopped one lets
+        /// this go on next frame).
+        /// </summary>
+        private bool WaitForChild(Coroutine a_child)
         {
             if (a_child.IsRunning)
             {
@@ -176,6 +186,7 @@ namespace UnityEngine
                 m_child = a_child;
                 a_child.m_waiters.Add(this);
             }
+            return a_child.m_finished;
         }
 
         private void Finish()
