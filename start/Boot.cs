@@ -126,6 +126,12 @@ public static class Boot
         platform.singletons = new GameObject[] { Prefabs.SteamPlatform() };
         SceneLoader.Set(game, "m_globalPlatformSingletonPrefabs", new Game.PlatformDescriptor[] { platform });
 
+        // The managers beside the Game object that the profile state reaches. Their content (the
+        // challenge and shard types, the card templates and art) is missing, so they hold none.
+        SceneLoader.Add<ChallengeManager>(SceneLoader.Root("ChallengeManager"));
+        SceneLoader.Add<ShardManager>(SceneLoader.Root("ShardManager"));
+        SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+
         return game;
     }
 

@@ -28,7 +28,9 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// One prefab for each global singleton that the boot reaches.
+    /// One prefab for each global singleton of the game (the platform's, SteamPlatform, apart).
+    /// The music and sound managers get blank audio (channels with a source each, a mixer); the
+    /// rest hold nothing that the start reaches, so their fields stay empty.
     /// </summary>
     public static GameObject[] GlobalSingletons()
     {
@@ -39,8 +41,68 @@ public static class Prefabs
             Singleton<ProfileManager>("ProfileManager"),
             Singleton<Fentera.Settings.SettingsManager>("SettingsManager"),
             Singleton<Fentera.Quality.QualitySettingsManager>("QualitySettingsManager"),
-            Singleton<Fentera.InputManager>("InputManager"),
+            InputManager(),
+            Singleton<Fentera.GC.GarbageCollectionManager>("GarbageCollectionManager"),
+            Singleton<BuildStampManager>("BuildStampManager"),
+            Singleton<LocalisationManager>("LocalisationManager"),
+            Singleton<AddonManager>("AddonManager"),
+            Singleton<AchievementManager>("AchievementManager"),
+            Singleton<LeaderboardManager>("LeaderboardManager"),
+            Singleton<PerformanceAnalytics>("PerformanceAnalytics"),
+            MusicManager(),
+            SoundManager(),
+            Singleton<EncounterMusicManager>("EncounterMusicManager"),
+            Singleton<LevelManager>("LevelManager"),
+            Singleton<CardTableLoader>("CardTableLoader"),
+            Singleton<RenderSettingsOverride>("RenderSettingsOverride"),
+            Singleton<TwitchManager>("TwitchManager"),
         };
+    }
+
+    /// <summary>
+    /// The input manager, with the interface's input poller (UIInputManager) that reads it.
+    /// </summary>
+    private static GameObject InputManager()
+    {
+        GameObject prefab = Singleton<Fentera.InputManager>("InputManager");
+        SceneLoader.Add<UIInputManager>(prefab);
+        return prefab;
+    }
+
+    /// <summary>
+    /// The music manager crossfades between two channels, each a sound group with one source.
+    /// </summary>
+    private static GameObject MusicManager()
+    {
+        GameObject prefab = SceneLoader.Prefab("MusicManager");
+        MusicManager music = SceneLoader.Add<MusicManager>(prefab);
+        SoundGroup[] channels = { SceneLoader.Add<SoundGroup>(prefab, "ChannelA"), SceneLoader.Add<SoundGroup>(prefab, "ChannelB") };
+        foreach (SoundGroup channel in channels)
+        {
+            SceneLoader.Set(channel, "m_instances", new AudioSource[] { SceneLoader.Add<AudioSource>(channel.gameObject) });
+        }
+        SceneLoader.Set(music, "m_channels", channels);
+        return prefab;
+    }
+
+    /// <summary>
+    /// The sound manager: the mixer and a channel of each type, whose volumes come from the settings.
+    /// </summary>
+    private static GameObject SoundManager()
+    {
+        GameObject prefab = SceneLoader.Prefab("SoundManager");
+        SoundManager sound = SceneLoader.Add<SoundManager>(prefab);
+        SceneLoader.Set(sound, "m_mixer", new UnityEngine.Audio.AudioMixer());
+        System.Array types = System.Enum.GetValues(typeof(SoundChannel.Type));
+        SoundChannel[] channels = new SoundChannel[types.Length];
+        for (int i = 0; i < channels.Length; i++)
+        {
+            channels[i] = new SoundChannel();
+            SceneLoader.Set(channels[i], "m_type", types.GetValue(i));
+            SceneLoader.Set(channels[i], "m_attenuateVariables", new string[0]);
+        }
+        SceneLoader.Set(sound, "m_channels", channels);
+        return prefab;
     }
 
     /// <summary>
