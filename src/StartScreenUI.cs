@@ -60,15 +60,16 @@ public class StartScreenUI : MonoBehaviour
     public bool HideDLCMenu => false;
 
     /// <summary>
-    /// Runs as a coroutine so buttons are wired only once AddonManager exists, checking once per
-    /// frame; OnReady relies on that instance too.
+    /// Runs as a coroutine so buttons are wired only once AddonManager exists and the profile
+    /// collection that they show by has been loaded, checking once per frame; OnReady relies on
+    /// that instance too.
     /// </summary>
     private IEnumerator Start()
     {
         // Stays hidden until InitSelection knows whether the save uses mods.
         m_moddingContinueContainer.SetActive(false);
 
-        while (AddonManager.Instance == null)
+        while (AddonManager.Instance == null || (ProfileManager.Instance != null && !ProfileManager.Instance.IsProfileLoaded))
             yield return null;
 
         InitButtons();

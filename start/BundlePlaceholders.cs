@@ -8,7 +8,8 @@ using UnityEngine;
 /// initialised, and blank placeholders for the art that the start screen preloads (the player's
 /// gender sets, with the ethnicity (and its head model), style and colour sets and the
 /// customisation animator controller they link to, and the default armour's models),
-/// all in one bundle named "placeholders". No game content: the sets link to blank objects.
+/// all in one bundle named "placeholders", and a blank paid add-on for the start screen's store,
+/// in the add-ons' bundle. No game content: the sets link to blank objects.
 /// </summary>
 public static class BundlePlaceholders
 {
@@ -22,6 +23,12 @@ public static class BundlePlaceholders
     private const string k_colourSet = BundleName + ":colour_set";
     private const string k_armourModel = BundleName + ":armour_model";
     private const string k_animatorController = BundleName + ":animator_controller";
+
+    /// <summary>
+    /// The asset manager's bundle of add-ons, and the blank add-on in it.
+    /// </summary>
+    private const string k_addonSetBundle = "addonsets";
+    private const string k_addonSet = "addon_placeholder";
 
     /// <summary>
     /// The start screen preloads style 1 of each gender set, so a set has two styles.
@@ -66,6 +73,25 @@ public static class BundlePlaceholders
         AssetBundle.RegisterAsset(Path.Combine(BundleFolder, BundleName), AssetName(k_animatorController), new RuntimeAnimatorController());
         RegisterGenderSet(MaleGenderSet);
         RegisterGenderSet(FemaleGenderSet);
+        RegisterAddonSet();
+    }
+
+    /// <summary>
+    /// A blank paid add-on (no content, no texts; its store product is not owned), in the bundle
+    /// that the asset manager loads the add-ons from. The asset manager loads a bundle only when
+    /// its file is there, so an empty file stands for it.
+    /// </summary>
+    private static void RegisterAddonSet()
+    {
+        string bundle = Path.Combine(BundleFolder, k_addonSetBundle);
+        if (!File.Exists(bundle))
+        {
+            Directory.CreateDirectory(BundleFolder);
+            File.WriteAllBytes(bundle, new byte[0]);
+        }
+        AddonSet addonSet = SceneLoader.Add<AddonSet>(SceneLoader.Prefab(k_addonSet));
+        SceneLoader.Set(addonSet, "m_assetGuid", k_addonSet);
+        AssetBundle.RegisterAsset(bundle, k_addonSet, addonSet.gameObject);
     }
 
     /// <summary>

@@ -1,10 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// The objects of the "UI" scene that the boot reaches: the menu manager with the menus that
-/// GameState_Init and GameState_StartScreen push and its load spinner, the 3D interface (UI3D:
-/// its camera and black fade), the UI manager (its effect set and the model it plays effects on),
-/// the language manager and the texts (GlobalStrings and the global string library).
+/// The objects of the "UI" scene that the boot and the start screen reach: the menu manager with
+/// the menus that GameState_Init and GameState_StartScreen push, its load spinner and the start
+/// screen's menus (StartScreenMenus); the 3D interface (UI3D: its
+/// camera and black fade), the UI manager (its effect set, the model it plays effects on and the
+/// interface's string library, empty: the text content is missing), the language manager and the
+/// texts (UIStrings, GlobalStrings and the global string library).
 /// </summary>
 public class UIScene
 {
@@ -26,6 +28,7 @@ public class UIScene
         scene.StartScreenIdleMenu = SceneLoader.Add<Menu>(menuManagerObject, "StartScreenIdleMenu");
         scene.StartScreenReadyMenu = SceneLoader.Add<Menu>(menuManagerObject, "StartScreenReadyMenu");
         scene.StartScreenOutMenu = SceneLoader.Add<Menu>(menuManagerObject, "StartScreenOutMenu");
+        StartScreenMenus.Build(menuManager, scene.StartScreenReadyMenu);
 
         GameObject ui3DObject = SceneLoader.Root("UI3D");
         UI3D ui3D = SceneLoader.Add<UI3D>(ui3DObject);
@@ -41,6 +44,8 @@ public class UIScene
         UIManager uiManager = SceneLoader.Add<UIManager>(uiManagerObject);
         SceneLoader.Set(uiManager, "m_uiEffects", SceneLoader.Add<EffectSet>(uiManagerObject, "Effects"));
         SceneLoader.Set(uiManager, "m_dummyModelPrefab", SceneLoader.Add<Model>(SceneLoader.Prefab("DummyModel")));
+        SceneLoader.Set(uiManager, "m_stringLibrary", SceneLoader.Add<LocalStringLibrary>(uiManagerObject, "Strings"));
+        SceneLoader.Add<UIStrings>(SceneLoader.Root("UIStrings"));
 
         SceneLoader.Add<LanguageManager>(SceneLoader.Root("LanguageManager"));
 
