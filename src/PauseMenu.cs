@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// The pause menu: the pause screen, or its settings page when opened straight to the settings.
 /// Leaving the settings goes back to the pause screen, or closes the menu when it was opened on
-/// them.
+/// them. The selection the menu took over is given back when it closes.
 /// </summary>
 [RequireComponent(typeof(Menu))]
 public class PauseMenu : MonoBehaviour
@@ -16,6 +16,10 @@ public class PauseMenu : MonoBehaviour
     {
         get { return GetComponent<Menu>(); }
     }
+
+    private UISelectableGroup m_previousGroup;
+    private UISelectable m_previousHovered;
+    private bool m_previousLocked;
 
     /// <summary>
     /// Opens the menu on the settings page instead of the pause screen.
@@ -34,11 +38,22 @@ public class PauseMenu : MonoBehaviour
         m_settingsMenu.OnBack -= OnSettingsBack;
     }
 
+    /// <summary>
+    /// Showing keeps the selection it takes over; closing gives it back, as a dialogue does.
+    /// </summary>
     private void OnTransitionStart(Menu a_menu, bool a_showing)
     {
         if (!a_showing)
+        {
+            if (m_previousGroup != null && UISelection.TrySetGroup(m_previousGroup, m_previousHovered, m_previousHovered != null) && m_previousLocked)
+                UISelection.LockGroup(m_previousGroup);
             return;
+        }
 
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        m_previousGroup = selection.SelectedGroup;
+        m_previousHovered = selection.HoveredObject;
+        m_previousLocked = selection.LockedGroup != null;
         m_pauseScreen.SetActive(!SkipToSettings);
         if (SkipToSettings)
             m_settingsMenu.Show(true);

@@ -2,10 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The objects of the "UI" scene that the boot and the start screen reach: the menu manager with
-/// the menus that GameState_Init and GameState_StartScreen push, its load spinner and the start
-/// screen's menus (StartScreenMenus); the 3D interface (UI3D: its
-/// camera and black fade), the UI manager (its effect set, the model it plays effects on and the
-/// interface's string library, empty: the text content is missing), the language manager and the
+/// the menus that GameState_Init and GameState_StartScreen push, its load spinner, the start
+/// screen's menus (StartScreenMenus) and the pause menu (PauseMenus); the 3D interface (UI3D: its
+/// camera and black fade); the UI manager (its effect set, the model it plays effects on and the
+/// interface's string library, empty: the text content is missing); the language manager and the
 /// texts (UIStrings, GlobalStrings and the global string library).
 /// </summary>
 public class UIScene
@@ -29,6 +29,7 @@ public class UIScene
         scene.StartScreenReadyMenu = SceneLoader.Add<Menu>(menuManagerObject, "StartScreenReadyMenu");
         scene.StartScreenOutMenu = SceneLoader.Add<Menu>(menuManagerObject, "StartScreenOutMenu");
         StartScreenMenus.Build(menuManager, scene.StartScreenReadyMenu);
+        SceneLoader.Set(menuManager, "m_pauseMenuManager", PauseMenus.Build(menuManagerObject));
 
         GameObject ui3DObject = SceneLoader.Root("UI3D");
         UI3D ui3D = SceneLoader.Add<UI3D>(ui3DObject);

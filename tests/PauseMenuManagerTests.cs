@@ -1,10 +1,11 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The pause menu over the booted game at its start screen: the pause menu manager with its menu (on the
-/// Pause stack, a pause screen and a settings page) and the music manager, as the UI scene holds them.
-/// The pause button comes as UIInputManager raises it.
+/// The pause menu of the booted game at its start screen, once its menu is ready: the pause menu
+/// manager with its menu (on the Pause stack, a pause screen and a settings page) as the UI scene
+/// holds them, and a dialogue above it. The pause button comes as UIInputManager raises it.
 /// </summary>
 public class PauseMenuManagerTests
 {
@@ -12,7 +13,6 @@ public class PauseMenuManagerTests
     private PauseMenu m_pauseMenu;
     private GameObject m_pauseScreen;
     private PauseSubMenu m_settings;
-    private UISelectable m_audio;
     private Menu m_dialogue;
 
     private void BootWithPauseMenu()
@@ -20,43 +20,17 @@ public class PauseMenuManagerTests
         TestEngine.Fresh();
         UISelection.StaticReset();
         Boot.Build();
-        Assert.True(Boot.RunToStartScreen(600));
-        for (int i = 0; i < 100 && MenuManager.Instance.IsTransitioning; i++)
-            EngineLoop.RunFrame();
-
-        GameObject root = SceneLoader.Root("PauseMenuManager");
-        m_manager = SceneLoader.Add<PauseMenuManager>(root);
-        Menu menu = SceneLoader.Add<Menu>(root, "PauseMenu");
-        SceneLoader.Set(menu, "m_priority", MenuManager.StackPriority.Pause);
-        SceneLoader.Add<Transition>(menu.gameObject, "Fade");
-        m_pauseMenu = SceneLoader.Add<PauseMenu>(menu.gameObject);
-        m_pauseScreen = SceneLoader.Child(menu.gameObject, "PauseScreen");
-
-        m_settings = SceneLoader.Add<PauseSubMenu>(menu.gameObject, "Settings");
-        UISelectableGroup page = SceneLoader.Add<UISelectableGroup>(m_settings.gameObject, "Page");
-        UISelectableGroup grid = SceneLoader.Add<UISelectableGroup>(page.gameObject, "Grid");
-        m_audio = SceneLoader.Add<UISelectable>(grid.gameObject, "Audio");
-        PauseMenuContents contents = SceneLoader.Add<PauseMenuContents>(m_settings.gameObject, "Contents");
-        SceneLoader.Set(contents, "m_contentRoot", contents.transform);
-        SceneLoader.Set(contents, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(contents.gameObject, "Content"));
-        SceneLoader.Set(m_settings, "m_selectableGroup", page);
-        SceneLoader.Set(m_settings, "m_gridSelectableGroup", grid);
-        SceneLoader.Set(m_settings, "m_menuContents", contents);
-        m_settings.gameObject.SetActive(false);
-        SceneLoader.Set(m_pauseMenu, "m_pauseScreen", m_pauseScreen);
-        SceneLoader.Set(m_pauseMenu, "m_settingsMenu", m_settings);
-        SceneLoader.Set(m_manager, "m_pauseMenu", m_pauseMenu);
         m_dialogue = SceneLoader.Add<Menu>(SceneLoader.Root("Dialogue"));
         SceneLoader.Set(m_dialogue, "m_priority", MenuManager.StackPriority.Dialogue);
-
-        MusicManager music = SceneLoader.Add<MusicManager>(SceneLoader.Root("MusicManager"));
-        SoundGroup[] channels = { SceneLoader.Add<SoundGroup>(music.gameObject, "A"), SceneLoader.Add<SoundGroup>(music.gameObject, "B") };
-        foreach (SoundGroup channel in channels)
-            SceneLoader.Set(channel, "m_instances", new[] { SceneLoader.Add<AudioSource>(channel.gameObject) });
-        SceneLoader.Set(music, "m_channels", channels);
         SceneLoader.Load();
-        TestEngine.Set(MenuManager.Instance, "m_pauseMenuManager", m_manager);
-        EngineLoop.RunFrame();
+        Assert.True(Boot.RunToStartScreen(600));
+        for (int i = 0; i < 600 && UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject == null; i++)
+            EngineLoop.RunFrame();
+
+        m_manager = MenuManager.Instance.PauseMenuManager;
+        m_pauseMenu = m_manager.GetComponentInChildren<PauseMenu>(true);
+        m_pauseScreen = m_pauseMenu.GetComponentsInChildren<Transform>(true).First(t => t.name == "PauseScreen").gameObject;
+        m_settings = m_pauseMenu.GetComponentInChildren<PauseSubMenu>(true);
     }
 
     private static Menu PauseStackTop
@@ -107,7 +81,7 @@ public class PauseMenuManagerTests
         Assert.Same(m_settings.GridSelectableGroup, selection.SelectedGroup);
 
         // The page's back (its buttons' cancel) closes the menu it was opened on.
-        m_settings.Back(m_audio);
+        m_settings.Back(null);
         EngineLoop.RunFrames(20);
         Assert.Equal(PauseMenuManager.StateType.Closed, m_manager.CurrentState);
         Assert.Null(PauseStackTop);
