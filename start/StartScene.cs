@@ -83,7 +83,7 @@ public static class StartScene
     private static SoundSet BlankMusic(GameObject a_parent, string a_name)
     {
         SoundSet soundSet = SceneLoader.Add<SoundSet>(a_parent, a_name);
-        soundSet.Clips = new AudioClip[] { AudioClip.Create(a_name, 0, 1, 44100, false) };
+        soundSet.Clips = new AudioClip[] { new AudioClip { name = a_name } };
         return soundSet;
     }
 
