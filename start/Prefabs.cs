@@ -9,11 +9,14 @@ public static class Prefabs
 {
     /// <summary>
     /// The player; its stats and customisation come with it (its RequireComponent attributes). The
-    /// customisation links the gender sets (placeholders, see BundlePlaceholders).
+    /// customisation links the gender sets (placeholders, see BundlePlaceholders). The initial deck
+    /// and loadout are card sets of the game's content: blank (empty) placeholders here.
     /// </summary>
     public static Player Player()
     {
         Player player = SceneLoader.Add<Player>(SceneLoader.Prefab("Player"));
+        SceneLoader.Set(player, "m_initialDeck", SceneLoader.Add<CardSet>(SceneLoader.Prefab("InitialDeck")));
+        SceneLoader.Set(player, "m_initialLoadout", SceneLoader.Add<CardSet>(SceneLoader.Prefab("InitialLoadout")));
         PlayerCustomisation customisation = player.GetComponent<PlayerCustomisation>();
         SceneLoader.Set(customisation, "m_maleGenderSet", BundlePlaceholders.MaleGenderSet);
         SceneLoader.Set(customisation, "m_femaleGenderSet", BundlePlaceholders.FemaleGenderSet);
