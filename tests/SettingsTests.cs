@@ -5,13 +5,15 @@ using Fentera.Settings;
 using Fentera.Settings.Models;
 using Sapphire.PostProcess;
 using UnityEngine;
+using UnityEngine.Audio;
 using UnityStandardAssets.CinematicEffects;
 using Xunit;
 
 /// <summary>
 /// The settings and quality settings as GameState_Init loads them and the settings menu applies,
-/// reverts and saves them, seen where they take effect: the camera's effects (CameraQualityManager)
-/// and the language.
+/// reverts and saves them, seen where they take effect: the camera's effects (CameraQualityManager),
+/// the light's shadows (LightQualityManager), the engine's quality level, the sound channels'
+/// volumes and the language.
 /// </summary>
 public class SettingsTests
 {
@@ -23,6 +25,8 @@ public class SettingsTests
         public HoFUberPostProcessing Bloom;
         public DepthOfField DepthOfField;
         public Glare Glare;
+        public Light Light;
+        public AudioMixer Mixer;
     }
 
     private static void FreshMachine()
@@ -40,10 +44,18 @@ public class SettingsTests
         return level;
     }
 
+    private static SoundChannel Channel(SoundChannel.Type a_type)
+    {
+        SoundChannel channel = new SoundChannel();
+        TestEngine.Set(channel, "m_type", a_type);
+        TestEngine.Set(channel, "m_attenuateVariables", new string[0]);
+        return channel;
+    }
+
     /// <summary>
     /// A fresh engine with the settings managers (two presets, High the default), the language
-    /// manager and a camera whose effects the quality settings control, its settings loaded as
-    /// GameState_Init loads them.
+    /// manager, the sound manager with its channels, a camera whose effects and a light whose
+    /// shadows the quality settings control, its settings loaded as GameState_Init loads them.
     /// </summary>
     private static Session StartSession()
     {
@@ -61,6 +73,10 @@ public class SettingsTests
             Level("High", DualLevelToggleQualitySetting.High, DualLevelToggleQualitySetting.High),
         });
         TestEngine.Set(session.Quality, "m_defaultQualityLevel", 1);
+        SoundManager sound = managers.AddComponent<SoundManager>();
+        session.Mixer = new AudioMixer();
+        TestEngine.Set(sound, "m_mixer", session.Mixer);
+        TestEngine.Set(sound, "m_channels", new[] { Channel(SoundChannel.Type.SFX), Channel(SoundChannel.Type.Voice), Channel(SoundChannel.Type.Music) });
         managers.SetActive(true);
 
         GameObject camera = new GameObject("Camera");
@@ -71,6 +87,13 @@ public class SettingsTests
         session.Glare = camera.AddComponent<Glare>();
         camera.AddComponent<CameraQualityManager>();
         camera.SetActive(true);
+
+        GameObject light = new GameObject("Sun");
+        light.SetActive(false);
+        session.Light = light.AddComponent<Light>();
+        session.Light.shadows = LightShadows.Soft;
+        light.AddComponent<LightQualityManager>();
+        light.SetActive(true);
 
         session.Settings.Initialize();
         session.Quality.LoadSettings(true, true);
@@ -172,5 +195,35 @@ public class SettingsTests
         session.Quality.CameraSettings.Dithering = false;
         session.Quality.QualityLevelChanged();
         Assert.False(session.Quality.CameraSettings.Dithering);
+    }
+
+    [Fact]
+    public void AVolumeAndAQualityPresetChangedInTheSettingsMenuTakeEffectWhenApplied()
+    {
+        FreshMachine();
+        Session session = StartSession();
+        float decibels;
+        Assert.True(session.Mixer.GetFloat("MusicVolume", out decibels));
+        Assert.Equal(0f, decibels, 3);
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(LightShadows.Soft, session.Light.shadows);
+
+        // The audio section applies each change at once.
+        session.Settings.AudioSettings.MusicVolume = 10f;
+        session.Settings.ApplyCurrentSettings(true);
+        session.Mixer.GetFloat("MusicVolume", out decibels);
+        Assert.Equal(-10f, decibels, 3);
+        session.Mixer.GetFloat("SFXVolume", out decibels);
+        Assert.Equal(0f, decibels, 3);
+
+        session.Quality.GeneralSettings.QualityLevel = 0;
+        session.Quality.QualityLevelChanged();
+        session.Quality.ApplyCurrentQualitySettings(false);
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.Equal(LightShadows.None, session.Light.shadows);
+
+        session.Quality.RevertToRecordedSettings(true);
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(LightShadows.Soft, session.Light.shadows);
     }
 }

@@ -11,6 +11,18 @@ namespace Fentera.Quality
     [RequireComponent(typeof(Light))]
     public class LightQualityManager : MonoBehaviour
     {
+        private Light m_light;
+        private LightShadows m_shadows;
+
+        /// <summary>
+        /// Keeps the shadows the scene gave the light: the ones the quality settings turn off and on.
+        /// </summary>
+        private void Awake()
+        {
+            m_light = GetComponent<Light>();
+            m_shadows = m_light.shadows;
+        }
+
         private void Start()
         {
             if (QualitySettingsManager.Instance == null)
@@ -35,6 +47,8 @@ namespace Fentera.Quality
         private void ApplySettings()
         {
             GeneralQualitySettings settings = QualitySettingsManager.Instance.GeneralSettings;
+            // The lowest preset casts no shadows from this light; the others keep the scene's.
+            m_light.shadows = settings.QualityLevel > 0 ? m_shadows : LightShadows.None;
         }
     }
 }

@@ -196,6 +196,9 @@ namespace Fentera.Quality
         /// </summary>
         public void ApplyCurrentQualitySettings(bool a_record)
         {
+            // The engine's quality levels are the presets, in the same order.
+            QualitySettings.SetQualityLevel(m_current.General.QualityLevel, true);
+
             if (a_record)
             {
                 m_recorded = JsonUtility.ToJson(m_current);

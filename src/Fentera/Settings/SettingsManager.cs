@@ -132,6 +132,19 @@ namespace Fentera.Settings
                 LanguageManager.Instance.CurrentLanguage = LanguageManager.TextLanguageToCode(m_current.General.Language);
             }
 
+            // Each sound channel takes its volume from the settings again.
+            if (SoundManager.Instance != null)
+            {
+                foreach (SoundChannel.Type type in Enum.GetValues(typeof(SoundChannel.Type)))
+                {
+                    SoundChannel channel = SoundManager.Instance.GetChannelByType(type);
+                    if (channel != null)
+                    {
+                        channel.Init();
+                    }
+                }
+            }
+
             if (a_record)
             {
                 m_recorded = JsonUtility.ToJson(m_current);

@@ -3,6 +3,7 @@ namespace UnityEngine
 {
     public enum LightShadows
     {
-        None = 0
+        None = 0,
+        Soft = 2
     }
 }
