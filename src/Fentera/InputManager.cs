@@ -7,14 +7,32 @@ namespace Fentera
 {
     /// <summary>
     /// The game's input over InControl: the player's actions (the combat action set with its
-    /// bindings), when each button was last pressed and released and how long it has been held,
-    /// the axes, and whether the player is on a controller or on keyboard and mouse. Times are
-    /// real time, so they run on while the game is paused. One instance lives for the whole
-    /// session.
+    /// bindings, and the menus' Pause and Inspect), when each button was last pressed and released
+    /// and how long it has been held, the axes, and whether the player is on a controller or on
+    /// keyboard and mouse. Times are real time, so they run on while the game is paused. One
+    /// instance lives for the whole session.
     /// </summary>
     public class InputManager : MonoBehaviour, IGlobalSingleton
     {
         public delegate void InputDeviceClassDelegate(InputDeviceClass a_deviceClass);
+
+        /// <summary>
+        /// The menu buttons outside the combat actions: pausing and inspecting, with their default
+        /// bindings. They are not rebound.
+        /// </summary>
+        private sealed class MenuActionSet : PlayerActionSet
+        {
+            public MenuActionSet()
+            {
+                PlayerAction pause = CreatePlayerAction(InputButton.Pause.ToString());
+                pause.AddDefaultBinding(Key.Escape);
+                pause.AddDefaultBinding(InputControlType.Command);
+
+                PlayerAction inspect = CreatePlayerAction(InputButton.Inspect.ToString());
+                inspect.AddDefaultBinding(Key.Tab);
+                inspect.AddDefaultBinding(InputControlType.RightStickButton);
+            }
+        }
 
         private const int k_buttonCount = (int)InputButton.Count;
 
@@ -96,7 +114,9 @@ namespace Fentera
 
             m_combatActionSet = CombatActionSet.CreateWithDefaultBindings();
             m_defaultBindings = SaveBindings();
-            foreach (PlayerAction action in m_combatActionSet.Actions)
+            List<PlayerAction> actions = new List<PlayerAction>(m_combatActionSet.Actions);
+            actions.AddRange(new MenuActionSet().Actions);
+            foreach (PlayerAction action in actions)
             {
                 InputButton button = (InputButton)Enum.Parse(typeof(InputButton), action.Name);
                 m_actions[(int)button] = action;

@@ -20,6 +20,7 @@ namespace InControl
         Action1,
         Action2,
         Action3,
-        Action4
+        Action4,
+        Command
     }
 }

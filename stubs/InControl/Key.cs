@@ -17,6 +17,8 @@ namespace InControl
         W,
         Space,
         LeftShift,
-        LeftControl
+        LeftControl,
+        Escape,
+        Tab
     }
 }
