@@ -30,6 +30,7 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     private ProfileData m_profile;
     private int m_saveSlot = -1;
     private bool m_isProfileLoaded;
+    private bool m_profileLoadFailed;
     private bool m_isLoadingProgress;
 
     public static ProfileManager Instance
@@ -107,7 +108,8 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     #region Collection
     /// <summary>
     /// Reads the collection back through the platform. IsProfileLoaded turns true when it is in,
-    /// and ProfileCollection stays null when this machine has none (or it cannot be read).
+    /// and ProfileCollection stays null when this machine has none. A collection that cannot be
+    /// read is no collection either, but it is kept: nothing is saved over it.
     /// </summary>
     public void LoadAsync()
     {
@@ -119,8 +121,12 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
         {
             platform.OnProfileLoaded -= handler;
             m_profileCollection = a_data;
+            m_profileLoadFailed = !a_successful;
             m_isProfileLoaded = true;
-            Debug.Log(a_data == null ? "No profile collection found" : "Profile collection loaded");
+            if (a_successful)
+            {
+                Debug.Log(a_data == null ? "No profile collection found" : "Profile collection loaded");
+            }
         };
 
         platform.OnProfileLoaded += handler;
@@ -134,6 +140,12 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     /// </summary>
     public void SaveAsync(bool a_setAsMostRecent = false)
     {
+        if (m_profileLoadFailed)
+        {
+            Debug.LogError("The profile collection could not be read, so nothing is saved over it");
+            return;
+        }
+
         if (m_profile != null && BuildStampManager.Instance != null && BuildStampManager.Instance.Stamp != null)
         {
             m_profile.LastSaveSVNBuild = BuildStampManager.Instance.Stamp.SvnRevision;

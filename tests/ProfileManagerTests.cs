@@ -178,14 +178,29 @@ public class ProfileManagerTests
     }
 
     [Fact]
-    public void AnUnreadableProfileFileLoadsAsNoCollection()
+    public void AProfileFileThatCannotBeReadIsLeftAsItWasWhenTheGameStartsANewProfile()
     {
-        FreshMachine();
-        File.WriteAllText(ProfilePath, "{ \"Slots\": [ { \"ProfileData\": ");
+        string[] unreadable =
+        {
+            "{ \"Slots\": [ { \"ProfileData\": ",
+            // A type of the framework, though it would fit the field: the file names only the game's.
+            "{ \"ControlBindings\": { \"$type\": \"System.Collections.Generic.List`1[[System.String, System.Private.CoreLib]], System.Private.CoreLib\", \"$values\": [] } }",
+        };
+        foreach (string contents in unreadable)
+        {
+            FreshMachine();
+            File.WriteAllText(ProfilePath, contents);
 
-        ProfileManager profileManager = StartSession();
-        Assert.True(profileManager.IsProfileLoaded);
-        Assert.Null(profileManager.ProfileCollection);
-        Assert.True(ProfileUtils.IsNewGame(profileManager.ProfileCollection));
+            ProfileManager profileManager = StartSession();
+            Assert.True(profileManager.IsProfileLoaded);
+            Assert.Null(profileManager.ProfileCollection);
+
+            // GameState_Init: no collection, so a new one; its saves leave the file alone.
+            profileManager.Reset();
+            profileManager.Profile.AdventuresComplete = 1;
+            profileManager.SaveAsync(true);
+            WaitForSaves();
+            Assert.Equal(contents, File.ReadAllText(ProfilePath));
+        }
     }
 }

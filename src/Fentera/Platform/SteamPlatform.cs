@@ -82,10 +82,27 @@ namespace Fentera.Platform
             }
         }
 
+        /// <summary>
+        /// Lets the type names of the profile file name only the game's own types, so a file can
+        /// make the reader create no other.
+        /// </summary>
+        private sealed class GameTypesBinder : DefaultSerializationBinder
+        {
+            public override Type BindToType(string a_assemblyName, string a_typeName)
+            {
+                if (a_assemblyName != typeof(ProfileCollectionData).Assembly.GetName().Name)
+                {
+                    throw new JsonSerializationException("The profile names a type that is not the game's: " + a_typeName + ", " + a_assemblyName);
+                }
+                return base.BindToType(a_assemblyName, a_typeName);
+            }
+        }
+
         private static readonly JsonSerializerSettings s_profileSettings = new JsonSerializerSettings
         {
             ContractResolver = new SerializedFieldsResolver(),
             TypeNameHandling = TypeNameHandling.Auto,
+            SerializationBinder = new GameTypesBinder(),
             ObjectCreationHandling = ObjectCreationHandling.Replace,
             Formatting = Formatting.Indented,
         };
