@@ -1,6 +1,9 @@
 // Stand-in for UnityEngine.WWW (Unity engine): fetches the contents of a URL. A file:// URL is
-// read from disk for real; there is no network, so any other URL ends with an error. The fetch is
-// done when the object is made, so a coroutine yielding it waits only for the next frame.
+// read from disk for real. An S3 address (https://s3[-region].amazonaws.com/<bucket>/<key>) is
+// answered from where the AWS stand-in stores posted objects, <persistentDataPath>/<bucket>/<key>,
+// with S3's 404 when there is no such object. There is no network, so any other URL ends with an
+// error. The fetch is done when the object is made, so a coroutine yielding it waits only for the
+// next frame.
 using System;
 using System.IO;
 
@@ -14,7 +17,18 @@ namespace UnityEngine
         public WWW(string url)
         {
             Uri uri;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || !uri.IsFile)
+            if (Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Host.StartsWith("s3", StringComparison.Ordinal) && uri.Host.EndsWith(".amazonaws.com", StringComparison.Ordinal))
+            {
+                string path = Path.Combine(Application.persistentDataPath, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
+                if (!File.Exists(path))
+                {
+                    m_error = "404 Not Found";
+                    return;
+                }
+                m_bytes = File.ReadAllBytes(path);
+                return;
+            }
+            if (uri == null || !uri.IsFile)
             {
                 m_error = "Cannot connect to destination host: no network in the engine stand-in";
                 return;
