@@ -99,14 +99,20 @@ public class TwitchManager : MonoBehaviour, IGlobalSingleton
         }
     }
 
-    private const string k_chatHost = "irc.chat.twitch.tv";
-    private const int k_chatPort = 6667;
-
     /// <summary>
     /// The stream's channel; empty for none, and then the game reads no chat.
     /// </summary>
     [SerializeField]
     private string m_channel;
+
+    /// <summary>
+    /// The chat server that the channel's chat is read from.
+    /// </summary>
+    [SerializeField]
+    private string m_chatHost = "irc.chat.twitch.tv";
+
+    [SerializeField]
+    private int m_chatPort = 6667;
 
     [SerializeField]
     private bool m_canVoteOnChance = true;
@@ -239,7 +245,7 @@ public class TwitchManager : MonoBehaviour, IGlobalSingleton
         string channel = (string)a_channel;
         try
         {
-            using (TcpClient client = new TcpClient(k_chatHost, k_chatPort))
+            using (TcpClient client = new TcpClient(m_chatHost, m_chatPort))
             using (NetworkStream stream = client.GetStream())
             using (StreamReader reader = new StreamReader(stream))
             using (StreamWriter writer = new StreamWriter(stream))
