@@ -18,14 +18,15 @@ namespace Fentera
 
         /// <summary>
         /// The menu buttons outside the combat actions: pausing and inspecting, with their default
-        /// bindings. They are not rebound.
+        /// bindings. They are not rebound. Escape is the interface's cancel (the interface camera
+        /// sends it to the hovered button), so pausing has a key of its own.
         /// </summary>
         private sealed class MenuActionSet : PlayerActionSet
         {
             public MenuActionSet()
             {
                 PlayerAction pause = CreatePlayerAction(InputButton.Pause.ToString());
-                pause.AddDefaultBinding(Key.Escape);
+                pause.AddDefaultBinding(Key.P);
                 pause.AddDefaultBinding(InputControlType.Command);
 
                 PlayerAction inspect = CreatePlayerAction(InputButton.Inspect.ToString());

@@ -18,7 +18,7 @@ namespace InControl
         Space,
         LeftShift,
         LeftControl,
-        Escape,
+        P,
         Tab
     }
 }
