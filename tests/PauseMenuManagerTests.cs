@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// The pause menu of the booted game at its start screen, once its menu is ready: the pause menu
 /// manager with its menu (on the Pause stack, a pause screen and a settings page) as the UI scene
-/// holds them, and a dialogue above it. The pause button comes as UIInputManager raises it.
+/// holds them, and a dialogue above it. The player presses the Pause key.
 /// </summary>
 public class PauseMenuManagerTests
 {
@@ -33,6 +33,14 @@ public class PauseMenuManagerTests
         m_settings = m_pauseMenu.GetComponentInChildren<PauseSubMenu>(true);
     }
 
+    private static void PressPause()
+    {
+        InControl.InputManager.SetKeyPressed(InControl.Key.P, true);
+        EngineLoop.RunFrames(2);
+        InControl.InputManager.SetKeyPressed(InControl.Key.P, false);
+        EngineLoop.RunFrame();
+    }
+
     private static Menu PauseStackTop
     {
         get { return MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause); }
@@ -43,7 +51,7 @@ public class PauseMenuManagerTests
     {
         BootWithPauseMenu();
 
-        UIInputManager.OnInputButton(InputButton.Pause);
+        PressPause();
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);
         Assert.Same(m_pauseMenu.Menu, PauseStackTop);
         EngineLoop.RunFrames(20);
@@ -53,13 +61,13 @@ public class PauseMenuManagerTests
         // A dialogue above the pause menu takes the button.
         MenuManager.Instance.Push(m_dialogue);
         EngineLoop.RunFrames(5);
-        UIInputManager.OnInputButton(InputButton.Pause);
+        PressPause();
         EngineLoop.RunFrames(5);
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);
         MenuManager.Instance.Pop(MenuManager.StackPriority.Dialogue);
         EngineLoop.RunFrames(5);
 
-        UIInputManager.OnInputButton(InputButton.Pause);
+        PressPause();
         EngineLoop.RunFrames(20);
         Assert.Equal(PauseMenuManager.StateType.Closed, m_manager.CurrentState);
         Assert.Null(PauseStackTop);
@@ -89,7 +97,7 @@ public class PauseMenuManagerTests
         Assert.False(m_pauseMenu.SkipToSettings);
 
         // Opened again with the pause button, it shows the pause screen.
-        UIInputManager.OnInputButton(InputButton.Pause);
+        PressPause();
         EngineLoop.RunFrames(20);
         Assert.True(m_pauseScreen.activeSelf);
         Assert.False(m_settings.gameObject.activeSelf);
