@@ -59,7 +59,10 @@ public static class StartScreenMenus
 
         SceneLoader.Set(screen, "m_moddingContinueContainer", SceneLoader.Child(a_readyMenu.gameObject, "ModdingContinue"));
         SceneLoader.Set(screen, "m_worldAnchor", SceneLoader.Add<WorldToScreenAnchor>(a_readyMenu.gameObject, "LogoAnchor"));
-        SceneLoader.Set(screen, "m_newsFeedWidget", SceneLoader.Add<NewsFeedWidget>(a_readyMenu.gameObject, "NewsFeed"));
+        NewsFeedWidget newsFeed = SceneLoader.Add<NewsFeedWidget>(a_readyMenu.gameObject, "NewsFeed");
+        SceneLoader.Set(newsFeed, "m_table", SceneLoader.Add<UITable>(newsFeed.gameObject, "Entries"));
+        SceneLoader.Set(newsFeed, "m_entryPrefab", SceneLoader.Add<UILabel>(SceneLoader.Prefab("NewsEntry")));
+        SceneLoader.Set(screen, "m_newsFeedWidget", newsFeed);
 
         ContentFeed contentFeed = SceneLoader.Add<ContentFeed>(SceneLoader.Prefab("ContentFeed"));
         SceneLoader.Set(contentFeed, "m_titleLabel", Widgets.Label(contentFeed.gameObject, "Title"));
