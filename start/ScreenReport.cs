@@ -5,9 +5,9 @@ using UnityEngine;
 /// <summary>
 /// What the screen would show, for the start's "show" command (nothing is drawn here): the menus
 /// open on each of the menu manager's stacks, bottom to top; the visible selectables, the hovered
-/// one marked; and the visible labels with their text (empty where the text content is missing),
-/// each named with its parent. A piece is visible when it is active in the hierarchy and no panel
-/// or widget it lies in is faded out (alpha 0).
+/// one marked; the visible labels with their text (empty where the text content is missing),
+/// each named with its parent; and what is heard: each sound channel's volume. A piece is visible
+/// when it is active in the hierarchy and no panel or widget it lies in is faded out (alpha 0).
 /// </summary>
 public static class ScreenReport
 {
@@ -40,6 +40,14 @@ public static class ScreenReport
             {
                 string parent = label.transform.parent != null ? label.transform.parent.name + "/" : string.Empty;
                 report.AppendLine("label " + parent + label.name + (label.text.Length > 0 ? ": " + label.text : string.Empty));
+            }
+        }
+
+        if (SoundManager.Instance != null)
+        {
+            foreach (SoundChannel.Type type in Enum.GetValues(typeof(SoundChannel.Type)))
+            {
+                report.AppendLine("sound " + type + ": volume " + SoundManager.Instance.GetChannelByType(type).Volume.ToString("0.###"));
             }
         }
         return report.ToString();
