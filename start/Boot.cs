@@ -87,7 +87,7 @@ public static class Boot
 
     /// <summary>
     /// The Game object, its game states (one child object each, all of the game's GameState
-    /// classes) and the prefabs it instantiates.
+    /// classes; the profile state with its profile update dialogue) and the prefabs it instantiates.
     /// </summary>
     private static Game BuildGame(UIScene a_ui)
     {
@@ -112,6 +112,9 @@ public static class Boot
         SceneLoader.Set(startScreen, "m_idleMenu", a_ui.StartScreenIdleMenu);
         SceneLoader.Set(startScreen, "m_readyMenu", a_ui.StartScreenReadyMenu);
         SceneLoader.Set(startScreen, "m_outMenu", a_ui.StartScreenOutMenu);
+
+        GameState_Profile profile = states.OfType<GameState_Profile>().Single();
+        SceneLoader.Set(profile, "m_profileUpdateDialoguePrefab", Widgets.Dialogue("ProfileUpdateDialogue", "Ok"));
 
         SceneLoader.Set(game, "m_gameStates", states.ToArray());
         SceneLoader.Set(game, "m_initialGameState", init);

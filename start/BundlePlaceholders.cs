@@ -8,8 +8,9 @@ using UnityEngine;
 /// initialised, and blank placeholders for the art that the start screen preloads (the player's
 /// gender sets, with the ethnicity (and its head model), style and colour sets and the
 /// customisation animator controller they link to, and the default armour's models),
-/// all in one bundle named "placeholders", and a blank paid add-on for the start screen's store,
-/// in the add-ons' bundle. No game content: the sets link to blank objects.
+/// all in one bundle named "placeholders", a blank paid add-on for the start screen's store, in the
+/// add-ons' bundle, and a blank card for the player's initial deck, in the cards' bundle. No game
+/// content: the sets link to blank objects.
 /// </summary>
 public static class BundlePlaceholders
 {
@@ -29,6 +30,12 @@ public static class BundlePlaceholders
     /// </summary>
     private const string k_addonSetBundle = "addonsets";
     private const string k_addonSet = "addon_placeholder";
+
+    /// <summary>
+    /// The asset manager's bundle of cards, and the blank card in it.
+    /// </summary>
+    private const string k_cardBundle = "cards";
+    public const string InitialCard = "card_placeholder";
 
     /// <summary>
     /// The start screen preloads style 1 of each gender set, so a set has two styles.
@@ -74,24 +81,46 @@ public static class BundlePlaceholders
         RegisterGenderSet(MaleGenderSet);
         RegisterGenderSet(FemaleGenderSet);
         RegisterAddonSet();
+        RegisterInitialCard();
     }
 
     /// <summary>
     /// A blank paid add-on (no content, no texts; its store product is not owned), in the bundle
-    /// that the asset manager loads the add-ons from. The asset manager loads a bundle only when
-    /// its file is there, so an empty file stands for it.
+    /// that the asset manager loads the add-ons from.
     /// </summary>
     private static void RegisterAddonSet()
     {
-        string bundle = Path.Combine(BundleFolder, k_addonSetBundle);
+        string bundle = BundleFile(k_addonSetBundle);
+        AddonSet addonSet = SceneLoader.Add<AddonSet>(SceneLoader.Prefab(k_addonSet));
+        SceneLoader.Set(addonSet, "m_assetGuid", k_addonSet);
+        AssetBundle.RegisterAsset(bundle, k_addonSet, addonSet.gameObject);
+    }
+
+    /// <summary>
+    /// A blank card (a utility card with no modifier), in the bundle that the asset manager loads
+    /// the cards from; a card's id is its data's.
+    /// </summary>
+    private static void RegisterInitialCard()
+    {
+        UtilityCard card = SceneLoader.Add<UtilityCard>(SceneLoader.Prefab(InitialCard));
+        SceneLoader.Set(card, "m_cardData", new Fentera.Data.CardData { Id = InitialCard });
+        SceneLoader.Set(card, "m_assetGuid", InitialCard);
+        AssetBundle.RegisterAsset(BundleFile(k_cardBundle), InitialCard, card.gameObject);
+    }
+
+    /// <summary>
+    /// The path of one of the asset manager's bundles. The asset manager loads a bundle only when
+    /// its file is there, so an empty file stands for it.
+    /// </summary>
+    private static string BundleFile(string a_bundleName)
+    {
+        string bundle = Path.Combine(BundleFolder, a_bundleName);
         if (!File.Exists(bundle))
         {
             Directory.CreateDirectory(BundleFolder);
             File.WriteAllBytes(bundle, new byte[0]);
         }
-        AddonSet addonSet = SceneLoader.Add<AddonSet>(SceneLoader.Prefab(k_addonSet));
-        SceneLoader.Set(addonSet, "m_assetGuid", k_addonSet);
-        AssetBundle.RegisterAsset(bundle, k_addonSet, addonSet.gameObject);
+        return bundle;
     }
 
     /// <summary>

@@ -8,14 +8,25 @@ using UnityEngine;
 public static class Prefabs
 {
     /// <summary>
+    /// The card table's scene, "bundle:scene".
+    /// </summary>
+    private const string k_cardTableScene = "cardtable:card_table";
+
+    /// <summary>
     /// The player; its stats and customisation come with it (its RequireComponent attributes). The
     /// customisation links the gender sets (placeholders, see BundlePlaceholders). The initial deck
-    /// and loadout are card sets of the game's content: blank (empty) placeholders here.
+    /// and loadout are card sets of the game's content: the deck links the blank card of the
+    /// bundles (BundlePlaceholders), the loadout is empty.
     /// </summary>
     public static Player Player()
     {
         Player player = SceneLoader.Add<Player>(SceneLoader.Prefab("Player"));
-        SceneLoader.Set(player, "m_initialDeck", SceneLoader.Add<CardSet>(SceneLoader.Prefab("InitialDeck")));
+        CardSet initialDeck = SceneLoader.Add<CardSet>(SceneLoader.Prefab("InitialDeck"));
+        CardLink initialCard = new CardLink();
+        initialCard.m_id = BundlePlaceholders.InitialCard;
+        initialCard.m_assetGuid = BundlePlaceholders.InitialCard;
+        SceneLoader.Set(initialDeck, "m_cardLinks", new System.Collections.Generic.List<CardLink> { initialCard });
+        SceneLoader.Set(player, "m_initialDeck", initialDeck);
         SceneLoader.Set(player, "m_initialLoadout", SceneLoader.Add<CardSet>(SceneLoader.Prefab("InitialLoadout")));
         PlayerCustomisation customisation = player.GetComponent<PlayerCustomisation>();
         SceneLoader.Set(customisation, "m_maleGenderSet", BundlePlaceholders.MaleGenderSet);
@@ -56,7 +67,7 @@ public static class Prefabs
             SoundManager(),
             Singleton<EncounterMusicManager>("EncounterMusicManager"),
             Singleton<LevelManager>("LevelManager"),
-            Singleton<CardTableLoader>("CardTableLoader"),
+            CardTableLoader(),
             Singleton<RenderSettingsOverride>("RenderSettingsOverride"),
             Singleton<TwitchManager>("TwitchManager"),
         };
@@ -69,6 +80,22 @@ public static class Prefabs
     {
         GameObject prefab = Singleton<Fentera.InputManager>("InputManager");
         SceneLoader.Add<UIInputManager>(prefab);
+        return prefab;
+    }
+
+    /// <summary>
+    /// The card table loader with its one table scene, the default: a scene of the bundles, an
+    /// engine asset (not written: its bundle is not there).
+    /// </summary>
+    private static GameObject CardTableLoader()
+    {
+        GameObject prefab = Singleton<CardTableLoader>("CardTableLoader");
+        Scene scene = SceneLoader.Add<Scene>(SceneLoader.Prefab("CardTableScene"));
+        ContentReference reference = new ContentReference();
+        SceneLoader.Set(reference, "m_reference", k_cardTableScene);
+        SceneLoader.Set(scene, "m_sceneReference", reference);
+        global::CardTableLoader.CardTableSceneDef table = new global::CardTableLoader.CardTableSceneDef { SceneType = global::CardTableLoader.CardTableSceneType.Default, Scene = scene };
+        SceneLoader.Set(prefab.GetComponent<CardTableLoader>(), "m_cardTableScenes", new[] { table });
         return prefab;
     }
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The plain interface pieces the scenes' menus are made of, as the scene loader makes them: a
-/// menu on a stack of the menu manager, a button (a selectable at its place in its screen, so
+/// menu on a stack of the menu manager, a dialogue, a button (a selectable at its place in its screen, so
 /// navigation finds it) and a label (a UILabel that takes its text from the string libraries
 /// through its UILocalize; the text content is missing, so it shows none).
 /// </summary>
@@ -41,6 +41,27 @@ public static class Widgets
         Transition panel = SceneLoader.Add<Transition>(a_menu.gameObject, "Panel");
         SceneLoader.Add<UIPanel>(panel.gameObject);
         return panel.gameObject;
+    }
+
+    /// <summary>
+    /// A dialogue prefab (a menu of the Dialogue stack, made when shown) with its text and its
+    /// options, one button each, in the group that holds the selection while it is open.
+    /// </summary>
+    public static Dialogue Dialogue(string a_name, params string[] a_options)
+    {
+        Dialogue dialogue = SceneLoader.Add<Dialogue>(SceneLoader.Prefab(a_name));
+        SceneLoader.Set(dialogue, "m_priority", MenuManager.StackPriority.Dialogue);
+        SceneLoader.Set(dialogue, "m_instantiatedOnDemand", true);
+        SceneLoader.Set(dialogue, "m_textLabel", Label(dialogue.gameObject, "Text"));
+        UISelectableGroup group = SceneLoader.Add<UISelectableGroup>(dialogue.gameObject, "Options");
+        UISelectable[] options = new UISelectable[a_options.Length];
+        for (int i = 0; i < options.Length; i++)
+        {
+            options[i] = Button(group.gameObject, a_options[i], i);
+        }
+        SceneLoader.Set(dialogue, "m_optionGroup", group);
+        SceneLoader.Set(dialogue, "m_options", options);
+        return dialogue;
     }
 
     /// <summary>
