@@ -29,11 +29,12 @@ public class StartScreenMenuTests
     }
 
     [Fact]
-    public void OnAFreshMachineTheMenuOffersNewGameAndSettingsAndNewGameGoesOnToTheProfile()
+    public void OnAFreshMachineTheMenuOffersNewGameAndSettingsAndNewGameSavesTheNewPlayer()
     {
         TestEngine.Fresh();
         UISelection.StaticReset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Boot.Build();
         Assert.True(Boot.RunToStartScreen(3600));
 
@@ -52,5 +53,13 @@ public class StartScreenMenuTests
         Press(p => Input.SetKey(KeyCode.Return, p));
         RunUntil(() => Boot.StatesEntered.Count == 3, 600);
         Assert.Equal(new List<string> { "GameState_Init", "GameState_StartScreen", "GameState_Profile" }, Boot.StatesEntered);
+
+        // The first slot; the profile update gives the new player its initial deck and saves it,
+        // then tells of the update in a dialogue.
+        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Slot1", 600);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Ok", 600);
+        RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO, 600);
+        Assert.Contains(BundlePlaceholders.InitialCard, File.ReadAllText(Path.Combine(dataPath, "profile.profile")));
     }
 }
