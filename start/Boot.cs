@@ -130,12 +130,26 @@ public static class Boot
         SceneLoader.Set(game, "m_globalPlatformSingletonPrefabs", new Game.PlatformDescriptor[] { platform });
 
         // The managers beside the Game object that the profile state reaches. Their content (the
-        // challenge and shard types, the card templates and art) is missing, so they hold none.
+        // challenge and shard types, the card templates and art) is missing, so they hold none;
+        // the card manager's common traits (the high score ones) link the blank trait.
         SceneLoader.Add<ChallengeManager>(SceneLoader.Root("ChallengeManager"));
         SceneLoader.Add<ShardManager>(SceneLoader.Root("ShardManager"));
-        SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+        CardManager cardManager = SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+        SceneLoader.Set(cardManager, "m_highScoreCardTrait", CommonTrait());
+        SceneLoader.Set(cardManager, "m_highScoreShortCardTrait", CommonTrait());
 
         return game;
+    }
+
+    /// <summary>
+    /// A card trait linking the blank trait of the bundles.
+    /// </summary>
+    private static Card.CardTrait CommonTrait()
+    {
+        TraitLink link = new TraitLink();
+        link.m_id = BundlePlaceholders.CommonTrait;
+        link.m_assetGuid = BundlePlaceholders.CommonTrait;
+        return new Card.CardTrait { TraitLink = link };
     }
 
     #endregion

@@ -9,8 +9,9 @@ using UnityEngine;
 /// gender sets, with the ethnicity (and its head model), style and colour sets and the
 /// customisation animator controller they link to, and the default armour's models),
 /// all in one bundle named "placeholders", a blank paid add-on for the start screen's store, in the
-/// add-ons' bundle, and a blank card for the player's initial deck, in the cards' bundle. No game
-/// content: the sets link to blank objects.
+/// add-ons' bundle, a blank card for the player's initial deck, in the cards' bundle, and a blank
+/// trait for the card manager's common card traits, in the traits' bundle. No game content: the
+/// sets link to blank objects.
 /// </summary>
 public static class BundlePlaceholders
 {
@@ -36,6 +37,12 @@ public static class BundlePlaceholders
     /// </summary>
     private const string k_cardBundle = "cards";
     public const string InitialCard = "card_placeholder";
+
+    /// <summary>
+    /// The asset manager's bundle of traits, and the blank trait in it (a trait's id is its name).
+    /// </summary>
+    private const string k_traitBundle = "traits";
+    public const string CommonTrait = "trait_placeholder";
 
     /// <summary>
     /// The start screen preloads style 1 of each gender set, so a set has two styles.
@@ -82,6 +89,9 @@ public static class BundlePlaceholders
         RegisterGenderSet(FemaleGenderSet);
         RegisterAddonSet();
         RegisterInitialCard();
+        Trait trait = SceneLoader.Add<Trait>(SceneLoader.Prefab(CommonTrait));
+        SceneLoader.Set(trait, "m_assetGuid", CommonTrait);
+        AssetBundle.RegisterAsset(BundleFile(k_traitBundle), CommonTrait, trait.gameObject);
     }
 
     /// <summary>
