@@ -5,7 +5,9 @@ using UnityEngine;
 /// menu (on the Pause stack) with the pause screen (blank: nothing on it is reached from the start
 /// screen) and the settings page. The settings page lists the settings sections as buttons (made
 /// from a button prefab when it first shows) and draws the settings of the section in view as rows
-/// (made from a row prefab) beside them, inside the page's selection lock.
+/// (made from a row prefab) beside them, inside the page's selection lock. Two of its rows open pages
+/// of their own, over it on the Dialogue stack: the control bindings page (the Controls section) and
+/// the profile reset dialogue (the General section).
 /// </summary>
 public static class PauseMenus
 {
@@ -14,12 +16,12 @@ public static class PauseMenus
         PauseMenuManager manager = SceneLoader.Add<PauseMenuManager>(a_parent, "PauseMenuManager");
         PauseMenu pauseMenu = Widgets.Menu<PauseMenu>(manager.gameObject, "PauseMenu", MenuManager.StackPriority.Pause);
         SceneLoader.Set(pauseMenu, "m_pauseScreen", SceneLoader.Child(pauseMenu.gameObject, "PauseScreen"));
-        SceneLoader.Set(pauseMenu, "m_settingsMenu", SettingsPage(pauseMenu.gameObject));
+        SceneLoader.Set(pauseMenu, "m_settingsMenu", SettingsPage(pauseMenu.gameObject, manager.gameObject));
         SceneLoader.Set(manager, "m_pauseMenu", pauseMenu);
         return manager;
     }
 
-    private static PauseMenuSettingsSubMenu SettingsPage(GameObject a_parent)
+    private static PauseMenuSettingsSubMenu SettingsPage(GameObject a_parent, GameObject a_pagesParent)
     {
         PauseMenuSettingsSubMenu settings = SceneLoader.Add<PauseMenuSettingsSubMenu>(a_parent, "Settings");
         settings.gameObject.SetActive(false);
@@ -38,8 +40,51 @@ public static class PauseMenus
         SceneLoader.Set(contents, "m_grid", rows);
         SceneLoader.Set(contents, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(contents.gameObject, "Content"));
         SceneLoader.Set(contents, "m_rowPrefab", SettingRow());
+        SceneLoader.Set(contents, "m_controlsMenu", BindingsPage(a_pagesParent));
+        SceneLoader.Set(contents, "m_resetProfileMenu", ResetProfileDialogue(a_pagesParent));
         SceneLoader.Set(settings, "m_menuContents", contents);
         return settings;
+    }
+
+    /// <summary>
+    /// The control bindings page: a row of an action with its two binding fields (keyboard and
+    /// mouse, then controller), in the group that holds the selection while the page shows.
+    /// </summary>
+    private static Menu BindingsPage(GameObject a_parent)
+    {
+        ControlsScreen page = Widgets.Menu<ControlsScreen>(a_parent, "Controls", MenuManager.StackPriority.Dialogue);
+        UISelectableGroup group = SceneLoader.Add<UISelectableGroup>(page.gameObject, "Bindings");
+        SceneLoader.Set(page, "m_selectableGroup", group);
+        ControlBindElement row = SceneLoader.Add<ControlBindElement>(group.gameObject, "Binding");
+        SceneLoader.Set(row, "m_actionLabel", Widgets.Label(row.gameObject, "Action"));
+        SceneLoader.Set(row, "m_bindingFields", new[] { BindingField(row, "KeyboardMouse", 1), BindingField(row, "Controller", 2) });
+        return page.GetComponent<Menu>();
+    }
+
+    /// <summary>
+    /// A binding field in the a_column'th column of its row: its button and the binding's name.
+    /// </summary>
+    private static ControlBindElement.BindingField BindingField(ControlBindElement a_row, string a_name, int a_column)
+    {
+        ControlBindElement.BindingField field = new ControlBindElement.BindingField();
+        field.Selectable = SceneLoader.Add<UISelectable>(a_row.gameObject, a_name);
+        field.Selectable.transform.localPosition = new Vector3(Widgets.ColumnWidth * a_column, 0f, 0f);
+        field.Button = SceneLoader.Add<UIButton>(field.Selectable.gameObject);
+        SceneLoader.Set(field, "m_label", Widgets.Label(field.Selectable.gameObject, "Label"));
+        return field;
+    }
+
+    /// <summary>
+    /// The profile reset dialogue: Reset (restarts the game on a new profile) and Cancel.
+    /// </summary>
+    private static Menu ResetProfileDialogue(GameObject a_parent)
+    {
+        ResetProfileScreen dialogue = Widgets.Menu<ResetProfileScreen>(a_parent, "ResetProfile", MenuManager.StackPriority.Dialogue);
+        UISelectableGroup group = SceneLoader.Add<UISelectableGroup>(dialogue.gameObject, "Buttons");
+        SceneLoader.Set(dialogue, "m_selectableGroup", group);
+        SceneLoader.Set(dialogue, "m_resetSelectable", Widgets.Button(group.gameObject, "Reset", 0));
+        SceneLoader.Set(dialogue, "m_cancelSelectable", Widgets.Button(group.gameObject, "Cancel", 1));
+        return dialogue.GetComponent<Menu>();
     }
 
     private static UIGrid Column(GameObject a_parent, string a_name)

@@ -13,6 +13,11 @@ public static class Widgets
     /// </summary>
     public const float RowHeight = 50f;
 
+    /// <summary>
+    /// The width of a column of buttons.
+    /// </summary>
+    public const float ColumnWidth = 200f;
+
     public static Menu Menu(GameObject a_parent, string a_name, MenuManager.StackPriority a_priority)
     {
         Menu menu = SceneLoader.Add<Menu>(a_parent, a_name);
