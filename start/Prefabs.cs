@@ -43,8 +43,9 @@ public static class Prefabs
 
     /// <summary>
     /// One prefab for each global singleton of the game (the platform's, SteamPlatform, apart).
-    /// The music and sound managers get blank audio (channels with a source each, a mixer); the
-    /// rest hold nothing that the start reaches, so their fields stay empty.
+    /// The music and sound managers get blank audio (channels with a source each, a mixer), the card
+    /// table loader its scene; the rest hold nothing that the start reaches, so their fields stay
+    /// empty.
     /// </summary>
     public static GameObject[] GlobalSingletons()
     {
