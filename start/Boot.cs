@@ -87,7 +87,7 @@ public static class Boot
 
     /// <summary>
     /// The Game object, its game states (one child object each, all of the game's GameState
-    /// classes) and the prefabs it instantiates.
+    /// classes; the profile state with its profile update dialogue) and the prefabs it instantiates.
     /// </summary>
     private static Game BuildGame(UIScene a_ui)
     {
@@ -113,6 +113,9 @@ public static class Boot
         SceneLoader.Set(startScreen, "m_readyMenu", a_ui.StartScreenReadyMenu);
         SceneLoader.Set(startScreen, "m_outMenu", a_ui.StartScreenOutMenu);
 
+        GameState_Profile profile = states.OfType<GameState_Profile>().Single();
+        SceneLoader.Set(profile, "m_profileUpdateDialoguePrefab", Widgets.Dialogue("ProfileUpdateDialogue", "Ok"));
+
         SceneLoader.Set(game, "m_gameStates", states.ToArray());
         SceneLoader.Set(game, "m_initialGameState", init);
         SceneLoader.Set(game, "m_playerPrefab", Prefabs.Player());
@@ -127,12 +130,26 @@ public static class Boot
         SceneLoader.Set(game, "m_globalPlatformSingletonPrefabs", new Game.PlatformDescriptor[] { platform });
 
         // The managers beside the Game object that the profile state reaches. Their content (the
-        // challenge and shard types, the card templates and art) is missing, so they hold none.
+        // challenge and shard types, the card templates and art) is missing, so they hold none;
+        // the card manager's common traits (the high score ones) link the blank trait.
         SceneLoader.Add<ChallengeManager>(SceneLoader.Root("ChallengeManager"));
         SceneLoader.Add<ShardManager>(SceneLoader.Root("ShardManager"));
-        SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+        CardManager cardManager = SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+        SceneLoader.Set(cardManager, "m_highScoreCardTrait", CommonTrait());
+        SceneLoader.Set(cardManager, "m_highScoreShortCardTrait", CommonTrait());
 
         return game;
+    }
+
+    /// <summary>
+    /// A card trait linking the blank trait of the bundles.
+    /// </summary>
+    private static Card.CardTrait CommonTrait()
+    {
+        TraitLink link = new TraitLink();
+        link.m_id = BundlePlaceholders.CommonTrait;
+        link.m_assetGuid = BundlePlaceholders.CommonTrait;
+        return new Card.CardTrait { TraitLink = link };
     }
 
     #endregion
