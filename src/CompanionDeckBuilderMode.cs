@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Companion deck mode: the one companion the player takes along, chosen from the player's deck
@@ -23,13 +24,13 @@ public class CompanionDeckBuilderMode : BrowserDeckBuilderMode<CompanionCard>
 	}
 
 	/// <summary>
-	/// Only one companion goes along.
+	/// The dungeon's companion count, as far as the player has companions to take.
 	/// </summary>
 	public override int CardLimit
 	{
 		get
 		{
-			return 1;
+			return Mathf.Min(Challenge.Instance.Dungeon.CompanionCardCount, CardPoolSourceCards.Count);
 		}
 	}
 
