@@ -187,11 +187,13 @@ public class ChallengeMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The customisation tab targets no challenge.
+	/// The customisation tab targets no challenge and takes the player to customisation from the
+	/// map.
 	/// </summary>
 	public void LoadCustomisation()
 	{
 		Target = null;
+		CustomisationHelper.Instance.TestCustomisation();
 	}
 
 	public void ReturnFromDeckbuilder()

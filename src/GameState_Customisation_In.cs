@@ -142,6 +142,9 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
                 CustomisationManager.Instance.ApplyCompanionEffects();
 
                 yield return StartCoroutine(LevelTransition());
+
+                // The encounter's cards went in as into a combat, so the way back is a combat's.
+                Origin = CustomisationOrigin.Combat;
             }
         }
 
