@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Fentera.Data;
 using UnityEngine;
@@ -184,6 +185,34 @@ public class ChallengeMap : MonoBehaviour
 	{
 		Target = null;
 		HidePins();
+	}
+
+	/// <summary>
+	/// A challenge tab makes its challenge from a card laid on the map, in place of the last
+	/// challenge's, and opens the deck builder for it.
+	/// </summary>
+	public void LoadChallenge(ChallengeCard a_challengeCardPrefab)
+	{
+		if (Challenge.Instance != null && Challenge.Instance.Card.Container == m_challengeCardContainer)
+		{
+			m_challengeCardContainer.ReleaseCard(Challenge.Instance.Card);
+			Destroy(Challenge.Instance.Card.gameObject);
+		}
+		ChallengeCard card = (ChallengeCard)Card.Create(a_challengeCardPrefab, m_challengeCardContainer, true);
+		card.CreateChallenge();
+		// Enabled again, the deck builder opens for the new challenge.
+		DeckBuilder.Instance.gameObject.SetActive(false);
+		DeckBuilder.Instance.gameObject.SetActive(true);
+		CardCamera.Instance.Add(CardCamera.Instance.DeckBuilderCamera);
+		StartCoroutine(PushDeckBuilderMenu());
+	}
+
+	private IEnumerator PushDeckBuilderMenu()
+	{
+		while (!MenuManager.Instance.Push(MenuManager.Instance.DeckBuilderSelectModeMenu))
+		{
+			yield return null;
+		}
 	}
 
 	/// <summary>

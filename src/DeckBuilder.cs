@@ -6,7 +6,8 @@ using UnityEngine;
 /// Where the player builds the decks of a challenge before it is dealt. It opens when its object
 /// is enabled while a challenge is set: the modes the dungeon uses become visible (a mode seen for
 /// the first time is revealed by the select-mode state), the deck piles show the challenge's deck
-/// data, and the state machine starts in the select-mode state.
+/// data, and the state machine starts in the select-mode state. Backing out of the select-mode
+/// state hides it again and returns to the challenge map.
 /// </summary>
 public class DeckBuilder : MonoBehaviour
 {
@@ -178,6 +179,7 @@ public class DeckBuilder : MonoBehaviour
 	{
 		m_instance = this;
 		m_stateMachine.Init(this);
+		m_modeSelectableGroup.CancelAction = s => Close(true);
 		for (int i = 0; i < m_modes.Length; i++)
 		{
 			DeckBuilderMode mode = m_modes[i];
@@ -214,15 +216,21 @@ public class DeckBuilder : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaves the deck builder; with a_hide its object is switched off too.
+	/// Leaves the deck builder, its menu and camera; with a_hide its object is switched off too and
+	/// the player is back on the challenge map.
 	/// </summary>
 	public void Close(bool a_hide)
 	{
 		SetActiveMode(null);
+		if (m_isActive)
+		{
+			Challenge.Instance.Dungeon.OnDeckBuilderComplete();
+		}
 		m_isActive = false;
 		if (a_hide)
 		{
 			gameObject.SetActive(false);
+			ChallengeMap.Instance.ReturnFromDeckbuilder();
 		}
 	}
 

@@ -193,6 +193,7 @@ public class GameState_ChallengeMap : GameState
         else
         {
             ChallengeMap challengeMap = ChallengeMap.Instance;
+            m_challengeNav.RefreshGrid();
             m_challengeMapMenuUI.SelectableGroup.enabled = true;
             m_challengeMapMenuUI.UpdateValidSelection();
             

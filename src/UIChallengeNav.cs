@@ -68,11 +68,17 @@ public class UIChallengeNav : MonoBehaviour
         {
             UIChallengeNavTab tab = Instantiate(m_tabPrefab, m_grid.transform);
             tab.Set(challengeCard);
+            tab.OnSelectEvent = OnSelectChallengeTab;
             m_selectableGroup.Add(tab.Selectable);
             m_challengeTabs.Add(tab);
         }
 
         m_grid.Reposition();
+    }
+
+    private void OnSelectChallengeTab(UINavTab a_tab)
+    {
+        ChallengeMap.Instance.LoadChallenge(((UIChallengeNavTab)a_tab).ChallengeCardPrefab);
     }
 
     /// <summary>
