@@ -357,169 +357,23 @@ public class CardTableManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shared setup for every start path. It gathers the builder decks, runs the particle deal,
-    /// lets the dealer tamper, then lands the cards in their type decks. After that it fills the
-    /// reward deck, shows the challenge card, builds the map and equips defaults.
+    /// Shared setup for every start path: the map made ready for a new dungeon (its player counter
+    /// made or renewed) and the dungeon's first level, on the map layout that its sources give. The
+    /// deal that follows builds that map and fills it.
     /// </summary>
     private IEnumerator StartNewDungeonCommon(DungeonSetupData a_setupData)
     {
-        Challenge challenge = Challenge.Instance;
-        Dungeon dungeon = challenge.Dungeon;
-        DeckManager deckManager = DeckManager.Instance;
-
-        // remember the starting deck's transform
-        Transform cardTransform = deckManager.StartingDeck.transform;
-        Transform cardTransformParent = cardTransform.parent;
-        Vector3 cardTransformPosition = cardTransform.localPosition;
-        Quaternion cardTransformRotation = cardTransform.localRotation;
-        Vector3 cardTransformScale = cardTransform.localScale;
-
-        Voice.Instance.PostTrigger(Voice.Trigger.RuleChanges);
-        MusicManager.Instance.Replace(m_deckChangesSoundSet);
-
-        deckManager.StatHand.Init();
-
-        m_cardController.CardParticleWorld.RespawnAllParticles();
-        m_cardController.gameObject.SetActive(true);
-
-        CardParticleOrbitForce.OrbitPropertyTween[] orbitProperties = m_orbitProperties;
-        for (int i = 0; i < orbitProperties.Length; i++)
-        {
-            CardParticleOrbitForce.OrbitPropertyTween param = orbitProperties[i];
-            CardParticleOrbitForce.TweenProperty(m_cardController.OrbitForce, param.Property, param.StartValue, param.EndValue, param.Duration, param.Ease);
-        }
-
-        m_cardController.AnimateToEnd();
-
-        DeckBuilderMode[] modes = DeckBuilder.Instance.AllModes;
-        // Counts only the builder decks, while allCards also holds the challenge card. With modes
-        // of 20 and 15 cards, TotalCards is 35 and 36 cards are dealt.
-        m_cardController.TotalCards = modes.Sum(c => c.Deck.Container.Cards.Count);
-
-        List<Card> allCards = new List<Card>();
-        allCards.Add(challenge.Card);
-
-        m_cardController.Container.TriggerEffect("deal_torus_start");
-        m_cardController.Container.TriggerEffect("torus_start");
-        // add all cards to deal
-        for (int i = 0; i < modes.Length; i++)
-        {
-            DeckBuilderMode modeData = modes[i];
-
-            List<Card> cards = modeData.Deck.Container.Cards;
-
-            for (int j = 0; j < cards.Count; j++)
-            {
-                Card card = cards[j];
-                allCards.Add(card);
-            }
-
-            // create stockpile cards
-            if (modeData.UseStockpileCards)
-            {
-                foreach (Card card in modeData.StockpileCards)
-                {
-                    List<Fentera.Data.CardData> source = modeData.Source;
-
-                    // A stockpile card is created only when its id is absent from the mode's
-                    // source, so a card already in the deck is not duplicated. The new card goes
-                    // to the stockpile deck for its type and is not part of this deal.
-                    if (!source.Any((Fentera.Data.CardData c) => c.Id == card.CardData.Id))
-                    {
-                        Card.Create(card, DeckManager.Instance.GetStockpileDeck(card.CardType), true);
-                    }
-                }
-            }
-        }
-
-        CardBatchDeal.Data dealData = new CardBatchDeal.Data
-        {
-            Cards = allCards,
-            ToContainer = m_cardController.Container,
-            MaxTotalDuration = 1f,
-            Arrange = false
-        };
-
-        // The deal is started here and waited on below, after the builder modes are cleared.
-        CardBatchDeal cardBatchDeal = Card.Deal(dealData);
-
-        // clear dealt cards
-        for (int i = 0; i < modes.Length; i++)
-        {
-            DeckBuilderMode mode = modes[i];
-
-            // Runs after the deal has started. The dealt cards are excluded, so only the leftovers
-            // are cleared from the builder modes.
-            mode.ClearCardsExcluding(allCards);
-        }
-
-        while (!cardBatchDeal.Done)
-        {
-            yield return null;
-        }
-
-        m_cardController.AddLoops();
-        // The deck builder is hidden only once every card has reached the controller.
-        DeckBuilder.Instance.gameObject.SetActive(false);
-        m_cardController.Container.TriggerEffect("deal_torus_stop");
-        yield return new WaitForSeconds(2.0f);
-
-        m_cardController.Container.TriggerEffect("deal_dealer_cards_display");
-        yield return DeckTamperer.Tamper(true, DeckTamperer.TamperType.FirstDealSequence, null);
-        m_cardController.Container.TriggerEffect("deal_dealer_cards_enter");
-        yield return new WaitForSeconds(1.0f);
-
-        m_cardController.Container.TriggerEffect("torus_stop");
-        m_cardController.Container.TriggerEffect("deal_land_cards_start");
-
-        // send the cards to their destinations by their card types
-        yield return StartCoroutine(CardParticlesToDecks(a_setupData.TamperCards));
-
-        m_cardController.Container.TriggerEffect("deal_land_cards_stop");
-        m_cardController.Container.TriggerEffect("deal_display_challenge");
-
-        // Filled only after the cards have landed, because the reward deck draws from the
-        // encounter, equipment and blessing decks and their stockpiles. SortDecks then runs last
-        // so the reward deck is included.
-        if (dungeon.UseRewardDeck)
-        {
-            FillRewardDeck(false);
-        }
-
-        SortDecks();
-
-        yield return StartCoroutine(ShowChallengeCard(challenge, false, String.Empty));
-
-        // The callback cleans up the challenge map once the card arrives.
-        Card.Deal(challenge.Card, deckManager.PlayerChallengeHand, 1f, (c, cc) => ChallengeMap.Instance.Cleanup());
-
-        // play the map music
-        MusicManager.Instance.Replace(MapMusic);
-
-        yield return StartCoroutine(Map.Instance.CreateNextMapLayout(dungeon, false, null));
-
-        // wait until the deal to equip check
-        yield return StartCoroutine(challenge.InitDefaultEquipment(GameState_Map.FirstChallengeRun));
-
-        CheckAndCreateDefaultEquipment(Player.Instance.InventoryData, Equipment.EquipmentType.Weapon);
-        CheckAndCreateDefaultEquipment(Player.Instance.InventoryData, Equipment.EquipmentType.Shield);
-        CheckAndCreateDefaultEquipment(Player.Instance.InventoryData, Equipment.EquipmentType.Armour);
-        CheckAndCreateDefaultEquipment(Player.Instance.InventoryData, Equipment.EquipmentType.Helm);
-
-        deckManager.ShowPlayerHand(a_setupData.Transition.Skip, false);
-
-        // The parent must be restored first. Assigning transform.parent keeps the world pose and
-        // rewrites the local values, so the saved local position, rotation and scale are applied
-        // afterwards.
-        cardTransform.parent = cardTransformParent;
-        cardTransform.localPosition = cardTransformPosition;
-        cardTransform.localRotation = cardTransformRotation;
-        cardTransform.localScale = cardTransformScale;
+        Map.Instance.Reset();
+        Dungeon dungeon = Challenge.Instance.Dungeon;
+        dungeon.AddNewDungeonLevel(dungeon.GetNextMapLayout());
+        yield break;
     }
 
     /// <summary>
-    /// Animated deal with the dealer's DealStart animation. It repeats the common setup steps and
-    /// restores the starting deck's transform in the same order.
+    /// Animated deal with the dealer's DealStart animation. It gathers the builder decks, runs the
+    /// particle deal, lets the dealer tamper, then lands the cards in their type decks. After that
+    /// it fills the reward deck, shows the challenge card, builds the map, equips defaults and
+    /// restores the starting deck's transform.
     /// </summary>
     private IEnumerator AnimatedDealDungeon(DungeonSetupData a_setupData)
     {
