@@ -79,6 +79,21 @@ public class DealSequenceCardContainerController : CardParticleContainerControll
         }
     }
 
+    protected override void Awake()
+    {
+        base.Awake();
+        CardParticleWorld.Add(m_orbitForce);
+    }
+
+    /// <summary>
+    /// A card dealt to the ring joins it, following a particle of the orbit.
+    /// </summary>
+    protected override void HandleCardTransitionIn(Card a_card)
+    {
+        Add(a_card);
+        base.HandleCardTransitionIn(a_card);
+    }
+
     protected override void Update()
     {
         base.Update();
