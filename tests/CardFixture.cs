@@ -26,8 +26,9 @@ internal static class CardFixture
                 }
             };
         }
-        Errors.Clear();
+        // The last test's scene is torn down first: what it logs then is not this table's.
         TestEngine.Fresh();
+        Errors.Clear();
         Card.StaticReset();
         CardContainer.StaticReset();
     }

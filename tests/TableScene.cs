@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Fentera.Data;
 using UnityEngine;
 
@@ -37,6 +38,13 @@ internal static class TableScene
         traitLink.Set(trait);
         SceneLoader.Set(CardManager.Instance, "m_highScoreCardTrait", new Card.CardTrait { TraitLink = traitLink });
         SceneLoader.Set(CardManager.Instance, "m_highScoreShortCardTrait", new Card.CardTrait { TraitLink = traitLink });
+        // The dealer's mark on the cards it deals.
+        CardMark dealerMark = (CardMark)ScriptableObject.CreateInstance(typeof(CardMark));
+        dealerMark.name = "DealerMark";
+        SceneLoader.Set(dealerMark, "m_id", "DealerMark");
+        SceneLoader.Set(dealerMark, "m_assetGuid", "DealerMark-guid");
+        AssetManager.Instance.CardMarks.Add(dealerMark);
+        SceneLoader.Set(CardManager.Instance, "m_dealerCardMark", dealerMark);
         EngineLoop.RunFrame();
     }
 
@@ -123,13 +131,17 @@ internal static class TableScene
     }
 
     /// <summary>
-    /// The dealer (a bare model), the voice and the music.
+    /// The dealer (a bare model with its animator, whose controller has the clips named), the voice
+    /// and the music.
     /// </summary>
-    public static void TableCast()
+    public static Dealer TableCast(params string[] a_dealerClips)
     {
         GameObject dealerObject = SceneLoader.Root("Dealer");
         Dealer dealer = SceneLoader.Add<Dealer>(dealerObject);
         Model model = SceneLoader.Add<Model>(dealerObject, "Model");
+        Animator animator = SceneLoader.Add<Animator>(model.gameObject);
+        animator.runtimeAnimatorController = Controller(a_dealerClips);
+        SceneLoader.Set(model, "m_animator", animator);
         SceneLoader.Set(dealer, "m_model", model);
         SceneLoader.Set(dealer, "m_twitchDiscoBallModelOff", SceneLoader.Child(dealerObject, "DiscoBallOff").transform);
         SceneLoader.Add<Voice>(SceneLoader.Root("Voice"));
@@ -141,6 +153,17 @@ internal static class TableScene
             SceneLoader.Set(channels[i], "m_instances", new[] { SceneLoader.Add<AudioSource>(channels[i].gameObject) });
         }
         SceneLoader.Set(music, "m_channels", channels);
+        return dealer;
+    }
+
+    /// <summary>
+    /// An animator controller with a clip of half a second for each state named.
+    /// </summary>
+    public static RuntimeAnimatorController Controller(params string[] a_clips)
+    {
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        controller.animationClips = a_clips.Select(c => new AnimationClip { name = c, length = 0.5f }).ToArray();
+        return controller;
     }
 
     /// <summary>
@@ -152,5 +175,49 @@ internal static class TableScene
         CardContainer container = SceneLoader.Add<CardContainer>(a_parent, a_name);
         SceneLoader.Set(container, "m_layoutPrefab", layout);
         return container;
+    }
+
+    /// <summary>
+    /// The deck manager with a container of its own for each of its containers, a stat hand and a
+    /// companion hand, under one root.
+    /// </summary>
+    public static DeckManager Decks()
+    {
+        GameObject root = SceneLoader.Root("Decks");
+        DeckManager decks = SceneLoader.Add<DeckManager>(root);
+        foreach (System.Reflection.FieldInfo field in typeof(DeckManager).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+        {
+            if (field.FieldType == typeof(CardContainer))
+            {
+                SceneLoader.Set(decks, field.Name, Container(root, field.Name));
+            }
+        }
+        StatHand statHand = SceneLoader.Add<StatHand>(root, "StatHand");
+        SceneLoader.Set(statHand, "m_container", Container(statHand.gameObject, "Cards"));
+        SceneLoader.Set(statHand, "m_hiddenContainer", Container(statHand.gameObject, "Hidden"));
+        SceneLoader.Set(decks, "m_statHand", statHand);
+        CompanionHand companionHand = SceneLoader.Add<CompanionHand>(root, "CompanionHand");
+        SceneLoader.Set(companionHand, "m_container", Container(companionHand.gameObject, "Cards"));
+        SceneLoader.Set(companionHand, "m_hiddenContainer", Container(companionHand.gameObject, "Hidden"));
+        SceneLoader.Set(decks, "m_playerCompanionHand", companionHand);
+        return decks;
+    }
+
+    /// <summary>
+    /// The event manager with a child for each kind of event the game raises and the agents it
+    /// hands out, one of each kind.
+    /// </summary>
+    public static Fentera.EventManager Events()
+    {
+        GameObject root = SceneLoader.Root("EventManager");
+        foreach (Type type in typeof(Fentera.Event).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Fentera.Event)) && !t.IsAbstract && !t.IsGenericTypeDefinition))
+        {
+            SceneLoader.Add(SceneLoader.Child(root, type.Name), type);
+        }
+        foreach (Type type in typeof(ValueTypeAgent).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ValueTypeAgent)) && !t.IsAbstract && !t.IsGenericTypeDefinition))
+        {
+            SceneLoader.Add(root, type);
+        }
+        return SceneLoader.Add<Fentera.EventManager>(root);
     }
 }
