@@ -13,6 +13,7 @@ using UnityEngine;
 internal static class TableScene
 {
     public static MenuManager Menus;
+    public static UI2D Interface2D;
     public static UISelectableGroup NavGroup;
 
     /// <summary>
@@ -93,6 +94,7 @@ internal static class TableScene
 
         GameObject ui2DObject = SceneLoader.Root("UI2D");
         UI2D ui2D = SceneLoader.Add<UI2D>(ui2DObject);
+        Interface2D = ui2D;
         SelectionNavBar bar = SceneLoader.Add<SelectionNavBar>(ui2DObject, "PrimaryNavBar");
         UILabel title = SceneLoader.Add<UILabel>(bar.gameObject, "Title");
         SceneLoader.Add<UILocalize>(title.gameObject);
