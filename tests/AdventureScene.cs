@@ -102,8 +102,9 @@ internal static class AdventureScene
     }
 
     /// <summary>
-    /// The map: its selectable group, its path finder, and a slot prefab (a selectable card
-    /// container with a path node).
+    /// The map: its selectable group, its path finder, a slot prefab (a selectable card container
+    /// with a path node) and the player's counter, made as a new dungeon starts
+    /// (with the player and the profile).
     /// </summary>
     internal static Map Map()
     {
@@ -121,12 +122,20 @@ internal static class AdventureScene
         SceneLoader.Set(map, "m_pathfinder", new SimplePathFinder());
         SceneLoader.Set(map, "m_layoutLocation", mapObject.transform);
         SceneLoader.Set(map, "m_mapLayoutSlotPrefab", slotPrefab);
+        SceneLoader.Set(map, "m_playerCounterPrefab", Prefab<PlayerCounter>("PlayerCounter"));
+        SceneLoader.Set(map, "m_playerCounterStartPos", SceneLoader.Child(mapObject, "CounterStart").transform);
         SceneLoader.Load();
 
-        // The counter the map makes for the player at the start of a run.
-        PlayerCounter counter = Create<PlayerCounter>("PlayerCounter");
-        counter.transform.parent = map.transform;
-        TestEngine.Set(map, "m_playerCounter", counter);
+        // The counter the map makes for the player (of the first profile) as a new dungeon starts.
+        if (ProfileManager.Instance == null)
+        {
+            Create<ProfileManager>("ProfileManager").SetPlayerProfile(0);
+        }
+        if (global::Player.Instance == null)
+        {
+            Player();
+        }
+        map.Reset();
         return map;
     }
 

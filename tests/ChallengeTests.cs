@@ -42,8 +42,9 @@ public class ChallengeTests
     {
         TestEngine.Fresh();
         AdventureScene.CardManagers();
-        ProfileData profile = new ProfileData();
-        AdventureScene.Create<ProfileManager>("ProfileManager", p => TestEngine.Set(p, "m_profile", profile));
+        ProfileManager profileManager = AdventureScene.Create<ProfileManager>("ProfileManager");
+        profileManager.SetPlayerProfile(0);
+        ProfileData profile = profileManager.Profile;
         ChallengeCard first = ChallengeCardPrefab("first");
         ChallengeCard second = ChallengeCardPrefab("second");
         ChallengeCard third = ChallengeCardPrefab("third");
