@@ -8,7 +8,10 @@ using UnityEngine;
 /// initialised, and blank placeholders for the art that the start screen preloads (the player's
 /// gender sets, with the ethnicity (and its head model), style and colour sets and the
 /// customisation animator controller they link to, and the default armour's models),
-/// all in one bundle named "placeholders". No game content: the sets link to blank objects.
+/// all in one bundle named "placeholders", a blank paid add-on for the start screen's store, in the
+/// add-ons' bundle, a blank card for the player's initial deck, in the cards' bundle, and a blank
+/// trait for the card manager's common card traits, in the traits' bundle. No game content: the
+/// sets link to blank objects.
 /// </summary>
 public static class BundlePlaceholders
 {
@@ -22,6 +25,24 @@ public static class BundlePlaceholders
     private const string k_colourSet = BundleName + ":colour_set";
     private const string k_armourModel = BundleName + ":armour_model";
     private const string k_animatorController = BundleName + ":animator_controller";
+
+    /// <summary>
+    /// The asset manager's bundle of add-ons, and the blank add-on in it.
+    /// </summary>
+    private const string k_addonSetBundle = "addonsets";
+    private const string k_addonSet = "addon_placeholder";
+
+    /// <summary>
+    /// The asset manager's bundle of cards, and the blank card in it.
+    /// </summary>
+    private const string k_cardBundle = "cards";
+    public const string InitialCard = "card_placeholder";
+
+    /// <summary>
+    /// The asset manager's bundle of traits, and the blank trait in it (a trait's id is its name).
+    /// </summary>
+    private const string k_traitBundle = "traits";
+    public const string CommonTrait = "trait_placeholder";
 
     /// <summary>
     /// The start screen preloads style 1 of each gender set, so a set has two styles.
@@ -66,6 +87,50 @@ public static class BundlePlaceholders
         AssetBundle.RegisterAsset(Path.Combine(BundleFolder, BundleName), AssetName(k_animatorController), new RuntimeAnimatorController());
         RegisterGenderSet(MaleGenderSet);
         RegisterGenderSet(FemaleGenderSet);
+        RegisterAddonSet();
+        RegisterInitialCard();
+        Trait trait = SceneLoader.Add<Trait>(SceneLoader.Prefab(CommonTrait));
+        SceneLoader.Set(trait, "m_assetGuid", CommonTrait);
+        AssetBundle.RegisterAsset(BundleFile(k_traitBundle), CommonTrait, trait.gameObject);
+    }
+
+    /// <summary>
+    /// A blank paid add-on (no content, no texts; its store product is not owned), in the bundle
+    /// that the asset manager loads the add-ons from.
+    /// </summary>
+    private static void RegisterAddonSet()
+    {
+        string bundle = BundleFile(k_addonSetBundle);
+        AddonSet addonSet = SceneLoader.Add<AddonSet>(SceneLoader.Prefab(k_addonSet));
+        SceneLoader.Set(addonSet, "m_assetGuid", k_addonSet);
+        AssetBundle.RegisterAsset(bundle, k_addonSet, addonSet.gameObject);
+    }
+
+    /// <summary>
+    /// A blank card (a utility card with no modifier), in the bundle that the asset manager loads
+    /// the cards from; a card's id is its data's.
+    /// </summary>
+    private static void RegisterInitialCard()
+    {
+        UtilityCard card = SceneLoader.Add<UtilityCard>(SceneLoader.Prefab(InitialCard));
+        SceneLoader.Set(card, "m_cardData", new Fentera.Data.CardData { Id = InitialCard });
+        SceneLoader.Set(card, "m_assetGuid", InitialCard);
+        AssetBundle.RegisterAsset(BundleFile(k_cardBundle), InitialCard, card.gameObject);
+    }
+
+    /// <summary>
+    /// The path of one of the asset manager's bundles. The asset manager loads a bundle only when
+    /// its file is there, so an empty file stands for it.
+    /// </summary>
+    private static string BundleFile(string a_bundleName)
+    {
+        string bundle = Path.Combine(BundleFolder, a_bundleName);
+        if (!File.Exists(bundle))
+        {
+            Directory.CreateDirectory(BundleFolder);
+            File.WriteAllBytes(bundle, new byte[0]);
+        }
+        return bundle;
     }
 
     /// <summary>

@@ -42,8 +42,9 @@ public class ChallengeTests
     {
         TestEngine.Fresh();
         AdventureScene.CardManagers();
-        ProfileData profile = new ProfileData();
-        AdventureScene.Create<ProfileManager>("ProfileManager", p => TestEngine.Set(p, "m_profile", profile));
+        ProfileManager profileManager = AdventureScene.Create<ProfileManager>("ProfileManager");
+        profileManager.SetPlayerProfile(0);
+        ProfileData profile = profileManager.Profile;
         ChallengeCard first = ChallengeCardPrefab("first");
         ChallengeCard second = ChallengeCardPrefab("second");
         ChallengeCard third = ChallengeCardPrefab("third");
@@ -199,6 +200,7 @@ public class ChallengeTests
             new TrialBossManager.FactionMonsters { Faction = CreatureType.Ogre, BossVariants = bosses.ToList(), Supports = new List<MonsterCard> { ogre } },
             new TrialBossManager.FactionMonsters { Faction = CreatureType.Goblin, Supports = new List<MonsterCard> { goblin } },
         });
+        TestEngine.Set(bossManager, "m_supportCounts", new[] { 1, 1, 2, 2, 3 });
         TestEngine.Set(CardManager.Instance, "m_trialBossManager", bossManager);
         AdventureScene.Create<BossNames>("BossNames");
 

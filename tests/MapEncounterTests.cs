@@ -1,0 +1,58 @@
+using NodeCanvas.Framework;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A run's map: dealt as the game state of the map starts a new dungeon, moved on by choosing a
+/// slot, and the encounter met there run to its page, whose option the player picks.
+/// </summary>
+public class MapEncounterTests
+{
+    /// <summary>
+    /// A node of a_tree that adds a_gold to the player's gold.
+    /// </summary>
+    private static ActionNode GoldNode(EncounterTree a_tree, int a_gold)
+    {
+        SetGoldTask task = new SetGoldTask();
+        task.Operation = ParadoxNotion.OperationMethod.Add;
+        task.valueB = new BBParameter<int>(a_gold);
+        task.m_announce = new BBParameter<bool>(false);
+        return RunScene.Action(a_tree, task);
+    }
+
+    [Fact]
+    public void TheMapDealtMovesOnToAnEncounterWhosePageRunsTheOptionPicked()
+    {
+        TableScene.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        {
+            // The encounter: a page with two options, 5 gold or 50 gold.
+            EncounterTree tree = RunScene.Tree();
+            PageNode page = tree.AddNode<PageNode>();
+            tree.ConnectNodes(page, GoldNode(tree, 5));
+            tree.ConnectNodes(page, GoldNode(tree, 50));
+            RunScene run = RunScene.Build(folder, tree);
+
+            run.Start();
+            TableScene.AssertNoErrors();
+            Assert.Same(run.Map.MapLayout.Entry, run.Map.PlayerCounter.CurrentSlot);
+            Assert.Equal("room", run.Room.TopCard.CardData.Id);
+            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
+
+            run.EnterRoom();
+            TableScene.AssertNoErrors();
+            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+            Assert.NotNull(Encounter.Instance);
+            Assert.Same(run.Options, RunScene.SelectedGroup);
+
+            // The second option (navigated to) is picked: 50 gold.
+            UIInputManager.OnNavigate(InputButton.Down);
+            RunScene.Click(run.OptionButtons[1]);
+            EngineLoop.RunFrames(300);
+            TableScene.AssertNoErrors();
+            Assert.Equal(50, Player.Instance.Gold.Get());
+            Assert.Null(Encounter.Instance);
+            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
+        }
+    }
+}
