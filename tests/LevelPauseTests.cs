@@ -1,10 +1,10 @@
+using InControl;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The pause menu over a fight: Pause (as UIInputManager raises it for the button) opens it and
-/// the game goes to GameState_Level_Pause; Pause again closes it and the fight goes back to level
-/// play.
+/// The pause menu over a fight: the Pause key opens it and the game goes to
+/// GameState_Level_Pause; the key again closes it and the fight goes back to level play.
 /// </summary>
 public class LevelPauseTests
 {
@@ -17,16 +17,17 @@ public class LevelPauseTests
             scene.BuildFight();
             scene.BeginEncounter();
             PauseMenuManager pause = MenuManager.Instance.PauseMenuManager;
+            // The interface's input, which raises the Pause button for the pause menu.
+            new GameObject("UIInputManager").AddComponent<UIInputManager>();
 
-            // The Pause binding (issue 17's) leads here, once the menus are still.
             CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the play menu is in");
-            UIInputManager.OnInputButton(InputButton.Pause);
+            CombatScene.Press(Key.P);
             CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the pause menu opens");
             Assert.True(CombatScene.InState<GameState_Level_Pause>());
             Assert.Equal(PauseMenuManager.StateType.Pause, pause.CurrentState);
             Assert.Same(MenuManager.Instance.PauseMenuManager.GetComponentInChildren<PauseMenu>().Menu, MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause));
 
-            UIInputManager.OnInputButton(InputButton.Pause);
+            CombatScene.Press(Key.P);
             CombatScene.RunUntil(() => pause.CurrentState == PauseMenuManager.StateType.Closed && !MenuManager.Instance.IsTransitioning, 120, "the pause menu closes");
             Assert.True(CombatScene.InState<GameState_Level_Play>());
             Assert.Null(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause));
