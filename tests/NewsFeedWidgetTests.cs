@@ -34,6 +34,7 @@ public class NewsFeedWidgetTests
     [Fact]
     public void TheStartScreenShowsTheFeedFileItsCacheOnceTheFileIsGoneAndNothingWithoutEither()
     {
+        TestEngine.Fresh();
         File.Delete(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"));
         Directory.CreateDirectory(Path.GetDirectoryName(FeedPath));
         File.Delete(FeedPath);
