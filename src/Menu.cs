@@ -262,8 +262,10 @@ public class Menu : MonoBehaviour
 			}
 		}
 
-		// Pause follows the menu that ends up visible, not only the target.
-		CheckPause(passMenu);
+		// Pause follows the menu that ends up visible, not only the target; under a menu of a higher
+		// stack, that menu keeps it.
+		if (MenuManager.Instance.CheckPriority((from != null ? from : to).Priority))
+			CheckPause(passMenu);
 
 		inTransition = new MenuStack.Transition(to);
 
