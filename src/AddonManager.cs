@@ -50,8 +50,9 @@ public class AddonManager : MonoBehaviour, IGlobalSingleton
     }
 
     /// <summary>
-    /// Queues the token of every unlocked add-on the profile does not have yet, for the token
-    /// unlock; true when there was any.
+    /// Queues the token of every unlocked add-on whose required challenges the profile has
+    /// completed and whose token it does not have yet, for the token unlock; true when there was
+    /// any.
     /// </summary>
     public bool ApplyNewAddons()
     {
@@ -67,7 +68,8 @@ public class AddonManager : MonoBehaviour, IGlobalSingleton
             foreach (Addon addon in addonSet.Addons)
             {
                 TokenAddon tokenAddon = addon as TokenAddon;
-                if (tokenAddon != null && tokenAddon.TokenOwner != null && !profile.AddonTokenOwners.Contains(tokenAddon.TokenOwner.Id))
+                if (tokenAddon != null && tokenAddon.TokenOwner != null && !profile.AddonTokenOwners.Contains(tokenAddon.TokenOwner.Id)
+                    && tokenAddon.HasMetRequirements(profile.ChallengeData))
                 {
                     TokenManager.Instance.AddAddonToken(tokenAddon.TokenOwner);
                     applied = true;

@@ -1530,6 +1530,12 @@ public class TokenManager : MonoBehaviour
 
 	public void AddAddonToken(TokenOwner a_tokenOwner)
 	{
+		// ApplyNewAddons may run again before the activation: an owner is queued once.
+		if(m_pendingActivationTokenOwners.Contains(a_tokenOwner))
+		{
+			return;
+		}
+
 		m_pendingActivationTokenOwners.Add(a_tokenOwner);
 	}
 
