@@ -82,8 +82,9 @@ public class ChallengeMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Draws the map for the current challenge set as a_challengeData has opened it, up to
-	/// a_highestAvailable: the pins of the open challenges stand, the others are down.
+	/// Draws the map for the current challenge set as a_challengeData has opened it: the pins
+	/// stand of the challenges in a_highestAvailable or a tier before it whose requirements
+	/// a_challengeData meets, the others are down.
 	/// </summary>
 	public StateData UpdateState(List<ChallengeData> a_challengeData, ChallengeResultData a_result, ChallengeTier a_highestAvailable, ChallengeTier a_nextLocked)
 	{
@@ -97,7 +98,8 @@ public class ChallengeMap : MonoBehaviour
 		ChallengeSet challengeSet = ChallengeManager.Instance.ChallengeSet;
 		foreach (ChallengeMapLocation location in m_locations.AllLocations)
 		{
-			if (IsInOpenTier(challengeSet, a_highestAvailable, location.CardPrefab))
+			if (IsInOpenTier(challengeSet, a_highestAvailable, location.CardPrefab)
+				&& Challenge.CheckRequirements(challengeSet, location.CardPrefab.ChallengePrefab, a_challengeData) == null)
 			{
 				state.OpenLocations.Add(location);
 			}

@@ -149,20 +149,21 @@ public class PlayerCounter : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Counts steps taken; a false step is also one more to walk off.
+	/// Counts steps taken. A step that a_moved the counter walks off a false step; one taken in
+	/// place (a fake move) is a false step, one more to walk off.
 	/// </summary>
-	public void Step(int a_steps, bool a_falseStep)
+	public void Step(int a_steps, bool a_moved)
 	{
 		m_levelMoveCounter += a_steps;
 		m_dungeonMoveCounter += a_steps;
-		if (a_falseStep)
+		if (a_moved)
 		{
-			m_falseSteps += a_steps;
-			m_falseStepCounter += a_steps;
+			m_falseStepCounter = Mathf.Max(0, m_falseStepCounter - a_steps);
 		}
 		else
 		{
-			m_falseStepCounter = Mathf.Max(0, m_falseStepCounter - a_steps);
+			m_falseSteps += a_steps;
+			m_falseStepCounter += a_steps;
 		}
 	}
 
@@ -259,7 +260,7 @@ public class PlayerCounter : MonoBehaviour
 
 			if (a_consumeFuel)
 			{
-				Step(1, false);
+				Step(1, true);
 				bool consumed = false;
 				TryConsumeFuel(() => consumed = true, false);
 				while (!consumed)
@@ -289,7 +290,7 @@ public class PlayerCounter : MonoBehaviour
 		m_currentSlot = null;
 		if (a_consumeFuel)
 		{
-			Step(1, false);
+			Step(1, true);
 		}
 		EndMove(a_callback);
 	}

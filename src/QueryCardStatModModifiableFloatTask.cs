@@ -60,21 +60,33 @@ public abstract class QueryCardStatModModifiableFloatTask : ActionTaskCard
         }
 
         /// <summary>
-        /// Sets the value by its base, keeping the offset and multiplier.
+        /// Sets the value by its base, keeping the offset and multiplier. Each setter calls its
+        /// callback back at once, as a stat does once it has changed.
         /// </summary>
         public void Set(float a_value, Action<Agent> a_callback, IStatModSource a_source)
         {
             m_base = m_multiplier != 0f ? a_value / m_multiplier - m_offset : 1f - m_offset;
+            Done(a_callback, a_source);
         }
 
         public void SetOffset(float value, Action<Agent> a_callback, IStatModSource a_statModSource)
         {
             m_offset = value;
+            Done(a_callback, a_statModSource);
         }
 
         public void SetMultiplier(float value, Action<Agent> a_callback, IStatModSource a_statModSource)
         {
             m_multiplier = value;
+            Done(a_callback, a_statModSource);
+        }
+
+        private static void Done(Action<Agent> a_callback, IStatModSource a_source)
+        {
+            if (a_callback != null)
+            {
+                a_callback(Agent.Make(a_source));
+            }
         }
 
         int IStat<int>.Get()

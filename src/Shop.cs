@@ -41,7 +41,7 @@ public class Shop
 	/// <summary>
 	/// What a_item costs or fetches in the active state.
 	/// </summary>
-	int GetPrice(IPurchasable a_item)
+	public int GetPrice(IPurchasable a_item)
 	{
 		int value = a_item.Value(m_activeState.Currency);
 		if (m_activeState.Type == ShopState.StateType.Buy)

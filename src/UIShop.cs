@@ -52,7 +52,7 @@ public class UIShop : MonoBehaviour
     }
 
     /// <summary>
-    /// Puts a price over every purchasable card on the browser's page.
+    /// Puts the encounter's shop's price over every purchasable card on the browser's page.
     /// </summary>
     public void RefreshValues()
     {
@@ -67,7 +67,7 @@ public class UIShop : MonoBehaviour
                 continue;
 
             UILabel value = Instantiate(m_valuePrefab, transform);
-            value.text = purchasable.Value(ShopState.ShopCurrency.Gold).ToString();
+            value.text = Encounter.Instance.Shop.GetPrice(purchasable).ToString();
             value.transform.position = cards[i].transform.position + m_valueOffset;
             m_values.Add(value);
         }
