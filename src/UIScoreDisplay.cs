@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The end-of-run scoreboard: the run's score and the best one, counted up when animated. Closing
-/// it (restart or continue) raises OnCloseEvent with the choice.
+/// The end-of-run scoreboard: the run's score and the best one, counted up when animated, and the
+/// companion to restart with, which the companion button steps through the companions of the
+/// player's deck. Closing it (restart or continue) raises OnCloseEvent with the choice.
 /// </summary>
 public class UIScoreDisplay : MonoBehaviour
 {
@@ -21,6 +23,8 @@ public class UIScoreDisplay : MonoBehaviour
     [SerializeField] private UISelectableGroup m_selectableGroup;
     [SerializeField] private UISelectable m_continueButton;
     [SerializeField] private UISelectable m_restartButton;
+    [SerializeField] private UISelectable m_companionButton;
+    [SerializeField] private UILabel m_companionLabel;
     [SerializeField] private float m_countDuration = 1.5f;
 
     public Action<CloseAction, UIScoreDisplay> OnCloseEvent;
@@ -29,7 +33,7 @@ public class UIScoreDisplay : MonoBehaviour
     private int m_bestScore;
 
     /// <summary>
-    /// The companion of the run, kept for a restart.
+    /// The companion picked for a restart: the run's until the companion button picks another.
     /// </summary>
     public CompanionCard CurrentCompanion { get; private set; }
 
@@ -37,6 +41,7 @@ public class UIScoreDisplay : MonoBehaviour
     {
         m_continueButton.SelectAction = s => Close(CloseAction.Continue);
         m_restartButton.SelectAction = s => Close(CloseAction.Restart);
+        m_companionButton.SelectAction = s => PickNextCompanion();
     }
 
     public void SetBackground(bool a_show)
@@ -52,7 +57,7 @@ public class UIScoreDisplay : MonoBehaviour
     {
         m_score = ScoreUtils.CalculateTotal(a_score);
         m_bestScore = a_bestScore != null ? ScoreUtils.CalculateTotal(a_bestScore) : m_score;
-        CurrentCompanion = Player.Instance.CompanionCard;
+        SetCompanion(Player.Instance.CompanionCard);
 
         m_scoreLabel.text = m_score.ToString();
         m_bestScoreLabel.text = m_bestScore.ToString();
@@ -86,6 +91,28 @@ public class UIScoreDisplay : MonoBehaviour
         UISelection.UnlockGroup(m_selectableGroup);
         if (UISelection.TrySetGroup(m_selectableGroup))
             UISelection.LockGroup(m_selectableGroup);
+    }
+
+    /// <summary>
+    /// Picks the companion after the current one (by kind) among those of the player's deck.
+    /// </summary>
+    private void PickNextCompanion()
+    {
+        List<Card> companions = Player.Instance.DeckCardSet.Cards.FindAll(c => c is CompanionCard);
+        if (companions.Count > 0)
+        {
+            int current = companions.FindIndex(c => CurrentCompanion != null && ((CompanionCard)c).CompanionTypeMask == CurrentCompanion.CompanionTypeMask);
+            SetCompanion((CompanionCard)companions[(current + 1) % companions.Count]);
+        }
+    }
+
+    private void SetCompanion(CompanionCard a_companion)
+    {
+        CurrentCompanion = a_companion;
+        if (a_companion != null)
+        {
+            UIUtils.SetLabelText(m_companionLabel, a_companion.Title, a_companion.StringLibrary);
+        }
     }
 
     private void Close(CloseAction a_action)
