@@ -249,7 +249,8 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     }
 
     /// <summary>
-    /// Saves the run in progress into the profile, and the profile with it.
+    /// Saves the run in progress, with the tokens waiting in the bowl, into the profile, and the
+    /// profile with it.
     /// </summary>
     public void SaveProgress()
     {
@@ -262,9 +263,9 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
         saveData.ChallengeSaveData = challenge.SaveProgress();
         saveData.PlayerData = player.Save();
         saveData.PlayerData.ShardTypeData = ShardManager.Instance.PendingShards;
-        if (m_profile.SaveData != null)
+        foreach (Token token in TokenManager.Instance.Pending)
         {
-            saveData.PlayerData.TokenOwnerData = m_profile.SaveData.PlayerData.TokenOwnerData;
+            saveData.PlayerData.TokenOwnerData.Add(new TokenOwnerData { Id = token.Owner.Id, TokenInstanceData = new TokenInstanceData { BowlIndex = token.BoneIndex } });
         }
 
         if (player.CompanionCard != null)
@@ -298,8 +299,9 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
     }
 
     /// <summary>
-    /// Restores the run a_saveData holds: the challenge and its progress, the player, what the
-    /// player wears, carries and follows, the table's decks and the map, in that order.
+    /// Restores the run a_saveData holds: the challenge and its progress, the player and the
+    /// tokens in the bowl, what the player wears, carries and follows, the table's decks and the
+    /// map, in that order.
     /// </summary>
     public void LoadProgress(SaveData a_saveData)
     {
@@ -313,6 +315,10 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
         challenge.LoadProgress(a_saveData.ChallengeSaveData);
 
         player.Load(a_saveData.PlayerData);
+        foreach (TokenOwnerData tokenOwnerData in a_saveData.PlayerData.TokenOwnerData)
+        {
+            LoadBowlToken(tokenOwnerData);
+        }
 
         if (a_saveData.CompanionCardData != null)
         {
@@ -352,6 +358,24 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
         Map.Instance.Load(a_saveData.MapData);
 
         m_isLoadingProgress = false;
+    }
+
+    /// <summary>
+    /// Puts the token of a_data's owner back in its place in the bowl, waiting there as it was.
+    /// </summary>
+    private static void LoadBowlToken(TokenOwnerData a_data)
+    {
+        TokenOwner tokenOwner = TokenOwner.GetTokenOwnerById(a_data.Id);
+        if (tokenOwner == null)
+        {
+            return;
+        }
+
+        tokenOwner.BuildTokenInstance();
+        Token token = tokenOwner.TokenInstance;
+        token.BoneIndex = a_data.TokenInstanceData.BowlIndex;
+        TokenManager.Instance.InsertBet(token);
+        TokenManager.Instance.Pending.Add(token);
     }
 
     private static void SaveModifiers(List<Modifiers.ModifierData> a_modifiers, List<CardData> a_cardData)
