@@ -322,6 +322,8 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	private CardContainer m_container;
 	
 	private bool m_flipped;
+	
+	private Token.Data m_tokenData;
 
 	private string m_defaultSelectEffect = "select";
 
@@ -2014,11 +2016,23 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	}
 	
 	/// <summary>
+	/// The reward this card stands for in a reward display (SetupTokenCard).
+	/// </summary>
+	public Token.Data TokenData
+	{
+		get
+		{
+			return m_tokenData;
+		}
+	}
+
+	/// <summary>
 	/// Readies this card to stand for the reward of a_data in a reward display: it lies face down
-	/// until the player reveals it.
+	/// until the player reveals it, and the display then shows the reward's text.
 	/// </summary>
 	public void SetupTokenCard(Token.Data a_data)
 	{
+		m_tokenData = a_data;
 		Flipped = true;
 	}
 

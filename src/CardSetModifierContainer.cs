@@ -208,8 +208,9 @@ public class CardSetModifierContainer : CardContainer
         Card card = a_selectable.GetComponent<Card>();
         if (card != null)
         {
-            // Reveal the card
+            // Reveal the card, under the text of the reward it stands for
             card.Flipped = false;
+            SetTitle(card.TokenData.Text, card.TokenData.Library);
             card.TriggerEffect("token_reveal_start");
 
             // Disable the selectable
@@ -411,7 +412,7 @@ public class CardSetModifierContainer : CardContainer
 					ModifierCard entry = CardManager.Instance.GetCardById( curseToken.CardId ) as ModifierCard;
 
                     // Create the card
-                    var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
+                    var enumerator = Card.Create(entry, m_dealingContainer, (card) =>
                     {
                         card.SetupTokenCard(new Token.Data()
                         {
@@ -441,7 +442,7 @@ public class CardSetModifierContainer : CardContainer
 					EncounterCard entry = CardManager.Instance.GetCardById( encounterToken.CardId ) as EncounterCard;
 
                     // Create the card
-                    var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
+                    var enumerator = Card.Create(entry, m_dealingContainer, (card) =>
                     {
                         card.SetupTokenCard(new Token.Data()
                         {

@@ -1,9 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// The fortune whose reward cards a card set modifier container shows, and the timing of their
-/// deal into view: each card takes CardTransitionTime, CardTransitionDelay after the one before,
-/// and CurrentFortune's reveal sound plays on it.
+/// The fortune whose reward cards a card set modifier container shows (the fortune card last dealt
+/// to the fortune deck), and the timing of their deal into view: each card takes
+/// CardTransitionTime, CardTransitionDelay after the one before, and CurrentFortune's reveal sound
+/// plays on it.
 /// </summary>
 public class FortuneManager : MonoBehaviour
 {
@@ -12,8 +13,6 @@ public class FortuneManager : MonoBehaviour
     public const float CardTransitionDelay = 0.1f;
 
     private static FortuneManager m_instance = null;
-
-    [SerializeField] private FortuneCard m_currentFortune = null;
 
     public static FortuneManager Instance
     {
@@ -27,7 +26,7 @@ public class FortuneManager : MonoBehaviour
     {
         get
         {
-            return m_currentFortune;
+            return DeckManager.Instance.Fortune.TopCard as FortuneCard;
         }
     }
 
