@@ -1,0 +1,70 @@
+using System.Collections.Generic;
+using Fentera.Data;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The tokens of the add-ons the player has, as GameState_Start finds them and GameState_TokenUnlock
+/// activates them: an add-on's token is given once its required challenges are completed, and its
+/// reward is shown face down on the reward display until the player reveals it.
+/// </summary>
+public class AddonTokenTests
+{
+    /// <summary>
+    /// A token add-on of an add-on set's bundle: its token rewards a_data, once a_required are
+    /// completed.
+    /// </summary>
+    private static TokenAddon TokenAddon(string a_name, TokenAppearance a_appearance, Token.Data a_data, params ChallengeCard[] a_required)
+    {
+        TokenAddon addon = AdventureScene.Prefab<TokenAddon>(a_name, a =>
+        {
+            TestEngine.Set(a, "m_assetGuid", "guid-" + a_name);
+            TestEngine.Set(a, "m_requiredChallenges", new List<ChallengeCard>(a_required));
+            TokenOwner owner = a.gameObject.AddComponent<TokenOwner>();
+            TestEngine.Set(owner, "m_tokenDataCollection", new List<Token.Data> { a_data });
+            owner.AppearancePrefab = a_appearance;
+        });
+        AssetManager.Instance.Addons.Add(addon);
+        return addon;
+    }
+
+    [Fact]
+    public void AnAddonTokenComesOnceItsChallengesAreCompletedAndItsRewardIsRevealedOnTheDisplay()
+    {
+        ProfileData profile = new ProfileData();
+        profile.ChallengeData.Add(new ChallengeData { Id = "first", TimesAttempted = 1, TimesCompleted = 1 });
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        ProfileManager profileManager = CardTableScene.Globals();
+        CardTableScene.Table();
+
+        ChallengeCard first = CardTableScene.ChallengeCardPrefab("first");
+        ChallengeCard second = CardTableScene.ChallengeCardPrefab("second");
+        CardTableScene.ChallengeSet(first, second);
+        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
+        EncounterCard rope = CardTableScene.EncounterCardPrefab("rope");
+        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
+        LocalStringLibrary library = AdventureScene.Prefab<LocalStringLibrary>("addon strings");
+        StringLink text = new StringLink("LANTERN_REWARD");
+        TokenAddon open = TokenAddon("lantern_token", appearance, CardTableScene.Reward(lantern, text, library), first);
+        TokenAddon locked = TokenAddon("rope_token", appearance, CardTableScene.Reward(rope, text, library), second);
+        AddonSet addonSet = AdventureScene.Prefab<AddonSet>("free_addons", s =>
+        {
+            TestEngine.Set(s, "m_assetGuid", "guid-free_addons");
+            TestEngine.Set(s, "m_addonSetType", global::AddonSet.AddonType.Free);
+            TestEngine.Set(s, "m_addons", new List<Addon> { open, locked });
+        });
+        AssetManager.Instance.AddonSets.Add(addonSet);
+
+        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_TokenUnlock));
+        CardSetModifierContainer display = DeckManager.Instance.CardSetModifierContainer;
+        CardTableScene.RunUntil(() => display.Cards.Count == 1 && !TokenManager.Instance.AnyPendingActivations, 30f);
+
+        Assert.Equal(new[] { "lantern_token" }, profileManager.Profile.AddonTokenOwners);
+        Assert.Contains(Player.Instance.DeckCardSet.Cards, c => c.CardData.Id == "lantern");
+        Assert.DoesNotContain(Player.Instance.DeckCardSet.Cards, c => c.CardData.Id == "rope");
+        Card shown = display.Cards[0];
+        Assert.Equal("lantern", shown.CardData.Id);
+        Assert.True(shown.Flipped);
+        Assert.Same(open.GetComponent<TokenOwner>().TokenDataCollection[0], shown.TokenData);
+    }
+}

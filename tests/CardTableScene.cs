@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Fentera.Data;
+using Fentera.Platform;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game past its start screen as the card table scene, the asset bundles and the profile file
+/// hold it, built in code for the runs of the game states: the Game object with the states a test
+/// goes through, the global singletons, the table's managers, decks and menus. Art is missing: a
+/// model is a bare object with a renderer and a collider. What the game logs as an error or an
+/// exception fails the test.
+/// </summary>
+internal static class CardTableScene
+{
+    private static readonly List<string> s_errors = new List<string>();
+
+    static CardTableScene()
+    {
+        Application.logMessageReceived += (a_condition, a_stackTrace, a_type) =>
+        {
+            if (a_type == LogType.Exception || a_type == LogType.Error)
+            {
+                s_errors.Add(a_condition + "\n" + a_stackTrace);
+            }
+        };
+    }
+
+    /// <summary>
+    /// A fresh engine on a machine whose profile file holds a_collection (none when null), as an
+    /// earlier session saved it.
+    /// </summary>
+    internal static void Fresh(ProfileCollectionData a_collection)
+    {
+        TestEngine.Fresh();
+        UISelection.StaticReset();
+        s_errors.Clear();
+        File.Delete(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"));
+        if (a_collection != null)
+        {
+            IPlatform platform = PlatformLocator.GetCurrentPlatform();
+            platform.SaveProfileAsync(a_collection);
+            RunUntil(() => !platform.PerformingAsyncIO);
+            TestEngine.Fresh();
+        }
+    }
+
+    /// <summary>
+    /// A profile collection whose first slot holds a_profile.
+    /// </summary>
+    internal static ProfileCollectionData Collection(ProfileData a_profile)
+    {
+        ProfileCollectionData collection = new ProfileCollectionData { MostRecentSlot = 0 };
+        collection.Slots.Add(new SlotData { ProfileData = a_profile });
+        collection.Slots.Add(new SlotData());
+        collection.Slots.Add(new SlotData());
+        return collection;
+    }
+
+    /// <summary>
+    /// Runs frames until a_done, failing after a_seconds (file work runs on a worker thread) or on
+    /// an error the game logs.
+    /// </summary>
+    internal static void RunUntil(Func<bool> a_done, float a_seconds = 10f)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(a_seconds);
+        while (!a_done())
+        {
+            AssertNoErrors();
+            Assert.True(DateTime.UtcNow < end, "timed out");
+            EngineLoop.RunFrame();
+            Thread.Sleep(0);
+        }
+        AssertNoErrors();
+    }
+
+    /// <summary>
+    /// The global singletons: the profile manager with the profile file read and its most recent
+    /// slot chosen (as GameState_Init and GameState_Profile do), the asset and card managers, the
+    /// add-on, shard and challenge managers and the equipment stats.
+    /// </summary>
+    internal static ProfileManager Globals()
+    {
+        ProfileManager profileManager = AdventureScene.Create<ProfileManager>("ProfileManager");
+        profileManager.LoadAsync();
+        RunUntil(() => profileManager.IsProfileLoaded);
+        profileManager.LoadMostRecentSave();
+        AdventureScene.CardManagers();
+        AdventureScene.Create<AddonManager>("AddonManager");
+        AdventureScene.Create<ShardManager>("ShardManager");
+        AdventureScene.Create<EquipmentStats>("EquipmentStats");
+        return profileManager;
+    }
+
+    /// <summary>
+    /// An encounter card prefab in the asset manager's card library.
+    /// </summary>
+    internal static EncounterCard EncounterCardPrefab(string a_id)
+    {
+        EncounterCard prefab = AdventureScene.Prefab<EncounterCard>(a_id, card =>
+        {
+            card.gameObject.AddComponent<MotionController>();
+            card.gameObject.AddComponent<LocalStringLibrary>();
+            TestEngine.Set(card, "m_cardData", new EncounterCardData { Id = a_id });
+            TestEngine.Set(card, "m_assetGuid", "guid-" + a_id);
+        });
+        AssetManager.Instance.Cards.Add(prefab);
+        return prefab;
+    }
+
+    internal static ChallengeCard ChallengeCardPrefab(string a_id)
+    {
+        Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c => TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id }));
+        return AdventureScene.CardPrefab<ChallengeCard>(a_id, c => TestEngine.Set(c, "m_challengePrefab", challenge));
+    }
+
+    /// <summary>
+    /// The game's challenge set, in the asset manager's library: one tier of a_challenges.
+    /// </summary>
+    internal static ChallengeSet ChallengeSet(params ChallengeCard[] a_challenges)
+    {
+        ChallengeSet set = AdventureScene.Prefab<ChallengeSet>("ChallengeSet_Game", s =>
+        {
+            TestEngine.Set(s, "m_id", "ChallengeSet_Game");
+            TestEngine.Set(s, "m_assetGuid", "guid-ChallengeSet_Game");
+            ChallengeTier tier = SceneLoader.Add<ChallengeTier>(s.gameObject, "Tier 0");
+            TestEngine.Set(tier, "m_challengeCardPrefabs", new List<ChallengeCard>(a_challenges));
+            s.ChallengeTiers.Add(tier);
+        });
+        AssetManager.Instance.ChallengeSets.Add(set);
+        return set;
+    }
+
+    /// <summary>
+    /// A bare model: a renderer and a collider, with an animator playing a_clips.
+    /// </summary>
+    internal static Model ModelPrefab(string a_name, params string[] a_clips)
+    {
+        return AdventureScene.Prefab<Model>(a_name, model => AddModelParts(model, a_clips));
+    }
+
+    /// <summary>
+    /// A model of the scene's, on a child of a_prop.
+    /// </summary>
+    internal static Model Model(GameObject a_prop, params string[] a_clips)
+    {
+        Model model = SceneLoader.Add<Model>(a_prop, "Model");
+        AddModelParts(model, a_clips);
+        return model;
+    }
+
+    private static void AddModelParts(Model a_model, string[] a_clips)
+    {
+        a_model.gameObject.AddComponent<MeshRenderer>();
+        a_model.gameObject.AddComponent<BoxCollider>();
+        Animator animator = a_model.gameObject.AddComponent<Animator>();
+        RuntimeAnimatorController controller = new RuntimeAnimatorController();
+        List<AnimationClip> clips = new List<AnimationClip>();
+        foreach (string clip in a_clips)
+        {
+            clips.Add(new AnimationClip { name = clip, length = 0.1f });
+        }
+        controller.animationClips = clips.ToArray();
+        animator.runtimeAnimatorController = controller;
+    }
+
+    /// <summary>
+    /// A token appearance asset in the asset manager's library.
+    /// </summary>
+    internal static TokenAppearance TokenAppearance(string a_id)
+    {
+        Model model = ModelPrefab("token model");
+        TokenAppearance appearance = AdventureScene.Prefab<TokenAppearance>(a_id, a =>
+        {
+            TestEngine.Set(a, "m_id", a_id);
+            TestEngine.Set(a, "m_assetGuid", "guid-" + a_id);
+            TestEngine.Set(a, "m_modelPrefab", model);
+        });
+        AssetManager.Instance.TokenAppearances.Add(appearance);
+        return appearance;
+    }
+
+    /// <summary>
+    /// A token's reward: a_card added to the player's deck, under a_text of a_library.
+    /// </summary>
+    internal static Token.Data Reward(Card a_card, StringLink a_text, LocalStringLibrary a_library)
+    {
+        Token.Data data = new Token.Data { Text = a_text, Library = a_library };
+        CardRewards.Entry entry = new CardRewards.Entry { Target = CardRewards.TargetType.Deck };
+        entry.Card = a_card;
+        data.Rewards.Add.Add(entry);
+        return data;
+    }
+
+    /// <summary>
+    /// The table: the player, the decks (with the reward display), the token bowl and its
+    /// floater, the menus, the cameras, the dealer, the voice, the music and the interface models.
+    /// </summary>
+    internal static void Table()
+    {
+        CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck");
+        CardSet initialLoadout = AdventureScene.Prefab<CardSet>("InitialLoadout");
+        CardContainerLayout layout = AdventureScene.LayoutPrefab();
+        TokenNode nodePrefab = AdventureScene.Prefab<TokenNode>("TokenNode", node =>
+        {
+            Model model = node.gameObject.AddComponent<Model>();
+            node.gameObject.AddComponent<Animator>();
+            TestEngine.Set(node, "m_model", model);
+            TestEngine.Set(node, "m_AnimationTransform", node.transform);
+        });
+
+        Player player = SceneLoader.Add<Player>(SceneLoader.Root("Player"));
+        SceneLoader.Set(player, "m_initialDeck", initialDeck);
+        SceneLoader.Set(player, "m_initialLoadout", initialLoadout);
+
+        GameObject menus = SceneLoader.Root("MenuManager");
+        MenuManager menuManager = SceneLoader.Add<MenuManager>(menus);
+        Menu activationMenu = Menu(menus, "TokenActivationMenu");
+        Menu(menus, "TokenUnlockMenu");
+
+        GameObject table = SceneLoader.Root("CardTable");
+        DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
+        CardContainer dealing = SceneLoader.Add<CardContainer>(table, "RewardDealing");
+        SceneLoader.Set(dealing, "m_layoutPrefab", layout);
+        CardSetModifierContainer rewards = SceneLoader.Add<CardSetModifierContainer>(table, "Rewards");
+        SceneLoader.Add<UISelectableGroup>(rewards.gameObject);
+        SceneLoader.Set(rewards, "m_layoutPrefab", layout);
+        SceneLoader.Set(rewards, "m_layouts", new[] { layout });
+        SceneLoader.Set(rewards, "m_dealingContainer", dealing);
+        SceneLoader.Set(rewards, "m_titleText", SceneLoader.Add<UILabel>(rewards.gameObject, "Title"));
+        SceneLoader.Set(rewards, "m_titleTransition", SceneLoader.Add<Transition>(rewards.gameObject, "TitleTransition"));
+        SceneLoader.Set(rewards, "m_addSelectable", SceneLoader.Add<UISelectable>(rewards.gameObject, "Add"));
+        SceneLoader.Set(deckManager, "m_cardSetModifierContainer", rewards);
+
+        TokenManager tokenManager = SceneLoader.Add<TokenManager>(table);
+        SceneLoader.Set(tokenManager, "m_nodePrefab", nodePrefab);
+        SceneLoader.Set(tokenManager, "m_nodeContainer", SceneLoader.Child(table, "Bowl").transform);
+        SceneLoader.Set(tokenManager, "m_numBowlPositions", 6);
+        SceneLoader.Set(tokenManager, "m_activationMenu", activationMenu);
+        TokenPositions positions = SceneLoader.Add<TokenPositions>(table, "TokenPositions");
+        TokenFloater floater = SceneLoader.Add<TokenFloater>(positions.gameObject, "TokenFloater");
+        SceneLoader.Set(floater, "m_selectable", SceneLoader.Add<UISelectable>(floater.gameObject, "Floater"));
+        SceneLoader.Set(positions, "m_tokenFloater", floater);
+
+        GameObject ui3d = SceneLoader.Root("UI3D");
+        GameObject uiCamera = SceneLoader.Child(SceneLoader.Child(ui3d, "CameraRig"), "UICamera");
+        uiCamera.AddComponent<Camera>();
+        UI3D ui = SceneLoader.Add<UI3D>(ui3d);
+        SceneLoader.Set(ui, "m_uiCamera", SceneLoader.Add<UICamera>(uiCamera));
+        TransitionCounter blackFade = SceneLoader.Add<TransitionCounter>(ui3d, "BlackFade");
+        SceneLoader.Set(blackFade, "m_transition", blackFade.gameObject.AddComponent<Transition>());
+        SceneLoader.Set(ui, "m_blackFade", blackFade);
+        GameObject cameras = SceneLoader.Root("CardCamera");
+        CardCamera cardCamera = SceneLoader.Add<CardCamera>(cameras);
+        SceneLoader.Set(cardCamera, "m_startCamera", SceneLoader.Add<FixedCamera>(cameras, "StartCamera"));
+        SceneLoader.Set(cardCamera, "m_mapCamera", SceneLoader.Add<FixedCamera>(cameras, "MapCamera"));
+
+        Dealer dealer = SceneLoader.Add<Dealer>(SceneLoader.Root("Dealer"));
+        SceneLoader.Set(dealer, "m_twitchDiscoBallModelOff", SceneLoader.Child(dealer.gameObject, "DiscoBallOff").transform);
+        SceneLoader.Set(dealer, "m_model", Model(dealer.gameObject));
+        SceneLoader.Add<Voice>(SceneLoader.Root("Voice"));
+        SceneLoader.Add<MusicManager>(SceneLoader.Root("MusicManager"));
+        SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
+        SceneLoader.Load();
+    }
+
+    /// <summary>
+    /// The Game object with one object for each of a_states, the first its initial state. The
+    /// game starts on the next frame.
+    /// </summary>
+    internal static Game Game(params Type[] a_states)
+    {
+        GameObject gameObject = SceneLoader.Root("Game");
+        Game game = SceneLoader.Add<Game>(gameObject);
+        List<GameState> states = new List<GameState>();
+        foreach (Type type in a_states)
+        {
+            GameObject stateObject = SceneLoader.Child(gameObject, type.Name);
+            stateObject.SetActive(false);
+            GameState state = (GameState)SceneLoader.Add(stateObject, type);
+            if (state is GameState_TokenUnlock)
+            {
+                SceneLoader.Set(state, "m_menu", Menu("TokenUnlockMenu"));
+            }
+            states.Add(state);
+        }
+        SceneLoader.Set(game, "m_gameStates", states.ToArray());
+        SceneLoader.Set(game, "m_initialGameState", states[0]);
+        SceneLoader.Load();
+        return game;
+    }
+
+    /// <summary>
+    /// The menu manager's menu of that name.
+    /// </summary>
+    internal static Menu Menu(string a_name)
+    {
+        return Array.Find(MenuManager.Instance.GetComponentsInChildren<Menu>(true), m => m.name == a_name);
+    }
+
+    private static Menu Menu(GameObject a_menuManager, string a_name)
+    {
+        Menu menu = SceneLoader.Add<Menu>(a_menuManager, a_name);
+        SceneLoader.Add<UIPanel>(SceneLoader.Add<Transition>(menu.gameObject, "Fade").gameObject);
+        return menu;
+    }
+
+    internal static void AssertNoErrors()
+    {
+        Assert.True(s_errors.Count == 0, string.Join("\n", s_errors));
+    }
+}
