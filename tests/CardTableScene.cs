@@ -49,6 +49,16 @@ internal static class CardTableScene
     }
 
     /// <summary>
+    /// The game started again on the same machine: a fresh engine, the files kept.
+    /// </summary>
+    internal static void NextSession()
+    {
+        TestEngine.Fresh();
+        UISelection.StaticReset();
+        s_errors.Clear();
+    }
+
+    /// <summary>
     /// A profile collection whose first slot holds a_profile.
     /// </summary>
     internal static ProfileCollectionData Collection(ProfileData a_profile)
@@ -92,13 +102,14 @@ internal static class CardTableScene
         AdventureScene.Create<AddonManager>("AddonManager");
         AdventureScene.Create<ShardManager>("ShardManager");
         AdventureScene.Create<EquipmentStats>("EquipmentStats");
+        AdventureScene.Create<ChallengeManager>("ChallengeManager");
         return profileManager;
     }
 
     /// <summary>
     /// An encounter card prefab in the asset manager's card library.
     /// </summary>
-    internal static EncounterCard EncounterCardPrefab(string a_id)
+    internal static EncounterCard EncounterCardPrefab(string a_id, Action<EncounterCard> a_setFields = null)
     {
         EncounterCard prefab = AdventureScene.Prefab<EncounterCard>(a_id, card =>
         {
@@ -106,6 +117,10 @@ internal static class CardTableScene
             card.gameObject.AddComponent<LocalStringLibrary>();
             TestEngine.Set(card, "m_cardData", new EncounterCardData { Id = a_id });
             TestEngine.Set(card, "m_assetGuid", "guid-" + a_id);
+            if (a_setFields != null)
+            {
+                a_setFields(card);
+            }
         });
         AssetManager.Instance.Cards.Add(prefab);
         return prefab;
@@ -204,6 +219,14 @@ internal static class CardTableScene
         CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck");
         CardSet initialLoadout = AdventureScene.Prefab<CardSet>("InitialLoadout");
         CardContainerLayout layout = AdventureScene.LayoutPrefab();
+        PlayerCounter counterPrefab = AdventureScene.Prefab<PlayerCounter>("PlayerCounter");
+        Model dummyModel = AdventureScene.Prefab<Model>("DummyModel");
+        MapLayoutSlot slotPrefab = AdventureScene.Prefab<MapLayoutSlot>("MapLayoutSlot", slot =>
+        {
+            slot.gameObject.AddComponent<UISelectable>();
+            slot.gameObject.AddComponent<SimplePathNode>();
+            TestEngine.Set(slot, "m_layoutPrefab", layout);
+        });
         TokenNode nodePrefab = AdventureScene.Prefab<TokenNode>("TokenNode", node =>
         {
             Model model = node.gameObject.AddComponent<Model>();
@@ -218,6 +241,7 @@ internal static class CardTableScene
 
         GameObject menus = SceneLoader.Root("MenuManager");
         MenuManager menuManager = SceneLoader.Add<MenuManager>(menus);
+        SceneLoader.Set(menuManager, "m_mapMenu", Menu(menus, "MapMenu"));
         Menu activationMenu = Menu(menus, "TokenActivationMenu");
         Menu(menus, "TokenUnlockMenu");
 
@@ -234,6 +258,26 @@ internal static class CardTableScene
         SceneLoader.Set(rewards, "m_titleTransition", SceneLoader.Add<Transition>(rewards.gameObject, "TitleTransition"));
         SceneLoader.Set(rewards, "m_addSelectable", SceneLoader.Add<UISelectable>(rewards.gameObject, "Add"));
         SceneLoader.Set(deckManager, "m_cardSetModifierContainer", rewards);
+
+        // Every deck and spread of the table.
+        foreach (System.Reflection.FieldInfo field in typeof(DeckManager).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+        {
+            if (field.FieldType == typeof(CardContainer))
+            {
+                CardContainer container = SceneLoader.Add<CardContainer>(table, field.Name);
+                SceneLoader.Set(container, "m_layoutPrefab", layout);
+                field.SetValue(deckManager, container);
+            }
+        }
+
+        Map map = SceneLoader.Add<Map>(table, "Map");
+        SceneLoader.Add<UISelectableGroup>(map.gameObject);
+        SceneLoader.Set(map, "m_pathfinder", new SimplePathFinder());
+        SceneLoader.Set(map, "m_layoutLocation", map.transform);
+        SceneLoader.Set(map, "m_playerCounterStartPos", map.transform);
+        SceneLoader.Set(map, "m_playerCounterPrefab", counterPrefab);
+        SceneLoader.Set(map, "m_mapLayoutSlotPrefab", slotPrefab);
+        SceneLoader.Set(SceneLoader.Add<CardTableManager>(table), "m_map", map);
 
         TokenManager tokenManager = SceneLoader.Add<TokenManager>(table);
         SceneLoader.Set(tokenManager, "m_nodePrefab", nodePrefab);
@@ -262,8 +306,39 @@ internal static class CardTableScene
         SceneLoader.Set(dealer, "m_twitchDiscoBallModelOff", SceneLoader.Child(dealer.gameObject, "DiscoBallOff").transform);
         SceneLoader.Set(dealer, "m_model", Model(dealer.gameObject));
         SceneLoader.Add<Voice>(SceneLoader.Root("Voice"));
-        SceneLoader.Add<MusicManager>(SceneLoader.Root("MusicManager"));
+        MusicManager music = SceneLoader.Add<MusicManager>(SceneLoader.Root("MusicManager"));
+        SoundGroup[] channels = new SoundGroup[2];
+        for (int i = 0; i < channels.Length; i++)
+        {
+            channels[i] = SceneLoader.Add<SoundGroup>(music.gameObject, "Channel " + i);
+            SceneLoader.Set(channels[i], "m_instances", new[] { channels[i].gameObject.AddComponent<AudioSource>() });
+        }
+        SceneLoader.Set(music, "m_channels", channels);
+
+        // The 2D interface with its primary nav bar.
+        UIManager uiManager = SceneLoader.Add<UIManager>(SceneLoader.Root("UIManager"));
+        SceneLoader.Set(uiManager, "m_uiEffects", SceneLoader.Add<EffectSet>(uiManager.gameObject, "Effects"));
+        SceneLoader.Set(uiManager, "m_dummyModelPrefab", dummyModel);
+        GameObject ui2d = SceneLoader.Root("UI2D");
+        SelectionNavBar navBar = SceneLoader.Add<SelectionNavBar>(ui2d, "PrimaryNavBar");
+        UILabel title = SceneLoader.Add<UILabel>(navBar.gameObject, "Title");
+        SceneLoader.Add<UILocalize>(title.gameObject);
+        SceneLoader.Set(navBar, "m_title", title);
+        SceneLoader.Set(navBar, "m_transition", SceneLoader.Add<Transition>(navBar.gameObject, "Fade"));
+        foreach (string controlSet in new[] { "m_controllerControlSet", "m_kmControlSet" })
+        {
+            SelectionNavBar.ControlSet set = SceneLoader.Add<SelectionNavBar.ControlSet>(navBar.gameObject, controlSet);
+            foreach (string button in new[] { "m_selectButton", "m_cancelButton", "m_f2Button", "m_f3Button" })
+            {
+                NavBarButton control = SceneLoader.Add<NavBarButton>(set.gameObject, button);
+                SceneLoader.Add<UISelectable>(control.gameObject);
+                SceneLoader.Set(set, button, control);
+            }
+            SceneLoader.Set(navBar, controlSet, set);
+        }
+        SceneLoader.Set(SceneLoader.Add<UI2D>(ui2d), "m_primaryNavBar", navBar);
         SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
+        SceneLoader.Add<CardTableLoader>(SceneLoader.Root("CardTableLoader"));
         SceneLoader.Load();
     }
 
@@ -285,8 +360,16 @@ internal static class CardTableScene
             {
                 SceneLoader.Set(state, "m_menu", Menu("TokenUnlockMenu"));
             }
+            if (state is GameState_Map)
+            {
+                SceneLoader.Set(state, "m_skipSelectable", SceneLoader.Add<UISelectable>(stateObject, "Skip"));
+            }
             states.Add(state);
         }
+        // What GameState_Profile does before it goes on to GameState_Start.
+        ChallengeManager.Instance.PopulateChallengeSets();
+        ShardManager.Instance.LoadShards(ProfileManager.Instance.Profile.SaveData);
+
         SceneLoader.Set(game, "m_gameStates", states.ToArray());
         SceneLoader.Set(game, "m_initialGameState", states[0]);
         SceneLoader.Load();
