@@ -10,24 +10,6 @@ using Xunit;
 /// </summary>
 public class AddonTokenTests
 {
-    /// <summary>
-    /// A token add-on of an add-on set's bundle: its token rewards a_data, once a_required are
-    /// completed.
-    /// </summary>
-    private static TokenAddon TokenAddon(string a_name, TokenAppearance a_appearance, Token.Data a_data, params ChallengeCard[] a_required)
-    {
-        TokenAddon addon = AdventureScene.Prefab<TokenAddon>(a_name, a =>
-        {
-            TestEngine.Set(a, "m_assetGuid", "guid-" + a_name);
-            TestEngine.Set(a, "m_requiredChallenges", new List<ChallengeCard>(a_required));
-            TokenOwner owner = a.gameObject.AddComponent<TokenOwner>();
-            TestEngine.Set(owner, "m_tokenDataCollection", new List<Token.Data> { a_data });
-            owner.AppearancePrefab = a_appearance;
-        });
-        AssetManager.Instance.Addons.Add(addon);
-        return addon;
-    }
-
     [Fact]
     public void AnAddonTokenComesOnceItsChallengesAreCompletedAndItsRewardIsRevealedOnTheDisplay()
     {
@@ -45,15 +27,9 @@ public class AddonTokenTests
         TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
         LocalStringLibrary library = AdventureScene.Prefab<LocalStringLibrary>("addon strings");
         StringLink text = new StringLink("LANTERN_REWARD");
-        TokenAddon open = TokenAddon("lantern_token", appearance, CardTableScene.Reward(lantern, text, library), first);
-        TokenAddon locked = TokenAddon("rope_token", appearance, CardTableScene.Reward(rope, text, library), second);
-        AddonSet addonSet = AdventureScene.Prefab<AddonSet>("free_addons", s =>
-        {
-            TestEngine.Set(s, "m_assetGuid", "guid-free_addons");
-            TestEngine.Set(s, "m_addonSetType", global::AddonSet.AddonType.Free);
-            TestEngine.Set(s, "m_addons", new List<Addon> { open, locked });
-        });
-        AssetManager.Instance.AddonSets.Add(addonSet);
+        TokenAddon open = CardTableScene.TokenAddon("lantern_token", appearance, CardTableScene.Reward(lantern, text, library), first);
+        TokenAddon locked = CardTableScene.TokenAddon("rope_token", appearance, CardTableScene.Reward(rope, text, library), second);
+        CardTableScene.FreeAddonSet(open, locked);
 
         CardTableScene.Game(typeof(GameState_Start), typeof(GameState_TokenUnlock));
         CardSetModifierContainer display = DeckManager.Instance.CardSetModifierContainer;

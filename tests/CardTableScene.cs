@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Fentera.Data;
 using Fentera.Platform;
@@ -126,10 +127,91 @@ internal static class CardTableScene
         return prefab;
     }
 
+    /// <summary>
+    /// A companion card prefab whose spawner brings a companion of a_type, in the asset
+    /// manager's card library.
+    /// </summary>
+    internal static CompanionCard CompanionCardPrefab(string a_id, CompanionType a_type)
+    {
+        AIRef companionRef = AdventureScene.Prefab<AIRef>(a_id + " ref", r =>
+        {
+            TestEngine.Set(r, "m_assetId", a_id + "_ref");
+            TestEngine.Set(r, "m_assetGuid", "guid-" + a_id + "_ref");
+            TestEngine.Set(r.gameObject.AddComponent<CompanionRef>(), "m_companionType", a_type);
+        });
+        AssetManager.Instance.AIRefs.Add(companionRef);
+        AISpawner.Template template = new AISpawner.Template();
+        AIRefLink link = new AIRefLink();
+        link.Set(companionRef);
+        TestEngine.Set(template, "m_refLink", link);
+        AISpawner spawner = AdventureScene.Prefab<AISpawnerSimple>(a_id + " spawner", sp => TestEngine.Set(sp, "m_templates", new[] { template }));
+        CompanionCard card = AdventureScene.Prefab<CompanionCard>(a_id, c =>
+        {
+            c.gameObject.AddComponent<MotionController>();
+            c.gameObject.AddComponent<LocalStringLibrary>();
+            TestEngine.Set(c, "m_cardData", new CompanionCardData { Id = a_id });
+            TestEngine.Set(c, "m_assetGuid", "guid-" + a_id);
+            TestEngine.Set(c, "m_aiSpawner", spawner);
+        });
+        AssetManager.Instance.Cards.Add(card);
+        return card;
+    }
+
     internal static ChallengeCard ChallengeCardPrefab(string a_id)
     {
         Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c => TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id }));
         return AdventureScene.CardPrefab<ChallengeCard>(a_id, c => TestEngine.Set(c, "m_challengePrefab", challenge));
+    }
+
+    /// <summary>
+    /// A challenge card prefab whose challenge has a dungeon, to be played.
+    /// </summary>
+    internal static ChallengeCard RunChallengeCardPrefab(string a_id, bool a_scored = false)
+    {
+        Dungeon dungeon = AdventureScene.Prefab<Dungeon>("Dungeon " + a_id);
+        Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c =>
+        {
+            TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id });
+            TestEngine.Set(c, "m_dungeonPrefab", dungeon);
+        });
+        return AdventureScene.CardPrefab<ChallengeCard>(a_id, c =>
+        {
+            TestEngine.Set(c, "m_challengePrefab", challenge);
+            TestEngine.Set(c, "m_isScored", a_scored);
+        });
+    }
+
+    /// <summary>
+    /// A run of the challenge "first" in progress, saved in a_profile: on the first level (of two
+    /// slots), the player on its first slot.
+    /// </summary>
+    internal static SaveData SavedRun(ProfileData a_profile)
+    {
+        SaveData run = new SaveData
+        {
+            ChallengeCardData = new CardData { Id = "first" },
+            ChallengeSaveData = new ChallengeSaveData
+            {
+                ChallengeSet = "ChallengeSet_Game",
+                DungeonData = new DungeonData(),
+                AdventuresTrackingData = new AdventuresTrackingData(),
+                ShopData = new ShopData(),
+            },
+            MapData = new MapData { ExitSlotIndex = 1 },
+        };
+        MapLayoutData level = new MapLayoutData
+        {
+            GridWidth = 2,
+            GridHeight = 1,
+            SlotData = new[]
+            {
+                new MapSlotData { X = 0, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter },
+                new MapSlotData { X = 1, Y = 0, AllowedCategories = MapLayoutSlot.Category.Transition },
+            },
+        };
+        run.ChallengeSaveData.DungeonData.DungeonLevelData.Add(new DungeonLevelData { MapLayoutData = level });
+        a_profile.SaveData = run;
+        return run;
     }
 
     /// <summary>
@@ -199,6 +281,39 @@ internal static class CardTableScene
     }
 
     /// <summary>
+    /// A token add-on of an add-on set's bundle, in the asset manager's library: its token rewards
+    /// a_data, once a_required are completed.
+    /// </summary>
+    internal static TokenAddon TokenAddon(string a_name, TokenAppearance a_appearance, Token.Data a_data, params ChallengeCard[] a_required)
+    {
+        TokenAddon addon = AdventureScene.Prefab<TokenAddon>(a_name, a =>
+        {
+            TestEngine.Set(a, "m_assetGuid", "guid-" + a_name);
+            TestEngine.Set(a, "m_requiredChallenges", new List<ChallengeCard>(a_required));
+            TokenOwner owner = a.gameObject.AddComponent<TokenOwner>();
+            TestEngine.Set(owner, "m_tokenDataCollection", new List<Token.Data> { a_data });
+            owner.AppearancePrefab = a_appearance;
+        });
+        AssetManager.Instance.Addons.Add(addon);
+        return addon;
+    }
+
+    /// <summary>
+    /// A free add-on set of a_addons, in the asset manager's library.
+    /// </summary>
+    internal static AddonSet FreeAddonSet(params Addon[] a_addons)
+    {
+        AddonSet addonSet = AdventureScene.Prefab<AddonSet>("free_addons", s =>
+        {
+            TestEngine.Set(s, "m_assetGuid", "guid-free_addons");
+            TestEngine.Set(s, "m_addonSetType", global::AddonSet.AddonType.Free);
+            TestEngine.Set(s, "m_addons", new List<Addon>(a_addons));
+        });
+        AssetManager.Instance.AddonSets.Add(addonSet);
+        return addonSet;
+    }
+
+    /// <summary>
     /// A token's reward: a_card added to the player's deck, under a_text of a_library.
     /// </summary>
     internal static Token.Data Reward(Card a_card, StringLink a_text, LocalStringLibrary a_library)
@@ -211,12 +326,12 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The table: the player, the decks (with the reward display), the token bowl and its
+    /// The table: the player (whose initial deck is a_initialDeck), the decks (with the reward display), the token bowl and its
     /// floater, the menus, the cameras, the dealer, the voice, the music and the interface models.
     /// </summary>
-    internal static void Table()
+    internal static void Table(params Card[] a_initialDeck)
     {
-        CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck");
+        CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck", set => TestEngine.Set(set, "m_cardLinks", a_initialDeck.Select(c => new CardLink(c)).ToList()));
         CardSet initialLoadout = AdventureScene.Prefab<CardSet>("InitialLoadout");
         CardContainerLayout layout = AdventureScene.LayoutPrefab();
         PlayerCounter counterPrefab = AdventureScene.Prefab<PlayerCounter>("PlayerCounter");
@@ -242,19 +357,39 @@ internal static class CardTableScene
         GameObject menus = SceneLoader.Root("MenuManager");
         MenuManager menuManager = SceneLoader.Add<MenuManager>(menus);
         SceneLoader.Set(menuManager, "m_mapMenu", Menu(menus, "MapMenu"));
+        SceneLoader.Set(menuManager, "m_endRunMenuManager", SceneLoader.Add<EndRunMenuManager>(menus, "EndRunMenuManager"));
+        Menu(menus, "PostMenu");
+        Menu forfeitMenu = Menu(menus, "ForfeitMenu");
+        EndRunMenu forfeit = SceneLoader.Add<EndRunMenu>(forfeitMenu.gameObject);
+        SceneLoader.Set(forfeit, "m_titleLabel", Label(forfeitMenu.gameObject, "Title"));
+        SceneLoader.Set(forfeit, "m_subtitleLabel", Label(forfeitMenu.gameObject, "Subtitle"));
+        Menu scoreMenu = Menu(menus, "ScoreMenu");
+        SceneLoader.Set(menuManager, "m_scoreMenu", scoreMenu);
+        UIScoreDisplay scoreboard = SceneLoader.Add<UIScoreDisplay>(scoreMenu.gameObject, "Scoreboard");
+        UISelectableGroup scoreButtons = SceneLoader.Add<UISelectableGroup>(scoreboard.gameObject, "Buttons");
+        SceneLoader.Set(scoreboard, "m_selectableGroup", scoreButtons);
+        foreach (string button in new[] { "m_continueButton", "m_restartButton", "m_companionButton" })
+        {
+            SceneLoader.Set(scoreboard, button, SceneLoader.Add<UISelectable>(scoreButtons.gameObject, button));
+        }
+        foreach (string label in new[] { "m_scoreLabel", "m_bestScoreLabel", "m_companionLabel" })
+        {
+            SceneLoader.Set(scoreboard, label, Label(scoreboard.gameObject, label));
+        }
+        SceneLoader.Set(scoreboard, "m_background", SceneLoader.Child(scoreboard.gameObject, "Background"));
+        SceneLoader.Set(scoreboard, "m_bestScoreContainer", SceneLoader.Child(scoreboard.gameObject, "Best"));
         Menu activationMenu = Menu(menus, "TokenActivationMenu");
         Menu(menus, "TokenUnlockMenu");
 
         GameObject table = SceneLoader.Root("CardTable");
         DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
-        CardContainer dealing = SceneLoader.Add<CardContainer>(table, "RewardDealing");
-        SceneLoader.Set(dealing, "m_layoutPrefab", layout);
+        CardContainer dealing = Container(table, "RewardDealing", layout);
         CardSetModifierContainer rewards = SceneLoader.Add<CardSetModifierContainer>(table, "Rewards");
         SceneLoader.Add<UISelectableGroup>(rewards.gameObject);
         SceneLoader.Set(rewards, "m_layoutPrefab", layout);
         SceneLoader.Set(rewards, "m_layouts", new[] { layout });
         SceneLoader.Set(rewards, "m_dealingContainer", dealing);
-        SceneLoader.Set(rewards, "m_titleText", SceneLoader.Add<UILabel>(rewards.gameObject, "Title"));
+        SceneLoader.Set(rewards, "m_titleText", Label(rewards.gameObject, "Title"));
         SceneLoader.Set(rewards, "m_titleTransition", SceneLoader.Add<Transition>(rewards.gameObject, "TitleTransition"));
         SceneLoader.Set(rewards, "m_addSelectable", SceneLoader.Add<UISelectable>(rewards.gameObject, "Add"));
         SceneLoader.Set(deckManager, "m_cardSetModifierContainer", rewards);
@@ -264,11 +399,19 @@ internal static class CardTableScene
         {
             if (field.FieldType == typeof(CardContainer))
             {
-                CardContainer container = SceneLoader.Add<CardContainer>(table, field.Name);
-                SceneLoader.Set(container, "m_layoutPrefab", layout);
-                field.SetValue(deckManager, container);
+                field.SetValue(deckManager, Container(table, field.Name, layout));
             }
         }
+
+        StatHand statHand = SceneLoader.Add<StatHand>(table, "StatHand");
+        CompanionHand companionHand = SceneLoader.Add<CompanionHand>(table, "CompanionHand");
+        foreach (Component hand in new Component[] { statHand, companionHand })
+        {
+            SceneLoader.Set(hand, "m_container", Container(hand.gameObject, "Hand", layout));
+            SceneLoader.Set(hand, "m_hiddenContainer", Container(hand.gameObject, "Hidden", layout));
+        }
+        SceneLoader.Set(deckManager, "m_statHand", statHand);
+        SceneLoader.Set(deckManager, "m_playerCompanionHand", companionHand);
 
         Map map = SceneLoader.Add<Map>(table, "Map");
         SceneLoader.Add<UISelectableGroup>(map.gameObject);
@@ -277,9 +420,41 @@ internal static class CardTableScene
         SceneLoader.Set(map, "m_playerCounterStartPos", map.transform);
         SceneLoader.Set(map, "m_playerCounterPrefab", counterPrefab);
         SceneLoader.Set(map, "m_mapLayoutSlotPrefab", slotPrefab);
+        SceneLoader.Set(map, "m_mapDiscard", SceneLoader.Add<MapDiscard>(map.gameObject, "MapDiscard"));
         SceneLoader.Set(SceneLoader.Add<CardTableManager>(table), "m_map", map);
+        ChallengeMap challengeMap = SceneLoader.Add<ChallengeMap>(table, "ChallengeMap");
+        SceneLoader.Add<UISelectableGroup>(challengeMap.gameObject);
+        SceneLoader.Set(challengeMap, "m_challengeCardContainer", Container(challengeMap.gameObject, "ChallengeCards", layout));
+        CardTable cardTable = SceneLoader.Add<CardTable>(table, "Table");
+        AnimatedProp tableProp = SceneLoader.Add<AnimatedProp>(cardTable.gameObject, "Prop");
+        SceneLoader.Set(tableProp, "m_model", Model(tableProp.gameObject));
+        SceneLoader.Set(cardTable, "m_prop", tableProp);
+
+        // The sweep of the table at the end of a run: the cards orbit, then fall to a point.
+        CardTableDiscard discard = SceneLoader.Add<CardTableDiscard>(table, "CardTableDiscard");
+        SceneLoader.Set(discard, "m_collider", discard.gameObject.AddComponent<BoxCollider>());
+        foreach (string particles in new[] { "m_orbitController", "m_pointController" })
+        {
+            CardParticleContainerController controller = SceneLoader.Add<CardParticleContainerController>(discard.gameObject, particles);
+            SceneLoader.Set(controller, "m_container", Container(controller.gameObject, "Cards", layout));
+            SceneLoader.Set(controller, "m_cardParticleWorld", controller.gameObject.AddComponent<Fentera.Particles.CardParticleWorld>());
+            SceneLoader.Set(discard, particles, controller);
+        }
+        SceneLoader.Set(discard, "m_orbitForce", SceneLoader.Add<Fentera.Particles.Forces.CardParticleOrbitForce>(discard.gameObject, "Orbit"));
+        SceneLoader.Set(discard, "m_pointForce", SceneLoader.Add<Fentera.Particles.Forces.CardParticlePointForce>(discard.gameObject, "Point"));
 
         TokenManager tokenManager = SceneLoader.Add<TokenManager>(table);
+        foreach (string container in new[] { "m_challengeCardContainer", "m_equipmentCardContainer", "m_encounterCardContainer" })
+        {
+            SceneLoader.Set(tokenManager, container, Container(table, container, layout));
+        }
+        foreach (string node in new[] { "m_challengeGoldNode", "m_challengeSilverNode" })
+        {
+            TokenNode challengeNode = SceneLoader.Add<TokenNode>(table, node);
+            SceneLoader.Set(challengeNode, "m_model", Model(challengeNode.gameObject));
+            SceneLoader.Set(challengeNode, "m_AnimationTransform", challengeNode.transform);
+            SceneLoader.Set(tokenManager, node, challengeNode);
+        }
         SceneLoader.Set(tokenManager, "m_nodePrefab", nodePrefab);
         SceneLoader.Set(tokenManager, "m_nodeContainer", SceneLoader.Child(table, "Bowl").transform);
         SceneLoader.Set(tokenManager, "m_numBowlPositions", 6);
@@ -297,6 +472,7 @@ internal static class CardTableScene
         TransitionCounter blackFade = SceneLoader.Add<TransitionCounter>(ui3d, "BlackFade");
         SceneLoader.Set(blackFade, "m_transition", blackFade.gameObject.AddComponent<Transition>());
         SceneLoader.Set(ui, "m_blackFade", blackFade);
+        SceneLoader.Set(ui, "m_cameraFade", SceneLoader.Add<CameraFade>(ui3d, "CameraFade"));
         GameObject cameras = SceneLoader.Root("CardCamera");
         CardCamera cardCamera = SceneLoader.Add<CardCamera>(cameras);
         SceneLoader.Set(cardCamera, "m_startCamera", SceneLoader.Add<FixedCamera>(cameras, "StartCamera"));
@@ -321,9 +497,7 @@ internal static class CardTableScene
         SceneLoader.Set(uiManager, "m_dummyModelPrefab", dummyModel);
         GameObject ui2d = SceneLoader.Root("UI2D");
         SelectionNavBar navBar = SceneLoader.Add<SelectionNavBar>(ui2d, "PrimaryNavBar");
-        UILabel title = SceneLoader.Add<UILabel>(navBar.gameObject, "Title");
-        SceneLoader.Add<UILocalize>(title.gameObject);
-        SceneLoader.Set(navBar, "m_title", title);
+        SceneLoader.Set(navBar, "m_title", Label(navBar.gameObject, "Title"));
         SceneLoader.Set(navBar, "m_transition", SceneLoader.Add<Transition>(navBar.gameObject, "Fade"));
         foreach (string controlSet in new[] { "m_controllerControlSet", "m_kmControlSet" })
         {
@@ -360,6 +534,14 @@ internal static class CardTableScene
             {
                 SceneLoader.Set(state, "m_menu", Menu("TokenUnlockMenu"));
             }
+            if (state is GameState_Post)
+            {
+                SceneLoader.Set(state, "m_defaultMenu", Menu("PostMenu"));
+                SceneLoader.Set(state, "m_forfeitMenu", Menu("ForfeitMenu").GetComponent<EndRunMenu>());
+                SceneLoader.Set(state, "m_blackBackgroundTransition", SceneLoader.Add<Transition>(stateObject, "BlackBackground"));
+                SceneLoader.Set(state, "m_bleedTransition", SceneLoader.Add<Transition>(stateObject, "Bleed"));
+                SceneLoader.Set(state, "m_cardTableDiscard", UnityEngine.Object.FindObjectOfType<CardTableDiscard>());
+            }
             if (state is GameState_Map)
             {
                 SceneLoader.Set(state, "m_skipSelectable", SceneLoader.Add<UISelectable>(stateObject, "Skip"));
@@ -376,6 +558,20 @@ internal static class CardTableScene
         return game;
     }
 
+    private static CardContainer Container(GameObject a_parent, string a_name, CardContainerLayout a_layout)
+    {
+        CardContainer container = SceneLoader.Add<CardContainer>(a_parent, a_name);
+        SceneLoader.Set(container, "m_layoutPrefab", a_layout);
+        return container;
+    }
+
+    private static UILabel Label(GameObject a_parent, string a_name)
+    {
+        UILabel label = SceneLoader.Add<UILabel>(a_parent, a_name);
+        SceneLoader.Add<UILocalize>(label.gameObject);
+        return label;
+    }
+
     /// <summary>
     /// The menu manager's menu of that name.
     /// </summary>
@@ -389,6 +585,14 @@ internal static class CardTableScene
         Menu menu = SceneLoader.Add<Menu>(a_menuManager, a_name);
         SceneLoader.Add<UIPanel>(SceneLoader.Add<Transition>(menu.gameObject, "Fade").gameObject);
         return menu;
+    }
+
+    /// <summary>
+    /// The map has the player's selection: the run goes on from it.
+    /// </summary>
+    internal static bool OnTheMap()
+    {
+        return Map.Instance != null && UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup == Map.Instance.SelectableGroup;
     }
 
     internal static void AssertNoErrors()

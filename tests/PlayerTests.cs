@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The player through a run of a challenge as the game drives it: the EatTask of the encounters,
 /// the food used at each step on the map (PlayerCounter), the death checks of the map and the
-/// dungeon, the forfeit of the pause menu (Game.Forfeit), and the stats held back in combat.
+/// dungeon, and the stats held back in combat.
 /// </summary>
 public class PlayerTests
 {
@@ -186,19 +186,10 @@ public class PlayerTests
         Assert.Equal(1, s_postState.Entered);
         Game.Instance.ActiveGameState = null;
 
-        // The next run starts afresh; the pause menu's forfeit ends it.
+        // The next run starts afresh; killed in combat, and out of combat.
         player.Reset();
         Assert.True(player.CanContinueRun());
         Assert.Equal(PlayerEndRunType.Challenge, player.EndRunType);
-        Game.Instance.Forfeit();
-        Assert.True(player.Forfeit);
-        Assert.Equal(PlayerDeathType.Forfeit, player.DeathType);
-        Assert.Equal(PlayerEndRunType.Forfeit, player.EndRunType);
-        Assert.Equal(2, s_postState.Entered);
-        Game.Instance.ActiveGameState = null;
-
-        // Killed in combat, and out of combat.
-        player.Reset();
         player.SetStatsCombatMode(true);
         player.Health.Set(0f);
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);

@@ -127,57 +127,6 @@ public class ProfileManagerTests
     }
 
     [Fact]
-    public void RunInProgressSavedWithTheProfileComesBackIntoThePlayerUntilCleared()
-    {
-        FreshMachine();
-        ProfileManager profileManager = StartSession();
-        profileManager.Reset();
-
-        Player player = new GameObject("Player").AddComponent<Player>();
-        player.MaxHealth.Init(new ModifiableFloat(80f));
-        player.Health.Init(55f);
-        player.Food.Init(7);
-        player.Gold.Init(12);
-        player.AddPoisonStacks(2);
-        player.AddScore(ScoreCategoryEnum.CompletedAdventureCards, "chest", 40, true, null, null);
-        EngineLoop.RunFrame();
-
-        // What SaveProgress keeps of the player, with its companion's card in the card's own data.
-        SaveData saveData = new SaveData();
-        saveData.PlayerData = player.Save();
-        saveData.CompanionCardData = new CompanionCardData { Id = "hound", DisabledSteps = 3 };
-        profileManager.Profile.SaveData = saveData;
-        profileManager.SaveAsync(true);
-        WaitForSaves();
-
-        profileManager = StartSession();
-        profileManager.LoadMostRecentSave();
-        SaveData loaded = profileManager.Profile.SaveData;
-        Assert.NotNull(loaded);
-        CompanionCardData companion = Assert.IsType<CompanionCardData>(loaded.CompanionCardData);
-        Assert.Equal("hound", companion.Id);
-        Assert.Equal(3, companion.DisabledSteps);
-
-        player = new GameObject("Player").AddComponent<Player>();
-        player.Load(loaded.PlayerData);
-        Assert.Equal(80f, (float)player.MaxHealth.Get());
-        Assert.Equal(55f, player.Health.Get());
-        Assert.Equal(7, player.Food.Get());
-        Assert.Equal(12, player.Gold.Get());
-        Assert.Equal(2, player.Poison.Get());
-        Assert.Equal(40, player.RunScore.Entries[0].Value);
-        Assert.Equal(PlayerDeathType.None, player.DeathType);
-
-        // The run ends: the next save keeps no run to take up.
-        profileManager.ClearProgress();
-        profileManager.SaveAsync(true);
-        WaitForSaves();
-        profileManager = StartSession();
-        profileManager.LoadMostRecentSave();
-        Assert.Null(profileManager.Profile.SaveData);
-    }
-
-    [Fact]
     public void AnUnreadableProfileFileLoadsAsNoCollection()
     {
         FreshMachine();

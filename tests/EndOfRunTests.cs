@@ -1,0 +1,62 @@
+using Fentera.Data;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The end of a run as GameState_Post plays it: the run is scored into the profile and shown on
+/// the scoreboard, the tokens waiting are activated, and a restart takes the companion picked on
+/// the scoreboard.
+/// </summary>
+public class EndOfRunTests
+{
+    private static void Click(Component a_button)
+    {
+        a_button.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    [Fact]
+    public void AForfeitedRunIsScoredOnTheScoreboardAndARestartTakesTheCompanionPickedThere()
+    {
+        ProfileData profile = new ProfileData();
+        profile.ChallengeData.Add(new ChallengeData { Id = "first", TimesAttempted = 1 });
+        SaveData run = CardTableScene.SavedRun(profile);
+        run.PlayerData.RunScore.ChallengeCard = "first";
+        run.PlayerData.RunScore.Entries.Add(new ScoreData.Entry { Category = ScoreCategoryEnum.CompletedAdventureCards, Id = "chest", Value = 40 });
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        ProfileManager profileManager = CardTableScene.Globals();
+        CardTableScene.Table(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn));
+        CardTableScene.ChallengeSet(CardTableScene.RunChallengeCardPrefab("first", true));
+        // An add-on's token: found when the run is taken up again and again when it ends.
+        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
+        CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("lantern_token", CardTableScene.TokenAppearance("gold"), CardTableScene.Reward(lantern, new StringLink(), null)));
+
+        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map), typeof(GameState_Post));
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+
+        // The player forfeits from the pause menu.
+        Game.Instance.Forfeit();
+        UIScoreDisplay scoreboard = MenuManager.Instance.ScoreMenu.GetComponentInChildren<UIScoreDisplay>(true);
+        CardTableScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Primary) == MenuManager.Instance.ScoreMenu, 30f);
+
+        Assert.Null(profileManager.Profile.SaveData);
+        Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
+        Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.HighScores)));
+        Assert.Equal(new[] { "lantern_token" }, profileManager.Profile.AddonTokenOwners);
+        Assert.Equal("lantern", Assert.Single(DeckManager.Instance.CardSetModifierContainer.Cards).CardData.Id);
+
+        // The board counts the score up, then takes the selection. The player steps the
+        // companion on twice, to the second of the deck, and restarts.
+        UISelectable[] buttons = scoreboard.GetComponentsInChildren<UISelectable>();
+        CardTableScene.RunUntil(() => UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup == buttons[0].Group);
+        Assert.Equal("40", scoreboard.GetComponentsInChildren<UILabel>()[0].text);
+        Click(buttons[2]);
+        Click(buttons[2]);
+        Assert.Equal("falcon", scoreboard.CurrentCompanion.CardData.Id);
+        Click(buttons[1]);
+        CardTableScene.RunUntil(() => Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0, 30f);
+        Assert.Equal("falcon", Assert.Single(Challenge.Instance.PlayerDeckData.CompanionCardData).Id);
+
+        // GameState_ChallengeSetup, which this game lacks, would take the restart's flag.
+        GameState_ChallengeSetup.m_restart = false;
+    }
+}
