@@ -414,7 +414,7 @@ public class CardSetModifierContainer : CardContainer
 					ModifierCardEntry entry = TableManager.Instance.ModifierTable.Find( ( e ) => e.Id == curseToken.CardId );
 
                     // Create the card
-                    var enumerator = Card.Create(entry, m_dealingContainer, (card) =>
+                    var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
                     {
                         card.SetupTokenCard(new Token.Data()
                         {
@@ -445,7 +445,7 @@ public class CardSetModifierContainer : CardContainer
 					EncounterCardEntry entry = TableManager.Instance.EncounterTable.Find( ( e ) => e.Id == encounterToken.CardId );
 
                     // Create the card
-                    var enumerator = Card.Create(entry, m_dealingContainer, (card) =>
+                    var enumerator = Card.Create(entry, deckMgr.OffscreenContainer, (card) =>
                     {
                         card.SetupTokenCard(new Token.Data()
                         {

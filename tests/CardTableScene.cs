@@ -383,25 +383,26 @@ internal static class CardTableScene
 
         GameObject table = SceneLoader.Root("CardTable");
         DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
-        CardContainer dealing = Container(table, "RewardDealing", layout);
-        CardSetModifierContainer rewards = SceneLoader.Add<CardSetModifierContainer>(table, "Rewards");
-        SceneLoader.Add<UISelectableGroup>(rewards.gameObject);
-        SceneLoader.Set(rewards, "m_layoutPrefab", layout);
-        SceneLoader.Set(rewards, "m_layouts", new[] { layout });
-        SceneLoader.Set(rewards, "m_dealingContainer", dealing);
-        SceneLoader.Set(rewards, "m_titleText", Label(rewards.gameObject, "Title"));
-        SceneLoader.Set(rewards, "m_titleTransition", SceneLoader.Add<Transition>(rewards.gameObject, "TitleTransition"));
-        SceneLoader.Set(rewards, "m_addSelectable", SceneLoader.Add<UISelectable>(rewards.gameObject, "Add"));
-        SceneLoader.Set(deckManager, "m_cardSetModifierContainer", rewards);
 
         // Every deck and spread of the table.
         foreach (System.Reflection.FieldInfo field in typeof(DeckManager).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
         {
             if (field.FieldType == typeof(CardContainer))
             {
-                field.SetValue(deckManager, Container(table, field.Name, layout));
+                SceneLoader.Set(deckManager, field.Name, Container(table, field.Name, layout));
             }
         }
+
+        // The reward display, dealt into from the offscreen deck.
+        CardSetModifierContainer rewards = SceneLoader.Add<CardSetModifierContainer>(table, "Rewards");
+        SceneLoader.Add<UISelectableGroup>(rewards.gameObject);
+        SceneLoader.Set(rewards, "m_layoutPrefab", layout);
+        SceneLoader.Set(rewards, "m_layouts", new[] { layout });
+        SceneLoader.Set(rewards, "m_dealingContainer", deckManager.OffscreenContainer);
+        SceneLoader.Set(rewards, "m_titleText", Label(rewards.gameObject, "Title"));
+        SceneLoader.Set(rewards, "m_titleTransition", SceneLoader.Add<Transition>(rewards.gameObject, "TitleTransition"));
+        SceneLoader.Set(rewards, "m_addSelectable", SceneLoader.Add<UISelectable>(rewards.gameObject, "Add"));
+        SceneLoader.Set(deckManager, "m_cardSetModifierContainer", rewards);
 
         StatHand statHand = SceneLoader.Add<StatHand>(table, "StatHand");
         CompanionHand companionHand = SceneLoader.Add<CompanionHand>(table, "CompanionHand");
