@@ -546,6 +546,7 @@ internal static class CardTableScene
             if (state is GameState_Map)
             {
                 SceneLoader.Set(state, "m_skipSelectable", SceneLoader.Add<UISelectable>(stateObject, "Skip"));
+                SceneLoader.Set(state, "m_dealAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
             }
             states.Add(state);
         }
