@@ -38,6 +38,9 @@ internal static class CardTableScene
     {
         TestEngine.Fresh();
         UISelection.StaticReset();
+        Card.StaticReset();
+        CardContainer.StaticReset();
+        Encounter.EncounterStack.Clear();
         s_errors.Clear();
         File.Delete(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"));
         if (a_collection != null)
@@ -100,6 +103,14 @@ internal static class CardTableScene
         RunUntil(() => profileManager.IsProfileLoaded);
         profileManager.LoadMostRecentSave();
         AdventureScene.CardManagers();
+        // The card manager's high score traits: a blank trait of the asset library.
+        Trait trait = AdventureScene.Prefab<Trait>("HighScoreTrait", t => TestEngine.Set(t, "m_assetGuid", "guid-HighScoreTrait"));
+        AssetManager.Instance.Traits.Add(trait);
+        TraitLink traitLink = new TraitLink();
+        traitLink.Set(trait);
+        TestEngine.Set(CardManager.Instance, "m_highScoreCardTrait", new Card.CardTrait { TraitLink = traitLink });
+        TestEngine.Set(CardManager.Instance, "m_highScoreShortCardTrait", new Card.CardTrait { TraitLink = traitLink });
+        AdventureScene.Create<ModManager>("ModManager");
         AdventureScene.Create<AddonManager>("AddonManager");
         AdventureScene.Create<ShardManager>("ShardManager");
         AdventureScene.Create<EquipmentStats>("EquipmentStats");
@@ -183,7 +194,7 @@ internal static class CardTableScene
 
     /// <summary>
     /// A run of the challenge "first" in progress, saved in a_profile: on the first level (of two
-    /// slots), the player on its first slot.
+    /// slots), the player on its first slot, in good health and fed.
     /// </summary>
     internal static SaveData SavedRun(ProfileData a_profile)
     {
@@ -210,6 +221,9 @@ internal static class CardTableScene
             },
         };
         run.ChallengeSaveData.DungeonData.DungeonLevelData.Add(new DungeonLevelData { MapLayoutData = level });
+        run.PlayerData.MaxHealth = 50f;
+        run.PlayerData.Health = 50f;
+        run.PlayerData.Food = 5;
         a_profile.SaveData = run;
         return run;
     }
@@ -334,6 +348,8 @@ internal static class CardTableScene
         CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck", set => TestEngine.Set(set, "m_cardLinks", a_initialDeck.Select(c => new CardLink(c)).ToList()));
         CardSet initialLoadout = AdventureScene.Prefab<CardSet>("InitialLoadout");
         CardContainerLayout layout = AdventureScene.LayoutPrefab();
+        AltCardBrowserLayout browserLayout = AdventureScene.Prefab<AltCardBrowserLayout>("BrowserLayout");
+        UILabel valuePrefab = AdventureScene.Prefab<UILabel>("ShopValue");
         PlayerCounter counterPrefab = AdventureScene.Prefab<PlayerCounter>("PlayerCounter");
         Model dummyModel = AdventureScene.Prefab<Model>("DummyModel");
         MapLayoutSlot slotPrefab = AdventureScene.Prefab<MapLayoutSlot>("MapLayoutSlot", slot =>
@@ -357,6 +373,7 @@ internal static class CardTableScene
         GameObject menus = SceneLoader.Root("MenuManager");
         MenuManager menuManager = SceneLoader.Add<MenuManager>(menus);
         SceneLoader.Set(menuManager, "m_mapMenu", Menu(menus, "MapMenu"));
+        SceneLoader.Set(menuManager, "m_encounterMenu", Menu(menus, "EncounterMenu"));
         SceneLoader.Set(menuManager, "m_endRunMenuManager", SceneLoader.Add<EndRunMenuManager>(menus, "EndRunMenuManager"));
         Menu(menus, "PostMenu");
         Menu forfeitMenu = Menu(menus, "ForfeitMenu");
@@ -422,7 +439,9 @@ internal static class CardTableScene
         SceneLoader.Set(map, "m_playerCounterPrefab", counterPrefab);
         SceneLoader.Set(map, "m_mapLayoutSlotPrefab", slotPrefab);
         SceneLoader.Set(map, "m_mapDiscard", SceneLoader.Add<MapDiscard>(map.gameObject, "MapDiscard"));
-        SceneLoader.Set(SceneLoader.Add<CardTableManager>(table), "m_map", map);
+        CardTableManager tableManager = SceneLoader.Add<CardTableManager>(table);
+        SceneLoader.Set(tableManager, "m_map", map);
+        SceneLoader.Set(tableManager, "m_encounterPanel", SceneLoader.Add<EncounterPanel>(table, "EncounterPanel"));
         ChallengeMap challengeMap = SceneLoader.Add<ChallengeMap>(table, "ChallengeMap");
         SceneLoader.Add<UISelectableGroup>(challengeMap.gameObject);
         SceneLoader.Set(challengeMap, "m_challengeCardContainer", Container(challengeMap.gameObject, "ChallengeCards", layout));
@@ -470,10 +489,40 @@ internal static class CardTableScene
         uiCamera.AddComponent<Camera>();
         UI3D ui = SceneLoader.Add<UI3D>(ui3d);
         SceneLoader.Set(ui, "m_uiCamera", SceneLoader.Add<UICamera>(uiCamera));
-        TransitionCounter blackFade = SceneLoader.Add<TransitionCounter>(ui3d, "BlackFade");
-        SceneLoader.Set(blackFade, "m_transition", blackFade.gameObject.AddComponent<Transition>());
-        SceneLoader.Set(ui, "m_blackFade", blackFade);
+        foreach (string fade in new[] { "m_blackFade", "m_darken", "m_darkenStrip" })
+        {
+            TransitionCounter counter = SceneLoader.Add<TransitionCounter>(ui3d, fade);
+            SceneLoader.Set(counter, "m_transition", counter.gameObject.AddComponent<Transition>());
+            SceneLoader.Set(ui, fade, counter);
+        }
         SceneLoader.Set(ui, "m_cameraFade", SceneLoader.Add<CameraFade>(ui3d, "CameraFade"));
+        // The row of cards to choose from, paged by its browser, and the zoom a card is examined
+        // in.
+        CardChoice choice = SceneLoader.Add<CardChoice>(ui3d, "CardChoice");
+        SceneLoader.Add<UISelectableGroup>(choice.gameObject);
+        AltCardBrowser browser = SceneLoader.Add<AltCardBrowser>(choice.gameObject, "Browser");
+        CardContainer row = Container(browser.gameObject, "Row", browserLayout);
+        SceneLoader.Add<UISelectableGroup>(row.gameObject);
+        SceneLoader.Set(browser, "m_container", row);
+        SceneLoader.Set(choice, "m_browser", browser);
+        SceneLoader.Set(ui, "m_cardChoice", choice);
+        CardZoom zoom = SceneLoader.Add<CardZoom>(ui3d, "CardZoom");
+        CardContainer zoomed = Container(zoom.gameObject, "Zoomed", layout);
+        SceneLoader.Add<UISelectableGroup>(zoomed.gameObject);
+        SceneLoader.Set(zoom, "m_container", zoomed);
+        foreach (string place in new[] { "m_centrePos", "m_leftPos", "m_rightPos", "m_wheelPos", "m_pendulumPos", "m_farLeftPos" })
+        {
+            SceneLoader.Set(zoom, place, SceneLoader.Child(zoom.gameObject, place).transform);
+        }
+        SceneLoader.Set(ui, "m_cardZoom", zoom);
+
+        // The shop's interface: its menus, the price label over a card, its buy state.
+        UIShop shop = SceneLoader.Add<UIShop>(SceneLoader.Root("UIShop"));
+        SceneLoader.Set(shop, "m_menu", Menu(menus, "ShopMenu"));
+        SceneLoader.Set(shop, "m_examineMenu", Menu(menus, "ShopExamineMenu"));
+        SceneLoader.Set(shop, "m_valuePrefab", valuePrefab);
+        SceneLoader.Add<ShopState>(shop.gameObject, "Buy");
+        SceneLoader.Add<UIStrings>(SceneLoader.Root("UIStrings"));
         GameObject cameras = SceneLoader.Root("CardCamera");
         CardCamera cardCamera = SceneLoader.Add<CardCamera>(cameras);
         SceneLoader.Set(cardCamera, "m_startCamera", SceneLoader.Add<FixedCamera>(cameras, "StartCamera"));
@@ -511,8 +560,13 @@ internal static class CardTableScene
             }
             SceneLoader.Set(navBar, controlSet, set);
         }
-        SceneLoader.Set(SceneLoader.Add<UI2D>(ui2d), "m_primaryNavBar", navBar);
+        UI2D ui2D = SceneLoader.Add<UI2D>(ui2d);
+        SceneLoader.Set(ui2D, "m_primaryNavBar", navBar);
+        CardInfoPanel infoPanel = SceneLoader.Add<CardInfoPanel>(ui2d, "NewCardInfoPanel");
+        SceneLoader.Set(infoPanel, "m_transition", SceneLoader.Add<Transition>(infoPanel.gameObject, "Fade"));
+        SceneLoader.Set(ui2D, "m_newCardInfoPanel", infoPanel);
         SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
+        TableScene.Events();
         SceneLoader.Add<CardTableLoader>(SceneLoader.Root("CardTableLoader"));
         SceneLoader.Load();
     }
