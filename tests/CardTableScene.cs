@@ -36,29 +36,28 @@ internal static class CardTableScene
     /// </summary>
     internal static void Fresh(ProfileCollectionData a_collection)
     {
-        TestEngine.Fresh();
-        UISelection.StaticReset();
-        Card.StaticReset();
-        CardContainer.StaticReset();
-        Encounter.EncounterStack.Clear();
-        s_errors.Clear();
+        NextSession();
         File.Delete(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"));
         if (a_collection != null)
         {
             IPlatform platform = PlatformLocator.GetCurrentPlatform();
             platform.SaveProfileAsync(a_collection);
             RunUntil(() => !platform.PerformingAsyncIO);
-            TestEngine.Fresh();
+            NextSession();
         }
     }
 
     /// <summary>
-    /// The game started again on the same machine: a fresh engine, the files kept.
+    /// The game started again on the same machine: a fresh engine (and the game's statics as a new
+    /// process has them), the files kept.
     /// </summary>
     internal static void NextSession()
     {
         TestEngine.Fresh();
         UISelection.StaticReset();
+        Card.StaticReset();
+        CardContainer.StaticReset();
+        Encounter.EncounterStack.Clear();
         s_errors.Clear();
     }
 
@@ -168,16 +167,10 @@ internal static class CardTableScene
         return card;
     }
 
-    internal static ChallengeCard ChallengeCardPrefab(string a_id)
-    {
-        Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c => TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id }));
-        return AdventureScene.CardPrefab<ChallengeCard>(a_id, c => TestEngine.Set(c, "m_challengePrefab", challenge));
-    }
-
     /// <summary>
-    /// A challenge card prefab whose challenge has a dungeon, to be played.
+    /// A challenge card prefab, in the asset manager's card library, whose challenge has a dungeon.
     /// </summary>
-    internal static ChallengeCard RunChallengeCardPrefab(string a_id, bool a_scored = false)
+    internal static ChallengeCard ChallengeCardPrefab(string a_id, bool a_scored = false)
     {
         Dungeon dungeon = AdventureScene.Prefab<Dungeon>("Dungeon " + a_id);
         Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c =>
@@ -246,36 +239,28 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// A bare model: a renderer and a collider, with an animator playing a_clips.
+    /// A bare model: a renderer, a collider and an animator with no clips.
     /// </summary>
-    internal static Model ModelPrefab(string a_name, params string[] a_clips)
+    internal static Model ModelPrefab(string a_name)
     {
-        return AdventureScene.Prefab<Model>(a_name, model => AddModelParts(model, a_clips));
+        return AdventureScene.Prefab<Model>(a_name, AddModelParts);
     }
 
     /// <summary>
-    /// A model of the scene's, on a child of a_prop.
+    /// A bare model of the scene's, on a child of a_prop.
     /// </summary>
-    internal static Model Model(GameObject a_prop, params string[] a_clips)
+    internal static Model Model(GameObject a_prop)
     {
         Model model = SceneLoader.Add<Model>(a_prop, "Model");
-        AddModelParts(model, a_clips);
+        AddModelParts(model);
         return model;
     }
 
-    private static void AddModelParts(Model a_model, string[] a_clips)
+    private static void AddModelParts(Model a_model)
     {
         a_model.gameObject.AddComponent<MeshRenderer>();
         a_model.gameObject.AddComponent<BoxCollider>();
-        Animator animator = a_model.gameObject.AddComponent<Animator>();
-        RuntimeAnimatorController controller = new RuntimeAnimatorController();
-        List<AnimationClip> clips = new List<AnimationClip>();
-        foreach (string clip in a_clips)
-        {
-            clips.Add(new AnimationClip { name = clip, length = 0.1f });
-        }
-        controller.animationClips = clips.ToArray();
-        animator.runtimeAnimatorController = controller;
+        a_model.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
     }
 
     /// <summary>
@@ -340,8 +325,11 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The table: the player (whose initial deck is a_initialDeck), the decks (with the reward display), the token bowl and its
-    /// floater, the menus, the cameras, the dealer, the voice, the music and the interface models.
+    /// The card table scene: the player (whose initial deck is a_initialDeck), the menus (with the
+    /// end of run's and the scoreboard), the decks and hands with the reward display, the map, the
+    /// encounter panel, the challenge map, the sweep of the table, the token bowl and its floater,
+    /// the 3D interface (card choice and zoom), the shop's interface, the cameras, the dealer, the
+    /// voice, the music, the 2D interface with its nav bar and card panel, and the events.
     /// </summary>
     internal static void Table(params Card[] a_initialDeck)
     {

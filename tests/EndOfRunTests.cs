@@ -25,7 +25,7 @@ public class EndOfRunTests
         CardTableScene.Fresh(CardTableScene.Collection(profile));
         ProfileManager profileManager = CardTableScene.Globals();
         CardTableScene.Table(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn));
-        CardTableScene.ChallengeSet(CardTableScene.RunChallengeCardPrefab("first", true));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first", true));
         // An add-on's token: found when the run is taken up again and again when it ends.
         EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
         CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("lantern_token", CardTableScene.TokenAppearance("gold"), CardTableScene.Reward(lantern, new StringLink(), null)));

@@ -36,7 +36,7 @@ public class RunSaveTests
         CardTableScene.Table();
         CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne);
 
-        CardTableScene.ChallengeSet(CardTableScene.RunChallengeCardPrefab("first"));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
         TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
         EncounterCard ambush = EncounterWithToken("ambush", appearance);
         EncounterWithToken("chest", appearance);

@@ -90,7 +90,7 @@ public class ShopTests
             AdventureScene.Create<AssetBundleManager>("AssetBundleManager");
             CardTableScene.Globals();
             CardTableScene.Table();
-            CardTableScene.ChallengeSet(CardTableScene.RunChallengeCardPrefab("first"));
+            CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
             EquipmentCard sword = EquipmentPrefab("sword", 4);
             EquipmentCard shield = EquipmentPrefab("shield", 3);
             Merchant(bundles, sword, shield);
