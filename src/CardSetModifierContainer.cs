@@ -210,8 +210,9 @@ public class CardSetModifierContainer : CardContainer
         Card card = a_selectable.GetComponent<Card>();
         if (card != null)
         {
-            // Reveal the card
+            // Reveal the card, under the text of the reward it stands for
             card.Flipped = false;
+            SetTitle(card.TokenData.Text, card.TokenData.Library);
             card.TriggerEffect("token_reveal_start");
 
             // Disable the selectable

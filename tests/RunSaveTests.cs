@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Linq;
+using Fentera.Data;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A run in progress as the profile file keeps it: GameState_Start puts it back on the table (the
+/// player, the companion, the tokens in the bowl) and GameState_Map, back on the map, saves it
+/// again.
+/// </summary>
+public class RunSaveTests
+{
+    private static EncounterCard EncounterWithToken(string a_id, TokenAppearance a_appearance)
+    {
+        return CardTableScene.EncounterCardPrefab(a_id, card =>
+        {
+            TokenOwner owner = card.gameObject.AddComponent<TokenOwner>();
+            owner.AppearancePrefab = a_appearance;
+            TestEngine.Set(card, "m_tokenOwner", owner);
+        });
+    }
+
+    [Fact]
+    public void ARunSavedAndResumedThroughGameStateStartKeepsTheTokensInItsBowl()
+    {
+        ProfileData profile = new ProfileData();
+        profile.ChallengeData.Add(new ChallengeData { Id = "first", TimesAttempted = 1 });
+        SaveData run = CardTableScene.SavedRun(profile);
+        run.PlayerData.Gold = 7;
+        run.CompanionCardData = new CompanionCardData { Id = "hound", DisabledSteps = 3 };
+        run.PlayerData.TokenOwnerData.Add(new TokenOwnerData { Id = "ambush", TokenInstanceData = new TokenInstanceData { BowlIndex = 3 } });
+        run.PlayerData.TokenOwnerData.Add(new TokenOwnerData { Id = "chest", TokenInstanceData = new TokenInstanceData { BowlIndex = 1 } });
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        ProfileManager profileManager = CardTableScene.Globals();
+        CardTableScene.Table();
+        CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne);
+
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
+        EncounterCard ambush = EncounterWithToken("ambush", appearance);
+        EncounterWithToken("chest", appearance);
+
+        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map));
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+
+        Assert.Equal(7, Player.Instance.Gold.Get());
+        Assert.Equal(3, ((CompanionCardData)Player.Instance.CompanionCard.CardData).DisabledSteps);
+        Assert.Equal(new[] { "ambush", "chest" }, TokenManager.Instance.Pending.Select(t => t.Owner.Id));
+        Assert.Equal(new[] { 3, 1 }, TokenManager.Instance.Pending.Select(t => t.BoneIndex));
+        Assert.True(TokenOwner.IsInPlay(ambush.TokenOwner, profileManager.Profile));
+
+        // Back on the map, the run is saved with its bowl, and the next session reads it so.
+        Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
+        CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
+        CardTableScene.NextSession();
+        profileManager = CardTableScene.Globals();
+        List<TokenOwnerData> bowl = profileManager.Profile.SaveData.PlayerData.TokenOwnerData;
+        Assert.Equal(new[] { "ambush", "chest" }, bowl.Select(t => t.Id));
+        Assert.Equal(new[] { 3, 1 }, bowl.Select(t => t.TokenInstanceData.BowlIndex));
+        Assert.Equal(3, Assert.IsType<CompanionCardData>(profileManager.Profile.SaveData.CompanionCardData).DisabledSteps);
+    }
+}
