@@ -29,8 +29,6 @@ internal static class CardFixture
         // The last test's scene is torn down first: what it logs then is not this table's.
         TestEngine.Fresh();
         Errors.Clear();
-        Card.StaticReset();
-        CardContainer.StaticReset();
     }
 
     /// <summary>A card prefab as the asset library holds it (made after Setup, it joins the library).</summary>

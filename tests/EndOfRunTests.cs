@@ -55,8 +55,5 @@ public class EndOfRunTests
         Click(buttons[1]);
         CardTableScene.RunUntil(() => Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0, 30f);
         Assert.Equal("falcon", Assert.Single(Challenge.Instance.PlayerDeckData.CompanionCardData).Id);
-
-        // GameState_ChallengeSetup, which this game lacks, would take the restart's flag.
-        GameState_ChallengeSetup.m_restart = false;
     }
 }
