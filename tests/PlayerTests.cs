@@ -62,10 +62,11 @@ public class PlayerTests
         TestEngine.Set(challenge, "m_healthFromEating", (BBParameter<float>)5f);
         TestEngine.Set(challenge, "m_healthFromStarving", (BBParameter<float>)(-10f));
         TestEngine.Set(challenge, "m_poisonData", poison);
-        Dungeon dungeon = new GameObject("Dungeon").AddComponent<Dungeon>();
-        TestEngine.Set(dungeon, "m_dungeonDifficultyLink", new DungeonDifficultyLink());
-        TestEngine.Set(challenge, "m_dungeon", dungeon);
+        Dungeon dungeonPrefab = EngineLoop.CreatePrefab("Dungeon").AddComponent<Dungeon>();
+        TestEngine.Set(dungeonPrefab, "m_dungeonDifficultyLink", new DungeonDifficultyLink());
+        TestEngine.Set(challenge, "m_dungeonPrefab", dungeonPrefab);
         challengeObject.SetActive(true);
+        challenge.Load(null, new Fentera.Data.ChallengeData());
 
         Player player = new GameObject("Player").AddComponent<Player>();
         EngineLoop.RunFrame();
