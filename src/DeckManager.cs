@@ -236,6 +236,28 @@ public class DeckManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The battle hand: the container of the player's companion hand
+    /// </summary>
+    public CardContainer BattleHandPanel
+    {
+        get
+        {
+            return m_playerCompanionHand.Container;
+        }
+    }
+
+    /// <summary>
+    /// The list of equipped utility cards: the inventory container
+    /// </summary>
+    public CardContainer EquippedUtilityCardListPanel
+    {
+        get
+        {
+            return m_inventoryContainer;
+        }
+    }
+
+    /// <summary>
     /// Where the player's cards (aside from stats and equipment) go
     /// </summary>
     public CardContainer PlayerChallengeHand
@@ -650,6 +672,17 @@ public class DeckManager : MonoBehaviour
     /// Where the player's trial deck resides
     /// </summary>
     public CardContainer PlayerTrialDeck
+    {
+        get
+        {
+            return m_playerTrialDeck;
+        }
+    }
+
+    /// <summary>
+    /// The trial sheet of the side bar: the player's trial deck
+    /// </summary>
+    public CardContainer SideBarTrialSheetPanel
     {
         get
         {

@@ -21,7 +21,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in dm.PlayerCompanionHand.Container.GetEquippedReadono())
+        foreach (var item in dm.BattleHandPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -29,7 +29,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in dm.InventoryContainer.GetEquippedReadono())
+        foreach (var item in dm.EquippedUtilityCardListPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -37,7 +37,7 @@ public class GetCardSourceEquippedCards : GetCardSource
             }
         }
 
-        foreach (var item in DeckManager.Instance.PlayerTrialDeck.GetEquippedReadono())
+        foreach (var item in DeckManager.Instance.SideBarTrialSheetPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {

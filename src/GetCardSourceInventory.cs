@@ -25,7 +25,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in dm.PlayerCompanionHand.Container.GetEquippedReadono())
+        foreach (var item in dm.BattleHandPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -33,7 +33,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in dm.InventoryContainer.GetEquippedReadono())
+        foreach (var item in dm.EquippedUtilityCardListPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
@@ -41,7 +41,7 @@ public class GetCardSourceInventory : GetCardSource
             }
         }
 
-        foreach (var item in DeckManager.Instance.PlayerTrialDeck.GetEquippedReadono())
+        foreach (var item in DeckManager.Instance.SideBarTrialSheetPanel.GetEquippedReadono())
         {
             if (item.CardType == a_cardType)
             {
