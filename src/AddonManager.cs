@@ -51,8 +51,8 @@ public class AddonManager : MonoBehaviour, IGlobalSingleton
 
     /// <summary>
     /// Queues the token of every unlocked add-on whose required challenges the profile has
-    /// completed and whose token it does not have yet, for the token unlock; true when there was
-    /// any.
+    /// completed and whose token it neither has nor waits for yet, for the token unlock; true when
+    /// there was any.
     /// </summary>
     public bool ApplyNewAddons()
     {
@@ -69,7 +69,7 @@ public class AddonManager : MonoBehaviour, IGlobalSingleton
             {
                 TokenAddon tokenAddon = addon as TokenAddon;
                 if (tokenAddon != null && tokenAddon.TokenOwner != null && !profile.AddonTokenOwners.Contains(tokenAddon.TokenOwner.Id)
-                    && tokenAddon.HasMetRequirements(profile.ChallengeData))
+                    && !TokenManager.Instance.IsPendingActivation(tokenAddon.TokenOwner) && tokenAddon.HasMetRequirements(profile.ChallengeData))
                 {
                     TokenManager.Instance.AddAddonToken(tokenAddon.TokenOwner);
                     applied = true;

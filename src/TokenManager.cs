@@ -1530,13 +1530,15 @@ public class TokenManager : MonoBehaviour
 
 	public void AddAddonToken(TokenOwner a_tokenOwner)
 	{
-		// ApplyNewAddons may run again before the activation: an owner is queued once.
-		if(m_pendingActivationTokenOwners.Contains(a_tokenOwner))
-		{
-			return;
-		}
-
 		m_pendingActivationTokenOwners.Add(a_tokenOwner);
+	}
+
+	/// <summary>
+	/// Whether a_tokenOwner waits for the next activation.
+	/// </summary>
+	public bool IsPendingActivation(TokenOwner a_tokenOwner)
+	{
+		return m_pendingActivationTokenOwners.Contains(a_tokenOwner);
 	}
 
 	private void AddAddonTokenToBowl(TokenOwner a_tokenOwner)
