@@ -555,10 +555,6 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Keeps with each worn card the state of its abilities (ability counter, artifact uses left)
-    /// as the combat that is ending left it, for the combats to come.
-    /// </summary>
-    /// <summary>
     /// At the end of a fight, each equipped card takes the uses its ability made in it off its
     /// artifact uses; uses that never run out, or that start full each combat, stay as they are.
     /// </summary>
