@@ -17,12 +17,6 @@ namespace UnityEngine
             set { m_length = value; }
         }
 
-        /// <summary>The clip's events, in the order of their times.</summary>
-        public AnimationEvent[] events
-        {
-            get { return m_events.ToArray(); }
-        }
-
         public void AddEvent(AnimationEvent evt)
         {
             int index = m_events.Count;
