@@ -253,11 +253,12 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
 
     #region Progress
     /// <summary>
-    /// Forgets the run in progress; the next save keeps none.
+    /// Forgets the run in progress, and saves the profile without it.
     /// </summary>
     public void ClearProgress()
     {
         m_profile.SaveData = null;
+        SaveAsync(true);
     }
 
     /// <summary>

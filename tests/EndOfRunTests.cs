@@ -4,8 +4,8 @@ using Xunit;
 
 /// <summary>
 /// The end of a run as GameState_Post plays it: the run is scored into the profile and shown on
-/// the scoreboard, the tokens waiting are activated, and a restart takes the companion picked on
-/// the scoreboard.
+/// the scoreboard, the tokens waiting are activated, the profile file keeps the run ended, and a
+/// restart takes the companion picked on the scoreboard.
 /// </summary>
 public class EndOfRunTests
 {
@@ -55,5 +55,13 @@ public class EndOfRunTests
         Click(buttons[1]);
         CardTableScene.RunUntil(() => Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0, 30f);
         Assert.Equal("falcon", Assert.Single(Challenge.Instance.PlayerDeckData.CompanionCardData).Id);
+
+        // The next session finds the run ended and scored in the profile file.
+        Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
+        CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
+        CardTableScene.NextSession();
+        profileManager = CardTableScene.Globals();
+        Assert.Null(profileManager.Profile.SaveData);
+        Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
     }
 }
