@@ -88,6 +88,14 @@ public class FortuneCard : Card
 	}
 
 	/// <summary>
+	/// The fortune's task changes its stat; the activation ends when it has run.
+	/// </summary>
+	protected override void OnActivate(System.Action<Card> a_callback)
+	{
+		Fortune.Execute(() => EndActivate(a_callback));
+	}
+
+	/// <summary>
 	/// The card's own title when it has a key; else the title the fortune's task gives for this
 	/// fortune type (such as "Gain Gold"); else the card's title as it is.
 	/// </summary>

@@ -26,6 +26,16 @@ public class CardKindTests
         });
     }
 
+    /// <summary>A fortune card prefab whose fortune's task, a_task, is kept serialized as the editor saves it.</summary>
+    internal static FortuneCard FortunePrefab(string a_id, FortuneCard.FortuneType a_type, ActionTask a_task)
+    {
+        return CardFixture.Prefab<FortuneCard>(a_id, c =>
+        {
+            TestEngine.Set(c, "m_type", a_type);
+            TestEngine.Set(c.gameObject.AddComponent<Fortune>(), "m_actionTaskString", ParadoxNotion.Serialization.JSONSerializer.Serialize(typeof(ActionTask), a_task));
+        });
+    }
+
     private static void Run(ActionTask a_task, Card a_card)
     {
         Assert.Equal(NodeCanvas.Status.Success, a_task.ExecuteAction(Agent.Make(a_card), null, null));
@@ -117,13 +127,8 @@ public class CardKindTests
             TestEngine.Set(strings, link, new StringLink(link));
         }
         stringsObject.SetActive(true);
-        FortuneCard prefab = CardFixture.Prefab<FortuneCard>("robbed", c =>
-        {
-            TestEngine.Set(c, "m_type", FortuneCard.FortuneType.Pain);
-            // The fortune's task is kept serialized, as the editor saves it.
-            SetGoldTask task = new SetGoldTask { Operation = OperationMethod.Subtract, valueB = new BBParameter<int> { value = 3 }, valueC = new BBParameter<int>() };
-            TestEngine.Set(c.gameObject.AddComponent<Fortune>(), "m_actionTaskString", ParadoxNotion.Serialization.JSONSerializer.Serialize(typeof(ActionTask), task));
-        });
+        SetGoldTask task = new SetGoldTask { Operation = OperationMethod.Subtract, valueB = new BBParameter<int> { value = 3 }, valueC = new BBParameter<int>() };
+        FortuneCard prefab = FortunePrefab("robbed", FortuneCard.FortuneType.Pain, task);
         CardContainer deck = CardFixture.Container("PainDeck", Vector3.zero);
         FortuneCard card = (FortuneCard)Card.Create(prefab, deck);
 

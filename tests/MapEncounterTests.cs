@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// A run's map: dealt as the game state of the map starts a new dungeon, moved on by choosing a
-/// slot, and the encounter met there run to its page, whose option the player picks.
+/// slot, and the encounter met there run to its page, whose option the player picks, or through
+/// a card that it activates.
 /// </summary>
 public class MapEncounterTests
 {
@@ -51,6 +52,38 @@ public class MapEncounterTests
             EngineLoop.RunFrames(300);
             TableScene.AssertNoErrors();
             Assert.Equal(50, Player.Instance.Gold.Get());
+            Assert.Null(Encounter.Instance);
+            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
+        }
+    }
+
+    [Fact]
+    public void AGainCardThatTheEncounterActivatesRunsItsFortuneAndTheEncounterGoesOn()
+    {
+        TableScene.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        {
+            // The gain: its fortune adds 10 gold.
+            SetGoldTask fortune = new SetGoldTask { Operation = ParadoxNotion.OperationMethod.Add, valueB = new BBParameter<int> { value = 10 }, valueC = new BBParameter<int>() };
+            FortuneCard gain = CardKindTests.FortunePrefab("purse", FortuneCard.FortuneType.Gain, fortune);
+
+            // The encounter makes a gain card, activates it, then adds 100 gold.
+            EncounterTree tree = RunScene.Tree();
+            InstantiateCardTask make = new InstantiateCardTask();
+            make.overrideAgent = new BBParameter<object>(new CardLink(gain));
+            make.m_storeIn = new BBParameter<CardLink> { name = "gain" };
+            AddCardToEncounterContainerTask activate = new AddCardToEncounterContainerTask();
+            activate.overrideAgent = new BBParameter<object> { name = "gain" };
+            ActionNode makeNode = RunScene.Action(tree, make);
+            ActionNode activateNode = RunScene.Action(tree, activate);
+            tree.ConnectNodes(makeNode, activateNode);
+            tree.ConnectNodes(activateNode, GoldNode(tree, 100));
+            RunScene run = RunScene.Build(folder, tree, b => b.SetValue("gain", new CardLink()));
+
+            run.Start();
+            run.EnterRoom();
+            TableScene.AssertNoErrors();
+            Assert.Equal(110, Player.Instance.Gold.Get());
             Assert.Null(Encounter.Instance);
             Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
         }
