@@ -109,11 +109,38 @@ public class EquipmentCard : Card, IPurchasable, IMetaModifierOwner
 		}
 	}
 
+	public override Type ActivationConfigType
+	{
+		get
+		{
+			return typeof(EquipmentCardActivationConfig);
+		}
+	}
+
 	protected override void Start()
 	{
 		base.Start();
 		// The meta modifiers listen for this card being equipped and unequipped from now on.
 		MetaModifier.Subscribe(this);
+	}
+
+	/// <summary>
+	/// The card is put on in place of the one of its category worn now when the player has its
+	/// fame or the activation forces it (EquipmentCardActivationConfig), else it goes to the
+	/// reserve; the activation ends when it is there.
+	/// </summary>
+	protected override void OnActivate(Action<Card> a_callback)
+	{
+		EquipmentCardActivationConfig config = ActivationConfig as EquipmentCardActivationConfig;
+		if (CanEquip || (config != null && config.ForceEquip))
+		{
+			TriggerEquipEffect();
+			PlayerEquipment.SwapEquip(this, null, (c, cc) => EndActivate(a_callback), DefaultDealDuration);
+		}
+		else
+		{
+			PlayerEquipment.Reserve(this, (c, cc) => EndActivate(a_callback));
+		}
 	}
 
 	protected override void OnDestroy()

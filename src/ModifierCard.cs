@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Fentera;
+using NodeCanvas.Framework;
 using UnityEngine;
 
 /// <summary>
@@ -110,5 +112,27 @@ public class ModifierCard : Card, IModifierOwner, IMetaModifierOwner
 	{
 		MetaModifier.Unsubscribe(this);
 		base.OnDestroy();
+	}
+
+	/// <summary>
+	/// The card joins the player's blessings or curses and goes to the inventory; the activation
+	/// ends when its equipped event has run.
+	/// </summary>
+	protected override void OnActivate(System.Action<Card> a_callback)
+	{
+		Modifiers.Data data = Player.Instance.ModifiersData;
+		Modifiers.ModifierData modifier = new Modifiers.ModifierData { Prefab = m_modifier, Card = this };
+		if (m_type == ModifierType.Blessing)
+		{
+			data.Blessings.Add(modifier);
+		}
+		else
+		{
+			data.Curses.Add(modifier);
+		}
+		Deal(this, DeckManager.Instance.InventoryContainer, (c, cc) =>
+		{
+			EventManager.Trigger<SimpleEventOnModifierCardEquipped>(Agent.Make(this), a => EndActivate(a_callback));
+		});
 	}
 }

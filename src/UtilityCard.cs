@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Fentera;
+using NodeCanvas.Framework;
 using UnityEngine;
 
 /// <summary>
@@ -77,5 +79,18 @@ public class UtilityCard : Card, IModifierOwner, IMetaModifierOwner
 	{
 		MetaModifier.Unsubscribe(this);
 		base.OnDestroy();
+	}
+
+	/// <summary>
+	/// The card joins the player's utilities and goes to the inventory; the activation ends when
+	/// its equipped event has run.
+	/// </summary>
+	protected override void OnActivate(System.Action<Card> a_callback)
+	{
+		Utilities.Add(Player.Instance.UtilitiesData, this);
+		Deal(this, DeckManager.Instance.InventoryContainer, (c, cc) =>
+		{
+			EventManager.Trigger<SimpleEventOnUtilityCardEquipped>(Agent.Make(this), a => EndActivate(a_callback));
+		});
 	}
 }
