@@ -296,6 +296,7 @@ public class GameState_Post : GameState, IUISelectionObject, IEndRunGameState
         // Need to set this before payout so that the payout can use the challenge result
         ProfileManager.Instance.Profile.LastChallengeResult = challengeResultData;
         ProfileManager.Instance.ClearProgress();
+        ProfileManager.Instance.SaveAsync(true);
 
         ShadowRealmTableProp.DisableChallengeRealm();
 

@@ -253,12 +253,11 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
 
     #region Progress
     /// <summary>
-    /// Forgets the run in progress, and saves the profile without it.
+    /// Forgets the run in progress; the next save keeps none.
     /// </summary>
     public void ClearProgress()
     {
         m_profile.SaveData = null;
-        SaveAsync(true);
     }
 
     /// <summary>
