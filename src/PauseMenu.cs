@@ -4,7 +4,9 @@ using UnityEngine;
 /// <summary>
 /// The pause menu: the pause screen, or its settings page when opened straight to the settings.
 /// Leaving the settings goes back to the pause screen, or closes the menu when it was opened on
-/// them. The selection the menu took over is given back when it closes.
+/// them. The selection the menu took over is given back when it closes. The pause screen is a page
+/// with a Menu of its own, which opens and closes with this one when it is the page shown, so that
+/// its controller (PauseScreen) follows only its own showing.
 /// </summary>
 [RequireComponent(typeof(Menu))]
 public class PauseMenu : MonoBehaviour
@@ -15,6 +17,11 @@ public class PauseMenu : MonoBehaviour
     public Menu Menu
     {
         get { return GetComponent<Menu>(); }
+    }
+
+    private Menu PauseScreenMenu
+    {
+        get { return m_pauseScreen.GetComponent<Menu>(); }
     }
 
     private UISelectableGroup m_previousGroup;
@@ -45,6 +52,8 @@ public class PauseMenu : MonoBehaviour
     {
         if (!a_showing)
         {
+            if (PauseScreenMenu.Open)
+                PauseScreenMenu.OnClose(0f, null);
             if (m_previousGroup != null && UISelection.TrySetGroup(m_previousGroup, m_previousHovered, m_previousHovered != null) && m_previousLocked)
                 UISelection.LockGroup(m_previousGroup);
             return;
@@ -57,6 +66,8 @@ public class PauseMenu : MonoBehaviour
         m_pauseScreen.SetActive(!SkipToSettings);
         if (SkipToSettings)
             m_settingsMenu.Show(true);
+        else
+            PauseScreenMenu.OnOpen(0f, null);
     }
 
     private void OnSettingsBack(PauseSubMenu a_subMenu)

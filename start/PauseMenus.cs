@@ -1,24 +1,79 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// The pause menu of the "UI" scene, which the menu manager holds: the pause menu manager and its
-/// menu (on the Pause stack) with the pause screen (blank: nothing on it is reached from the start
-/// screen) and the settings page. The settings page lists the settings sections as buttons (made
-/// from a button prefab when it first shows) and draws the settings of the section in view as rows
-/// (made from a row prefab) beside them, inside the page's selection lock. Two of its rows open pages
-/// of their own, over it on the Dialogue stack: the control bindings page (the Controls section) and
-/// the profile reset dialogue (the General section).
+/// menu (on the Pause stack) with its two pages, the pause screen and the settings page. The
+/// settings page lists the settings sections as buttons (made from a button prefab when it first
+/// shows) and draws the settings of the section in view as rows (made from a row prefab) beside
+/// them, inside the page's selection lock. Two of its rows open pages of their own, over it on the
+/// Dialogue stack: the control bindings page (the Controls section) and the profile reset dialogue
+/// (the General section).
 /// </summary>
 public static class PauseMenus
 {
+    /// <summary>
+    /// The pause screen's buttons, top to bottom: their PauseScreen fields, object names and the
+    /// pause menu state that their PauseMenuButton (of the screen's button set) names; None where
+    /// the button has none.
+    /// </summary>
+    private static readonly object[,] k_pauseButtons =
+    {
+        { "m_resume", "Resume", PauseMenuManager.State.StateName.None },
+        { "m_controls", "Controls", PauseMenuManager.State.StateName.Controls_Bindings },
+        { "m_consoleControls", "ConsoleControls", PauseMenuManager.State.StateName.Controls_Console },
+        { "m_forfeit", "Forfeit", PauseMenuManager.State.StateName.None },
+        { "m_settings", "Settings", PauseMenuManager.State.StateName.Audio },
+        { "m_exit", "Exit", PauseMenuManager.State.StateName.None },
+        { "m_leaderboard", "Leaderboard", PauseMenuManager.State.StateName.None },
+        { "m_switchUser", "SwitchUser", PauseMenuManager.State.StateName.None },
+        { "m_help", "Help", PauseMenuManager.State.StateName.None },
+    };
+
     public static PauseMenuManager Build(GameObject a_parent)
     {
         PauseMenuManager manager = SceneLoader.Add<PauseMenuManager>(a_parent, "PauseMenuManager");
         PauseMenu pauseMenu = Widgets.Menu<PauseMenu>(manager.gameObject, "PauseMenu", MenuManager.StackPriority.Pause);
-        SceneLoader.Set(pauseMenu, "m_pauseScreen", SceneLoader.Child(pauseMenu.gameObject, "PauseScreen"));
+        SceneLoader.Set(pauseMenu, "m_pauseScreen", PauseScreen(pauseMenu.gameObject).gameObject);
         SceneLoader.Set(pauseMenu, "m_settingsMenu", SettingsPage(pauseMenu.gameObject, manager.gameObject));
         SceneLoader.Set(manager, "m_pauseMenu", pauseMenu);
         return manager;
+    }
+
+    /// <summary>
+    /// The pause screen, a page of the pause menu (a menu of its own, which the pause menu shows and
+    /// hides): its buttons in a vertical grid of its selectable group, the button set that names
+    /// those which open another page, and the dialogues it shows (the forfeit refused, the forfeit
+    /// and switch user prompts, whose first option goes on, and the quit prompt).
+    /// </summary>
+    public static PauseScreen PauseScreen(GameObject a_pauseMenu)
+    {
+        Menu page = Widgets.Menu(a_pauseMenu, "PauseScreen", MenuManager.StackPriority.Pause);
+        SceneLoader.Set(page, "m_deactivateOnHide", false);
+        PauseScreen screen = SceneLoader.Add<PauseScreen>(page.gameObject);
+        SceneLoader.Set(screen, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(screen.gameObject));
+        UIGrid grid = Column(screen.gameObject, "Grid");
+        SceneLoader.Set(screen, "m_grid", grid);
+        PauseMenuButtonSet buttonSet = SceneLoader.Add<PauseMenuButtonSet>(grid.gameObject);
+        List<PauseMenuButton> buttons = new List<PauseMenuButton>();
+        for (int i = 0; i < k_pauseButtons.GetLength(0); i++)
+        {
+            UISelectable button = SceneLoader.Add<UISelectable>(grid.gameObject, (string)k_pauseButtons[i, 1]);
+            SceneLoader.Set(screen, (string)k_pauseButtons[i, 0], button);
+            if ((PauseMenuManager.State.StateName)k_pauseButtons[i, 2] != PauseMenuManager.State.StateName.None)
+            {
+                PauseMenuButton pauseButton = SceneLoader.Add<PauseMenuButton>(button.gameObject);
+                SceneLoader.Set(pauseButton, "m_targetStateName", k_pauseButtons[i, 2]);
+                buttons.Add(pauseButton);
+            }
+        }
+        SceneLoader.Set(buttonSet, "m_buttons", buttons.ToArray());
+        SceneLoader.Set(screen, "m_buttonSet", buttonSet);
+        SceneLoader.Set(screen, "m_forfeitErrorDialoguePrefab", Widgets.Dialogue("ForfeitErrorDialogue", "Ok"));
+        SceneLoader.Set(screen, "m_forfeitPromptDialoguePrefab", Widgets.Dialogue("ForfeitPromptDialogue", "Forfeit", "Cancel"));
+        SceneLoader.Set(screen, "m_switchUserDialoguePrefab", Widgets.Dialogue("SwitchUserDialogue", "SwitchUser", "Cancel"));
+        SceneLoader.Set(screen, "m_quitDialoguePrefab", Widgets.Dialogue("QuitDialogue", "Quit", "Cancel"));
+        return screen;
     }
 
     private static PauseMenuSettingsSubMenu SettingsPage(GameObject a_parent, GameObject a_pagesParent)
