@@ -86,8 +86,17 @@ public class AssetBundleManager : MonoBehaviour
         m_inProgressOperations.Add(new AssetBundleLoadManifestOperation(manifestBundleName, k_manifestAssetName, typeof(AssetBundleManifest)));
     }
 
+    /// <summary>
+    /// The bundles go with the manager that loaded them, so that a new one (after a restart) can
+    /// load them again.
+    /// </summary>
     private void OnDestroy()
     {
+        foreach (LoadedAssetBundle bundle in m_loadedAssetBundles.Values)
+        {
+            bundle.m_AssetBundle.Unload(false);
+        }
+
         if (m_instance == this)
         {
             m_instance = null;

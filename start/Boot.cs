@@ -6,23 +6,28 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The engine's part of the boot: the objects of the boot scenes and the prefabs they name, built
-/// in code as the scenes would hold them, then the frame loop run until the game reaches its start
-/// screen. The boot scene (the first scene) holds the Game object with a child object for each game
+/// in code as the scenes would hold them when they load, then the frame loop run until the game
+/// reaches its start screen. The boot scene holds the Game object with a child object for each game
 /// state; "UI" holds the menu manager, the menus the boot pushes and the interface singletons;
-/// "start_scene" holds the start screen; "loader" is the loading scene that GameState_Init unloads.
-/// The singletons that Game instantiates are prefabs. Art and content are missing: where a field
-/// needs an object, it gets a blank one (an empty object, a bare component).
+/// "start_scene" holds the start screen; "loader" is the base scene, which GameState_Init unloads.
+/// When the game loads the base scene again (a restart, GameResetHelper), the other boot scenes are
+/// loaded with it and their objects built again, as at the boot. The singletons that Game
+/// instantiates are prefabs. Art and content are missing: where a field needs an object, it gets a
+/// blank one (an empty object, a bare component).
 /// </summary>
 public static class Boot
 {
+    public const string BootSceneName = "boot";
     public const string UISceneName = "UI";
     public const string StartSceneName = "start_scene";
     public const string LoaderSceneName = "loader";
 
+    private static readonly string[] k_sceneNames = { BootSceneName, UISceneName, StartSceneName, LoaderSceneName };
+
     private static readonly List<string> s_statesEntered = new List<string>();
 
     /// <summary>
-    /// The names of the game states entered, in order.
+    /// The names of the game states entered, in order, from the boot on.
     /// </summary>
     public static List<string> StatesEntered
     {
@@ -41,27 +46,58 @@ public static class Boot
     {
         s_statesEntered.Clear();
         BundlePlaceholders.Register();
-
-        UnityEngine.SceneManagement.Scene bootScene = SceneManager.GetActiveScene();
-        SceneManager.LoadScene(UISceneName, LoadSceneMode.Additive);
-        SceneManager.LoadScene(StartSceneName, LoadSceneMode.Additive);
-        SceneManager.LoadScene(LoaderSceneName, LoadSceneMode.Additive);
-        // The loads finish at the end of the frame.
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+        SceneManager.sceneLoaded += OnSceneLoaded;
+        LoadScenes();
+        // The loads finish at the end of the frame, and the scenes' objects are built then.
         EngineLoop.RunFrame();
+        return Game.Instance;
+    }
 
+    /// <summary>
+    /// Loads (additively) the boot scenes that are not loaded.
+    /// </summary>
+    private static void LoadScenes()
+    {
+        foreach (string name in k_sceneNames)
+        {
+            if (!SceneManager.GetSceneByName(name).isLoaded)
+            {
+                SceneManager.LoadScene(name, LoadSceneMode.Additive);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The base scene loaded on its own brings the other boot scenes; once they are all loaded,
+    /// their objects are built.
+    /// </summary>
+    private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene a_scene, LoadSceneMode a_mode)
+    {
+        if (a_scene.name == LoaderSceneName && a_mode == LoadSceneMode.Single)
+        {
+            LoadScenes();
+        }
+        else if (k_sceneNames.Contains(a_scene.name) && k_sceneNames.All(n => SceneManager.GetSceneByName(n).isLoaded))
+        {
+            BuildScenes();
+        }
+    }
+
+    private static void BuildScenes()
+    {
         SceneManager.SetActiveScene(SceneManager.GetSceneByName(UISceneName));
         UIScene ui = UIScene.Build();
 
         SceneManager.SetActiveScene(SceneManager.GetSceneByName(StartSceneName));
         StartScene.Build();
 
-        SceneManager.SetActiveScene(bootScene);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(BootSceneName));
         Game game = BuildGame(ui);
 
         SceneLoader.Load();
 
         game.OnGameStateEntered += OnGameStateEntered;
-        return game;
     }
 
     /// <summary>
