@@ -93,13 +93,13 @@ public class PauseScreen : PauseMenuController
 	}
 
 	/// <summary>
-	/// Forfeit needs save data, a map or level state, and the inventory closed.
+	/// Forfeit needs a chosen player with save data, a map or level state, and the inventory closed.
 	/// </summary>
 	private bool CanForfeit
 	{
 		get
 		{
-			if (ProfileManager.Instance.Profile.SaveData == null)
+			if (ProfileManager.Instance.Profile == null || ProfileManager.Instance.Profile.SaveData == null)
 			{
 				return false;
 			}

@@ -5,8 +5,7 @@ using Xunit;
 /// <summary>
 /// The pause menu of the booted game at its start screen, once its menu is ready: the pause menu
 /// manager with its menu (on the Pause stack, a pause screen and a settings page) as the UI scene
-/// holds them, and a dialogue above it. The player presses the Pause key. The machine has a saved
-/// player, whom the pause screen's forfeit check reads.
+/// holds them, and a dialogue above it. The player presses the Pause key.
 /// </summary>
 public class PauseMenuManagerTests
 {
@@ -18,7 +17,8 @@ public class PauseMenuManagerTests
 
     private void BootWithPauseMenu()
     {
-        CardTableScene.Fresh(CardTableScene.Collection(new Fentera.Data.ProfileData()));
+        TestEngine.Fresh();
+        UISelection.StaticReset();
         Boot.Build();
         m_dialogue = SceneLoader.Add<Menu>(SceneLoader.Root("Dialogue"));
         SceneLoader.Set(m_dialogue, "m_priority", MenuManager.StackPriority.Dialogue);
