@@ -797,11 +797,13 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes the player's controller for the loaded level, wearing and using what the player has.
+    /// Makes the player's controller at the loaded level's player spawn, wearing and using what the
+    /// player has.
     /// </summary>
     public void InstantiatePlayerController(PlayerController a_prefab)
     {
-        m_playerController = Instantiate(a_prefab);
+        Transform spawn = LevelManager.Instance.CurrentLevel.PlayerSpawn;
+        m_playerController = Instantiate(a_prefab, spawn.position, spawn.rotation);
         m_playerController.Inventory.Init(m_inventoryData);
         m_playerController.Utilities.Init(m_utilitiesData);
     }

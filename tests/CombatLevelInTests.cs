@@ -4,7 +4,7 @@ using Xunit;
 /// <summary>
 /// An encounter's combat task loads its fight: through GameState_Level_In, the level's scene from
 /// its bundle, the AI preloaded for the level pool and spawned from it, and the player equipped as
-/// it spawns, to GameState_Level_Play with the fight begun.
+/// it spawns at the level's player spawn, to GameState_Level_Play with the fight begun.
 /// </summary>
 public class CombatLevelInTests
 {
@@ -15,6 +15,8 @@ public class CombatLevelInTests
         {
             scene.BuildTable();
             scene.BuildFight();
+            scene.PlayerSpawnPosition = new Vector3(2.0f, 0.0f, -1.0f);
+            scene.PlayerSpawnRotation = Quaternion.Euler(0.0f, 30.0f, 0.0f);
 
             scene.BeginEncounter();
 
@@ -25,6 +27,8 @@ public class CombatLevelInTests
             // The pool's one copy of the skeleton was handed to its spawner.
             Assert.Null(LevelPool.Instance.Get(scene.Skeleton.ResolveAIPrefab()));
             Assert.Same(scene.Sword, PlayerController.Instance.Inventory.Weapon.Card);
+            Assert.Equal(scene.PlayerSpawnPosition, PlayerController.Instance.transform.position);
+            Assert.True(Quaternion.Angle(scene.PlayerSpawnRotation, PlayerController.Instance.transform.rotation) < 0.01f);
             Assert.True(CombatEncounter.Instance.AllowInput);
             float began = CombatEncounter.Instance.TimeElapsed;
             EngineLoop.RunFrames(10);
