@@ -101,7 +101,6 @@ public class Player : MonoBehaviour
     private bool m_apprenticeCombat;
     private PlayerDeathType m_pendingDeath;
     private PlayerDeathType m_deathType;
-    private PlayerEndRunType m_endRunType;
     private bool m_combatMode;
 
     /// <summary>
@@ -308,8 +307,8 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// How the player died: as the run ended, else as set by SetPendingDeath, else from health (in
-    /// combat or out of it). None while the player lives.
+    /// How the player died: as the run ended, else as set by SetPendingDeath (or kept as a combat
+    /// ended), else from health (in combat or out of it). None while the player lives.
     /// </summary>
     public PlayerDeathType DeathType
     {
@@ -332,12 +331,20 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Why the run ended: Death or Forfeit as TryEndRun ended it, else Challenge (the challenge
-    /// itself ended it).
+    /// Why the run ends: Forfeit or Death once the player cannot go on (from the death itself, so
+    /// that a fight's end shows it before TryEndRun ends the run), else Challenge (the challenge
+    /// itself ends it).
     /// </summary>
     public PlayerEndRunType EndRunType
     {
-        get { return m_endRunType; }
+        get
+        {
+            if (CanContinueRun())
+            {
+                return PlayerEndRunType.Challenge;
+            }
+            return Forfeit ? PlayerEndRunType.Forfeit : PlayerEndRunType.Death;
+        }
     }
     #endregion
 
@@ -459,7 +466,6 @@ public class Player : MonoBehaviour
 
         m_pendingDeath = PlayerDeathType.None;
         m_deathType = PlayerDeathType.None;
-        m_endRunType = PlayerEndRunType.Challenge;
         m_apprenticeCombat = false;
         m_combatMode = false;
         m_runScore = new ScoreData();
@@ -513,7 +519,6 @@ public class Player : MonoBehaviour
         }
 
         m_deathType = m_pendingDeath != PlayerDeathType.None ? m_pendingDeath : a_deathType;
-        m_endRunType = m_deathType == PlayerDeathType.Forfeit ? PlayerEndRunType.Forfeit : PlayerEndRunType.Death;
         Debug.Log("Run ended: " + m_deathType);
 
         if (a_callback != null)
@@ -531,6 +536,11 @@ public class Player : MonoBehaviour
     /// </summary>
     public void SetStatsCombatMode(bool a_combat)
     {
+        // A death in combat stays one once the combat is over.
+        if (!a_combat)
+        {
+            m_pendingDeath = DeathType;
+        }
         m_combatMode = a_combat;
         StatMode mode = a_combat ? StatMode.Queue : StatMode.Instant;
         m_gold.SetMode(mode);
@@ -624,7 +634,6 @@ public class Player : MonoBehaviour
         m_runScore = new ScoreData(a_data.RunScore);
         m_pendingDeath = PlayerDeathType.None;
         m_deathType = PlayerDeathType.None;
-        m_endRunType = PlayerEndRunType.Challenge;
     }
     #endregion
 

@@ -88,7 +88,10 @@ internal static class CardFixture
         return container;
     }
 
-    /// <summary>The card manager with its card frame: a pooled model carrying the template.</summary>
+    /// <summary>
+    /// The card manager with its card frame: a pooled model (its animator's clips are art, missing)
+    /// carrying the template.
+    /// </summary>
     public static CardManager Manager()
     {
         GameObject gameObject = new GameObject("CardManager");
@@ -104,6 +107,7 @@ internal static class CardFixture
 
         GameObject frame = EngineLoop.CreatePrefab("CardFrame");
         Model model = frame.AddComponent<Model>();
+        frame.AddComponent<Animator>();
         TestEngine.Set(frame.AddComponent<AnimatedProp>(), "m_model", model);
         CardTemplate template = frame.AddComponent<CardTemplate>();
         // Every kind of card takes this frame.

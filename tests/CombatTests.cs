@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Combat: actors and their actions, targetables, hits and combat effects, the AI's targets and
-/// attack slots, the end of a fight, companions' health.
+/// attack slots, companions' health (the end of a fight: LevelOutTests).
 /// </summary>
 public class CombatTests
 {
@@ -466,60 +466,6 @@ public class CombatTests
         ogre.GetComponent<AIController>().IgnoreHits = 1;
         CombatEffect.Apply(dash, new CombatTarget(ogre.GetComponent<Targetable>()), knight.transform);
         Assert.Equal(100.0f, ogre.GetComponent<Destroyable>().CurrentHealth);
-    }
-
-    [Fact]
-    public void AFightIsLostWhenThePlayerDiesAndStaysLost()
-    {
-        TestEngine.Fresh();
-        MakeManagers();
-        GameObject player = MakeCombatant<PlayerController>("player", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
-        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
-        ActionDashAI dash = AddDash(ogre, 150.0f);
-        player.SetActive(true);
-        ogre.SetActive(true);
-        int completed = 0;
-        int failed = 0;
-        try
-        {
-            CombatEncounter.OnComplete += e => completed++;
-            CombatEncounter.OnFailed += e => failed++;
-            CombatEncounter fight = BeginFight(CombatEncounter.ObjectiveRequirementType.All, 0.5f);
-            EngineLoop.RunFrames(10);
-
-            CombatEffect.Apply(dash, new CombatTarget(player.GetComponent<Targetable>()), ogre.transform);
-            EngineLoop.RunFrame();
-            Assert.True(fight.IsComplete);
-            Assert.Equal(1, failed);
-            Assert.False(fight.EncounterCompleteContext.Success);
-            Assert.False(fight.AllowInput);
-            Assert.Same(player, fight.EncounterCompleteContext.FinalObject);
-            float elapsed = fight.TimeElapsed;
-
-            EngineLoop.RunFrames(40);
-            Assert.Equal(0, completed);
-            Assert.Equal(1, failed);
-            Assert.Equal(elapsed, fight.TimeElapsed);
-        }
-        finally
-        {
-            CombatEncounter.CombatEncounterEvents.Instance.Dispose();
-        }
-    }
-
-    /// <summary>Makes and begins a fight as the combat task and the level's start do.</summary>
-    private static CombatEncounter BeginFight(CombatEncounter.ObjectiveRequirementType a_requirement, float a_duration, params CombatObjective[] a_objectives)
-    {
-        CombatEncounter.Data data = new CombatEncounter.Data();
-        data.ObjectiveRequirement = a_requirement;
-        data.Duration = a_duration;
-        data.Objectives.AddRange(a_objectives);
-        CombatEncounterDescriptor.Create();
-        CombatEncounterDescriptor.Instance.CombatEncounterData = data;
-        CombatEncounter encounter = CombatEncounterDescriptor.Instance.InstantiateCombatEncounter(null);
-        encounter.AllowInput = true;
-        encounter.Begin();
-        return encounter;
     }
 
     [Fact]

@@ -4,10 +4,11 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The end of a won fight: the last enemy falls, the player plays its level-out while
+/// The end of a fight. Won: the last enemy falls, the player plays its level-out while
 /// GameState_Level_Out waits, the artifact's uses in the fight are spent, the level is unloaded and
 /// the card table comes back, and the game returns to the map with the combat task's success on
-/// the encounter's blackboard.
+/// the encounter's blackboard. Lost: the end-of-run menu tells of a death in combat, and back on
+/// the map the run ends.
 /// </summary>
 public class LevelOutTests
 {
@@ -46,6 +47,28 @@ public class LevelOutTests
             Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("CardTable").isLoaded);
             Assert.Equal(1, scene.Amulet.ArtifactQuantity);
             Assert.True(((NodeCanvas.Framework.Variable<bool>)scene.Blackboard.GetVariable("success", typeof(bool))).value);
+            CombatScene.AssertNoErrors();
+        }
+    }
+
+    [Fact]
+    public void ThePlayerKilledByTheAIsBlowsLosesTheFightAndTheRunEndsWithADeathInCombat()
+    {
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.BuildSavedRun(30.0f);
+            scene.EnterRoom();
+
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Level_Out>(), 3000, "the skeletons kill the player");
+            Assert.False(CombatEncounter.Instance.EncounterCompleteContext.Success);
+            EndRunMenu menu = (EndRunMenu)MenuManager.Instance.EndRunMenuManager.Current.GetEndRunMenu();
+            CombatScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Primary) == menu.Menu, 60, "the end-of-run menu shows");
+            Assert.Equal(CombatScene.DeathInCombatText, menu.GetComponentInChildren<UILabel>().text);
+
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Post>(), 3000, "the run ends");
+            Assert.Equal(PlayerDeathType.Combat, Player.Instance.DeathType);
+            Assert.Same(menu.Menu, MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Primary));
             CombatScene.AssertNoErrors();
         }
     }

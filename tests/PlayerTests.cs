@@ -187,17 +187,18 @@ public class PlayerTests
         Assert.Equal(1, s_postState.Entered);
         Game.Instance.ActiveGameState = null;
 
-        // The next run starts afresh; killed in combat, and out of combat.
+        // The next run starts afresh; killed in combat, a death in combat from then on, when the
+        // combat is over and when the run ends.
         player.Reset();
         Assert.True(player.CanContinueRun());
         Assert.Equal(PlayerEndRunType.Challenge, player.EndRunType);
         player.SetStatsCombatMode(true);
         player.Health.Set(0f);
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);
-        player.SetStatsCombatMode(false);
-        Assert.Equal(PlayerDeathType.Wounds, player.DeathType);
-        Assert.True(player.TryEndRun());
         Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
+        player.SetStatsCombatMode(false);
+        Assert.True(player.TryEndRun());
+        Assert.Equal(PlayerDeathType.Combat, player.DeathType);
     }
 
     [Fact]
