@@ -191,10 +191,15 @@ public class ChallengeMap : MonoBehaviour
 
 	/// <summary>
 	/// A challenge tab makes its challenge from a card laid on the map, in place of the last
-	/// challenge's, and opens the deck builder for it.
+	/// challenge's, and opens the deck builder for it; a challenge whose requirements the profile
+	/// does not meet (its tier not open among them) is not made.
 	/// </summary>
 	public void LoadChallenge(ChallengeCard a_challengeCardPrefab)
 	{
+		if (Challenge.CheckRequirements(ChallengeManager.Instance.ChallengeSet, a_challengeCardPrefab.ChallengePrefab, ProfileManager.Instance.Profile.ChallengeData) != null)
+		{
+			return;
+		}
 		if (Challenge.Instance != null && Challenge.Instance.Card.Container == m_challengeCardContainer)
 		{
 			m_challengeCardContainer.ReleaseCard(Challenge.Instance.Card);

@@ -5,14 +5,23 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Choosing a challenge on the challenge map: the map's tab for it makes the challenge and opens
-/// the deck builder, and starting from the deck builder sets the challenge up.
+/// Choosing a challenge on the challenge map: the map's tab for an open challenge makes the
+/// challenge and opens the deck builder, a locked one's makes nothing, and starting from the deck
+/// builder sets the challenge up.
 /// </summary>
 public class ChallengeChoiceTests
 {
     private static void Click(Component a_component)
     {
         a_component.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    private static void Press(System.Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
     }
 
     /// <summary>
@@ -29,7 +38,7 @@ public class ChallengeChoiceTests
     }
 
     [Fact]
-    public void AChallengeChosenOnTheMapOpensTheDeckBuilderWhoseStartSetsItUp()
+    public void AnOpenChallengeChosenOnTheMapOpensTheDeckBuilderWhoseStartSetsItUpALockedOneNothing()
     {
         TableScene.Fresh();
         using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
@@ -44,6 +53,8 @@ public class ChallengeChoiceTests
         TableScene.Cameras("m_challengeMapCamera", "m_deckBuilderCamera");
         TableScene.TableCast();
         SceneLoader.Add<Player>(SceneLoader.Root("Player"));
+        SceneLoader.Add<GlobalStrings>(SceneLoader.Root("GlobalStrings"));
+        SceneLoader.Add<UIInputManager>(SceneLoader.Add<Fentera.InputManager>(SceneLoader.Root("InputManager")).gameObject);
         SceneLoader.Add<AddonManager>(SceneLoader.Root("AddonManager"));
         SceneLoader.Add<CardTableChallengeProps>(SceneLoader.Root("CardTableChallengeProps"));
         SceneLoader.Add<CardTableLoader>(SceneLoader.Root("CardTableLoader"));
@@ -62,7 +73,8 @@ public class ChallengeChoiceTests
         SceneLoader.Add<UILocalize>(splashTitle.gameObject);
         SceneLoader.Set(splash, "m_label", splashTitle);
 
-        // The challenge set: one tier of two challenges, whose dungeons take no companion.
+        // The challenge set: two tiers of one challenge each, the second opened by one completion;
+        // their dungeons take no companion.
         Dungeon dungeonPrefab = SceneLoader.Add<Dungeon>(SceneLoader.Prefab("Dungeon"));
         SceneLoader.Set(dungeonPrefab, "m_companionRequirement", Dungeon.CompanionRequirementType.Optional);
         IntroCutscene intro = SceneLoader.Add<ChallengeSplashIntro>(SceneLoader.Prefab("Intro"));
@@ -71,9 +83,13 @@ public class ChallengeChoiceTests
         ChallengeSet set = SceneLoader.Add<ChallengeSet>(SceneLoader.Prefab("ChallengeSet_Game"));
         SceneLoader.Set(set, "m_id", "ChallengeSet_Game");
         SceneLoader.Set(set, "m_assetGuid", "ChallengeSet_Game-guid");
-        ChallengeTier tier = SceneLoader.Add<ChallengeTier>(set.gameObject, "Tier");
-        SceneLoader.Set(tier, "m_challengeCardPrefabs", new List<ChallengeCard> { first, second });
-        set.ChallengeTiers.Add(tier);
+        foreach (ChallengeCard card in new[] { first, second })
+        {
+            ChallengeTier tier = SceneLoader.Add<ChallengeTier>(set.gameObject, "Tier " + card.name);
+            SceneLoader.Set(tier, "m_requisite", set.ChallengeTiers.Count);
+            SceneLoader.Set(tier, "m_challengeCardPrefabs", new List<ChallengeCard> { card });
+            set.ChallengeTiers.Add(tier);
+        }
         AssetManager.Instance.ChallengeSets.Add(set);
         ChallengeManager challengeManager = SceneLoader.Add<ChallengeManager>(SceneLoader.Root("ChallengeManager"));
 
@@ -174,20 +190,34 @@ public class ChallengeChoiceTests
         Assert.Equal(new[] { first, second }, tabs.Select(t => t.ChallengeCardPrefab).ToArray());
         Assert.Null(Challenge.Instance);
 
-        Click(tabs[1]);
+        // The second tier is not open: its tab (D moves the hover there, Return chooses) makes
+        // nothing; the first's makes its challenge and opens the deck builder.
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
+        Assert.Same(tabs[1].Selectable, selection.HoveredObject);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(120);
+        Assert.Null(Challenge.Instance);
+        Assert.False(deckBuilder.IsActive);
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
+        Assert.Same(tabs[0].Selectable, selection.HoveredObject);
+        Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(120);
         TableScene.AssertNoErrors();
-        Assert.Equal("second", Challenge.Instance.Id);
+        Assert.Equal("first", Challenge.Instance.Id);
         Assert.True(deckBuilder.IsActive);
-        Assert.Same(modeGroup, UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup);
+        Assert.Same(modeGroup, selection.SelectedGroup);
 
         // Backing out of the deck builder (the interface camera's Escape falls through to the
-        // mode group) returns to the map, where another challenge is chosen.
+        // mode group) returns to the map, where the challenge is chosen again, in place of the last.
         modeGroup.FallthroughSelectable.gameObject.SendMessage("OnKey", KeyCode.Escape, SendMessageOptions.DontRequireReceiver);
         EngineLoop.RunFrames(60);
         Assert.False(deckBuilder.gameObject.activeSelf);
-        Assert.Same(navGroup, UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup);
-        Click(nav.GetComponentsInChildren<UIChallengeNavTab>()[0]);
+        Assert.Same(navGroup, selection.SelectedGroup);
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
+        Assert.Same(nav.GetComponentsInChildren<UIChallengeNavTab>()[0].Selectable, selection.HoveredObject);
+        Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(120);
         TableScene.AssertNoErrors();
         Assert.Equal("first", Challenge.Instance.Id);
