@@ -119,6 +119,12 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
             DeckBuilder.Instance.gameObject.SetActive(false);
         }
 
+        // The menus popped on the way here (the challenge map's) finish leaving first.
+        while (MenuManager.Instance.IsTransitioning)
+        {
+            yield return null;
+        }
+
         // If the menu push fails, no scene is loaded, but the state still moves on to
         // customisation.
         if (MenuManager.Instance.Push(m_customisationMenu))
@@ -134,15 +140,13 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
 
             yield return StartCoroutine(LoadLevel());
 
-            // Only the card-table origin plays the entry camera and scene setup. The challenge-map
-            // origin goes straight to CompleteStartup.
+            // Load actual companions
+            CustomisationManager.Instance.ApplyCompanionEffects();
+
+            yield return StartCoroutine(LevelTransition());
+
             if (Origin == CustomisationOrigin.CardTable)
             {
-                // Load actual companions
-                CustomisationManager.Instance.ApplyCompanionEffects();
-
-                yield return StartCoroutine(LevelTransition());
-
                 // The encounter's cards went in as into a combat, so the way back is a combat's.
                 Origin = CustomisationOrigin.Combat;
             }
@@ -257,15 +261,15 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
             m_effectCard.TriggerEffect("combat_portal_stop");
             yield return new WaitForSeconds(2f);
             yield return StartCoroutine(UI3D.Instance.FadeMeshWormholeOut(UI3D.Instance.UICameraFade));
+
+            Card.Discard(campfire);
+
+            CardCamera.Instance.Remove(m_enterCamera, 0f);
+
+            yield return new WaitForSeconds(6f);
+
+            yield return StartCoroutine(AnimateCampfireCard());
         }
-
-        Card.Discard(campfire);
-
-        CardCamera.Instance.Remove(m_enterCamera, 0f);
-
-        yield return new WaitForSeconds(6f);
-
-        yield return StartCoroutine(AnimateCampfireCard());
     }
 
     IEnumerator AnimateCards()

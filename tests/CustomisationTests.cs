@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -132,6 +133,77 @@ public class CustomisationTests
             Assert.True(asianHead.gameObject.activeSelf);
             Assert.False(africanHead.gameObject.activeSelf);
         }
+    }
+
+    /// <summary>
+    /// The challenge map's customisation tab takes the player through the wormhole to the
+    /// customisation scene, where the colour chosen on its slot is kept in the profile (and saved),
+    /// and back, the campfire card back on the map, to GameState_Start as the tab's completion
+    /// leads.
+    /// </summary>
+    [Fact]
+    public void AColourChosenFromTheChallengeMapsCustomisationTabIsKeptAndTheGameStartsAgain()
+    {
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.BuildChallengeMapCustomisation();
+            // The game goes on to the challenge map, as the attract screen's button does.
+            Game.Instance.SetActiveGameState<GameState_ChallengeMap>();
+            UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+            CombatScene.RunUntil(() => selection.SelectedGroup == scene.CustomisationTab.Selectable.Group, 300, "the map's tabs are up");
+            CombatScene.Press(InControl.Key.D);
+            Assert.Same(scene.CustomisationTab.Selectable, selection.HoveredObject);
+            Press(KeyCode.Return);
+            CombatScene.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Gender", 3000, "the customisation's slots are up");
+            Assert.True(CombatScene.InState<GameState_Customisation>());
+
+            // The colour slot (the fourth), and its second card in the carousel.
+            for (int i = 0; i < 3; i++)
+            {
+                CombatScene.Press(InControl.Key.D);
+            }
+            Assert.Equal("Colour", selection.HoveredObject.name);
+            Press(KeyCode.Return);
+            CombatScene.RunUntil(() => selection.SelectedGroup != null && selection.SelectedGroup.name == "Cards", 300, "the colours are dealt");
+            CombatScene.Press(InControl.Key.D);
+            CombatScene.Press(InControl.Key.D);
+            Assert.Equal("colour1", selection.HoveredObject.name);
+            CustomisationModel model = CustomisationManager.Instance.CustomModelDisplay.CurrentModel;
+            Assert.Equal(1, model.CurrentValues.GetValue(CustomisationCard.CustomisationType.Colour));
+            Press(KeyCode.Return);
+            CombatScene.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Colour", 300, "back to the slots");
+
+            // Play (the nav bar's F3, clicked) ends the customisation.
+            NavBarButton play = System.Array.Find(UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>(), b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
+            play.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            CombatScene.RunUntil(CombatScene.InState<GameState_Start>, 3000, "the game starts again");
+            Assert.Equal(1, ProfileManager.Instance.Profile.CustomisationData.Colour);
+            Assert.True(ProfileManager.Instance.Profile.CustomisationData.ColourSet);
+            Assert.Equal(new[] { "campfire" }, ChallengeMap.Instance.ChallengeCardContainer.Cards.Select(c => c.CardData.Id));
+            Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
+            CombatScene.RunUntil(() => !platform.PerformingAsyncIO, 600, "the profile is saved");
+        }
+
+        // The next session reads the colour from the profile file.
+        ProfileManager profiles = AdventureScene.Create<ProfileManager>("ProfileManager");
+        profiles.LoadAsync();
+        for (int i = 0; i < 600 && !profiles.IsProfileLoaded; i++)
+        {
+            EngineLoop.RunFrame();
+        }
+        Assert.True(profiles.IsProfileLoaded);
+        profiles.LoadMostRecentSave();
+        Assert.Equal(1, profiles.Profile.CustomisationData.Colour);
+    }
+
+    /// <summary>The player presses the key and lets it go, as the engine's input reads it.</summary>
+    private static void Press(KeyCode a_key)
+    {
+        Input.SetKey(a_key, true);
+        EngineLoop.RunFrame();
+        Input.SetKey(a_key, false);
+        EngineLoop.RunFrame();
     }
 
     private static Model FindHead(CustomisationModel a_model, Model a_prefab)

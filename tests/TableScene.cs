@@ -105,7 +105,10 @@ internal static class TableScene
         SceneLoader.Set(ui2D, "m_primaryNavBar", bar);
     }
 
-    private static SelectionNavBar.ControlSet NavControlSet(GameObject a_bar, string a_name)
+    /// <summary>
+    /// A control set of a nav bar, with its select, cancel, F2 and F3 buttons.
+    /// </summary>
+    internal static SelectionNavBar.ControlSet NavControlSet(GameObject a_bar, string a_name)
     {
         SelectionNavBar.ControlSet set = SceneLoader.Add<SelectionNavBar.ControlSet>(a_bar, a_name);
         foreach (string button in new[] { "m_selectButton", "m_cancelButton", "m_f2Button", "m_f3Button" })
