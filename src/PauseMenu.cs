@@ -4,9 +4,10 @@ using UnityEngine;
 /// <summary>
 /// The pause menu: the pause screen, or its settings page when opened straight to the settings.
 /// Leaving the settings goes back to the pause screen, or closes the menu when it was opened on
-/// them. The selection the menu took over is given back when it closes. The pause screen is a page
-/// with a Menu of its own, which opens and closes with this one when it is the page shown, so that
-/// its controller (PauseScreen) follows only its own showing.
+/// them. Its pages' groups are of the pause menu's selection (SelectionCategory.Pause), which takes
+/// the input over the game's selection while it has a group. The pause screen is a page with a Menu
+/// of its own, which opens and closes with this one when it is the page shown, so that its
+/// controller (PauseScreen) follows only its own showing.
 /// </summary>
 [RequireComponent(typeof(Menu))]
 public class PauseMenu : MonoBehaviour
@@ -23,10 +24,6 @@ public class PauseMenu : MonoBehaviour
     {
         get { return m_pauseScreen.GetComponent<Menu>(); }
     }
-
-    private UISelectableGroup m_previousGroup;
-    private UISelectable m_previousHovered;
-    private bool m_previousLocked;
 
     /// <summary>
     /// Opens the menu on the settings page instead of the pause screen.
@@ -45,24 +42,15 @@ public class PauseMenu : MonoBehaviour
         m_settingsMenu.OnBack -= OnSettingsBack;
     }
 
-    /// <summary>
-    /// Showing keeps the selection it takes over; closing gives it back, as a dialogue does.
-    /// </summary>
     private void OnTransitionStart(Menu a_menu, bool a_showing)
     {
         if (!a_showing)
         {
             if (PauseScreenMenu.Open)
                 PauseScreenMenu.OnClose(0f, null);
-            if (m_previousGroup != null && UISelection.TrySetGroup(m_previousGroup, m_previousHovered, m_previousHovered != null) && m_previousLocked)
-                UISelection.LockGroup(m_previousGroup);
             return;
         }
 
-        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-        m_previousGroup = selection.SelectedGroup;
-        m_previousHovered = selection.HoveredObject;
-        m_previousLocked = selection.LockedGroup != null;
         m_pauseScreen.SetActive(!SkipToSettings);
         if (SkipToSettings)
             m_settingsMenu.Show(true);

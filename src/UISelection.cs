@@ -7,6 +7,8 @@ using UnityEngine;
 /// its whole category).
 /// Navigation and scrolling come from UIInputManager; selecting and cancelling from the
 /// selectables themselves, which the interface camera sends the keys to as the hovered object.
+/// Only the selection that takes the input (UISelectionManager.InputSelection) gets them; a lower
+/// one keeps its group, hover and locks meanwhile.
 /// </summary>
 public class UISelection
 {
@@ -286,6 +288,16 @@ public class UISelection
             previous.RaiseFocus(false);
         if (a_group != null)
             a_group.RaiseFocus(true);
+        ShowHover();
+    }
+
+    /// <summary>
+    /// The interface camera sends the keys to what the selection that takes the input hovers.
+    /// </summary>
+    private static void ShowHover()
+    {
+        UISelection input = UISelectionManager.InputSelection;
+        UICamera.hoveredObject = input != null && input.m_hoveredObject != null ? input.m_hoveredObject.gameObject : null;
     }
 
     /// <summary>
@@ -305,8 +317,7 @@ public class UISelection
         if (a_force)
             m_lockedObject = null;
 
-        // The interface camera sends the keys to what is hovered.
-        UICamera.hoveredObject = a_selectable != null ? a_selectable.gameObject : null;
+        ShowHover();
 
         if (previous != null)
             previous.RaiseHover(false);
@@ -361,7 +372,7 @@ public class UISelection
 
     private void OnNavigate(InputButton a_inputButton)
     {
-        if (m_isBlocked || m_selectedGroup == null)
+        if (m_isBlocked || m_selectedGroup == null || UISelectionManager.InputSelection != this)
             return;
 
         UISelectableGroup group = m_selectedGroup;
@@ -386,7 +397,7 @@ public class UISelection
 
     private void OnScroll(float a_delta)
     {
-        if (m_isBlocked || m_selectedGroup == null)
+        if (m_isBlocked || m_selectedGroup == null || UISelectionManager.InputSelection != this)
             return;
 
         if (m_hoveredObject != null)

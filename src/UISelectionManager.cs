@@ -5,7 +5,24 @@ using System.Collections.Generic;
 /// </summary>
 public static class UISelectionManager
 {
-    private static readonly Dictionary<SelectionCategory, UISelection> s_selections = new Dictionary<SelectionCategory, UISelection>();
+    private static readonly SortedDictionary<SelectionCategory, UISelection> s_selections = new SortedDictionary<SelectionCategory, UISelection>();
+
+    /// <summary>
+    /// The selection that takes the input: that of the highest category with a selected group.
+    /// </summary>
+    internal static UISelection InputSelection
+    {
+        get
+        {
+            UISelection input = null;
+            foreach (UISelection selection in s_selections.Values)
+            {
+                if (selection.SelectedGroup != null)
+                    input = selection;
+            }
+            return input;
+        }
+    }
 
     public static UISelection GetSelection(SelectionCategory a_category)
     {

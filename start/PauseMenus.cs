@@ -3,12 +3,13 @@ using UnityEngine;
 
 /// <summary>
 /// The pause menu of the "UI" scene, which the menu manager holds: the pause menu manager and its
-/// menu (on the Pause stack) with its two pages, the pause screen and the settings page. The
-/// settings page lists the settings sections as buttons (made from a button prefab when it first
-/// shows) and draws the settings of the section in view as rows (made from a row prefab) beside
-/// them, inside the page's selection lock. Two of its rows open pages of their own, over it on the
-/// Dialogue stack: the control bindings page (the Controls section) and the profile reset dialogue
-/// (the General section).
+/// menu (on the Pause stack) with its two pages, the pause
+/// screen and the settings page. The settings page lists the settings sections as buttons (made
+/// from a button prefab when it first shows) and draws the settings of the section in view as rows
+/// (made from a row prefab) beside them, inside the page's selection lock. Two of its rows open
+/// pages of their own, over it on the Dialogue stack: the control bindings page (the Controls
+/// section) and the profile reset dialogue (the General section). The groups of its pages and
+/// dialogues are of the pause menu's selection (SelectionCategory.Pause).
 /// </summary>
 public static class PauseMenus
 {
@@ -37,7 +38,19 @@ public static class PauseMenus
         SceneLoader.Set(pauseMenu, "m_pauseScreen", PauseScreen(pauseMenu.gameObject).gameObject);
         SceneLoader.Set(pauseMenu, "m_settingsMenu", SettingsPage(pauseMenu.gameObject, manager.gameObject));
         SceneLoader.Set(manager, "m_pauseMenu", pauseMenu);
+        PauseSelection(manager.gameObject);
         return manager;
+    }
+
+    /// <summary>
+    /// Puts the selectable groups under a_root in the pause menu's selection.
+    /// </summary>
+    private static void PauseSelection(GameObject a_root)
+    {
+        foreach (UISelectableGroup group in a_root.GetComponentsInChildren<UISelectableGroup>(true))
+        {
+            SceneLoader.Set(group, "m_selectionCategory", SelectionCategory.Pause);
+        }
     }
 
     /// <summary>
@@ -69,11 +82,21 @@ public static class PauseMenus
         }
         SceneLoader.Set(buttonSet, "m_buttons", buttons.ToArray());
         SceneLoader.Set(screen, "m_buttonSet", buttonSet);
-        SceneLoader.Set(screen, "m_forfeitErrorDialoguePrefab", Widgets.Dialogue("ForfeitErrorDialogue", "Ok"));
-        SceneLoader.Set(screen, "m_forfeitPromptDialoguePrefab", Widgets.Dialogue("ForfeitPromptDialogue", "Forfeit", "Cancel"));
-        SceneLoader.Set(screen, "m_switchUserDialoguePrefab", Widgets.Dialogue("SwitchUserDialogue", "SwitchUser", "Cancel"));
-        SceneLoader.Set(screen, "m_quitDialoguePrefab", Widgets.Dialogue("QuitDialogue", "Quit", "Cancel"));
+        SceneLoader.Set(screen, "m_forfeitErrorDialoguePrefab", PauseDialogue("ForfeitErrorDialogue", "Ok"));
+        SceneLoader.Set(screen, "m_forfeitPromptDialoguePrefab", PauseDialogue("ForfeitPromptDialogue", "Forfeit", "Cancel"));
+        SceneLoader.Set(screen, "m_switchUserDialoguePrefab", PauseDialogue("SwitchUserDialogue", "SwitchUser", "Cancel"));
+        SceneLoader.Set(screen, "m_quitDialoguePrefab", PauseDialogue("QuitDialogue", "Quit", "Cancel"));
         return screen;
+    }
+
+    /// <summary>
+    /// A dialogue prefab of the pause screen, its options in the pause menu's selection.
+    /// </summary>
+    private static Dialogue PauseDialogue(string a_name, params string[] a_options)
+    {
+        Dialogue dialogue = Widgets.Dialogue(a_name, a_options);
+        PauseSelection(dialogue.gameObject);
+        return dialogue;
     }
 
     private static PauseMenuSettingsSubMenu SettingsPage(GameObject a_parent, GameObject a_pagesParent)

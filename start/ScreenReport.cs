@@ -5,9 +5,10 @@ using UnityEngine;
 /// <summary>
 /// What the screen would show, for the start's "show" command (nothing is drawn here): the menus
 /// open on each of the menu manager's stacks, bottom to top; the visible selectables, the hovered
-/// one marked; the visible labels with their text (empty where the text content is missing),
-/// each named with its parent; and what is heard: each sound channel's volume. A piece is visible
-/// when it is active in the hierarchy and no panel or widget it lies in is faded out (alpha 0).
+/// one marked (the interface camera's, which the keys go to); the visible labels with their text
+/// (empty where the text content is missing), each named with its parent; and what is heard: each
+/// sound channel's volume. A piece is visible when it is active in the hierarchy and no panel or
+/// widget it lies in is faded out (alpha 0).
 /// </summary>
 public static class ScreenReport
 {
@@ -25,12 +26,11 @@ public static class ScreenReport
             }
         }
 
-        UISelectable hovered = UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject;
         foreach (UISelectable selectable in UnityEngine.Object.FindObjectsOfType<UISelectable>())
         {
             if (selectable.IsValid && !selectable.IsFallthrough && IsVisible(selectable))
             {
-                report.AppendLine((selectable == hovered ? "> " : "  ") + "selectable " + selectable.name);
+                report.AppendLine((selectable.gameObject == UICamera.hoveredObject ? "> " : "  ") + "selectable " + selectable.name);
             }
         }
 

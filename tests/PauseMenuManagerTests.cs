@@ -78,7 +78,7 @@ public class PauseMenuManagerTests
     public void SettingsOpensThePauseMenuOnItsSettingsPageAndLeavingThePageClosesIt()
     {
         BootWithPauseMenu();
-        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Pause);
 
         m_manager.SetState(PauseMenuManager.StateType.Settings);
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);

@@ -79,7 +79,7 @@ public class StartScreenMenuTests
         RunUntil(() => !MenuManager.Instance.IsTransitioning, 600);
         for (int i = 0; i < 5; i++)
             Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
-        Assert.Equal("Exit", selection.HoveredObject.name);
+        Assert.Equal("Exit", UISelectionManager.GetSelection(SelectionCategory.Pause).HoveredObject.name);
         Press(p => Input.SetKey(KeyCode.Return, p));
 
         RunUntil(() => Boot.StatesEntered.Count == 4 && Boot.IsAtStartScreen, 3600);
