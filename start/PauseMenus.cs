@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The pause menu of the "UI" scene, which the menu manager holds: the pause menu manager and its
-/// menu (on the Pause stack) with its two pages, the pause
+/// menu (on the Pause stack, stopping the game's time while open) with its two pages, the pause
 /// screen and the settings page. The settings page lists the settings sections as buttons (made
 /// from a button prefab when it first shows) and draws the settings of the section in view as rows
 /// (made from a row prefab) beside them, inside the page's selection lock. Two of its rows open
@@ -35,6 +35,7 @@ public static class PauseMenus
     {
         PauseMenuManager manager = SceneLoader.Add<PauseMenuManager>(a_parent, "PauseMenuManager");
         PauseMenu pauseMenu = Widgets.Menu<PauseMenu>(manager.gameObject, "PauseMenu", MenuManager.StackPriority.Pause);
+        SceneLoader.Set(pauseMenu.Menu, "m_pauseOnOpen", true);
         SceneLoader.Set(pauseMenu, "m_pauseScreen", PauseScreen(pauseMenu.gameObject).gameObject);
         SceneLoader.Set(pauseMenu, "m_settingsMenu", SettingsPage(pauseMenu.gameObject, manager.gameObject));
         SceneLoader.Set(manager, "m_pauseMenu", pauseMenu);
@@ -59,7 +60,7 @@ public static class PauseMenus
     /// those which open another page, and the dialogues it shows (the forfeit refused, the forfeit
     /// and switch user prompts, whose first option goes on, and the quit prompt).
     /// </summary>
-    public static PauseScreen PauseScreen(GameObject a_pauseMenu)
+    private static PauseScreen PauseScreen(GameObject a_pauseMenu)
     {
         Menu page = Widgets.Menu(a_pauseMenu, "PauseScreen", MenuManager.StackPriority.Pause);
         SceneLoader.Set(page, "m_deactivateOnHide", false);
