@@ -119,7 +119,7 @@ public static class Prefabs
     /// <summary>
     /// The sound manager: the mixer and a channel of each type, whose volumes come from the settings.
     /// </summary>
-    private static GameObject SoundManager()
+    public static GameObject SoundManager()
     {
         GameObject prefab = SceneLoader.Prefab("SoundManager");
         SoundManager sound = SceneLoader.Add<SoundManager>(prefab);

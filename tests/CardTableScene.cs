@@ -93,7 +93,9 @@ internal static class CardTableScene
     /// <summary>
     /// The global singletons: the profile manager with the profile file read and its most recent
     /// slot chosen (as GameState_Init and GameState_Profile do), the asset and card managers, the
-    /// add-on, shard and challenge managers and the equipment stats.
+    /// add-on, shard and challenge managers, the equipment stats, the sound manager (the start's
+    /// prefab) and the input manager (with the interface's input poller, UIInputManager, as the
+    /// start's prefab has it) over the interface scene's GlobalStrings, which names its actions.
     /// </summary>
     internal static ProfileManager Globals()
     {
@@ -114,6 +116,11 @@ internal static class CardTableScene
         AdventureScene.Create<ShardManager>("ShardManager");
         AdventureScene.Create<EquipmentStats>("EquipmentStats");
         AdventureScene.Create<ChallengeManager>("ChallengeManager");
+        GameObject sound = Prefabs.SoundManager();
+        SceneLoader.Load();
+        UnityEngine.Object.Instantiate(sound);
+        AdventureScene.Create<GlobalStrings>("GlobalStrings");
+        AdventureScene.Create<Fentera.InputManager>("InputManager", m => m.gameObject.AddComponent<UIInputManager>());
         return profileManager;
     }
 
@@ -326,10 +333,11 @@ internal static class CardTableScene
 
     /// <summary>
     /// The card table scene: the player (whose initial deck is a_initialDeck), the menus (with the
-    /// end of run's and the scoreboard), the decks and hands with the reward display, the map, the
-    /// encounter panel, the challenge map, the sweep of the table, the token bowl and its floater,
-    /// the 3D interface (card choice and zoom), the shop's interface, the cameras, the dealer, the
-    /// voice, the music, the 2D interface with its nav bar and card panel, and the events.
+    /// end of run's, the scoreboard and the pause menu as the start builds it), the decks and hands
+    /// with the reward display, the map, the encounter panel, the challenge map, the sweep of the
+    /// table, the token bowl and its floater, the 3D interface (card choice and zoom), the shop's
+    /// interface, the cameras, the dealer, the voice, the music, the 2D interface with its nav bar,
+    /// card panel and inventory screen, and the events.
     /// </summary>
     internal static void Table(params Card[] a_initialDeck)
     {
@@ -385,6 +393,7 @@ internal static class CardTableScene
         SceneLoader.Set(scoreboard, "m_bestScoreContainer", SceneLoader.Child(scoreboard.gameObject, "Best"));
         Menu activationMenu = Menu(menus, "TokenActivationMenu");
         Menu(menus, "TokenUnlockMenu");
+        SceneLoader.Set(menuManager, "m_pauseMenuManager", PauseMenus.Build(menus));
 
         GameObject table = SceneLoader.Root("CardTable");
         DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
@@ -553,6 +562,29 @@ internal static class CardTableScene
         CardInfoPanel infoPanel = SceneLoader.Add<CardInfoPanel>(ui2d, "NewCardInfoPanel");
         SceneLoader.Set(infoPanel, "m_transition", SceneLoader.Add<Transition>(infoPanel.gameObject, "Fade"));
         SceneLoader.Set(ui2D, "m_newCardInfoPanel", infoPanel);
+
+        // The inventory screen, closed: its states and its slots, each a container of cards with
+        // its browser and the tween that pushes it back.
+        UIInventory inventory = SceneLoader.Add<UIInventory>(ui2d, "Inventory");
+        UIInventoryStateMachine inventoryStates = SceneLoader.Add<UIInventoryStateMachine>(inventory.gameObject, "States");
+        SceneLoader.Set(inventoryStates, "m_states", new UIInventoryState[] { SceneLoader.Add<UIInventoryState_Closed>(inventoryStates.gameObject, "Closed") });
+        SceneLoader.Set(inventory, "m_stateMachine", inventoryStates);
+        SceneLoader.Set(inventory, "m_slotSelectableGroup", SceneLoader.Add<UISelectableGroup>(inventory.gameObject, "Slots"));
+        foreach (string slotField in new[] { "m_weaponSlot", "m_shieldSlot", "m_artifactSlot", "m_armourSlot", "m_helmSlot", "m_ringSlot", "m_modifierSlot" })
+        {
+            UIInventorySlot slot = SceneLoader.Add<UIInventorySlot>(inventory.gameObject, slotField);
+            CardContainer cards = Container(slot.gameObject, "Cards", browserLayout);
+            SceneLoader.Add<UISelectable>(cards.gameObject);
+            SceneLoader.Add<UISelectableGroup>(cards.gameObject);
+            AltCardBrowser slotBrowser = SceneLoader.Add<AltCardBrowser>(slot.gameObject, "Browser");
+            SceneLoader.Set(slotBrowser, "m_container", cards);
+            SceneLoader.Set(slot, "m_container", cards);
+            SceneLoader.Set(slot, "m_browser", slotBrowser);
+            TweenPosition tween = SceneLoader.Add<TweenPosition>(slot.gameObject);
+            tween.enabled = false;
+            SceneLoader.Set(slot, "m_positionTween", tween);
+            SceneLoader.Set(inventory, slotField, slot);
+        }
         SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
         TableScene.Events();
         SceneLoader.Add<CardTableLoader>(SceneLoader.Root("CardTableLoader"));

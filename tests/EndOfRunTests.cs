@@ -1,17 +1,31 @@
+using System;
 using Fentera.Data;
+using InControl;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The end of a run as GameState_Post plays it: the run is scored into the profile and shown on
-/// the scoreboard, the tokens waiting are activated, the profile file keeps the run ended, and a
-/// restart takes the companion picked on the scoreboard.
+/// The end of a run as GameState_Post plays it, after a forfeit through the pause screen: the run
+/// is scored into the profile and shown on the scoreboard, the tokens waiting are activated, the
+/// profile file keeps the run ended, and a restart takes the companion picked on the scoreboard.
 /// </summary>
 public class EndOfRunTests
 {
     private static void Click(Component a_button)
     {
         a_button.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>
+    /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
+    /// Return through the engine's input, which the interface camera sends to the hovered button.
+    /// </summary>
+    private static void Press(Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
     }
 
     [Fact]
@@ -33,8 +47,21 @@ public class EndOfRunTests
         CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map), typeof(GameState_Post));
         CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
 
-        // The player forfeits from the pause menu.
-        Game.Instance.Forfeit();
+        // The player forfeits from the pause menu: Pause, Down to Forfeit (the first Down hovers
+        // Resume), Return, and Return on the prompt's first option.
+        CardTableScene.RunUntil(() => !MenuManager.Instance.IsTransitioning);
+        Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
+        CardTableScene.RunUntil(() => !MenuManager.Instance.IsTransitioning);
+        for (int i = 0; i < 4; i++)
+        {
+            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        }
+        Assert.Equal("Forfeit", UICamera.hoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue) != null && !MenuManager.Instance.IsTransitioning);
+        Assert.Same(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue), UICamera.hoveredObject.transform.GetComponentInParent<Dialogue>());
+        Assert.Equal("Forfeit", UICamera.hoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
         UIScoreDisplay scoreboard = MenuManager.Instance.ScoreMenu.GetComponentInChildren<UIScoreDisplay>(true);
         CardTableScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Primary) == MenuManager.Instance.ScoreMenu, 30f);
 
