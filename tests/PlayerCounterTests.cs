@@ -32,55 +32,30 @@ public class PlayerCounterTests
         return player;
     }
 
-    /// <summary>The map with a layout of slots at the grid cells given, a unit apart on the table.</summary>
-    private static Map MakeMap(Vector2[] a_cells, out MapLayoutSlot[] a_slots)
-    {
-        GameObject mapObject = new GameObject("map");
-        mapObject.SetActive(false);
-        mapObject.AddComponent<UISelectableGroup>();
-        Map map = mapObject.AddComponent<Map>();
-        TestEngine.Set(map, "m_pathfinder", new SimplePathFinder());
-        mapObject.SetActive(true);
-
-        GameObject layout = new GameObject("layout");
-        a_slots = new MapLayoutSlot[a_cells.Length];
-        for (int i = 0; i < a_cells.Length; i++)
-        {
-            GameObject slotObject = new GameObject("slot " + a_cells[i]);
-            slotObject.transform.SetParent(layout.transform, false);
-            slotObject.transform.position = new Vector3(a_cells[i].x, 0f, -a_cells[i].y);
-            slotObject.AddComponent<SimplePathNode>();
-            a_slots[i] = slotObject.AddComponent<MapLayoutSlot>();
-            a_slots[i].Init((int)a_cells[i].x, (int)a_cells[i].y, MapLayoutSlot.Category.Encounter, null);
-        }
-        map.PathFinder.FindNodes(layout.transform);
-        return map;
-    }
-
     [Fact]
-    public void TravelWalksTheShortestOpenPathSlotBySlotUsingFoodForEachStep()
+    public void TravelWalksTheShortestPathSlotBySlotUsingFoodForEachStep()
     {
         TestEngine.Fresh();
+        AdventureScene.CardManagers();
         Player player = MakePlayer(10);
-        MapLayoutSlot[] slots;
-        MakeMap(new[]
+        Map map = AdventureScene.Map();
+        // A 3 x 2 layout with no slot on (1, 0), between the entry and the goal: the walk goes round.
+        MapLayoutData data = new MapLayoutData { GridWidth = 3, GridHeight = 2, EntrySlotIndex = 0 };
+        data.SlotData = new[]
         {
-            new Vector2(0, 0), new Vector2(1, 0), new Vector2(2, 0),
-            new Vector2(0, 1), new Vector2(1, 1), new Vector2(2, 1),
-        }, out slots);
-        // The slot between the start and the goal is off the layout: the walk goes round it.
-        slots[1].gameObject.SetActive(false);
-
-        PlayerCounter counter = new GameObject("counter").AddComponent<PlayerCounter>();
-        counter.transform.position = slots[0].transform.position;
-        counter.Load(new MapData(), slots[0], null);
+            new MapSlotData { X = 0, Y = 0 }, new MapSlotData { X = 2, Y = 0 },
+            new MapSlotData { X = 0, Y = 1 }, new MapSlotData { X = 1, Y = 1 }, new MapSlotData { X = 2, Y = 1 },
+        };
+        map.CreateLayout(null, data, false);
+        MapLayout layout = map.MapLayout;
+        PlayerCounter counter = map.PlayerCounter;
+        map.StartCoroutine(map.MovePlayerToStart(false));
+        EngineLoop.RunFrames(60);
+        Assert.Same(layout.Entry, counter.CurrentSlot);
 
         List<MapLayoutSlot> visited = new List<MapLayoutSlot> { counter.CurrentSlot };
         bool arrived = false;
-        System.Action done = () => arrived = true;
-        System.Action heard = null;
-        counter.OnMoveComplete += a_callback => { heard = a_callback; a_callback(); };
-        counter.TravelTo(slots[2], true, done);
+        counter.TravelTo(layout.GetSlot(2, 0), true, () => arrived = true);
         for (int frame = 0; frame < 300 && !arrived; frame++)
         {
             EngineLoop.RunFrame();
@@ -91,9 +66,8 @@ public class PlayerCounterTests
         }
 
         Assert.True(arrived);
-        Assert.Equal(new[] { slots[0], slots[3], slots[4], slots[5], slots[2] }, visited);
-        Assert.Same(done, heard);
-        Assert.Equal(slots[2].transform.position, counter.transform.position);
+        Assert.Equal(new[] { layout.GetSlot(0, 0), layout.GetSlot(0, 1), layout.GetSlot(1, 1), layout.GetSlot(2, 1), layout.GetSlot(2, 0) }, visited);
+        Assert.Equal(layout.GetSlot(2, 0).transform.position, counter.transform.position);
         Assert.Equal(6, player.Food.Get());
         Assert.Equal(4, counter.LevelMoveCounter);
         Assert.Equal(4, counter.DungeonMoveCounter);
