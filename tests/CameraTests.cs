@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Fentera.Cameras;
 using NodeCanvas.Framework;
 using UnityEngine;
@@ -6,18 +7,17 @@ using Xunit;
 
 public class CameraTests
 {
-    /// <summary>A transition that never holds the flow back.</summary>
-    private class OpenTransition : ITransition
+    /// <summary>Notes, frame by frame, where the player camera stood while it showed an animated shot.</summary>
+    private class ShotLog : MonoBehaviour
     {
-        public bool Skip { get { return false; } }
-        public bool CanProceed { get { return true; } }
+        public readonly List<Vector3> Positions = new List<Vector3>();
 
-        public IEnumerator WaitForSeconds(float a_time)
+        private void Update()
         {
-            float end = Time.time + a_time;
-            while (Time.time < end)
+            PlayerCamera playerCamera = PlayerCamera.Instance;
+            if (playerCamera != null && playerCamera.ActiveCamera is AnimatedCamera)
             {
-                yield return null;
+                Positions.Add(playerCamera.transform.position);
             }
         }
     }
@@ -34,52 +34,29 @@ public class CameraTests
         return playerCamera;
     }
 
-    private static AnimatedCamera MakeAnimatedCamera(Transform a_parent, Vector3 a_position, float a_length)
-    {
-        GameObject go = new GameObject("intro camera");
-        go.SetActive(false);
-        go.transform.SetParent(a_parent, false);
-        go.transform.position = a_position;
-        Camera camera = go.AddComponent<Camera>();
-        go.AddComponent<Animation>().clip = new AnimationClip { length = a_length };
-        AnimatedCamera animatedCamera = go.AddComponent<AnimatedCamera>();
-        TestEngine.Set(animatedCamera, "m_camera", camera);
-        go.SetActive(true);
-        return animatedCamera;
-    }
-
     [Fact]
-    public void CutsToAnAnimatedShotAndBlendsBackOverTheEaseDurationWhenItEnds()
+    public void TheLevelIntroCutsToItsShotAtThePlayerSpawnForTheClipThenGivesTheGameplayViewBack()
     {
-        TestEngine.Fresh();
-        Vector3 gameplay = new Vector3(0f, 5f, -10f);
-        PlayerCamera playerCamera = MakePlayerCamera(gameplay);
-        Vector3 shot = new Vector3(10f, 2f, 0f);
-        AnimatedCamera intro = MakeAnimatedCamera(new GameObject("spawn").transform, shot, 1f);
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.PlayerSpawnPosition = new Vector3(10f, 0f, 0f);
+            scene.BuildSavedRun(100f);
+            ShotLog log = new GameObject("shot log").AddComponent<ShotLog>();
+            Object.DontDestroyOnLoad(log.gameObject);
 
-        // As the level intro does it: play the shot, cut to it, then blend normally again.
-        intro.StartCoroutine(intro.Play(new OpenTransition()));
-        playerCamera.SetBlendFrom(intro);
-        playerCamera.InstantBlend = true;
-        EngineLoop.RunFrame();
-        Assert.False(playerCamera.IsActiveCameraBlending);
-        Assert.Equal(shot, playerCamera.transform.position);
-        playerCamera.InstantBlend = false;
+            scene.EnterRoom();
 
-        EngineLoop.RunFrames(30);
-        Assert.Equal(shot, playerCamera.transform.position);
-        Assert.True(intro.IsAnimating);
-
-        // The clip ends after a second; the shot is taken away and the view blends back.
-        EngineLoop.RunFrames(60);
-        Assert.True(playerCamera.IsActiveCameraBlending);
-        Vector3 midway = playerCamera.transform.position;
-        Assert.True(midway.x > 0.5f && midway.x < 9.5f, "midway " + midway);
-
-        EngineLoop.RunFrames(60);
-        Assert.False(playerCamera.IsActiveCameraBlending);
-        Assert.False(intro.IsAnimating);
-        Assert.Equal(gameplay, playerCamera.transform.position);
+            // The intro's one-second clip, seen from the spawn from its first frame: a cut, no blend.
+            Assert.InRange(log.Positions.Count, 55, 65);
+            Assert.All(log.Positions, a_position => Assert.Equal(scene.PlayerSpawnPosition, a_position));
+            PlayerCamera playerCamera = PlayerCamera.Instance;
+            Assert.False(playerCamera.ActiveCamera is AnimatedCamera);
+            Assert.False(playerCamera.IsActiveCameraBlending);
+            Assert.Equal(playerCamera.CurrentCameraPosition, playerCamera.transform.position);
+            Assert.NotEqual(scene.PlayerSpawnPosition, playerCamera.transform.position);
+            CombatScene.AssertNoErrors();
+        }
     }
 
     [Fact]
