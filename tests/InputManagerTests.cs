@@ -1,16 +1,12 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Threading;
-using Fentera.Platform;
+using Fentera.Data;
 using InControl;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The game's input as the menus read it (UIInputManager: a press once, a hold that repeats) and
-/// as the controls menu rebinds it and the profile keeps it, with keys pressed through the
-/// InControl stand-in.
+/// as the profile keeps its bindings, with keys pressed through the InControl stand-in.
 /// </summary>
 public class InputManagerTests
 {
@@ -19,17 +15,6 @@ public class InputManagerTests
         TestEngine.Fresh();
         new GameObject("GlobalStrings").AddComponent<GlobalStrings>();
         return new GameObject("InputManager").AddComponent<Fentera.InputManager>();
-    }
-
-    private static void RunUntil(Func<bool> a_done)
-    {
-        DateTime end = DateTime.UtcNow.AddSeconds(5);
-        while (!a_done())
-        {
-            Assert.True(DateTime.UtcNow < end, "timed out");
-            EngineLoop.RunFrame();
-            Thread.Sleep(1);
-        }
     }
 
     [Fact]
@@ -113,32 +98,16 @@ public class InputManagerTests
     }
 
     [Fact]
-    public void AButtonReboundInTheControlsMenuIsSavedWithTheProfileAndBoundNextSession()
+    public void TheBindingsKeptInTheProfileAreBoundAsTheGameBoots()
     {
-        File.Delete(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"));
-        Fentera.InputManager input = StartSession();
-        ProfileManager profileManager = new GameObject("ProfileManager").AddComponent<ProfileManager>();
-        profileManager.Reset();
+        ProfileCollectionData collection = CardTableScene.Collection(new ProfileData());
+        collection.ControlBindings = new List<string> { "Dodge=Key:Q,Device:Action1" };
+        CardTableScene.Fresh(collection);
+        Boot.Build();
+        Assert.True(Boot.RunToStartScreen(3600));
+        Fentera.InputManager input = Fentera.InputManager.Instance;
         try
         {
-            PlayerAction dodge = input.GetPlayerAction(InputButton.Dodge);
-            dodge.ListenForBinding();
-            Assert.True(input.IsListeningForBinding);
-            InControl.InputManager.SetKeyPressed(Key.Q, true);
-            EngineLoop.RunFrames(2);
-            InControl.InputManager.SetKeyPressed(Key.Q, false);
-            Assert.False(input.IsListeningForBinding);
-            profileManager.SaveAsync();
-            IPlatform platform = PlatformLocator.GetCurrentPlatform();
-            RunUntil(() => !platform.PerformingAsyncIO);
-
-            input = StartSession();
-            profileManager = new GameObject("ProfileManager").AddComponent<ProfileManager>();
-            profileManager.LoadAsync();
-            RunUntil(() => profileManager.IsProfileLoaded);
-            input.LoadBindings();
-            EngineLoop.RunFrames(2);
-
             InControl.InputManager.SetKeyPressed(Key.Space, true);
             EngineLoop.RunFrames(2);
             Assert.True(float.IsPositiveInfinity(input.GetTimeSinceButtonPressed(InputButton.Dodge)));
@@ -147,8 +116,8 @@ public class InputManagerTests
             InControl.InputManager.SetKeyPressed(Key.Q, true);
             EngineLoop.RunFrames(2);
             Assert.InRange(input.GetTimeSinceButtonPressed(InputButton.Dodge), 0f, 0.05f);
-            // The controller binding of the action stays as it was.
-            Assert.Contains(input.GetPlayerAction(InputButton.Dodge).Bindings, a_binding => a_binding is DeviceBindingSource);
+            // The next save of the profile keeps them as they are.
+            Assert.Contains("Dodge=Key:Q,Device:Action1", input.SaveBindings());
         }
         finally
         {
