@@ -53,9 +53,10 @@ public class SettingsTests
     }
 
     /// <summary>
-    /// A fresh engine with the settings managers (two presets, High the default), the language
-    /// manager, the sound manager with its channels, a camera whose effects and a light whose
-    /// shadows the quality settings control, its settings loaded as GameState_Init loads them.
+    /// A fresh engine with the settings managers (two presets, High the default), the sound manager
+    /// with its channels, a camera whose effects and a light whose shadows the quality settings
+    /// control, as a scene holds them; then the boot, whose GameState_Init loads the settings (the
+    /// boot's global singletons leave the scene's managers in place), with its language manager.
     /// </summary>
     private static Session StartSession()
     {
@@ -64,7 +65,6 @@ public class SettingsTests
 
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
-        session.Language = managers.AddComponent<LanguageManager>();
         session.Settings = managers.AddComponent<SettingsManager>();
         session.Quality = managers.AddComponent<QualitySettingsManager>();
         TestEngine.Set(session.Quality, "m_defaultQualityLevels", new[]
@@ -95,9 +95,9 @@ public class SettingsTests
         light.AddComponent<LightQualityManager>();
         light.SetActive(true);
 
-        session.Settings.Initialize();
-        session.Quality.LoadSettings(true, true);
-        EngineLoop.RunFrames(2);
+        Boot.Build();
+        Assert.True(Boot.RunToStartScreen(3600));
+        session.Language = LanguageManager.Instance;
         return session;
     }
 
@@ -183,9 +183,13 @@ public class SettingsTests
         session.Quality.QualityLevelChanged();
         session.Quality.ApplyCurrentQualitySettings(false);
         Assert.False(session.DepthOfField.enabled);
+        Assert.Equal(0, QualitySettings.GetQualityLevel());
+        Assert.Equal(LightShadows.None, session.Light.shadows);
 
         session.Quality.RevertToRecordedSettings(true);
         Assert.Equal(1, session.Quality.CurrentQualityLevelIndex);
+        Assert.Equal(1, QualitySettings.GetQualityLevel());
+        Assert.Equal(LightShadows.Soft, session.Light.shadows);
         Assert.Equal(DualLevelToggleQualitySetting.High, session.Quality.CameraSettings.DepthOfField);
         Assert.True(session.DepthOfField.enabled);
         Assert.False(session.Bloom.UseLowQualityBloom);
@@ -198,15 +202,13 @@ public class SettingsTests
     }
 
     [Fact]
-    public void AVolumeAndAQualityPresetChangedInTheSettingsMenuTakeEffectWhenApplied()
+    public void AVolumeChangedInTheSettingsMenuTakesEffectOnItsChannelAtOnce()
     {
         FreshMachine();
         Session session = StartSession();
         float decibels;
         Assert.True(session.Mixer.GetFloat("MusicVolume", out decibels));
         Assert.Equal(0f, decibels, 3);
-        Assert.Equal(1, QualitySettings.GetQualityLevel());
-        Assert.Equal(LightShadows.Soft, session.Light.shadows);
 
         // The audio section applies each change at once.
         session.Settings.AudioSettings.MusicVolume = 10f;
@@ -215,15 +217,5 @@ public class SettingsTests
         Assert.Equal(-10f, decibels, 3);
         session.Mixer.GetFloat("SFXVolume", out decibels);
         Assert.Equal(0f, decibels, 3);
-
-        session.Quality.GeneralSettings.QualityLevel = 0;
-        session.Quality.QualityLevelChanged();
-        session.Quality.ApplyCurrentQualitySettings(false);
-        Assert.Equal(0, QualitySettings.GetQualityLevel());
-        Assert.Equal(LightShadows.None, session.Light.shadows);
-
-        session.Quality.RevertToRecordedSettings(true);
-        Assert.Equal(1, QualitySettings.GetQualityLevel());
-        Assert.Equal(LightShadows.Soft, session.Light.shadows);
     }
 }
