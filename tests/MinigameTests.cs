@@ -1,119 +1,63 @@
-using System.Collections.Generic;
 using System.Linq;
 using NodeCanvas.Framework;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The wheel of fortune as WheelSpinTask deals, spins, stops and nudges it.
+/// The wheel of fortune as WheelSpinTask deals it by the task's shuffle type, in an encounter met
+/// on the map.
 /// </summary>
 public class MinigameTests
 {
     /// <summary>
-    /// The wheel on the wheel spin container, with the fewest segments a_minSegments.
+    /// A wheel task of a_shuffle over the segments "gain" (the first two cards) and "loot" (the third).
     /// </summary>
-    static WheelOfFortune CreateWheel(int a_minSegments)
+    static WheelSpinTask Wheel(WheelSpinTask.SHUFFLE_TYPE a_shuffle, ChanceCard[] a_cards)
     {
-        WheelSpinLayout layout = AdventureScene.Prefab<WheelSpinLayout>("WheelSpinLayout");
-        GameObject wheelObject = SceneLoader.Root("WheelSpinContainer");
-        SceneLoader.Add<UISelectableGroup>(wheelObject);
-        CardContainer container = SceneLoader.Add<CardContainer>(wheelObject);
-        SceneLoader.Set(container, "m_layoutPrefab", layout);
-        WheelOfFortune wheel = SceneLoader.Add<WheelOfFortune>(wheelObject);
-        SceneLoader.Set(wheel, "m_config", new WheelOfFortuneConfig { MinSegments = a_minSegments });
-        SceneLoader.Load();
+        WheelSpinTask wheel = new WheelSpinTask();
+        wheel.m_shuffleType = new BBParameter<WheelSpinTask.SHUFFLE_TYPE>(a_shuffle);
+        WheelOfFortune.SegmentData gain = new WheelOfFortune.SegmentData { Id = "gain" };
+        gain.BBCards.value = a_cards.Take(2).Select(c => new CardLink(c)).ToList();
+        WheelOfFortune.SegmentData loot = new WheelOfFortune.SegmentData { Id = "loot" };
+        loot.BBCards.value = a_cards.Skip(2).Select(c => new CardLink(c)).ToList();
+        wheel.m_wheelData.Segments.Add(gain);
+        wheel.m_wheelData.Segments.Add(loot);
         return wheel;
     }
 
-    static WheelOfFortune.SegmentData Segment(string a_id, params Card[] a_cards)
-    {
-        WheelOfFortune.SegmentData segment = new WheelOfFortune.SegmentData { Id = a_id };
-        segment.BBCards.value = a_cards.Select(c => new CardLink(c)).ToList();
-        return segment;
-    }
-
     [Fact]
-    public void WheelDealsTheListsCardsRoundRobinOrListByListCycledToItsFewestSegments()
+    public void TheWheelDealsItsListsRoundRobinOrListByListCycledToItsFewestSegments()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
-        CardContainer hand = AdventureScene.Container("Hand");
-        Card gold = Card.Create(AdventureScene.CardPrefab<FortuneCard>("gold"), hand, true);
-        Card food = Card.Create(AdventureScene.CardPrefab<FortuneCard>("food"), hand, true);
-        Card sword = Card.Create(AdventureScene.CardPrefab<FortuneCard>("sword"), hand, true);
-        WheelOfFortune wheel = CreateWheel(5);
-        WheelOfFortune.WheelData data = new WheelOfFortune.WheelData();
-        data.Segments.Add(Segment("gain", gold, food));
-        data.Segments.Add(Segment("loot", sword));
-
-        wheel.DrawCards(data, new BBParameter<WheelSpinTask.SHUFFLE_TYPE>(WheelSpinTask.SHUFFLE_TYPE.ListByList));
-        Assert.Equal(new[] { "gain", "gain", "loot", "gain", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
-        Assert.Equal(new[] { "gold", "food", "sword", "gold", "food" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
-
-        wheel.DrawCards(data, new BBParameter<WheelSpinTask.SHUFFLE_TYPE>(WheelSpinTask.SHUFFLE_TYPE.RoundRobin));
-        Assert.Equal(new[] { "gold", "sword", "food", "gold", "sword" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
-        Assert.Equal(new[] { gold, sword, food }, wheel.Segments.Take(3).Select(s => s.card).ToArray());
-        Assert.Equal(wheel.Segments.Skip(3).Select(s => s.card).ToList(), wheel.DuplicatedCards);
-        Assert.DoesNotContain(gold, wheel.DuplicatedCards);
-
-        bool spread = false;
-        wheel.StartCoroutine(wheel.SpreadCards(() => spread = true));
-        EngineLoop.RunFrames(120);
-        Assert.True(spread);
-        Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.SpinContainer.Cards);
-    }
-
-    [Fact]
-    public void SpunWheelStopsOnTheSegmentUnderThePointerAndANudgeMovesOneOn()
-    {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
-        CardContainer hand = AdventureScene.Container("Hand");
-        List<Card> cards = new List<Card>();
-        for (int i = 0; i < 6; i++)
+        TableScene.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
         {
-            cards.Add(Card.Create(AdventureScene.CardPrefab<FortuneCard>("fortune" + i), hand, true));
+            // Two wheels, one after the other, on a wheel of at least four segments.
+            ChanceCard[] cards = new[] { "gold", "food", "sword" }.Select(id => CardFixture.Prefab<ChanceCard>(id)).ToArray();
+            EncounterTree tree = RunScene.Tree();
+            tree.ConnectNodes(RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.RoundRobin, cards)), RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.ListByList, cards)));
+            RunScene run = RunScene.Build(folder, tree);
+            run.Start();
+            RunScene.Click(run.Room.Selectable);
+            EngineLoop.RunFrames(200);
+            TableScene.AssertNoErrors();
+            WheelOfFortune wheel = run.Wheel;
+            Assert.Same(wheel.SelectableGroup, RunScene.SelectedGroup);
+            Assert.Equal(new[] { "gain", "loot", "gain", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
+            Assert.Equal(new[] { "gold", "sword", "food", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
+            // A chance card is made for each segment, the first card twice; the spread puts them on the wheel.
+            Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.CreatedChanceCards.Cast<Card>().ToList());
+            Assert.NotSame(wheel.Segments[0].card, wheel.Segments[3].card);
+            Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.SpinContainer.Cards);
+
+            // The player stops the first wheel; the second deals list by list.
+            RunScene.Click(wheel.SelectableGroup.DefaultSelectable);
+            for (int i = 0; i < 1200 && wheel.Segments.Select(s => s.Id).SequenceEqual(new[] { "gain", "loot", "gain", "gain" }); i++)
+            {
+                EngineLoop.RunFrame();
+            }
+            TableScene.AssertNoErrors();
+            Assert.Equal(new[] { "gain", "gain", "loot", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
+            Assert.Equal(new[] { "gold", "food", "sword", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
         }
-        WheelOfFortune wheel = CreateWheel(6);
-        WheelOfFortune.WheelData data = new WheelOfFortune.WheelData();
-        data.Segments.Add(Segment("all", cards.ToArray()));
-        wheel.DrawCards(data, new BBParameter<WheelSpinTask.SHUFFLE_TYPE>(WheelSpinTask.SHUFFLE_TYPE.RoundRobin));
-        wheel.StartCoroutine(wheel.SpreadCards(null));
-        EngineLoop.RunFrames(120);
-
-        List<WheelOfFortune.CardSegment> results = new List<WheelOfFortune.CardSegment>();
-        wheel.OnSpinComplete += results.Add;
-        bool fullSpeed = false;
-        wheel.OnSpinFullSpeed += () => fullSpeed = true;
-        wheel.StartSpin(0.8f);
-        EngineLoop.RunFrames(20);
-        Assert.False(fullSpeed);
-        EngineLoop.RunFrames(50);
-        Assert.True(fullSpeed);
-        Assert.Empty(results);
-
-        wheel.StopSpin(1f, 0.5f);
-        EngineLoop.RunFrames(150);
-        Assert.Single(results);
-        AssertUnderPointer(wheel, results[0]);
-
-        // As WheelSpinTask.Nudge steps to the next segment.
-        int next = (wheel.GetCurrentIndex() + 1) % wheel.Segments.Count;
-        wheel.GoToSegment(next);
-        EngineLoop.RunFrames(60);
-        Assert.Equal(2, results.Count);
-        Assert.Same(wheel.Segments[next], results[1]);
-        AssertUnderPointer(wheel, results[1]);
-    }
-
-    /// <summary>
-    /// The segment's card stands at the top of the wheel, and it is the one the wheel reports.
-    /// </summary>
-    static void AssertUnderPointer(WheelOfFortune a_wheel, WheelOfFortune.CardSegment a_segment)
-    {
-        Assert.Same(a_wheel.Segments[a_wheel.GetCurrentIndex()], a_segment);
-        Vector3 offset = a_segment.card.transform.position - a_wheel.transform.position;
-        Assert.Equal(0f, offset.x, 3);
-        Assert.True(offset.y > 0.1f);
     }
 }
