@@ -11,28 +11,10 @@ using Xunit;
 public class PlayerTests
 {
     /// <summary>
-    /// Stands in for the end-of-run state: records that the game went there.
-    /// </summary>
-    private class PostState : GameState_Post
-    {
-        public int Entered;
-
-        protected override void OnEnter()
-        {
-            Entered++;
-        }
-
-        protected override void OnExit()
-        {
-        }
-    }
-
-    private static PostState s_postState;
-
-    /// <summary>
     /// A fresh engine with the game, a challenge in its dungeon and the player, the run started.
     /// Eating takes 2 food for 5 health, starving costs 10; poison takes a stack every 2 steps, half
-    /// the health with it, and eating heals half as much while poisoned.
+    /// the health with it, and eating heals half as much while poisoned. The game holds none of its
+    /// states: the way from the dungeon's end into GameState_Post is EndOfRunTests' and LevelOutTests'.
     /// </summary>
     private static Player StartRun(int a_food, float a_health)
     {
@@ -40,11 +22,7 @@ public class PlayerTests
 
         GameObject gameObject = new GameObject("Game");
         gameObject.SetActive(false);
-        Game game = gameObject.AddComponent<Game>();
-        GameObject postObject = new GameObject("GameState_Post");
-        postObject.transform.SetParent(gameObject.transform);
-        s_postState = postObject.AddComponent<PostState>();
-        TestEngine.Set(game, "m_gameStates", new GameState[] { s_postState });
+        TestEngine.Set(gameObject.AddComponent<Game>(), "m_gameStates", new GameState[0]);
         gameObject.SetActive(true);
 
         PoisonData poison = (PoisonData)ScriptableObject.CreateInstance(typeof(PoisonData));
@@ -175,7 +153,6 @@ public class PlayerTests
 
         Assert.False(player.TryEndRun(PlayerDeathType.Starvation, () => callbacks++));
         Assert.Equal(0, callbacks);
-        Assert.Equal(0, s_postState.Entered);
 
         // Starved to death on the map: the map's check ends the run.
         player.UseFuel();
@@ -184,11 +161,9 @@ public class PlayerTests
         Assert.Equal(1, callbacks);
         Assert.Equal(PlayerDeathType.Starvation, player.DeathType);
         Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
-        Assert.Equal(1, s_postState.Entered);
-        Game.Instance.ActiveGameState = null;
 
-        // The next run starts afresh; killed in combat, a death in combat from then on, when the
-        // combat is over and when the run ends.
+        // The next run starts afresh; killed in combat, a death in combat from then on and when the
+        // combat is over (the run's end after it is LevelOutTests').
         player.Reset();
         Assert.True(player.CanContinueRun());
         Assert.Equal(PlayerEndRunType.Challenge, player.EndRunType);
@@ -197,7 +172,6 @@ public class PlayerTests
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);
         Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
         player.SetStatsCombatMode(false);
-        Assert.True(player.TryEndRun());
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);
     }
 
