@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The player through a run of a challenge as the game drives it: the EatTask of the encounters,
-/// the food used at each step on the map (PlayerCounter), the death checks of the map and the
-/// dungeon, and the stats held back in combat.
+/// the poison's steps, the death checks of the map and the dungeon, and the stats held back in
+/// combat. The food used at each step on the map is PlayerCounterTests'.
 /// </summary>
 public class PlayerTests
 {
@@ -78,47 +78,6 @@ public class PlayerTests
         Assert.Equal(Status.Success, Eat());
         Assert.Equal(1, player.Food.Get());
         Assert.Equal(30f, player.Health.Get());
-    }
-
-    [Fact]
-    public void EachStepUsesFoodThenStarvesAndPoisonTakesAStackOfHealthEveryFewSteps()
-    {
-        Player player = StartRun(1, 50f);
-        int starved = 0;
-        int poisoned = 0;
-        player.OnStarve += () => starved++;
-        player.OnPoison += () => poisoned++;
-
-        player.UseFuel();
-        Assert.Equal(0, player.Food.Get());
-        Assert.Equal(0, starved);
-        player.UseFuel();
-        Assert.Equal(1, starved);
-        Assert.Equal(40f, player.Health.Get());
-
-        player.Food.Init(10);
-        player.AddPoisonStacks(0);
-        Assert.Equal(0, poisoned);
-        player.AddPoisonStacks(2);
-        Assert.Equal(1, poisoned);
-        Assert.True(player.IsPoisoned);
-
-        player.UseFuel();
-        Assert.Equal(40f, player.Health.Get());
-        player.UseFuel();
-        Assert.Equal(1, player.Poison.Get());
-        Assert.Equal(20f, player.Health.Get());
-        player.UseFuel();
-        player.UseFuel();
-        Assert.False(player.IsPoisoned);
-        Assert.Equal(10f, player.Health.Get());
-        Assert.Equal(0, player.PoisonCounter.Get());
-
-        // Not poisoned: the steps count for nothing.
-        player.UseFuel();
-        Assert.Equal(0, player.PoisonCounter.Get());
-        Assert.Equal(10f, player.Health.Get());
-        Assert.Equal(1, starved);
     }
 
     [Fact]
