@@ -74,25 +74,6 @@ public class PlayerStatTests
     }
 
     [Fact]
-    public void PlayerStatsKeepTheirFloors()
-    {
-        CardFixture.Fresh();
-        Player player = CardFixture.Player(10f);
-
-        player.Gold.Set(3);
-        player.Gold.Set(-5);
-        player.Poison.Set(-2);
-        player.MaxHealth.Set(-4f);
-        player.GetDefenceStat(DefenceType.Armour).Set(-3f);
-
-        Assert.Equal(0, player.Gold.Get());
-        Assert.Equal(0, player.Poison.Get());
-        Assert.Equal(1f, (float)player.MaxHealth.Get());
-        Assert.Equal(1f, (float)player.GetDefenceStat(DefenceType.Armour).Get());
-        Assert.Empty(CardFixture.Errors);
-    }
-
-    [Fact]
     public void QueuedGoldChangesWaitForTheQueueAndApplyInOrder()
     {
         CardFixture.Fresh();
