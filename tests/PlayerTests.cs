@@ -5,34 +5,16 @@ using Xunit;
 
 /// <summary>
 /// The player through a run of a challenge as the game drives it: the EatTask of the encounters,
-/// the food used at each step on the map (PlayerCounter), the death checks of the map and the
-/// dungeon, and the stats held back in combat.
+/// the poison's steps, the death checks of the map and the dungeon, and the stats held back in
+/// combat. The food used at each step on the map is PlayerCounterTests'.
 /// </summary>
 public class PlayerTests
 {
     /// <summary>
-    /// Stands in for the end-of-run state: records that the game went there.
-    /// </summary>
-    private class PostState : GameState_Post
-    {
-        public int Entered;
-
-        protected override void OnEnter()
-        {
-            Entered++;
-        }
-
-        protected override void OnExit()
-        {
-        }
-    }
-
-    private static PostState s_postState;
-
-    /// <summary>
     /// A fresh engine with the game, a challenge in its dungeon and the player, the run started.
     /// Eating takes 2 food for 5 health, starving costs 10; poison takes a stack every 2 steps, half
-    /// the health with it, and eating heals half as much while poisoned.
+    /// the health with it, and eating heals half as much while poisoned. The game holds none of its
+    /// states: the way from the dungeon's end into GameState_Post is EndOfRunTests' and LevelOutTests'.
     /// </summary>
     private static Player StartRun(int a_food, float a_health)
     {
@@ -40,11 +22,7 @@ public class PlayerTests
 
         GameObject gameObject = new GameObject("Game");
         gameObject.SetActive(false);
-        Game game = gameObject.AddComponent<Game>();
-        GameObject postObject = new GameObject("GameState_Post");
-        postObject.transform.SetParent(gameObject.transform);
-        s_postState = postObject.AddComponent<PostState>();
-        TestEngine.Set(game, "m_gameStates", new GameState[] { s_postState });
+        TestEngine.Set(gameObject.AddComponent<Game>(), "m_gameStates", new GameState[0]);
         gameObject.SetActive(true);
 
         PoisonData poison = (PoisonData)ScriptableObject.CreateInstance(typeof(PoisonData));
@@ -103,47 +81,6 @@ public class PlayerTests
     }
 
     [Fact]
-    public void EachStepUsesFoodThenStarvesAndPoisonTakesAStackOfHealthEveryFewSteps()
-    {
-        Player player = StartRun(1, 50f);
-        int starved = 0;
-        int poisoned = 0;
-        player.OnStarve += () => starved++;
-        player.OnPoison += () => poisoned++;
-
-        player.UseFuel();
-        Assert.Equal(0, player.Food.Get());
-        Assert.Equal(0, starved);
-        player.UseFuel();
-        Assert.Equal(1, starved);
-        Assert.Equal(40f, player.Health.Get());
-
-        player.Food.Init(10);
-        player.AddPoisonStacks(0);
-        Assert.Equal(0, poisoned);
-        player.AddPoisonStacks(2);
-        Assert.Equal(1, poisoned);
-        Assert.True(player.IsPoisoned);
-
-        player.UseFuel();
-        Assert.Equal(40f, player.Health.Get());
-        player.UseFuel();
-        Assert.Equal(1, player.Poison.Get());
-        Assert.Equal(20f, player.Health.Get());
-        player.UseFuel();
-        player.UseFuel();
-        Assert.False(player.IsPoisoned);
-        Assert.Equal(10f, player.Health.Get());
-        Assert.Equal(0, player.PoisonCounter.Get());
-
-        // Not poisoned: the steps count for nothing.
-        player.UseFuel();
-        Assert.Equal(0, player.PoisonCounter.Get());
-        Assert.Equal(10f, player.Health.Get());
-        Assert.Equal(1, starved);
-    }
-
-    [Fact]
     public void AnEncounterShorteningThePoisonStepsTakesTheStacksAlreadyDue()
     {
         Player player = StartRun(10, 80f);
@@ -175,7 +112,6 @@ public class PlayerTests
 
         Assert.False(player.TryEndRun(PlayerDeathType.Starvation, () => callbacks++));
         Assert.Equal(0, callbacks);
-        Assert.Equal(0, s_postState.Entered);
 
         // Starved to death on the map: the map's check ends the run.
         player.UseFuel();
@@ -184,11 +120,9 @@ public class PlayerTests
         Assert.Equal(1, callbacks);
         Assert.Equal(PlayerDeathType.Starvation, player.DeathType);
         Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
-        Assert.Equal(1, s_postState.Entered);
-        Game.Instance.ActiveGameState = null;
 
-        // The next run starts afresh; killed in combat, a death in combat from then on, when the
-        // combat is over and when the run ends.
+        // The next run starts afresh; killed in combat, a death in combat from then on and when the
+        // combat is over (the run's end after it is LevelOutTests').
         player.Reset();
         Assert.True(player.CanContinueRun());
         Assert.Equal(PlayerEndRunType.Challenge, player.EndRunType);
@@ -197,7 +131,6 @@ public class PlayerTests
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);
         Assert.Equal(PlayerEndRunType.Death, player.EndRunType);
         player.SetStatsCombatMode(false);
-        Assert.True(player.TryEndRun());
         Assert.Equal(PlayerDeathType.Combat, player.DeathType);
     }
 
