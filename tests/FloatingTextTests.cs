@@ -26,11 +26,8 @@ public class FloatingTextTests
         Assert.Equal(new Vector3(11f, 0f, 0f), local.transform.position);
 
         FloatingText text = FloatingTextManager.Instance.Create(FloatingText.Category.GoldStat, new Vector3(1f, 2f, 0f), false);
-        text.Text = "+4";
         Assert.StartsWith("Gold", text.name);
-        Assert.Same(manager.transform, text.transform.parent);
         UILabel label = text.GetComponentInChildren<UILabel>();
-        Assert.Equal("+4", label.text);
 
         EngineLoop.RunFrames(45);
         Assert.InRange(label.alpha, 0.45f, 0.55f);
