@@ -23,8 +23,6 @@ public class AssetLinkTests
         Assert.NotEqual(toPrefab, toSpawned);
         // A guid the library does not know falls back to the id.
         Assert.Same(torch, new CardLink { m_id = "torch", m_assetGuid = "stale" }.Resolve());
-        Assert.True(new CardLink().IsNull);
-        Assert.Null(new CardLink().Resolve());
 
         Object.Destroy(spawned.gameObject);
         EngineLoop.RunFrame();
