@@ -4,8 +4,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The first-commit card tasks that move cards, run as an encounter runs them: on a card agent,
-/// with a blackboard, ticked by the frame loop until they end.
+/// The first-commit card tasks that move cards, started by ExecuteAction as an encounter's node
+/// starts them: on a card agent, with a blackboard and a callback; a task that moves a card ends
+/// when the card arrives, which the frame loop moves.
 /// </summary>
 public class CardTaskTests
 {
