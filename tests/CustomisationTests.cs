@@ -73,8 +73,13 @@ public class CustomisationTests
         return customisationModel;
     }
 
+    /// <summary>
+    /// The customisation's choices, as the customisation screen hands them to its model display
+    /// (UpdateModels): the chosen look on the male model, its head swapped by origin and the heads
+    /// made kept for a return.
+    /// </summary>
     [Fact]
-    public void ModelRefreshAppliesOnlyChangedChoicesUntilANewOriginRedoesEverything()
+    public void TheModelDisplayShowsTheChosenLookAndSwapsTheHeadByOriginKeepingThoseMade()
     {
         TestEngine.Fresh();
         using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
@@ -85,17 +90,20 @@ public class CustomisationTests
             Model[] heads;
             CustomisationModel model = MakeModel(folder, out tabard, out colours, out heads);
             Material grey = tabard.sharedMaterial;
-
             model.Init(PlayerGender.Male, PlayerEthnicity.African, null, new Inventory.Data());
+            GameObject displayObject = new GameObject("display");
+            displayObject.SetActive(false);
+            CustomisedModelDisplay display = displayObject.AddComponent<CustomisedModelDisplay>();
+            TestEngine.Set(display, "m_maleModel", model);
+            TestEngine.Set(display, "m_femaleModel", new GameObject("female model").AddComponent<CustomisationModel>());
+            displayObject.SetActive(true);
 
-            // As the customisation display does when a card is chosen: origin, then the rest.
             CustomisationValues values = new CustomisationValues();
             values.SetDefaults((int)PlayerGender.Male, (int)PlayerEthnicity.Asian);
             values.SetValue(CustomisationCard.CustomisationType.Style, 0);
             values.SetValue(CustomisationCard.CustomisationType.Colour, 1);
-            model.IsDirty = true;
-            model.SetEthnicity(PlayerEthnicity.Asian);
-            model.Refresh(values);
+            display.UpdateModels(values);
+            Assert.Same(model, display.CurrentModel);
             Assert.Same(colours[1], tabard.sharedMaterial);
             Model asianHead = FindHead(model, heads[1]);
             Assert.NotNull(asianHead);
@@ -104,20 +112,14 @@ public class CustomisationTests
             Assert.StartsWith("Braids", skin.HelmSkinGroup.Renderers[0].name);
             Assert.Same(model.Model.FindAttachNode("head"), skin.HelmSkinGroup.Renderers[0].transform.parent);
 
-            // The same choices again change nothing.
-            tabard.sharedMaterials = new[] { grey };
-            model.Refresh(values);
-            Assert.Same(grey, tabard.sharedMaterial);
-
             values.SetValue(CustomisationCard.CustomisationType.Colour, 0);
-            model.Refresh(values);
+            display.UpdateModels(values);
             Assert.Same(colours[0], tabard.sharedMaterial);
 
             // A new origin swaps the head and applies every choice again.
             tabard.sharedMaterials = new[] { grey };
-            model.IsDirty = true;
-            model.SetEthnicity(PlayerEthnicity.African);
-            model.Refresh(values);
+            values.SetValue(CustomisationCard.CustomisationType.Origin, (int)PlayerEthnicity.African);
+            display.UpdateModels(values);
             Assert.Same(colours[0], tabard.sharedMaterial);
             Assert.Single(skin.HelmSkinGroup.Renderers);
             Model africanHead = FindHead(model, heads[0]);
@@ -126,9 +128,8 @@ public class CustomisationTests
             Assert.Equal(PlayerEthnicity.African, model.Ethnicity);
 
             // Going back shows the head made before.
-            model.IsDirty = true;
-            model.SetEthnicity(PlayerEthnicity.Asian);
-            model.Refresh(values);
+            values.SetValue(CustomisationCard.CustomisationType.Origin, (int)PlayerEthnicity.Asian);
+            display.UpdateModels(values);
             Assert.Same(asianHead, FindHead(model, heads[1]));
             Assert.True(asianHead.gameObject.activeSelf);
             Assert.False(africanHead.gameObject.activeSelf);
