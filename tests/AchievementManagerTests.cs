@@ -1,3 +1,4 @@
+using System;
 using NodeCanvas;
 using NodeCanvas.Framework;
 using Steamworks;
@@ -28,19 +29,49 @@ public class AchievementManagerTests
         return task.ExecuteAction(Agent.Null, blackboard, null);
     }
 
-    [Fact]
-    public void AnEncountersAchievementCountAddsToThePlatformStatUntilAchievementsAreDisabled()
+    private static void RunUntil(Func<bool> a_condition, int a_maxFrames)
     {
-        TestEngine.Fresh();
-        new GameObject("SteamManager").AddComponent<SteamManager>();
-        AchievementManager achievements = new GameObject("AchievementManager").AddComponent<AchievementManager>();
+        for (int i = 0; i < a_maxFrames && !a_condition(); i++)
+            EngineLoop.RunFrame();
+        Assert.True(a_condition());
+    }
+
+    private static void Press(Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
+    }
+
+    /// <summary>
+    /// A player saved on a slot played with mods: at the start screen the counts add up; Continue
+    /// goes through the mods dialog, whose Play enters GameState_Profile, and from then on the
+    /// counts add nothing.
+    /// </summary>
+    [Fact]
+    public void AnEncountersAchievementCountAddsToThePlatformStatUntilASlotWithModsIsPlayed()
+    {
+        Fentera.Data.ProfileCollectionData collection = CardTableScene.Collection(new Fentera.Data.ProfileData());
+        collection.Slots[0].UsesMods = true;
+        CardTableScene.Fresh(collection);
+        Boot.Build();
+        Assert.True(Boot.RunToStartScreen(3600));
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        RunUntil(() => selection.HoveredObject != null, 600);
         int start = Stat();
 
         Assert.Equal(Status.Success, ReportCount(2));
         Assert.Equal(Status.Success, ReportCount(3));
         Assert.Equal(start + 5, Stat());
 
-        achievements.DisableAchievements();
+        Assert.Equal("Continue", selection.HoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Play", 600);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunUntil(() => Boot.StatesEntered.Contains("GameState_Profile"), 600);
+        EngineLoop.RunFrame();
+
         Assert.Equal(Status.Success, ReportCount(4));
         Assert.Equal(start + 5, Stat());
     }
