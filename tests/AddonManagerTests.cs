@@ -1,77 +1,79 @@
-using System.Collections.Generic;
+using System;
+using System.IO;
+using InControl;
 using Steamworks;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The add-ons as the start screen asks after them: a paid add-on is unlocked only while the
+/// The add-ons as the start screen's store shows them: a paid add-on is unlocked only while the
 /// platform says the player owns it, which the platform stand-in never does unless a test says so.
 /// </summary>
 public class AddonManagerTests
 {
-    private const uint k_storeId = 9001;
-
-    private static AddonSet AddonSet(string a_name, AddonSet.AddonType a_type)
+    private static void RunUntil(Func<bool> a_condition, int a_maxFrames)
     {
-        GameObject gameObject = new GameObject(a_name);
-        gameObject.SetActive(false);
-        AddonSet addonSet = gameObject.AddComponent<AddonSet>();
-        TestEngine.Set(addonSet, "m_assetGuid", a_name + "-guid");
-        TestEngine.Set(addonSet, "m_addonSetType", a_type);
-        TestEngine.Set(addonSet, "m_storeId", k_storeId);
-        gameObject.SetActive(true);
-        return addonSet;
+        for (int i = 0; i < a_maxFrames && !a_condition(); i++)
+            EngineLoop.RunFrame();
+        Assert.True(a_condition());
     }
 
-    [Fact]
-    public void APaidAddonIsNotOwnedUntilBoughtThenShownOnceAsNew()
+    private static void Press(Action<bool> a_key)
     {
-        TestEngine.Fresh();
-        ProfileManager profileManager = new GameObject("ProfileManager").AddComponent<ProfileManager>();
-        profileManager.Reset();
-        AssetManager assets = new GameObject("AssetManager").AddComponent<AssetManager>();
-        AddonSet paid = AddonSet("paid_addon", global::AddonSet.AddonType.Paid);
-        AddonSet free = AddonSet("free_addon", global::AddonSet.AddonType.Free);
-        assets.AddonSets.Add(paid);
-        assets.AddonSets.Add(free);
-        AddonManager addonManager = new GameObject("AddonManager").AddComponent<AddonManager>();
-        int updates = 0;
-        addonManager.OnAddonsUpdated += () => updates++;
-        addonManager.RegisterAddonEvents();
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
+    }
 
-        Assert.True(free.IsUnlocked);
+    /// <summary>
+    /// The store's page of the start's paid add-on, not owned; its Claim opens the platform's store
+    /// and waits for the purchase, which the page then shows once (the add-on seen, and saved), and
+    /// stops watching.
+    /// </summary>
+    [Fact]
+    public void APaidAddonBoughtFromTheStoresPageIsUnlockedAndShownOnceAsNew()
+    {
+        CardTableScene.Fresh(CardTableScene.Collection(new Fentera.Data.ProfileData()));
+        Boot.Build();
+        Assert.True(Boot.RunToStartScreen(3600));
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        RunUntil(() => selection.HoveredObject != null, 600);
+        AddonSet paid = System.Linq.Enumerable.Single(AssetManager.Instance.AddonSets.Assets);
+        Fentera.Data.ProfileCollectionData collection = ProfileManager.Instance.ProfileCollection;
+
+        for (int i = 0; i < 3; i++)
+            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        Assert.Equal("Store", selection.HoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Claim", 600);
         Assert.False(paid.IsUnlocked);
-        Assert.Empty(AddonManager.GetNewUnseenPaidAddons(profileManager.ProfileCollection));
+        Assert.Empty(AddonManager.GetNewUnseenPaidAddons(collection));
+        int updates = 0;
+        AddonManager.Instance.OnAddonsUpdated += () => updates++;
+
+        Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(130);
         Assert.Equal(0, updates);
-
         try
         {
-            // Bought while the game runs.
-            SteamApps.SetDlcInstalledForTest(new AppId_t(k_storeId), true);
-            EngineLoop.RunFrames(70);
+            // Bought in the platform's store.
+            SteamApps.SetDlcInstalledForTest(new AppId_t(paid.StoreId), true);
+            RunUntil(() => collection.SeenPaidAddons.Contains(paid.AssetId), 600);
             Assert.Equal(1, updates);
             Assert.True(paid.IsUnlocked);
-            Assert.Equal(new List<AddonSet> { paid }, AddonManager.GetNewUnseenPaidAddons(profileManager.ProfileCollection));
+            Assert.Empty(AddonManager.GetNewUnseenPaidAddons(collection));
+            RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO, 600);
+            Assert.Contains(paid.AssetId, File.ReadAllText(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile")));
 
-            AddonManager.MarkPaidAssetAsSeen(paid, profileManager.ProfileCollection);
-            Assert.Empty(AddonManager.GetNewUnseenPaidAddons(profileManager.ProfileCollection));
-            Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
-            while (platform.PerformingAsyncIO)
-            {
-                EngineLoop.RunFrame();
-                System.Threading.Thread.Sleep(1);
-            }
-
-            addonManager.DeregisterAddonEvents();
-            SteamApps.SetDlcInstalledForTest(new AppId_t(k_storeId), false);
-            EngineLoop.RunFrames(70);
+            SteamApps.SetDlcInstalledForTest(new AppId_t(paid.StoreId), false);
+            EngineLoop.RunFrames(130);
             Assert.Equal(1, updates);
             Assert.False(paid.IsUnlocked);
         }
         finally
         {
-            SteamApps.SetDlcInstalledForTest(new AppId_t(k_storeId), false);
+            SteamApps.SetDlcInstalledForTest(new AppId_t(paid.StoreId), false);
         }
     }
 }
