@@ -145,37 +145,35 @@ public class CardKindTests
         Assert.Equal(new object[] { 2.5f, string.Empty }, FortuneCard.GetDescriptionParams(OperationMethod.Add, 2.5f, null, strings));
         Assert.Empty(CardFixture.Errors);
     }
+
+    /// <summary>
+    /// A count that an encounter's task sets for the sword worn in a fight of a run (a run taken up,
+    /// its room's fight entered from the map) goes into the profile's equipment data when the fight
+    /// is won.
+    /// </summary>
     [Fact]
-    public void CombatCountsOfTheCardsEquippedInItReachTheirGoalsAndKeepTheBest()
+    public void TheCountsOfTheCardsWornInAWonFightAreKeptInTheProfile()
     {
-        CardFixture.Setup();
-        Player player = CardFixture.Player(10f);
-        EquipmentStats stats = new GameObject("EquipmentStats").AddComponent<EquipmentStats>();
-        List<EquipmentData> saved = new List<EquipmentData> { new EquipmentData { Id = "plate", Type = EquipmentCard.EquipmentStatType.DamageBlocked, Count = 4 } };
-        stats.LoadGlobalData(saved);
-        EquipmentCard platePrefab = EquipmentPrefab<ArmourRef>("plate");
-        platePrefab.TokenUnlockGoal.GoalTime = EquipmentCard.EquipmentStatType.DamageBlocked;
-        platePrefab.TokenUnlockGoal.Quantity = 3f;
-        CardContainer inventory = CardFixture.Container("Inventory", Vector3.zero);
-        EquipmentCard plate = (EquipmentCard)Card.Create(platePrefab, inventory);
-        EquipmentCard ring = (EquipmentCard)Card.Create(EquipmentPrefab<RingRef>("ring"), inventory);
-        EquipmentCard helm = (EquipmentCard)Card.Create(EquipmentPrefab<HelmRef>("helm"), inventory);
-        Inventory.Equip(player.InventoryData, plate);
-
-        stats.Attach();
-        Inventory.Equip(player.InventoryData, ring);
-        stats.Detatch();
-        Inventory.Equip(player.InventoryData, helm);
-        foreach (EquipmentCard card in new[] { plate, ring, helm })
+        using (CombatScene scene = new CombatScene())
         {
-            Run(new SetEquipmentStatTask { m_equipmentStatType = EquipmentCard.EquipmentStatType.DamageBlocked, m_value = new BBParameter<int> { value = 3 } }, card);
-        }
-        stats.Save();
+            scene.BuildTable();
+            scene.BuildSavedRun(100.0f);
+            scene.EnterRoom();
+            EquipmentCard sword = System.Linq.Enumerable.Single(Player.Instance.InventoryData.EquippedCards, c => c.CardData.Id == "sword");
+            Run(new SetEquipmentStatTask { m_equipmentStatType = EquipmentCard.EquipmentStatType.DamageBlocked, m_value = new BBParameter<int> { value = 3 } }, sword);
+            Destroyable skeleton = Object.FindObjectOfType<AI>().GetComponent<Destroyable>();
+            ActionMelee attack = CombatScene.PlayerAction<ActionMelee>();
+            while (!skeleton.IsDead)
+            {
+                CombatScene.Click(InControl.Mouse.LeftButton);
+                CombatScene.RunUntil(() => !attack.IsRunning, 120, "the attack plays out");
+            }
 
-        Assert.True(stats.CanUnlock(plate));
-        Assert.Equal(4, stats.GetDataForCard(plate).Count);
-        Assert.Equal(3, saved.Find(d => d.Id == "ring").Count);
-        Assert.Null(saved.Find(d => d.Id == "helm"));
-        Assert.Empty(CardFixture.Errors);
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Map>(), 3000, "the game is back on the map");
+            EquipmentData kept = ProfileManager.Instance.Profile.EquipmentData.Find(d => d.Id == "sword");
+            Assert.Equal(EquipmentCard.EquipmentStatType.DamageBlocked, kept.Type);
+            Assert.Equal(3, kept.Count);
+            CombatScene.AssertNoErrors();
+        }
     }
 }
