@@ -3,9 +3,10 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The battle with Kallas, from the start of its challenge at the deck builder: into the cathedral
-/// through GameState_BossBattle_In, up the stairs into its wave, Kallas knocked down and finished,
-/// the ending, and out through GameState_BossBattle_Out to the end credits.
+/// The battle with Kallas, from the start of its challenge pressed at the deck builder (the nav
+/// bar's F3, clicked): into the cathedral through GameState_BossBattle_In, up the stairs into its
+/// wave, Kallas knocked down and finished, the ending, and out through GameState_BossBattle_Out to
+/// the end credits.
 /// </summary>
 public class BossBattleTests
 {
@@ -17,7 +18,14 @@ public class BossBattleTests
             scene.BuildTable();
             scene.BuildBossBattle();
 
-            DeckBuilder.Instance.SetActiveState<DeckBuilderState_StartGame>();
+            // The deck builder's start, the nav bar's F3: the pointer on it, and a click.
+            NavBarButton start = ((NavBar<SelectionNavBar.ControlSet>)UI2D.Instance.PrimaryNavBar).ControlSet.F3Button;
+            CombatScene.RunUntil(() => start.Action != null, 120, "the deck builder offers its start");
+            UICamera.hoveredObject = start.gameObject;
+            Input.SetKey(KeyCode.Mouse0, true);
+            EngineLoop.RunFrame();
+            Input.SetKey(KeyCode.Mouse0, false);
+            EngineLoop.RunFrame();
             CombatScene.RunUntil(() => CombatScene.InState<GameState_BossBattle_In>(), 60, "the battle begins");
             CombatScene.RunUntil(() => CombatScene.InState<GameState_Level_Play>(), 3000, "the battle is in level play");
             Assert.Equal(CombatScene.BossSceneName, LevelManager.Instance.LastLoadedSceneName);
