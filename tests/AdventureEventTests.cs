@@ -86,27 +86,38 @@ public class AdventureEventTests
     }
 
     /// <summary>
-    /// A card-style listener component bound to a_eventType at a_order whose action sets the
-    /// objective channel a_channel to a_index; a_canTrigger is its external condition.
+    /// A listener of a card (made as the scene loader makes it), bound to a_eventType at a_order,
+    /// whose action sets the objective channel a_channel to a_index; a_condition, if any, is its
+    /// condition. The card subscribes it (Card.SubscribeEventListeners).
     /// </summary>
-    static SimpleEventListener ChannelListener(Type a_eventType, int a_order, ObjectiveChannel a_channel, int a_index, bool a_canTrigger)
+    static SimpleEventListener ChannelListener(Type a_eventType, int a_order, ObjectiveChannel a_channel, int a_index, ConditionTask a_condition = null)
     {
-        GameObject listenerObject = new GameObject("listener " + a_index);
-        listenerObject.SetActive(false);
-        Blackboard blackboard = listenerObject.AddComponent<Blackboard>();
-        blackboard.SetValue("channel", a_channel);
-        SimpleEventListener listener = listenerObject.AddComponent<SimpleEventListener>();
+        GameObject cardObject = SceneLoader.Root("card " + a_index);
+        Blackboard blackboard = SceneLoader.Add<Blackboard>(cardObject);
+        SimpleEventListener listener = SceneLoader.Add<SimpleEventListener>(cardObject);
         listener.EventBindings.Add(new EventListener.EventBinding(a_eventType, a_order));
         SetObjectiveIndexTask task = new SetObjectiveIndexTask();
         task.m_channel = new BBParameter<ObjectiveChannel> { name = "channel" };
         task.m_targetIndex = new BBParameter<int>(a_index);
         listener.ActionTask = task;
-        listenerObject.SetActive(true);
+        listener.ConditionTask = a_condition;
+        SceneLoader.Add<LocalStringLibrary>(cardObject);
+        UtilityCard card = SceneLoader.Add<UtilityCard>(cardObject);
+        SceneLoader.Load();
+        blackboard.SetValue("channel", a_channel);
 
-        listener.Init();
-        EventManager.Instance.Subscribe(listener);
-        listener.ExternalConditions.Add(l => a_canTrigger);
+        Card.SubscribeEventListeners(card, new EventListener[] { listener });
         return listener;
+    }
+
+    /// <summary>A condition that holds while the channel's index is above a_index.</summary>
+    static ConditionTask IndexAbove(int a_index)
+    {
+        ConditionTaskCheckObjectiveChannelIndex check = new ConditionTaskCheckObjectiveChannelIndex();
+        check.m_checkType = ParadoxNotion.CompareMethod.GreaterThan;
+        check.m_channel = new BBParameter<ObjectiveChannel> { name = "channel" };
+        check.m_index = new BBParameter<int>(a_index);
+        return check;
     }
 
     [Fact]
@@ -118,9 +129,9 @@ public class AdventureEventTests
 
         ObjectiveChannel channel = new ObjectiveChannel();
         List<string> log = new List<string>();
-        ChannelListener(typeof(SimpleEventWheelSetup), 1, channel, 2, true);
+        ChannelListener(typeof(SimpleEventWheelSetup), 1, channel, 2);
         EventManager.Instance.Subscribe(MetaListener(typeof(SimpleEventWheelSetup), 2, "meta", log, null));
-        ChannelListener(typeof(SimpleEventWheelSetup), 3, channel, 7, false);
+        ChannelListener(typeof(SimpleEventWheelSetup), 3, channel, 7, IndexAbove(5));
 
         bool calledBack = false;
         EventManager.Trigger<SimpleEventWheelSetup>(a => calledBack = true);
@@ -138,7 +149,7 @@ public class AdventureEventTests
         CreateEventManager(typeof(SimpleEventWheelComplete));
         ObjectiveChannel channel = new ObjectiveChannel();
         List<string> log = new List<string>();
-        ChannelListener(typeof(SimpleEventWheelComplete), 1, channel, 4, true);
+        ChannelListener(typeof(SimpleEventWheelComplete), 1, channel, 4);
         EventManager.Instance.Subscribe(MetaListener(typeof(SimpleEventWheelComplete), 2, "meta", log, null));
 
         int callbacks = 0;
