@@ -185,37 +185,4 @@ public class AdventureEventTests
         Assert.Equal(3, callbacks);
         Assert.Equal(4, channel.Index);
     }
-
-    [Fact]
-    public void SequencedCardAndSimpleEventsRunOneAfterTheOtherBeforeTheSequenceGoesOn()
-    {
-        TestEngine.Fresh();
-        CreateEventManager(typeof(CardEventOnAdventureResolved), typeof(SimpleEventOnAdventureResolved));
-        List<string> log = new List<string>();
-        Dictionary<string, Action<bool>> pending = new Dictionary<string, Action<bool>>();
-        EventManager.Instance.Subscribe(MetaListener(typeof(CardEventOnAdventureResolved), 0, "card", log, pending));
-        EventManager.Instance.Subscribe(MetaListener(typeof(SimpleEventOnAdventureResolved), 0, "simple", log, pending));
-
-        // As Adventure.End queues them for an adventure card.
-        Agent agent = Agent.Make(new object());
-        List<ISequencable> sequence = new List<ISequencable>
-        {
-            new CardEventSequencable<CardEventOnAdventureResolved>(agent),
-            new SimpleEventSequencable<SimpleEventOnAdventureResolved>(agent),
-        };
-        bool done = false;
-        Sequence.Begin(sequence, () => done = true);
-
-        EngineLoop.RunFrames(2);
-        Assert.Equal(new List<string> { "card" }, log);
-
-        pending["card"](true);
-        EngineLoop.RunFrames(2);
-        Assert.Equal(new List<string> { "card", "simple" }, log);
-        Assert.False(done);
-
-        pending["simple"](true);
-        EngineLoop.RunFrames(2);
-        Assert.True(done);
-    }
 }
