@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// The map of a dungeon level as the game builds it (Map.CreateLayout from the level's layout
-/// data) and plays on it: steps, visibility, saving, spices.
+/// data) and plays on it: steps, visibility, saving, spices; the player's steps are taken on a
+/// run's map, through the map's selection and keys.
 /// </summary>
 public class MapTests
 {
@@ -70,7 +71,7 @@ public class MapTests
     }
 
     [Fact]
-    public void PlayerCanStepOnlyToANeighbouringSlotWithCardsAcrossClearedSlots()
+    public void PlayerCanStepOnlyToANeighbouringSlotWithCards()
     {
         TestEngine.Fresh();
         AdventureScene.CardManagers();
@@ -87,18 +88,87 @@ public class MapTests
         Assert.False(layout.GetSlot(2, 1).CanMoveTo);
         Assert.False(layout.GetSlot(2, 0).CanMoveTo);
         Assert.False(layout.Entry.CanMoveTo);
+    }
 
-        map.LastSelectedSlot = layout.GetSlot(1, 0);
-        Assert.True(layout.GetSlot(2, 0).CanMoveTo);
-        Assert.True(layout.GetSlot(0, 0).CanMoveTo);
-        Assert.False(layout.GetSlot(1, 0).CanMoveTo);
+    /// <summary>
+    /// A run on the card table (RunScene), dealt up to the player's first step: the player on the
+    /// entry (1, 1), beside the room (1, 0), whose encounter adds gold, and the side room (2, 1);
+    /// with the interface's input, through which the player moves the map's selection.
+    /// </summary>
+    static RunScene Run(AssetBundleTests.BundleFolder a_folder)
+    {
+        EncounterTree tree = RunScene.Tree();
+        SetGoldTask gold = new SetGoldTask { Operation = ParadoxNotion.OperationMethod.Add, valueB = new BBParameter<int>(5) };
+        gold.m_announce = new BBParameter<bool>(false);
+        RunScene.Action(tree, gold);
+        RunScene run = RunScene.Build(a_folder, tree);
+        // The dungeon's size: its one layout is its one level.
+        Dungeon dungeon = run.ChallengeCard.ChallengePrefab.DungeonPrefab;
+        SceneLoader.Set(dungeon, "m_dungeonSize", SceneLoader.Add<DungeonSizeLevelIndex>(dungeon.gameObject));
+        SceneLoader.Add<GlobalStrings>(SceneLoader.Root("GlobalStrings"));
+        SceneLoader.Add<Fentera.InputManager>(SceneLoader.Root("InputManager"));
+        SceneLoader.Add<UIInputManager>(SceneLoader.Root("UIInputManager"));
+        return run;
+    }
 
-        // Two steps away across a cleared slot, but not through one with an unplayed encounter.
-        map.LastSelectedSlot = layout.GetSlot(2, 0);
-        SimplePath path = map.FindActionablePath(layout.GetSlot(2, 0).SimplePathNode, layout.GetSlot(0, 0).SimplePathNode);
-        Assert.True(path.Successful);
-        Assert.Equal(2, path.Distance);
-        Assert.Same(layout.GetSlot(1, 0).SimplePathNode, path.Nodes[0]);
+    static void Press(System.Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
+    }
+
+    /// <summary>
+    /// The player moves the map's selection with a_keys to a_slot (the first key shows it on the
+    /// map's default slot, the side room), takes it with Return, and the step (and what it meets)
+    /// plays out.
+    /// </summary>
+    static void Step(MapLayoutSlot a_slot, params InControl.Key[] a_keys)
+    {
+        foreach (InControl.Key key in a_keys)
+        {
+            Press(p => InControl.InputManager.SetKeyPressed(key, p));
+        }
+        Assert.Same(a_slot.Selectable, UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(300);
+    }
+
+    /// <summary>
+    /// The player's step moves what he can reach and see: from the room he steps to, the side room
+    /// beside the entry is two steps away (across the entry), and a range of one hides it.
+    /// </summary>
+    [Fact]
+    public void AfterAStepThePlayerReachesAndSeesFromTheSlotHeStandsOn()
+    {
+        TableScene.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        {
+            RunScene run = Run(folder);
+            run.Start();
+            MapLayout layout = run.Map.MapLayout;
+            MapLayoutSlot side = layout.GetSlot(2, 1);
+            Assert.True(side.CanMoveTo);
+
+            Step(run.Room, InControl.Key.D, InControl.Key.W);
+            TableScene.AssertNoErrors();
+            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+            Assert.False(run.Room.CanMoveTo);
+            Assert.False(side.CanMoveTo);
+            // Two steps away, across the entry.
+            SimplePath path = run.Map.FindActionablePath(run.Room.SimplePathNode, side.SimplePathNode);
+            Assert.True(path.Successful);
+            Assert.Equal(2, path.Distance);
+            Assert.Same(layout.Entry.SimplePathNode, path.Nodes[0]);
+
+            // The range is counted from the slot the player stands on.
+            RunVisibilityTask(1);
+            Assert.True(side.Hidden);
+            Assert.False(layout.Entry.Hidden);
+            Assert.False(run.Room.Hidden);
+            TableScene.AssertNoErrors();
+        }
     }
 
     static MapLayoutMapWall Wall(MapLayout a_layout, MapWall.Direction a_direction, int a_index)
@@ -158,15 +228,15 @@ public class MapTests
         Assert.True(sharedWall.Visible);
         Assert.Equal(1, spice.Save().HideCounter);
 
-        map.LastSelectedSlot = layout.GetSlot(1, 0);
-        RunVisibilityTask(1);
+        // A wider range shows them again.
+        RunVisibilityTask(2);
 
         Assert.False(layout.GetSlot(0, 0).Hidden);
+        Assert.False(layout.GetSlot(2, 0).Hidden);
         Assert.NotNull(far.CardTemplate);
         Assert.Equal(new List<bool> { false, true }, farChanges);
         Assert.True(loneWall.Visible);
         Assert.True(layout.Entry.Hidden == false);
-        Assert.True(layout.GetSlot(2, 1).Hidden);
         Assert.Equal(0, spice.Save().HideCounter);
     }
 
@@ -209,42 +279,43 @@ public class MapTests
         Assert.Equal("ruin", Wall(loaded, MapWall.Direction.Horizontal, 2).SaveMapWallData().WallModel);
     }
 
+    /// <summary>
+    /// The spices met on a step: those of the slot stepped to apply in turn before the move, and
+    /// one that stops the player keeps him where he was (and, repeatable, stops him again); those
+    /// met after the move apply when the player arrives. An applied spice that doesn't repeat is
+    /// gone.
+    /// </summary>
     [Fact]
     public void SlotAppliesItsSpicesOfTheTriggerInTurnAndAStoppingSpiceHaltsThePlayer()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
-        AdventureScene.Player().Health.Init(10f);
-        Map map = AdventureScene.Map();
-        map.CreateLayout(null, LayoutData(), false);
-        MapLayoutSlot slot = map.MapLayout.GetSlot(1, 0);
-        Spice trap = Spice.Create(AdventureScene.SpicePrefab("trap", Spice.ActivationTriggerType.PreMove, false, false), slot);
-        Spice wall = Spice.Create(AdventureScene.SpicePrefab("thorns", Spice.ActivationTriggerType.PreMove, true, true), slot);
-        Spice shrine = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), slot);
-        Assert.True(slot.SpiceBlocked);
+        TableScene.Fresh();
+        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        {
+            RunScene run = Run(folder);
+            run.Start();
+            MapLayout layout = run.Map.MapLayout;
+            MapLayoutSlot side = layout.GetSlot(2, 1);
+            Spice trap = Spice.Create(AdventureScene.SpicePrefab("trap", Spice.ActivationTriggerType.PreMove, false, false), side);
+            Spice thorns = Spice.Create(AdventureScene.SpicePrefab("thorns", Spice.ActivationTriggerType.PreMove, true, true), side);
+            Spice shrine = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), run.Room);
+            Assert.True(side.SpiceBlocked);
 
-        // As Map.EngageSlot does for the slot the player moves to.
-        List<Spice> engaged = new List<Spice>();
-        List<Spice> preMove = slot.GetSpices(Spice.ActivationTriggerType.PreMove, engaged);
-        Assert.Equal(new List<Spice> { trap, wall }, preMove);
-        List<bool> goOn = new List<bool>();
-        slot.ApplySpices(preMove, goOn.Add, () => goOn.Add(true), engaged);
-        EngineLoop.RunFrames(2);
+            Step(side, InControl.Key.D);
+            TableScene.AssertNoErrors();
+            Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
+            Assert.True(trap == null);
+            Assert.Equal(new List<Spice> { thorns }, side.Spices);
 
-        Assert.Equal(new List<bool> { false }, goOn);
-        Assert.Equal(new List<Spice> { trap, wall }, engaged);
-        Assert.True(trap == null);
-        Assert.Equal(new List<Spice> { wall, shrine }, slot.Spices);
-        Assert.Empty(slot.GetSpices(Spice.ActivationTriggerType.PreMove, engaged));
-        Assert.Equal(new List<Spice> { shrine }, slot.GetSpices(Spice.ActivationTriggerType.PostMove, engaged));
+            Step(side, InControl.Key.D);
+            Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
+            Assert.Equal(new List<Spice> { thorns }, side.Spices);
 
-        // The next engagement meets the repeatable spice again.
-        Assert.Equal(new List<Spice> { wall }, slot.GetSpices(Spice.ActivationTriggerType.PreMove, new List<Spice>()));
-        goOn.Clear();
-        slot.ApplySpices(new List<Spice> { shrine }, goOn.Add, () => goOn.Add(false), engaged);
-        EngineLoop.RunFrames(2);
-        Assert.Equal(new List<bool> { true }, goOn);
-        Assert.Equal(new List<Spice> { wall }, slot.Spices);
+            Step(run.Room, InControl.Key.D, InControl.Key.W);
+            TableScene.AssertNoErrors();
+            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+            Assert.True(shrine == null);
+            Assert.Empty(run.Room.Spices);
+        }
     }
 
     [Fact]
