@@ -6,8 +6,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// What each kind of card adds to a card: equipment cards' equipping and scratch stats, fortune
-/// cards' texts.
+/// What each kind of card adds to a card: equipment cards' equipping, scratch stats and the
+/// counts kept from a fight, fortune cards' texts.
 /// </summary>
 public class CardKindTests
 {
