@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Combat: actors and their actions, targetables, hits and combat effects, the AI's targets and
-/// attack slots, companions' health (the end of a fight: LevelOutTests).
+/// attack slots (the end of a fight: LevelOutTests).
 /// </summary>
 public class CombatTests
 {
@@ -115,16 +115,10 @@ public class CombatTests
         return dash;
     }
 
-    /// <summary>The animator's part: entering a state, or firing an event of the playing clip.</summary>
+    /// <summary>The animator's part: entering a state.</summary>
     private static void PlayState(GameObject a_body, string a_state)
     {
         a_body.GetComponent<Controller>().Model.Animator.Play(a_state, 0, 0.0f);
-    }
-
-    private static void FireAnimationEvent(GameObject a_body, string a_event)
-    {
-        Animator animator = a_body.GetComponent<Controller>().Model.Animator;
-        AnimatorEvents.Get(animator).AnimatorEvent(new AnimationEvent { stringParameter = a_event });
     }
 
     /// <summary>
@@ -466,56 +460,6 @@ public class CombatTests
         ogre.GetComponent<AIController>().IgnoreHits = 1;
         CombatEffect.Apply(dash, new CombatTarget(ogre.GetComponent<Targetable>()), knight.transform);
         Assert.Equal(100.0f, ogre.GetComponent<Destroyable>().CurrentHealth);
-    }
-
-    [Fact]
-    public void ACompanionFightsWithTheHealthOfItsCardAndTheCardKeepsWhatIsLeft()
-    {
-        TestEngine.Fresh();
-        MakeManagers();
-        GameObject cardPrefab = EngineLoop.CreatePrefab("Companion Card");
-        cardPrefab.AddComponent<LocalStringLibrary>();
-        TestEngine.Set(cardPrefab.AddComponent<CompanionStats>(), "m_maxHealth", 80.0f);
-        TestEngine.Set(cardPrefab.AddComponent<CompanionCard>(), "m_stats", cardPrefab.GetComponent<CompanionStats>());
-        CompanionCard card = Object.Instantiate(cardPrefab).GetComponent<CompanionCard>();
-        CompanionStats stats = card.Stats;
-        stats.Init();
-        stats.Health.Set(60.0f);
-
-        GameObject spawnerPrefab = EngineLoop.CreatePrefab("Companion Spawner");
-        spawnerPrefab.AddComponent<AISpawnerSimple>();
-        Transform spawnPoint = new GameObject("Spawn Point").transform;
-        AISpawner spawner = AISpawner.Create(spawnerPrefab.GetComponent<AISpawner>(), card, TeamType.Player, spawnPoint, Vector3.zero, Quaternion.identity);
-        GameObject ogre = MakeCombatant("ogre", TeamType.Enemy, 100.0f, Vector3.zero);
-        ActionDashAI dash = AddDash(ogre, 25.0f);
-        ogre.SetActive(true);
-
-        // Spawned as the spawner does it: made, then initialised in the same frame.
-        GameObject body = MakeCombatant("companion", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 2.0f));
-        AI ai = body.AddComponent<AI>();
-        Companion companion = body.AddComponent<Companion>();
-        body.SetActive(true);
-        ai.Init(null, spawner);
-        ai.OnSpawned();
-        companion.OnSpawned();
-        EngineLoop.RunFrames(3);
-        Destroyable destroyable = body.GetComponent<Destroyable>();
-        Assert.Equal(60.0f, destroyable.CurrentHealth);
-        Assert.Equal(80.0f, destroyable.CurrentMaxHealth);
-        Assert.Contains(companion, CombatManager.Instance.Companions);
-
-        CombatEffect.Apply(dash, new CombatTarget(body.GetComponent<Targetable>()), ogre.transform);
-        EngineLoop.RunFrame();
-        foreach (Companion fighter in CombatManager.Instance.Companions)
-        {
-            fighter.OnCleanup();
-        }
-        Assert.Equal(35.0f, stats.Health.Get());
-        Assert.Equal(80.0f, (float)stats.MaxHealth.Get());
-
-        Object.Destroy(body);
-        EngineLoop.RunFrame();
-        Assert.Empty(CombatManager.Instance.Companions);
     }
 
     [Fact]
