@@ -1,11 +1,15 @@
+using System;
 using System.Linq;
+using InControl;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The pause menu of the booted game at its start screen, once its menu is ready: the pause menu
 /// manager with its menu (on the Pause stack, a pause screen and a settings page) as the UI scene
-/// holds them, and a dialogue above it. The player presses the Pause key.
+/// holds them, and a dialogue above it. The player presses the keys through the input stand-ins:
+/// Pause and the navigation keys through InControl, Return and Escape through the engine's input,
+/// which the interface camera sends to the hovered button.
 /// </summary>
 public class PauseMenuManagerTests
 {
@@ -19,6 +23,8 @@ public class PauseMenuManagerTests
     {
         TestEngine.Fresh();
         UISelection.StaticReset();
+        // A fresh machine: the start screen's menu offers New Game and Settings.
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         Boot.Build();
         m_dialogue = SceneLoader.Add<Menu>(SceneLoader.Root("Dialogue"));
         SceneLoader.Set(m_dialogue, "m_priority", MenuManager.StackPriority.Dialogue);
@@ -33,12 +39,26 @@ public class PauseMenuManagerTests
         m_settings = m_pauseMenu.GetComponentInChildren<PauseSubMenu>(true);
     }
 
+    private static void Press(Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrames(2);
+        a_key(false);
+        EngineLoop.RunFrame();
+    }
+
     private static void PressPause()
     {
-        InControl.InputManager.SetKeyPressed(InControl.Key.P, true);
-        EngineLoop.RunFrames(2);
-        InControl.InputManager.SetKeyPressed(InControl.Key.P, false);
-        EngineLoop.RunFrame();
+        Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
+    }
+
+    /// <summary>Down until the selection hovers the button of that name.</summary>
+    private static void HoverDown(SelectionCategory a_category, string a_button)
+    {
+        UISelection selection = UISelectionManager.GetSelection(a_category);
+        for (int i = 0; i < 10 && (selection.HoveredObject == null || selection.HoveredObject.name != a_button); i++)
+            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        Assert.Equal(a_button, selection.HoveredObject.name);
     }
 
     private static Menu PauseStackTop
@@ -80,7 +100,9 @@ public class PauseMenuManagerTests
         BootWithPauseMenu();
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Pause);
 
-        m_manager.SetState(PauseMenuManager.StateType.Settings);
+        // The start screen's Settings button.
+        HoverDown(SelectionCategory.Main, "Settings");
+        Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);
         Assert.Same(m_pauseMenu.Menu, PauseStackTop);
         EngineLoop.RunFrames(20);
@@ -88,8 +110,11 @@ public class PauseMenuManagerTests
         Assert.True(m_settings.gameObject.activeSelf);
         Assert.Same(m_settings.GridSelectableGroup, selection.SelectedGroup);
 
-        // The page's back (its buttons' cancel) closes the menu it was opened on.
-        m_settings.Back(null);
+        // Down hovers the page's first section; the cancel key on it goes back, which closes the
+        // menu that the page was opened on.
+        Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        Assert.Same(m_settings.GridSelectableGroup, selection.HoveredObject.Group);
+        Press(p => Input.SetKey(KeyCode.Escape, p));
         EngineLoop.RunFrames(20);
         Assert.Equal(PauseMenuManager.StateType.Closed, m_manager.CurrentState);
         Assert.Null(PauseStackTop);
