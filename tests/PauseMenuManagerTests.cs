@@ -7,9 +7,9 @@ using Xunit;
 /// <summary>
 /// The pause menu of the booted game at its start screen, once its menu is ready: the pause menu
 /// manager with its menu (on the Pause stack, a pause screen and a settings page) as the UI scene
-/// holds them, and a dialogue above it. The player presses the keys through the input stand-ins:
-/// Pause and the navigation keys through InControl, Return and Escape through the engine's input,
-/// which the interface camera sends to the hovered button.
+/// holds them. The player presses the keys through the input stand-ins: Pause and the navigation
+/// keys through InControl, Return and Escape through the engine's input, which the interface
+/// camera sends to the hovered button.
 /// </summary>
 public class PauseMenuManagerTests
 {
@@ -17,7 +17,6 @@ public class PauseMenuManagerTests
     private PauseMenu m_pauseMenu;
     private GameObject m_pauseScreen;
     private PauseSubMenu m_settings;
-    private Menu m_dialogue;
 
     private void BootWithPauseMenu()
     {
@@ -26,9 +25,6 @@ public class PauseMenuManagerTests
         // A fresh machine: the start screen's menu offers New Game and Settings.
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         Boot.Build();
-        m_dialogue = SceneLoader.Add<Menu>(SceneLoader.Root("Dialogue"));
-        SceneLoader.Set(m_dialogue, "m_priority", MenuManager.StackPriority.Dialogue);
-        SceneLoader.Load();
         Assert.True(Boot.RunToStartScreen(600));
         for (int i = 0; i < 600 && UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject == null; i++)
             EngineLoop.RunFrame();
@@ -78,14 +74,21 @@ public class PauseMenuManagerTests
         Assert.True(m_pauseScreen.activeSelf);
         Assert.False(m_settings.gameObject.activeSelf);
 
-        // A dialogue above the pause menu takes the button.
-        MenuManager.Instance.Push(m_dialogue);
-        EngineLoop.RunFrames(5);
+        // The pause screen's Switch User dialogue, above the pause menu, takes the button.
+        HoverDown(SelectionCategory.Pause, "SwitchUser");
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(20);
+        Menu dialogue = MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue);
+        Assert.NotNull(dialogue);
         PressPause();
         EngineLoop.RunFrames(5);
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);
-        MenuManager.Instance.Pop(MenuManager.StackPriority.Dialogue);
-        EngineLoop.RunFrames(5);
+        Assert.Same(dialogue, MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue));
+        // Its Cancel closes it; then Pause closes the pause menu.
+        HoverDown(SelectionCategory.Pause, "Cancel");
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(20);
+        Assert.Null(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue));
 
         PressPause();
         EngineLoop.RunFrames(20);
