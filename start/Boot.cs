@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -166,15 +167,45 @@ public static class Boot
         SceneLoader.Set(game, "m_globalPlatformSingletonPrefabs", new Game.PlatformDescriptor[] { platform });
 
         // The managers beside the Game object that the profile state reaches. Their content (the
-        // challenge and shard types, the card templates and art) is missing, so they hold none;
-        // the card manager's common traits (the high score ones) link the blank trait.
+        // challenge and shard types, the card art) is missing, so they hold none.
         SceneLoader.Add<ChallengeManager>(SceneLoader.Root("ChallengeManager"));
         SceneLoader.Add<ShardManager>(SceneLoader.Root("ShardManager"));
-        CardManager cardManager = SceneLoader.Add<CardManager>(SceneLoader.Root("CardManager"));
+        CardManager();
+
+        return game;
+    }
+
+    /// <summary>
+    /// The card manager with the parts beside it on its object: its card frames (one blank frame,
+    /// a pooled bare model carrying the card template, for every kind of card: the frames are
+    /// art) and its rarity appearances (none); its common traits (the high score ones) link the
+    /// blank trait.
+    /// </summary>
+    public static CardManager CardManager()
+    {
+        GameObject gameObject = SceneLoader.Root("CardManager");
+        CardManagerTemplates templates = SceneLoader.Add<CardManagerTemplates>(gameObject);
+        CardManager cardManager = SceneLoader.Add<CardManager>(gameObject);
+        SceneLoader.Set(cardManager, "m_rarityAppearances", SceneLoader.Add<CardManagerRarityAppearances>(gameObject));
         SceneLoader.Set(cardManager, "m_highScoreCardTrait", CommonTrait());
         SceneLoader.Set(cardManager, "m_highScoreShortCardTrait", CommonTrait());
 
-        return game;
+        GameObject frame = SceneLoader.Prefab("CardFrame");
+        Model model = SceneLoader.Add<Model>(frame);
+        SceneLoader.Add<Animator>(frame);
+        SceneLoader.Set(SceneLoader.Add<AnimatedProp>(frame), "m_model", model);
+        CardTemplate template = SceneLoader.Add<CardTemplate>(frame);
+        // The frame definitions are structs: each is set on a copy, put back.
+        foreach (FieldInfo field in typeof(CardManagerTemplates).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+        {
+            if (field.FieldType.IsValueType && field.FieldType.GetField("Template") != null)
+            {
+                object definition = field.GetValue(templates);
+                SceneLoader.Set(definition, "Template", template);
+                field.SetValue(templates, definition);
+            }
+        }
+        return cardManager;
     }
 
     /// <summary>

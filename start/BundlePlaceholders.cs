@@ -107,12 +107,15 @@ public static class BundlePlaceholders
     }
 
     /// <summary>
-    /// A blank card (a utility card with no modifier), in the bundle that the asset manager loads
-    /// the cards from; a card's id is its data's.
+    /// A blank card (a utility card with no modifier, its motion controller and its string
+    /// library, empty), in the bundle that the asset manager loads the cards from; a card's id is
+    /// its data's.
     /// </summary>
     private static void RegisterInitialCard()
     {
         UtilityCard card = SceneLoader.Add<UtilityCard>(SceneLoader.Prefab(InitialCard));
+        SceneLoader.Add<MotionController>(card.gameObject);
+        SceneLoader.Add<LocalStringLibrary>(card.gameObject);
         SceneLoader.Set(card, "m_cardData", new Fentera.Data.CardData { Id = InitialCard });
         SceneLoader.Set(card, "m_assetGuid", InitialCard);
         AssetBundle.RegisterAsset(BundleFile(k_cardBundle), InitialCard, card.gameObject);

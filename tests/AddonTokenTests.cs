@@ -16,9 +16,6 @@ public class AddonTokenTests
         ProfileData profile = new ProfileData();
         profile.ChallengeData.Add(new ChallengeData { Id = "first", TimesAttempted = 1, TimesCompleted = 1 });
         CardTableScene.Fresh(CardTableScene.Collection(profile));
-        ProfileManager profileManager = CardTableScene.Globals();
-        CardTableScene.Table();
-
         ChallengeCard first = CardTableScene.ChallengeCardPrefab("first");
         ChallengeCard second = CardTableScene.ChallengeCardPrefab("second");
         CardTableScene.ChallengeSet(first, second);
@@ -31,9 +28,11 @@ public class AddonTokenTests
         TokenAddon locked = CardTableScene.TokenAddon("rope_token", appearance, CardTableScene.Reward(rope, text, library), second);
         CardTableScene.FreeAddonSet(open, locked);
 
-        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_TokenUnlock));
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        CardTableScene.RunUntil(() => Game.Instance.ActiveGameState is GameState_TokenUnlock && DeckManager.Instance.CardSetModifierContainer.Cards.Count == 1 && !TokenManager.Instance.AnyPendingActivations, 30f);
         CardSetModifierContainer display = DeckManager.Instance.CardSetModifierContainer;
-        CardTableScene.RunUntil(() => display.Cards.Count == 1 && !TokenManager.Instance.AnyPendingActivations, 30f);
+        ProfileManager profileManager = ProfileManager.Instance;
 
         Assert.Equal(new[] { "lantern_token" }, profileManager.Profile.AddonTokenOwners);
         Assert.Contains(Player.Instance.DeckCardSet.Cards, c => c.CardData.Id == "lantern");

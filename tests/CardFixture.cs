@@ -31,10 +31,13 @@ internal static class CardFixture
         Errors.Clear();
     }
 
-    /// <summary>A card prefab as the asset library holds it (made after Setup, it joins the library).</summary>
+    /// <summary>
+    /// A card prefab as the asset library holds it (made after Setup, it joins the library); the
+    /// scene loader gives its unset fields their empty values when it next loads.
+    /// </summary>
     public static T Prefab<T>(string a_id, System.Action<T> a_fields = null) where T : Card
     {
-        GameObject gameObject = EngineLoop.CreatePrefab(a_id);
+        GameObject gameObject = SceneLoader.Prefab(a_id);
         gameObject.AddComponent<MotionController>();
         gameObject.AddComponent<LocalStringLibrary>();
         T card = gameObject.AddComponent<T>();

@@ -6,18 +6,33 @@ using System.Threading;
 using Fentera.Data;
 using Fentera.Platform;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The game past its start screen as the card table scene, the asset bundles and the profile file
-/// hold it, built in code for the runs of the game states: the Game object with the states a test
-/// goes through, the global singletons, the table's managers, decks and menus. Art is missing: a
-/// model is a bare object with a renderer and a collider. What the game logs as an error or an
-/// exception fails the test.
+/// The game past its start screen: the card table scene ("card_table" of the bundle "cardtable",
+/// the default of CardTableLoader.m_cardTableScenes), whose objects are built in code as it loads,
+/// the game's content registered in the bundles that the asset manager loads its libraries from,
+/// and the profile file as an earlier session saved it. The game is booted as the start boots it
+/// (Boot) and enters the table through its own states, from the start screen's New Game or
+/// Continue. Art is missing: a model is a bare object with a renderer and a collider. What the
+/// game logs as an error or an exception past the start screen fails the test.
 /// </summary>
 internal static class CardTableScene
 {
+    public const string SceneName = "card_table";
+
+    /// <summary>
+    /// The asset id of the pendulum's swing at every difficulty (in the bundle of the asset
+    /// manager's pendulum swing difficulties, where a run that swings it registers it).
+    /// </summary>
+    public const string PendulumDifficulty = "pendulum_swing";
+    private const string k_sceneBundle = "cardtable";
+
     private static readonly List<string> s_errors = new List<string>();
+    private static AssetBundleTests.BundleFolder s_bundles;
+    private static GameObject s_menus;
+    private static CardMark s_dealerMark;
 
     static CardTableScene()
     {
@@ -28,6 +43,7 @@ internal static class CardTableScene
                 s_errors.Add(a_condition + "\n" + a_stackTrace);
             }
         };
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     /// <summary>
@@ -49,23 +65,94 @@ internal static class CardTableScene
 
     /// <summary>
     /// The game started again on the same machine: a fresh engine (and the game's statics as a new
-    /// process has them), the files kept.
+    /// process has them), the files kept; a bundle folder of its own, holding the card table's
+    /// scene and the dealer's card mark, where the test registers the content it needs.
     /// </summary>
     internal static void NextSession()
     {
         TestEngine.Fresh();
-        UISelection.StaticReset();
-        Card.StaticReset();
-        CardContainer.StaticReset();
-        Encounter.EncounterStack.Clear();
+        s_errors.Clear();
+        s_bundles = new AssetBundleTests.BundleFolder();
+        s_bundles.Register(k_sceneBundle, "Assets/Scenes/" + SceneName + ".unity", EngineLoop.CreatePrefab(SceneName), true);
+        // The mark of the cards the dealer deals, in the bundle of the asset manager's card marks.
+        s_dealerMark = (CardMark)ScriptableObject.CreateInstance(typeof(CardMark));
+        s_dealerMark.name = "DealerMark";
+        SceneLoader.Set(s_dealerMark, "m_id", "DealerMark");
+        SceneLoader.Set(s_dealerMark, "m_assetGuid", "DealerMark-guid");
+        s_bundles.Register("cardmarks", "DealerMark", s_dealerMark, true);
+    }
+
+    /// <summary>
+    /// Puts the asset into the bundle that the asset manager loads its library from (the bundle's
+    /// file is there, as the build writes it).
+    /// </summary>
+    internal static T Content<T>(string a_library, T a_asset) where T : Component
+    {
+        s_bundles.Register(a_library, a_asset.name, a_asset.gameObject, true);
+        return a_asset;
+    }
+
+    /// <summary>
+    /// Puts the asset into a bundle that the game loads it from by its link; returns the link.
+    /// </summary>
+    internal static string Bundle(string a_bundle, string a_asset, UnityEngine.Object a_object)
+    {
+        s_bundles.Register(a_bundle, a_asset, a_object);
+        return a_bundle + ":" + a_asset;
+    }
+
+    /// <summary>
+    /// Boots the game as the start does and runs it to its start screen's menu; what it logs from
+    /// then on fails the test.
+    /// </summary>
+    internal static void Boot()
+    {
+        global::Boot.Build();
+        Assert.True(global::Boot.RunToStartScreen(3600));
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        for (int i = 0; i < 600 && (selection.HoveredObject == null || !selection.HoveredObject.IsValid); i++)
+        {
+            EngineLoop.RunFrame();
+        }
+        Assert.True(selection.HoveredObject != null, string.Join("\n", s_errors));
         s_errors.Clear();
     }
 
     /// <summary>
-    /// A profile collection whose first slot holds a_profile.
+    /// The start screen's button of that name pressed as a player presses it: Down (S) until it
+    /// is hovered, then Return.
+    /// </summary>
+    internal static void Choose(string a_button)
+    {
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        for (int i = 0; i < 10 && selection.HoveredObject.name != a_button; i++)
+        {
+            Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
+        }
+        Assert.Equal(a_button, selection.HoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+    }
+
+    /// <summary>
+    /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
+    /// Return and Escape through the engine's input, which the interface camera sends to the
+    /// hovered button.
+    /// </summary>
+    internal static void Press(Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrames(2);
+    }
+
+    /// <summary>
+    /// A profile collection whose first slot holds a_profile, with the player's initial deck (the
+    /// start's blank card) that the profile update gave it.
     /// </summary>
     internal static ProfileCollectionData Collection(ProfileData a_profile)
     {
+        a_profile.DeckCardSetData.CardData.Add(new CardData { Id = BundlePlaceholders.InitialCard });
         ProfileCollectionData collection = new ProfileCollectionData { MostRecentSlot = 0 };
         collection.Slots.Add(new SlotData { ProfileData = a_profile });
         collection.Slots.Add(new SlotData());
@@ -91,104 +178,105 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The global singletons: the profile manager with the profile file read and its most recent
-    /// slot chosen (as GameState_Init and GameState_Profile do), the asset and card managers, the
-    /// add-on, shard and challenge managers, the equipment stats, the sound manager (the start's
-    /// prefab) and the input manager (with the interface's input poller, UIInputManager, as the
-    /// start's prefab has it) over the interface scene's GlobalStrings, which names its actions.
+    /// A card prefab of kind T with the asset id a_id, in the bundle of the asset manager's cards.
     /// </summary>
-    internal static ProfileManager Globals()
+    internal static T CardPrefab<T>(string a_id, Action<T> a_setFields = null) where T : Card
     {
-        ProfileManager profileManager = AdventureScene.Create<ProfileManager>("ProfileManager");
-        profileManager.LoadAsync();
-        RunUntil(() => profileManager.IsProfileLoaded);
-        profileManager.LoadMostRecentSave();
-        AdventureScene.CardManagers();
-        // The card manager's high score traits: a blank trait of the asset library.
-        Trait trait = AdventureScene.Prefab<Trait>("HighScoreTrait", t => TestEngine.Set(t, "m_assetGuid", "guid-HighScoreTrait"));
-        AssetManager.Instance.Traits.Add(trait);
-        TraitLink traitLink = new TraitLink();
-        traitLink.Set(trait);
-        TestEngine.Set(CardManager.Instance, "m_highScoreCardTrait", new Card.CardTrait { TraitLink = traitLink });
-        TestEngine.Set(CardManager.Instance, "m_highScoreShortCardTrait", new Card.CardTrait { TraitLink = traitLink });
-        AdventureScene.Create<ModManager>("ModManager");
-        AdventureScene.Create<AddonManager>("AddonManager");
-        AdventureScene.Create<ShardManager>("ShardManager");
-        AdventureScene.Create<EquipmentStats>("EquipmentStats");
-        AdventureScene.Create<ChallengeManager>("ChallengeManager");
-        GameObject sound = Prefabs.SoundManager();
-        SceneLoader.Load();
-        UnityEngine.Object.Instantiate(sound);
-        AdventureScene.Create<GlobalStrings>("GlobalStrings");
-        AdventureScene.Create<Fentera.InputManager>("InputManager", m => m.gameObject.AddComponent<UIInputManager>());
-        return profileManager;
+        return Content("cards", CardFixture.Prefab<T>(a_id, a_setFields));
     }
 
     /// <summary>
-    /// An encounter card prefab in the asset manager's card library.
+    /// An encounter card prefab in the bundle of the asset manager's cards.
     /// </summary>
     internal static EncounterCard EncounterCardPrefab(string a_id, Action<EncounterCard> a_setFields = null)
     {
-        EncounterCard prefab = AdventureScene.Prefab<EncounterCard>(a_id, card =>
-        {
-            card.gameObject.AddComponent<MotionController>();
-            card.gameObject.AddComponent<LocalStringLibrary>();
-            TestEngine.Set(card, "m_cardData", new EncounterCardData { Id = a_id });
-            TestEngine.Set(card, "m_assetGuid", "guid-" + a_id);
-            if (a_setFields != null)
-            {
-                a_setFields(card);
-            }
-        });
-        AssetManager.Instance.Cards.Add(prefab);
-        return prefab;
+        return CardPrefab(a_id, a_setFields);
     }
 
     /// <summary>
-    /// A companion card prefab whose spawner brings a companion of a_type, in the asset
-    /// manager's card library.
+    /// A companion card prefab whose spawner brings a companion of a_type; its AI's ref in the
+    /// bundle of the asset manager's AI refs.
     /// </summary>
     internal static CompanionCard CompanionCardPrefab(string a_id, CompanionType a_type)
     {
-        AIRef companionRef = AdventureScene.Prefab<AIRef>(a_id + " ref", r =>
+        AIRef companionRef = Content("airefs", AdventureScene.Prefab<AIRef>(a_id + "_ref", r =>
         {
             TestEngine.Set(r, "m_assetId", a_id + "_ref");
             TestEngine.Set(r, "m_assetGuid", "guid-" + a_id + "_ref");
             TestEngine.Set(r.gameObject.AddComponent<CompanionRef>(), "m_companionType", a_type);
-        });
-        AssetManager.Instance.AIRefs.Add(companionRef);
+        }));
         AISpawner.Template template = new AISpawner.Template();
         AIRefLink link = new AIRefLink();
         link.Set(companionRef);
         TestEngine.Set(template, "m_refLink", link);
         AISpawner spawner = AdventureScene.Prefab<AISpawnerSimple>(a_id + " spawner", sp => TestEngine.Set(sp, "m_templates", new[] { template }));
-        CompanionCard card = AdventureScene.Prefab<CompanionCard>(a_id, c =>
-        {
-            c.gameObject.AddComponent<MotionController>();
-            c.gameObject.AddComponent<LocalStringLibrary>();
-            TestEngine.Set(c, "m_cardData", new CompanionCardData { Id = a_id });
-            TestEngine.Set(c, "m_assetGuid", "guid-" + a_id);
-            TestEngine.Set(c, "m_aiSpawner", spawner);
-        });
-        AssetManager.Instance.Cards.Add(card);
-        return card;
+        return CardPrefab<CompanionCard>(a_id, c => TestEngine.Set(c, "m_aiSpawner", spawner));
     }
 
     /// <summary>
-    /// A challenge card prefab, in the asset manager's card library, whose challenge has a dungeon.
+    /// A challenge card prefab, in the bundle of the asset manager's cards, whose challenge plays
+    /// a_dungeon and fills the slots dealt without a card from a_fallback; by default, a dungeon
+    /// of one level of two slots, the entry and an encounter's, both its entrance card, which is
+    /// the fallback.
     /// </summary>
-    internal static ChallengeCard ChallengeCardPrefab(string a_id, bool a_scored = false)
+    internal static ChallengeCard ChallengeCardPrefab(string a_id, bool a_scored = false, Dungeon a_dungeon = null, CardSet a_fallback = null)
     {
-        Dungeon dungeon = AdventureScene.Prefab<Dungeon>("Dungeon " + a_id);
+        if (a_dungeon == null)
+        {
+            EncounterCard entrance = EncounterCardPrefab(a_id + "_entrance");
+            a_dungeon = DungeonPrefab(a_id, entrance, new MapLayoutData
+            {
+                GridWidth = 2,
+                GridHeight = 1,
+                SlotData = new[]
+                {
+                    new MapSlotData { X = 0, Y = 0, AllowedCategories = MapLayoutSlot.Category.Unmarked },
+                    new MapSlotData { X = 1, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter },
+                },
+            });
+            a_fallback = AdventureScene.Prefab<CardSet>("Fallback " + a_id, f => TestEngine.Set(f, "m_cardLinks", new List<CardLink> { new CardLink(entrance) }));
+        }
         Challenge challenge = AdventureScene.Prefab<Challenge>("Challenge " + a_id, c =>
         {
             TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id });
-            TestEngine.Set(c, "m_dungeonPrefab", dungeon);
+            TestEngine.Set(c, "m_dungeonPrefab", a_dungeon);
+            TestEngine.Set(c, "m_localFallbackCardSets", new List<CardSet> { a_fallback });
         });
-        return AdventureScene.CardPrefab<ChallengeCard>(a_id, c =>
+        return CardPrefab<ChallengeCard>(a_id, c =>
         {
             TestEngine.Set(c, "m_challengePrefab", challenge);
             TestEngine.Set(c, "m_isScored", a_scored);
+        });
+    }
+
+    /// <summary>
+    /// A dungeon prefab entered at a_entrance, of one level laid out as a_layout (its one layout
+    /// definition, in a layout set, each in the bundle of its library).
+    /// </summary>
+    internal static Dungeon DungeonPrefab(string a_id, EncounterCard a_entrance, MapLayoutData a_layout, Action<Dungeon> a_setFields = null)
+    {
+        MapLayoutDefinition definition = Content("maplayoutdefinitions", AdventureScene.Prefab<MapLayoutDefinition>("Layout " + a_id, d =>
+        {
+            TestEngine.Set(d, "m_id", "Layout " + a_id);
+            TestEngine.Set(d, "m_assetGuid", "guid-Layout " + a_id);
+            TestEngine.Set(d, "m_data", a_layout);
+        }));
+        MapLayoutSet layoutSet = Content("maplayoutsets", AdventureScene.Prefab<MapLayoutSet>("Layouts " + a_id, l =>
+        {
+            TestEngine.Set(l, "m_id", "Layouts " + a_id);
+            TestEngine.Set(l, "m_assetGuid", "guid-Layouts " + a_id);
+            MapLayoutSet.Entry entry = new MapLayoutSet.Entry();
+            entry.Definition = definition;
+            l.Entries.Add(entry);
+        }));
+        return AdventureScene.Prefab<Dungeon>("Dungeon " + a_id, d =>
+        {
+            TestEngine.Set(d, "m_entranceCardLink", new CardLink(a_entrance));
+            TestEngine.Set(d, "m_mapLayoutSetLinks", new List<MapLayoutSetLink> { new MapLayoutSetLink(layoutSet) });
+            if (a_setFields != null)
+            {
+                a_setFields(d);
+            }
         });
     }
 
@@ -229,7 +317,7 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The game's challenge set, in the asset manager's library: one tier of a_challenges.
+    /// The game's challenge set, in the bundle of the asset manager's challenge sets: one tier of a_challenges.
     /// </summary>
     internal static ChallengeSet ChallengeSet(params ChallengeCard[] a_challenges)
     {
@@ -241,8 +329,7 @@ internal static class CardTableScene
             TestEngine.Set(tier, "m_challengeCardPrefabs", new List<ChallengeCard>(a_challenges));
             s.ChallengeTiers.Add(tier);
         });
-        AssetManager.Instance.ChallengeSets.Add(set);
-        return set;
+        return Content("challengesets", set);
     }
 
     /// <summary>
@@ -271,7 +358,7 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// A token appearance asset in the asset manager's library.
+    /// A token appearance asset in the bundle of the asset manager's token appearances.
     /// </summary>
     internal static TokenAppearance TokenAppearance(string a_id)
     {
@@ -282,12 +369,11 @@ internal static class CardTableScene
             TestEngine.Set(a, "m_assetGuid", "guid-" + a_id);
             TestEngine.Set(a, "m_modelPrefab", model);
         });
-        AssetManager.Instance.TokenAppearances.Add(appearance);
-        return appearance;
+        return Content("tokenappearances", appearance);
     }
 
     /// <summary>
-    /// A token add-on of an add-on set's bundle, in the asset manager's library: its token rewards
+    /// A token add-on, in the bundle of the asset manager's add-ons: its token rewards
     /// a_data, once a_required are completed.
     /// </summary>
     internal static TokenAddon TokenAddon(string a_name, TokenAppearance a_appearance, Token.Data a_data, params ChallengeCard[] a_required)
@@ -300,12 +386,11 @@ internal static class CardTableScene
             TestEngine.Set(owner, "m_tokenDataCollection", new List<Token.Data> { a_data });
             owner.AppearancePrefab = a_appearance;
         });
-        AssetManager.Instance.Addons.Add(addon);
-        return addon;
+        return Content("addons", addon);
     }
 
     /// <summary>
-    /// A free add-on set of a_addons, in the asset manager's library.
+    /// A free add-on set of a_addons, in the bundle of the asset manager's add-on sets.
     /// </summary>
     internal static AddonSet FreeAddonSet(params Addon[] a_addons)
     {
@@ -315,8 +400,7 @@ internal static class CardTableScene
             TestEngine.Set(s, "m_addonSetType", global::AddonSet.AddonType.Free);
             TestEngine.Set(s, "m_addons", new List<Addon>(a_addons));
         });
-        AssetManager.Instance.AddonSets.Add(addonSet);
-        return addonSet;
+        return Content("addonsets", addonSet);
     }
 
     /// <summary>
@@ -332,46 +416,59 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The card table scene: the player (whose initial deck is a_initialDeck), the menus (with the
-    /// end of run's, the scoreboard and the pause menu as the start builds it), the decks and hands
-    /// with the reward display, the map, the encounter panel, the challenge map, the sweep of the
-    /// table, the token bowl and its floater, the 3D interface (card choice and zoom), the shop's
-    /// interface, the cameras, the dealer, the voice, the music, the 2D interface with its nav bar,
-    /// card panel and inventory screen, and the events.
+    /// The card table scene as the engine loads it (GameState_Profile loads it from its bundle):
+    /// its objects are built in it, then loaded.
     /// </summary>
-    internal static void Table(params Card[] a_initialDeck)
+    private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene a_scene, LoadSceneMode a_mode)
     {
-        CardSet initialDeck = AdventureScene.Prefab<CardSet>("InitialDeck", set => TestEngine.Set(set, "m_cardLinks", a_initialDeck.Select(c => new CardLink(c)).ToList()));
-        CardSet initialLoadout = AdventureScene.Prefab<CardSet>("InitialLoadout");
-        CardContainerLayout layout = AdventureScene.LayoutPrefab();
-        AltCardBrowserLayout browserLayout = AdventureScene.Prefab<AltCardBrowserLayout>("BrowserLayout");
-        UILabel valuePrefab = AdventureScene.Prefab<UILabel>("ShopValue");
-        PlayerCounter counterPrefab = AdventureScene.Prefab<PlayerCounter>("PlayerCounter");
-        Model dummyModel = AdventureScene.Prefab<Model>("DummyModel");
-        MapLayoutSlot slotPrefab = AdventureScene.Prefab<MapLayoutSlot>("MapLayoutSlot", slot =>
+        if (a_scene.name != SceneName)
         {
-            slot.gameObject.AddComponent<UISelectable>();
-            slot.gameObject.AddComponent<SimplePathNode>();
-            TestEngine.Set(slot, "m_layoutPrefab", layout);
-        });
-        TokenNode nodePrefab = AdventureScene.Prefab<TokenNode>("TokenNode", node =>
-        {
-            Model model = node.gameObject.AddComponent<Model>();
-            node.gameObject.AddComponent<Animator>();
-            TestEngine.Set(node, "m_model", model);
-            TestEngine.Set(node, "m_AnimationTransform", node.transform);
-        });
+            return;
+        }
+        UnityEngine.SceneManagement.Scene active = SceneManager.GetActiveScene();
+        SceneManager.SetActiveScene(a_scene);
+        BuildTable();
+        SceneLoader.Load();
+        SceneManager.SetActiveScene(active);
+    }
 
-        Player player = SceneLoader.Add<Player>(SceneLoader.Root("Player"));
-        SceneLoader.Set(player, "m_initialDeck", initialDeck);
-        SceneLoader.Set(player, "m_initialLoadout", initialLoadout);
+    /// <summary>
+    /// The card table scene's objects: the table's menus (the map's, the encounters', the end of
+    /// run's and the scoreboard, the tokens'), the decks and hands with the reward display, the
+    /// map, the encounter panel, the challenge map, the sweep of the table, the token bowl and
+    /// its floater, the equipment stats, the 3D interface's card choice and zoom, the shop's
+    /// interface, the cameras, the dealer, the voice, the introduction, the 2D interface with its
+    /// nav bar, card panel and inventory screen, and the events. The boot scenes' objects link
+    /// to what they reach of the table (the menu manager's menus, the 3D interface's parts, the
+    /// game states' menus): the start leaves those links unset, its boot reaching no table, and
+    /// they are set here, as the scenes hold them, before the game reads them.
+    /// </summary>
+    private static void BuildTable()
+    {
+        CardContainerLayout layout = SceneLoader.Add<CardContainerLayout>(SceneLoader.Prefab("Layout"));
+        AltCardBrowserLayout browserLayout = SceneLoader.Add<AltCardBrowserLayout>(SceneLoader.Prefab("BrowserLayout"));
+        UILabel valuePrefab = SceneLoader.Add<UILabel>(SceneLoader.Prefab("ShopValue"));
+        PlayerCounter counterPrefab = SceneLoader.Add<PlayerCounter>(SceneLoader.Prefab("PlayerCounter"));
+        MapLayoutSlot slotPrefab = SceneLoader.Add<MapLayoutSlot>(SceneLoader.Prefab("MapLayoutSlot"));
+        SceneLoader.Add<UISelectable>(slotPrefab.gameObject);
+        SceneLoader.Add<SimplePathNode>(slotPrefab.gameObject);
+        SceneLoader.Set(slotPrefab, "m_layoutPrefab", layout);
+        TokenNode nodePrefab = SceneLoader.Add<TokenNode>(SceneLoader.Prefab("TokenNode"));
+        SceneLoader.Set(nodePrefab, "m_model", SceneLoader.Add<Model>(nodePrefab.gameObject));
+        SceneLoader.Add<Animator>(nodePrefab.gameObject);
+        SceneLoader.Set(nodePrefab, "m_AnimationTransform", nodePrefab.transform);
 
-        GameObject menus = SceneLoader.Root("MenuManager");
-        MenuManager menuManager = SceneLoader.Add<MenuManager>(menus);
+        GameObject menus = SceneLoader.Root("Menus");
+        s_menus = menus;
+        MenuManager menuManager = MenuManager.Instance;
         SceneLoader.Set(menuManager, "m_mapMenu", Menu(menus, "MapMenu"));
         SceneLoader.Set(menuManager, "m_encounterMenu", Menu(menus, "EncounterMenu"));
+        foreach (string minigameMenu in new[] { "m_diceTaskMenu", "m_wheelMenu", "m_pendulumMenu" })
+        {
+            SceneLoader.Set(menuManager, minigameMenu, Menu(menus, minigameMenu));
+        }
         SceneLoader.Set(menuManager, "m_endRunMenuManager", SceneLoader.Add<EndRunMenuManager>(menus, "EndRunMenuManager"));
-        Menu(menus, "PostMenu");
+        Menu postMenu = Menu(menus, "PostMenu");
         Menu forfeitMenu = Menu(menus, "ForfeitMenu");
         EndRunMenu forfeit = SceneLoader.Add<EndRunMenu>(forfeitMenu.gameObject);
         SceneLoader.Set(forfeit, "m_titleLabel", Label(forfeitMenu.gameObject, "Title"));
@@ -392,8 +489,8 @@ internal static class CardTableScene
         SceneLoader.Set(scoreboard, "m_background", SceneLoader.Child(scoreboard.gameObject, "Background"));
         SceneLoader.Set(scoreboard, "m_bestScoreContainer", SceneLoader.Child(scoreboard.gameObject, "Best"));
         Menu activationMenu = Menu(menus, "TokenActivationMenu");
-        Menu(menus, "TokenUnlockMenu");
-        SceneLoader.Set(menuManager, "m_pauseMenuManager", PauseMenus.Build(menus));
+        Menu tokenUnlockMenu = Menu(menus, "TokenUnlockMenu");
+        Menu introMenu = Menu(menus, "IntroMenu");
 
         GameObject table = SceneLoader.Root("CardTable");
         DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
@@ -438,14 +535,37 @@ internal static class CardTableScene
         SceneLoader.Set(map, "m_mapDiscard", SceneLoader.Add<MapDiscard>(map.gameObject, "MapDiscard"));
         CardTableManager tableManager = SceneLoader.Add<CardTableManager>(table);
         SceneLoader.Set(tableManager, "m_map", map);
-        SceneLoader.Set(tableManager, "m_encounterPanel", SceneLoader.Add<EncounterPanel>(table, "EncounterPanel"));
+        DeckTamperer tamperer = SceneLoader.Add<DeckTamperer>(table);
+        SceneLoader.Set(tamperer, "m_deckChangesDeck", Container(table, "DeckChanges", layout));
+
+        // The panel that shows encounters, with its two options, and the ring that cards are
+        // dealt through.
+        EncounterPanel panel = SceneLoader.Add<EncounterPanel>(table, "EncounterPanel");
+        SceneLoader.Set(panel, "m_pageLabel", Label(panel.gameObject, "Page"));
+        UISelectableGroup options = SceneLoader.Add<UISelectableGroup>(panel.gameObject, "Options");
+        UISelectable[] optionButtons = { SceneLoader.Add<UISelectable>(options.gameObject, "Option0"), SceneLoader.Add<UISelectable>(options.gameObject, "Option1") };
+        optionButtons[1].transform.localPosition = new Vector3(0f, -1f, 0f);
+        SceneLoader.Set(panel, "m_optionGroup", options);
+        SceneLoader.Set(panel, "m_options", optionButtons);
+        SceneLoader.Set(tableManager, "m_encounterPanel", panel);
+        DealSequenceCardContainerController ring = DealRing(table, "DealRing", layout);
+        SceneLoader.Set(tableManager, "m_cardController", ring);
         ChallengeMap challengeMap = SceneLoader.Add<ChallengeMap>(table, "ChallengeMap");
         SceneLoader.Add<UISelectableGroup>(challengeMap.gameObject);
         SceneLoader.Set(challengeMap, "m_challengeCardContainer", Container(challengeMap.gameObject, "ChallengeCards", layout));
+        SceneLoader.Set(challengeMap, "m_locations", SceneLoader.Add<ChallengeMapLocations>(challengeMap.gameObject, "Locations"));
         CardTable cardTable = SceneLoader.Add<CardTable>(table, "Table");
         AnimatedProp tableProp = SceneLoader.Add<AnimatedProp>(cardTable.gameObject, "Prop");
         SceneLoader.Set(tableProp, "m_model", Model(tableProp.gameObject));
         SceneLoader.Set(cardTable, "m_prop", tableProp);
+        Minigames(cardTable, deckManager);
+        SceneLoader.Add<CardTableChallengeProps>(table, "ChallengeProps");
+
+        // The deck builder the deal takes its decks from (none here).
+        DeckBuilder deckBuilder = SceneLoader.Add<DeckBuilder>(table, "DeckBuilder");
+        SceneLoader.Set(deckBuilder, "m_stateMachine", SceneLoader.Add<DeckBuilderStateMachine>(deckBuilder.gameObject, "States"));
+        SceneLoader.Set(deckBuilder, "m_modeSelectableGroup", SceneLoader.Add<UISelectableGroup>(deckBuilder.gameObject, "Modes"));
+        SceneLoader.Add<EquipmentStats>(table, "EquipmentStats");
 
         // The sweep of the table at the end of a run: the cards orbit, then fall to a point.
         CardTableDiscard discard = SceneLoader.Add<CardTableDiscard>(table, "CardTableDiscard");
@@ -481,20 +601,17 @@ internal static class CardTableScene
         SceneLoader.Set(floater, "m_selectable", SceneLoader.Add<UISelectable>(floater.gameObject, "Floater"));
         SceneLoader.Set(positions, "m_tokenFloater", floater);
 
-        GameObject ui3d = SceneLoader.Root("UI3D");
-        GameObject uiCamera = SceneLoader.Child(SceneLoader.Child(ui3d, "CameraRig"), "UICamera");
-        uiCamera.AddComponent<Camera>();
-        UI3D ui = SceneLoader.Add<UI3D>(ui3d);
-        SceneLoader.Set(ui, "m_uiCamera", SceneLoader.Add<UICamera>(uiCamera));
-        foreach (string fade in new[] { "m_blackFade", "m_darken", "m_darkenStrip" })
+        // The 3D interface's fades, card choice (the row of cards to choose from, paged by its
+        // browser) and zoom (a card examined in it).
+        UI3D ui = UI3D.Instance;
+        GameObject ui3d = SceneLoader.Root("UI3DTable");
+        foreach (string fade in new[] { "m_darken", "m_darkenStrip" })
         {
             TransitionCounter counter = SceneLoader.Add<TransitionCounter>(ui3d, fade);
             SceneLoader.Set(counter, "m_transition", counter.gameObject.AddComponent<Transition>());
             SceneLoader.Set(ui, fade, counter);
         }
         SceneLoader.Set(ui, "m_cameraFade", SceneLoader.Add<CameraFade>(ui3d, "CameraFade"));
-        // The row of cards to choose from, paged by its browser, and the zoom a card is examined
-        // in.
         CardChoice choice = SceneLoader.Add<CardChoice>(ui3d, "CardChoice");
         SceneLoader.Add<UISelectableGroup>(choice.gameObject);
         AltCardBrowser browser = SceneLoader.Add<AltCardBrowser>(choice.gameObject, "Browser");
@@ -519,29 +636,44 @@ internal static class CardTableScene
         SceneLoader.Set(shop, "m_examineMenu", Menu(menus, "ShopExamineMenu"));
         SceneLoader.Set(shop, "m_valuePrefab", valuePrefab);
         SceneLoader.Add<ShopState>(shop.gameObject, "Buy");
-        SceneLoader.Add<UIStrings>(SceneLoader.Root("UIStrings"));
         GameObject cameras = SceneLoader.Root("CardCamera");
         CardCamera cardCamera = SceneLoader.Add<CardCamera>(cameras);
         SceneLoader.Set(cardCamera, "m_startCamera", SceneLoader.Add<FixedCamera>(cameras, "StartCamera"));
-        SceneLoader.Set(cardCamera, "m_mapCamera", SceneLoader.Add<FixedCamera>(cameras, "MapCamera"));
+        foreach (string view in new[] { "m_mapCamera", "m_diceCamera", "m_diceSelectCamera", "m_wheelCamera", "m_pendulumCamera" })
+        {
+            SceneLoader.Set(cardCamera, view, SceneLoader.Add<FixedCamera>(cameras, view));
+        }
+        GenericAnimatedCamera introCamera = SceneLoader.Add<GenericAnimatedCamera>(cameras, "IntroCamera");
+        SceneLoader.Set(introCamera, "m_camera", SceneLoader.Add<Camera>(introCamera.gameObject));
+        SceneLoader.Add<Animation>(introCamera.gameObject).clip = new AnimationClip { name = "Intro", length = 1f };
+        SceneLoader.Set(cardCamera, "m_introCamera", introCamera);
 
+        // The dealer's animations that the game waits for: the end of the deal's tamper, and the
+        // flick that spins the wheel (its event "wheel_spin").
         Dealer dealer = SceneLoader.Add<Dealer>(SceneLoader.Root("Dealer"));
         SceneLoader.Set(dealer, "m_twitchDiscoBallModelOff", SceneLoader.Child(dealer.gameObject, "DiscoBallOff").transform);
-        SceneLoader.Set(dealer, "m_model", Model(dealer.gameObject));
+        Model dealerModel = Model(dealer.gameObject);
+        AnimationClip flick = new AnimationClip { name = "WheelFlick", length = 0.5f };
+        flick.AddEvent(new AnimationEvent { time = 0.25f, functionName = "AnimatorEvent", stringParameter = "wheel_spin" });
+        dealerModel.GetComponent<Animator>().runtimeAnimatorController.animationClips = new[] { new AnimationClip { name = "DealTamperEnd", length = 0.5f }, flick };
+        SceneLoader.Set(dealerModel, "m_animator", dealerModel.GetComponent<Animator>());
+        SceneLoader.Set(dealer, "m_model", dealerModel);
         SceneLoader.Add<Voice>(SceneLoader.Root("Voice"));
-        MusicManager music = SceneLoader.Add<MusicManager>(SceneLoader.Root("MusicManager"));
-        SoundGroup[] channels = new SoundGroup[2];
-        for (int i = 0; i < channels.Length; i++)
-        {
-            channels[i] = SceneLoader.Add<SoundGroup>(music.gameObject, "Channel " + i);
-            SceneLoader.Set(channels[i], "m_instances", new[] { channels[i].gameObject.AddComponent<AudioSource>() });
-        }
-        SceneLoader.Set(music, "m_channels", channels);
+
+        // The introduction of a first run: the sunset's quad, and the cards it deals (none).
+        Intro intro = SceneLoader.Add<Intro>(SceneLoader.Root("Intro"));
+        Model sunset = SceneLoader.Add<Model>(SceneLoader.Prefab("SunsetQuad"));
+        SceneLoader.Add<MeshRenderer>(sunset.gameObject);
+        SceneLoader.Set(intro, "m_sunsetQuadPrefab", sunset);
+        SceneLoader.Set(intro, "m_sunsetLerpTime", 1f);
+        SceneLoader.Set(intro, "m_dofLerpTime", 1f);
+        SceneLoader.Set(intro, "m_initialVoiceDelay", 0.5f);
+        SceneLoader.Set(intro, "m_introductionCardStartContainer", Container(intro.gameObject, "StartCards", layout));
+        LimitCardContainerLayout introLayout = SceneLoader.Add<LimitCardContainerLayout>(SceneLoader.Prefab("IntroLayout"));
+        SceneLoader.Set(introLayout, "m_layoutModel", SceneLoader.Add<CardContainerLayoutModel>(introLayout.gameObject, "Model"));
+        SceneLoader.Set(intro, "m_cardController", DealRing(intro.gameObject, "Cards", introLayout));
 
         // The 2D interface with its primary nav bar.
-        UIManager uiManager = SceneLoader.Add<UIManager>(SceneLoader.Root("UIManager"));
-        SceneLoader.Set(uiManager, "m_uiEffects", SceneLoader.Add<EffectSet>(uiManager.gameObject, "Effects"));
-        SceneLoader.Set(uiManager, "m_dummyModelPrefab", dummyModel);
         GameObject ui2d = SceneLoader.Root("UI2D");
         SelectionNavBar navBar = SceneLoader.Add<SelectionNavBar>(ui2d, "PrimaryNavBar");
         SceneLoader.Set(navBar, "m_title", Label(navBar.gameObject, "Title"));
@@ -559,6 +691,12 @@ internal static class CardTableScene
         }
         UI2D ui2D = SceneLoader.Add<UI2D>(ui2d);
         SceneLoader.Set(ui2D, "m_primaryNavBar", navBar);
+        DiceRollStatus diceStatus = SceneLoader.Add<DiceRollStatus>(ui2d, "DiceRollStatus");
+        foreach (string label in new[] { "m_targetLabel", "m_totalLabel", "m_rollsLabel" })
+        {
+            SceneLoader.Set(diceStatus, label, SceneLoader.Add<UILabel>(diceStatus.gameObject, label));
+        }
+        SceneLoader.Set(ui2D, "m_diceRollStatus", diceStatus);
         CardInfoPanel infoPanel = SceneLoader.Add<CardInfoPanel>(ui2d, "NewCardInfoPanel");
         SceneLoader.Set(infoPanel, "m_transition", SceneLoader.Add<Transition>(infoPanel.gameObject, "Fade"));
         SceneLoader.Set(ui2D, "m_newCardInfoPanel", infoPanel);
@@ -587,51 +725,115 @@ internal static class CardTableScene
         }
         SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
         TableScene.Events();
-        SceneLoader.Add<CardTableLoader>(SceneLoader.Root("CardTableLoader"));
-        SceneLoader.Load();
+
+        // The card manager's mark on the cards the dealer deals.
+        SceneLoader.Set(CardManager.Instance, "m_dealerCardMark", s_dealerMark);
+
+        // The game states' menus and parts on the table.
+        Game game = Game.Instance;
+        SceneLoader.Set(game.GetGameState<GameState_TokenUnlock>(), "m_menu", tokenUnlockMenu);
+        SceneLoader.Set(game.GetGameState<GameState_Intro>(), "m_introMenu", introMenu);
+        GameState post = game.GetGameState<GameState_Post>();
+        SceneLoader.Set(post, "m_defaultMenu", postMenu);
+        SceneLoader.Set(post, "m_forfeitMenu", forfeit);
+        SceneLoader.Set(post, "m_blackBackgroundTransition", SceneLoader.Add<Transition>(menus, "BlackBackground"));
+        SceneLoader.Set(post, "m_bleedTransition", SceneLoader.Add<Transition>(menus, "Bleed"));
+        SceneLoader.Set(post, "m_cardTableDiscard", discard);
+        GameState mapState = game.GetGameState<GameState_Map>();
+        SceneLoader.Set(mapState, "m_skipSelectable", SceneLoader.Add<UISelectable>(menus, "Skip"));
+        SceneLoader.Set(mapState, "m_dealAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
     }
 
     /// <summary>
-    /// The Game object with one object for each of a_states, the first its initial state. The
-    /// game starts on the next frame.
+    /// A ring of cards that a deal goes through: its container, its particle world and the force
+    /// that keeps the cards in orbit.
     /// </summary>
-    internal static Game Game(params Type[] a_states)
+    private static DealSequenceCardContainerController DealRing(GameObject a_parent, string a_name, CardContainerLayout a_layout)
     {
-        GameObject gameObject = SceneLoader.Root("Game");
-        Game game = SceneLoader.Add<Game>(gameObject);
-        List<GameState> states = new List<GameState>();
-        foreach (Type type in a_states)
-        {
-            GameObject stateObject = SceneLoader.Child(gameObject, type.Name);
-            stateObject.SetActive(false);
-            GameState state = (GameState)SceneLoader.Add(stateObject, type);
-            if (state is GameState_TokenUnlock)
-            {
-                SceneLoader.Set(state, "m_menu", Menu("TokenUnlockMenu"));
-            }
-            if (state is GameState_Post)
-            {
-                SceneLoader.Set(state, "m_defaultMenu", Menu("PostMenu"));
-                SceneLoader.Set(state, "m_forfeitMenu", Menu("ForfeitMenu").GetComponent<EndRunMenu>());
-                SceneLoader.Set(state, "m_blackBackgroundTransition", SceneLoader.Add<Transition>(stateObject, "BlackBackground"));
-                SceneLoader.Set(state, "m_bleedTransition", SceneLoader.Add<Transition>(stateObject, "Bleed"));
-                SceneLoader.Set(state, "m_cardTableDiscard", UnityEngine.Object.FindObjectOfType<CardTableDiscard>());
-            }
-            if (state is GameState_Map)
-            {
-                SceneLoader.Set(state, "m_skipSelectable", SceneLoader.Add<UISelectable>(stateObject, "Skip"));
-                SceneLoader.Set(state, "m_dealAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
-            }
-            states.Add(state);
-        }
-        // What GameState_Profile does before it goes on to GameState_Start.
-        ChallengeManager.Instance.PopulateChallengeSets();
-        ShardManager.Instance.LoadShards(ProfileManager.Instance.Profile.SaveData);
+        DealSequenceCardContainerController ring = SceneLoader.Add<DealSequenceCardContainerController>(a_parent, a_name);
+        SceneLoader.Set(ring, "m_container", Container(ring.gameObject, "Cards", a_layout));
+        SceneLoader.Set(ring, "m_cardParticleWorld", SceneLoader.Add<Fentera.Particles.CardParticleWorld>(ring.gameObject, "World"));
+        SceneLoader.Set(ring, "m_orbitForce", SceneLoader.Add<Fentera.Particles.Forces.CardParticleOrbitForce>(ring.gameObject, "Orbit"));
+        return ring;
+    }
 
-        SceneLoader.Set(game, "m_gameStates", states.ToArray());
-        SceneLoader.Set(game, "m_initialGameState", states[0]);
-        SceneLoader.Load();
-        return game;
+    /// <summary>
+    /// The table's minigames: the dice game (its roller with a die prefab), the wheel on the deck
+    /// manager's wheel spin container (of at least four segments, with its stop input), and the
+    /// pendulum, whose arm and beam swing on the pivot, whose zone groups are made under the
+    /// zone holder from 5-zone arcs of radius 1 below the pivot, and whose beam's rays start on
+    /// the arm at that radius. Every difficulty of the pendulum is the one of the bundle
+    /// (PendulumDifficulty).
+    /// </summary>
+    private static void Minigames(CardTable a_table, DeckManager a_decks)
+    {
+        GameObject diceObject = SceneLoader.Child(a_table.gameObject, "DiceGame");
+        DiceGame diceGame = SceneLoader.Add<DiceGame>(diceObject);
+        Die diePrefab = SceneLoader.Add<Die>(SceneLoader.Prefab("Die"));
+        SceneLoader.Add<UISelectable>(diePrefab.gameObject);
+        GameObject rollerObject = SceneLoader.Child(diceObject, "Roller");
+        SceneLoader.Add<UISelectableGroup>(rollerObject);
+        DiceRoller roller = SceneLoader.Add<DiceRoller>(rollerObject);
+        SceneLoader.Set(roller, "m_diePrefab", diePrefab);
+        SceneLoader.Set(roller, "m_gatherPoint", SceneLoader.Child(rollerObject, "Gather").transform);
+        SceneLoader.Set(roller, "m_rollArea", SceneLoader.Child(rollerObject, "RollArea").transform);
+        SceneLoader.Set(roller, "m_alignPoint", SceneLoader.Child(rollerObject, "Align").transform);
+        SceneLoader.Set(diceGame, "m_diceRoller", roller);
+        SceneLoader.Set(a_table, "m_diceGame", diceGame);
+
+        GameObject wheelObject = SceneLoader.Child(a_table.gameObject, "WheelSpin");
+        UISelectableGroup wheelInput = SceneLoader.Add<UISelectableGroup>(wheelObject);
+        SceneLoader.Set(wheelInput, "m_defaultSelectable", SceneLoader.Add<UISelectable>(wheelObject, "Stop"));
+        CardContainer wheelContainer = SceneLoader.Add<CardContainer>(wheelObject);
+        SceneLoader.Set(wheelContainer, "m_layoutPrefab", SceneLoader.Add<WheelSpinLayout>(SceneLoader.Prefab("WheelSpinLayout")));
+        WheelOfFortune wheel = SceneLoader.Add<WheelOfFortune>(wheelObject);
+        SceneLoader.Set(wheel, "m_config", new WheelOfFortuneConfig { MinSegments = 4 });
+        SceneLoader.Set(a_decks, "m_wheelSpinContainer", wheelContainer);
+
+        PendulumArc arcPrefab = SceneLoader.Add<PendulumArc>(SceneLoader.Prefab("Arc5"));
+        BoxCollider box = SceneLoader.Add<BoxCollider>(arcPrefab.gameObject);
+        box.center = new Vector3(0f, -1f, 0f);
+        box.size = new Vector3(0.24f, 0.3f, 0.1f);
+        SceneLoader.Set(arcPrefab, "m_highlight", SceneLoader.Child(arcPrefab.gameObject, "Highlight"));
+        GameObject pendulumObject = SceneLoader.Child(a_table.gameObject, "Pendulum");
+        SceneLoader.Add<Model>(pendulumObject, "Model");
+        Pendulum pendulum = SceneLoader.Add<Pendulum>(pendulumObject);
+        UISelectableGroup pendulumInput = SceneLoader.Add<UISelectableGroup>(pendulumObject, "Input");
+        SceneLoader.Set(pendulumInput, "m_defaultSelectable", SceneLoader.Add<UISelectable>(pendulumInput.gameObject, "Stop"));
+        SceneLoader.Set(pendulum, "m_selectableGroup", pendulumInput);
+        GameObject pivot = SceneLoader.Child(pendulumObject, "Pivot");
+        SceneLoader.Set(pendulum, "m_effectSet", SceneLoader.Add<EffectSet>(pendulumObject, "EffectSet"));
+        SceneLoader.Set(pendulum, "m_pivot", pivot.transform);
+        SceneLoader.Set(pendulum, "m_rayPivot", SceneLoader.Child(pivot, "RayPivot").transform);
+        SceneLoader.Set(pendulum, "m_rayOriginOffset", new Vector3(0f, -1f, 1f));
+        SceneLoader.Set(pendulum, "m_raycastSpacing", 0.1f);
+        SceneLoader.Set(pendulum, "m_zoneHolder", SceneLoader.Child(pendulumObject, "Zones").transform);
+        SceneLoader.Set(pendulum, "m_zoneGroupPrefab", SceneLoader.Add<PendulumZoneGroup>(SceneLoader.Prefab("ZoneGroup")));
+        SceneLoader.Set(pendulum, "m_pieces", new[] { new Pendulum.PendulumPieces { m_arc5 = arcPrefab } });
+        SceneLoader.Set(pendulum, "m_results", new Pendulum.PendulumResults
+        {
+            m_failure = SceneLoader.Child(pendulumObject, "Failure"),
+            m_hugeFailure = SceneLoader.Child(pendulumObject, "HugeFailure"),
+            m_success = SceneLoader.Child(pendulumObject, "Success"),
+            m_hugeSuccess = SceneLoader.Child(pendulumObject, "HugeSuccess"),
+        });
+        MeshRenderer arm = SceneLoader.Add<MeshRenderer>(pivot, "Arm");
+        arm.sharedMaterial = new Material((Shader)null);
+        SceneLoader.Set(pendulum, "m_pendulumArm", new Pendulum.PendulumArm
+        {
+            Mesh = arm,
+            SpotLight = SceneLoader.Add<Light>(pivot, "SpotLight"),
+            PointLight = SceneLoader.Add<Light>(pivot, "PointLight"),
+            BeamTransform = SceneLoader.Child(pivot, "Beam").transform,
+            BeamScales = new[] { 1f },
+            BeamScale = 1f,
+            WideBeamScale = 1f,
+        });
+        foreach (string field in new[] { "m_veryEasyDifficultyLink", "m_easyDifficultyLink", "m_mediumDifficultyLink", "m_hardDifficultyLink", "m_veryHardDifficultyLink", "m_superHardDifficultyLink" })
+        {
+            SceneLoader.Set(pendulum, field, new PendulumSwingDifficultyLink { m_id = PendulumDifficulty, m_assetGuid = PendulumDifficulty + "-guid" });
+        }
+        SceneLoader.Set(a_table, "m_pendulum", pendulum);
     }
 
     private static CardContainer Container(GameObject a_parent, string a_name, CardContainerLayout a_layout)
@@ -649,11 +851,11 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The menu manager's menu of that name.
+    /// The table's menu of that name.
     /// </summary>
     internal static Menu Menu(string a_name)
     {
-        return Array.Find(MenuManager.Instance.GetComponentsInChildren<Menu>(true), m => m.name == a_name);
+        return Array.Find(s_menus.GetComponentsInChildren<Menu>(true), m => m.name == a_name);
     }
 
     private static Menu Menu(GameObject a_menuManager, string a_name)

@@ -28,6 +28,21 @@ public class EndOfRunTests
         EngineLoop.RunFrames(2);
     }
 
+    /// <summary>
+    /// The game's content that the run needs: the scored challenge, and two add-ons' tokens: one
+    /// whose reward is the two companions, and one found when the run is taken up again and again
+    /// when it ends.
+    /// </summary>
+    private static void Content()
+    {
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first", true));
+        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
+        Token.Data companions = CardTableScene.Reward(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), new StringLink(), null);
+        companions.Rewards.Add.AddRange(CardTableScene.Reward(CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn), new StringLink(), null).Rewards.Add);
+        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
+        CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("kennel_token", appearance, companions), CardTableScene.TokenAddon("lantern_token", appearance, CardTableScene.Reward(lantern, new StringLink(), null)));
+    }
+
     [Fact]
     public void AForfeitedRunIsScoredOnTheScoreboardAndARestartTakesTheCompanionPickedThere()
     {
@@ -36,16 +51,17 @@ public class EndOfRunTests
         SaveData run = CardTableScene.SavedRun(profile);
         run.PlayerData.RunScore.ChallengeCard = "first";
         run.PlayerData.RunScore.Entries.Add(new ScoreData.Entry { Category = ScoreCategoryEnum.CompletedAdventureCards, Id = "chest", Value = 40 });
+        // The player's deck holds two companions, the reward of an add-on's token owned.
+        profile.TokenOwners.Add("kennel_token");
+        profile.AddonTokenOwners.Add("kennel_token");
+        profile.DeckCardSetData.CardData.Add(new CompanionCardData { Id = "hound" });
+        profile.DeckCardSetData.CardData.Add(new CompanionCardData { Id = "falcon" });
         CardTableScene.Fresh(CardTableScene.Collection(profile));
-        ProfileManager profileManager = CardTableScene.Globals();
-        CardTableScene.Table(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn));
-        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first", true));
-        // An add-on's token: found when the run is taken up again and again when it ends.
-        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
-        CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("lantern_token", CardTableScene.TokenAppearance("gold"), CardTableScene.Reward(lantern, new StringLink(), null)));
-
-        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map), typeof(GameState_Post));
+        Content();
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
         CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        ProfileManager profileManager = ProfileManager.Instance;
 
         // The player forfeits from the pause menu: Pause, Down to Forfeit (the first Down hovers
         // Resume), Return, and Return on the prompt's first option.
@@ -68,7 +84,7 @@ public class EndOfRunTests
         Assert.Null(profileManager.Profile.SaveData);
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.HighScores)));
-        Assert.Equal(new[] { "lantern_token" }, profileManager.Profile.AddonTokenOwners);
+        Assert.Equal(new[] { "kennel_token", "lantern_token" }, profileManager.Profile.AddonTokenOwners);
         Assert.Equal("lantern", Assert.Single(DeckManager.Instance.CardSetModifierContainer.Cards).CardData.Id);
 
         // The board counts the score up, then takes the selection. The player steps the
@@ -87,7 +103,9 @@ public class EndOfRunTests
         Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
         CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
         CardTableScene.NextSession();
-        profileManager = CardTableScene.Globals();
+        Content();
+        CardTableScene.Boot();
+        profileManager = ProfileManager.Instance;
         Assert.Null(profileManager.Profile.SaveData);
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
     }

@@ -21,6 +21,19 @@ public class RunSaveTests
         });
     }
 
+    /// <summary>
+    /// The game's content that the run needs: the companion, the challenge, the encounters with
+    /// their tokens; returns the ambush.
+    /// </summary>
+    private static EncounterCard Content()
+    {
+        CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne);
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
+        EncounterWithToken("chest", appearance);
+        return EncounterWithToken("ambush", appearance);
+    }
+
     [Fact]
     public void ARunSavedAndResumedThroughGameStateStartKeepsTheTokensInItsBowl()
     {
@@ -32,17 +45,11 @@ public class RunSaveTests
         run.PlayerData.TokenOwnerData.Add(new TokenOwnerData { Id = "ambush", TokenInstanceData = new TokenInstanceData { BowlIndex = 3 } });
         run.PlayerData.TokenOwnerData.Add(new TokenOwnerData { Id = "chest", TokenInstanceData = new TokenInstanceData { BowlIndex = 1 } });
         CardTableScene.Fresh(CardTableScene.Collection(profile));
-        ProfileManager profileManager = CardTableScene.Globals();
-        CardTableScene.Table();
-        CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne);
-
-        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
-        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
-        EncounterCard ambush = EncounterWithToken("ambush", appearance);
-        EncounterWithToken("chest", appearance);
-
-        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map));
+        EncounterCard ambush = Content();
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
         CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        ProfileManager profileManager = ProfileManager.Instance;
 
         Assert.Equal(7, Player.Instance.Gold.Get());
         Assert.Equal(3, ((CompanionCardData)Player.Instance.CompanionCard.CardData).DisabledSteps);
@@ -54,7 +61,9 @@ public class RunSaveTests
         Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
         CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
         CardTableScene.NextSession();
-        profileManager = CardTableScene.Globals();
+        Content();
+        CardTableScene.Boot();
+        profileManager = ProfileManager.Instance;
         List<TokenOwnerData> bowl = profileManager.Profile.SaveData.PlayerData.TokenOwnerData;
         Assert.Equal(new[] { "ambush", "chest" }, bowl.Select(t => t.Id));
         Assert.Equal(new[] { 3, 1 }, bowl.Select(t => t.TokenInstanceData.BowlIndex));

@@ -19,7 +19,7 @@ public class ShopTests
     private static EquipmentCard EquipmentPrefab(string a_id, int a_gold)
     {
         WeaponRef weapon = AdventureScene.Prefab<WeaponRef>(a_id + " ref");
-        return AdventureScene.CardPrefab<EquipmentCard>(a_id, card =>
+        return CardTableScene.CardPrefab<EquipmentCard>(a_id, card =>
         {
             TestEngine.Set(card, "m_equipment", weapon);
             TestEngine.Set(card, "m_prices", new List<EquipmentCard.Price> { new EquipmentCard.Price { Currency = ShopState.ShopCurrency.Gold, Amount = a_gold } });
@@ -38,7 +38,7 @@ public class ShopTests
     /// that sells at half as much again, lets the player browse the stock and sells the card
     /// chosen.
     /// </summary>
-    private static void Merchant(AssetBundleTests.BundleFolder a_bundles, params Card[] a_stock)
+    private static void Merchant(params Card[] a_stock)
     {
         EncounterTree tree = (EncounterTree)ScriptableObject.CreateInstance(typeof(EncounterTree));
         List<ActionNode> nodes = new List<ActionNode>();
@@ -73,7 +73,7 @@ public class ShopTests
         blackboard.SetValue("stock", new List<CardLink>());
         blackboard.AddVariable("chosen", typeof(CardLink));
         SceneLoader.Load();
-        a_bundles.Register("encounters", "Merchant", prefab);
+        CardTableScene.Bundle("encounters", "Merchant", prefab);
     }
 
     [Fact]
@@ -85,38 +85,33 @@ public class ShopTests
         run.PlayerData.Gold = 10;
         run.ChallengeSaveData.DungeonData.DungeonLevelData[0].MapLayoutData.SlotData[1].CardData.Add(new EncounterCardData { Id = "merchant" });
         CardTableScene.Fresh(CardTableScene.Collection(profile));
-        using (AssetBundleTests.BundleFolder bundles = new AssetBundleTests.BundleFolder())
-        {
-            AdventureScene.Create<AssetBundleManager>("AssetBundleManager");
-            CardTableScene.Globals();
-            CardTableScene.Table();
-            CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
-            EquipmentCard sword = EquipmentPrefab("sword", 4);
-            EquipmentCard shield = EquipmentPrefab("shield", 3);
-            Merchant(bundles, sword, shield);
-            CardTableScene.EncounterCardPrefab("merchant", c => TestEngine.Set(c, "m_encounter", "encounters:Merchant"));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        EquipmentCard sword = EquipmentPrefab("sword", 4);
+        EquipmentCard shield = EquipmentPrefab("shield", 3);
+        Merchant(sword, shield);
+        CardTableScene.EncounterCardPrefab("merchant", c => TestEngine.Set(c, "m_encounter", "encounters:Merchant"));
 
-            CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map));
-            CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
 
-            // The player goes to the merchant's slot: the shop lays out its stock, each card under
-            // its price.
-            MapLayoutSlot merchantSlot = Map.Instance.MapLayout.GetSlot(1, 0);
-            CardTableScene.RunUntil(() => merchantSlot.Selectable.IsValid);
-            Click(merchantSlot.Selectable);
-            CardChoice choice = UI3D.Instance.CardChoice;
-            CardTableScene.RunUntil(() => UIShop.Instance.GetComponentsInChildren<UILabel>().Length == 2, 30f);
-            Assert.Equal(new[] { "5", "6" }, UIShop.Instance.GetComponentsInChildren<UILabel>().Select(l => l.text).OrderBy(t => t));
+        // The player goes to the merchant's slot: the shop lays out its stock, each card under
+        // its price.
+        MapLayoutSlot merchantSlot = Map.Instance.MapLayout.GetSlot(1, 0);
+        CardTableScene.RunUntil(() => merchantSlot.Selectable.IsValid);
+        Click(merchantSlot.Selectable);
+        CardChoice choice = UI3D.Instance.CardChoice;
+        CardTableScene.RunUntil(() => UIShop.Instance.GetComponentsInChildren<UILabel>().Length == 2, 30f);
+        Assert.Equal(new[] { "5", "6" }, UIShop.Instance.GetComponentsInChildren<UILabel>().Select(l => l.text).OrderBy(t => t));
 
-            // The sword is examined, then confirmed: it costs 6 of the 10 gold.
-            Card chosen = choice.Container.Cards.First(c => c.CardData.Id == "sword");
-            CardTableScene.RunUntil(() => chosen.Selectable.IsValid);
-            Click(chosen.Selectable);
-            UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-            CardTableScene.RunUntil(() => selection.SelectedGroup == UI3D.Instance.CardZoom.Container.SelectableGroup && !selection.IsBlocked && chosen.Selectable.IsValid);
-            Click(chosen.Selectable);
-            CardTableScene.RunUntil(() => Encounter.Instance == null, 30f);
-            Assert.Equal(4, Player.Instance.Gold.Get());
-        }
+        // The sword is examined, then confirmed: it costs 6 of the 10 gold.
+        Card chosen = choice.Container.Cards.First(c => c.CardData.Id == "sword");
+        CardTableScene.RunUntil(() => chosen.Selectable.IsValid);
+        Click(chosen.Selectable);
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        CardTableScene.RunUntil(() => selection.SelectedGroup == UI3D.Instance.CardZoom.Container.SelectableGroup && !selection.IsBlocked && chosen.Selectable.IsValid);
+        Click(chosen.Selectable);
+        CardTableScene.RunUntil(() => Encounter.Instance == null, 30f);
+        Assert.Equal(4, Player.Instance.Gold.Get());
     }
 }

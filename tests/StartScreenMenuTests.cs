@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using InControl;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The start screen's menu from the boot, and the restart that brings it back, with the keys
+/// The start screen's menu from the boot, the way from its New Game into the card table, and the
+/// restart that brings it back, with the keys
 /// pressed through the input stand-ins as a player presses them: the navigation keys through
 /// InControl, Return through the engine's input, which the interface camera sends to the hovered
 /// button.
@@ -29,18 +31,23 @@ public class StartScreenMenuTests
         EngineLoop.RunFrames(2);
     }
 
+    /// <summary>
+    /// New Game on a fresh machine: the new player, given the initial deck and saved by the
+    /// profile update, is taken through GameState_Profile (the card table's scene loaded from its
+    /// bundle, the start screen's unloaded, the card frames preloaded) and GameState_Start (the
+    /// player's cards made) to the table's first state, the introduction of a first run, which
+    /// begins the first challenge.
+    /// </summary>
     [Fact]
-    public void OnAFreshMachineTheMenuOffersNewGameAndSettingsAndNewGameSavesTheNewPlayer()
+    public void OnAFreshMachineNewGameSavesTheNewPlayerAndTakesItToTheCardTablesIntroduction()
     {
-        TestEngine.Fresh();
-        UISelection.StaticReset();
         string dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
-        Boot.Build();
-        Assert.True(Boot.RunToStartScreen(3600));
+        CardTableScene.Fresh(null);
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        CardTableScene.Boot();
 
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-        RunUntil(() => selection.HoveredObject != null, 600);
         UISelectableGroup buttons = selection.HoveredObject.Group;
         Assert.Equal(new[] { "NewGame", "Settings" }, buttons.GetComponentsInChildren<UISelectable>().Select(s => s.name));
         Assert.Equal("NewGame", selection.HoveredObject.name);
@@ -62,6 +69,15 @@ public class StartScreenMenuTests
         RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Ok", 600);
         RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO, 600);
         Assert.Contains(BundlePlaceholders.InitialCard, File.ReadAllText(Path.Combine(dataPath, "profile.profile")));
+
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.RunUntil(() => Boot.StatesEntered.Count == 5);
+        Assert.Equal(new List<string> { "GameState_Init", "GameState_StartScreen", "GameState_Profile", "GameState_Start", "GameState_Intro" }, Boot.StatesEntered);
+        Assert.True(SceneManager.GetSceneByName(CardTableScene.SceneName).isLoaded);
+        Assert.False(SceneManager.GetSceneByName(Boot.StartSceneName).IsValid());
+        Assert.Equal(new[] { BundlePlaceholders.InitialCard }, Player.Instance.DeckCardSet.Cards.Select(c => c.CardData.Id));
+        Assert.Equal("first", Challenge.Instance.Id);
+        Assert.Equal(1, ProfileManager.Instance.Profile.ChallengeData.Single(c => c.Id == "first").TimesAttempted);
     }
 
     [Fact]
