@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A run's map: dealt as the game state of the map starts a new dungeon, moved on by choosing a
+/// A run's map: dealt as the game state of the map takes up the run saved, moved on by choosing a
 /// slot, and the encounter met there run to its page, whose option the player picks, or through
 /// a card that it activates.
 /// </summary>
@@ -24,68 +24,62 @@ public class MapEncounterTests
     [Fact]
     public void TheMapDealtMovesOnToAnEncounterWhosePageRunsTheOptionPicked()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            // The encounter: a page with two options, 5 gold or 50 gold.
-            EncounterTree tree = RunScene.Tree();
-            PageNode page = tree.AddNode<PageNode>();
-            tree.ConnectNodes(page, GoldNode(tree, 5));
-            tree.ConnectNodes(page, GoldNode(tree, 50));
-            RunScene run = RunScene.Build(folder, tree);
+        RunScene.Fresh();
+        // The encounter: a page with two options, 5 gold or 50 gold.
+        EncounterTree tree = RunScene.Tree();
+        PageNode page = tree.AddNode<PageNode>();
+        tree.ConnectNodes(page, GoldNode(tree, 5));
+        tree.ConnectNodes(page, GoldNode(tree, 50));
+        RunScene run = RunScene.Build(tree);
 
-            run.Start();
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Map.MapLayout.Entry, run.Map.PlayerCounter.CurrentSlot);
-            Assert.Equal("room", run.Room.TopCard.CardData.Id);
-            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
+        run.Start();
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Map.MapLayout.Entry, run.Map.PlayerCounter.CurrentSlot);
+        Assert.Equal("room", run.Room.TopCard.CardData.Id);
+        Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
 
-            run.EnterRoom();
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
-            Assert.NotNull(Encounter.Instance);
-            Assert.Same(run.Options, RunScene.SelectedGroup);
+        run.EnterRoom();
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+        Assert.NotNull(Encounter.Instance);
+        Assert.Same(run.Options, RunScene.SelectedGroup);
 
-            // The second option (navigated to) is picked: 50 gold.
-            UIInputManager.OnNavigate(InputButton.Down);
-            RunScene.Click(run.OptionButtons[1]);
-            EngineLoop.RunFrames(300);
-            TableScene.AssertNoErrors();
-            Assert.Equal(50, Player.Instance.Gold.Get());
-            Assert.Null(Encounter.Instance);
-            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
-        }
+        // The second option (navigated to) is picked: 50 gold.
+        UIInputManager.OnNavigate(InputButton.Down);
+        RunScene.Click(run.OptionButtons[1]);
+        EngineLoop.RunFrames(300);
+        CardTableScene.AssertNoErrors();
+        Assert.Equal(50, Player.Instance.Gold.Get());
+        Assert.Null(Encounter.Instance);
+        Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
     }
 
     [Fact]
     public void AGainCardThatTheEncounterActivatesRunsItsFortuneAndTheEncounterGoesOn()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            // The gain: its fortune adds 10 gold.
-            SetGoldTask fortune = new SetGoldTask { Operation = ParadoxNotion.OperationMethod.Add, valueB = new BBParameter<int> { value = 10 }, valueC = new BBParameter<int>() };
-            FortuneCard gain = CardKindTests.FortunePrefab("purse", FortuneCard.FortuneType.Gain, fortune);
+        RunScene.Fresh();
+        // The gain: its fortune adds 10 gold.
+        SetGoldTask fortune = new SetGoldTask { Operation = ParadoxNotion.OperationMethod.Add, valueB = new BBParameter<int> { value = 10 }, valueC = new BBParameter<int>() };
+        FortuneCard gain = CardTableScene.Content("cards", CardKindTests.FortunePrefab("purse", FortuneCard.FortuneType.Gain, fortune));
 
-            // The encounter makes a gain card, activates it, then adds 100 gold.
-            EncounterTree tree = RunScene.Tree();
-            InstantiateCardTask make = new InstantiateCardTask();
-            make.overrideAgent = new BBParameter<object>(new CardLink(gain));
-            make.m_storeIn = new BBParameter<CardLink> { name = "gain" };
-            AddCardToEncounterContainerTask activate = new AddCardToEncounterContainerTask();
-            activate.overrideAgent = new BBParameter<object> { name = "gain" };
-            ActionNode makeNode = RunScene.Action(tree, make);
-            ActionNode activateNode = RunScene.Action(tree, activate);
-            tree.ConnectNodes(makeNode, activateNode);
-            tree.ConnectNodes(activateNode, GoldNode(tree, 100));
-            RunScene run = RunScene.Build(folder, tree, b => b.SetValue("gain", new CardLink()));
+        // The encounter makes a gain card, activates it, then adds 100 gold.
+        EncounterTree tree = RunScene.Tree();
+        InstantiateCardTask make = new InstantiateCardTask();
+        make.overrideAgent = new BBParameter<object>(new CardLink(gain));
+        make.m_storeIn = new BBParameter<CardLink> { name = "gain" };
+        AddCardToEncounterContainerTask activate = new AddCardToEncounterContainerTask();
+        activate.overrideAgent = new BBParameter<object> { name = "gain" };
+        ActionNode makeNode = RunScene.Action(tree, make);
+        ActionNode activateNode = RunScene.Action(tree, activate);
+        tree.ConnectNodes(makeNode, activateNode);
+        tree.ConnectNodes(activateNode, GoldNode(tree, 100));
+        RunScene run = RunScene.Build(tree, b => b.SetValue("gain", new CardLink()));
 
-            run.Start();
-            run.EnterRoom();
-            TableScene.AssertNoErrors();
-            Assert.Equal(110, Player.Instance.Gold.Get());
-            Assert.Null(Encounter.Instance);
-            Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
-        }
+        run.Start();
+        run.EnterRoom();
+        CardTableScene.AssertNoErrors();
+        Assert.Equal(110, Player.Instance.Gold.Get());
+        Assert.Null(Encounter.Instance);
+        Assert.Same(run.Map.SelectableGroup, RunScene.SelectedGroup);
     }
 }

@@ -92,22 +92,18 @@ public class MapTests
 
     /// <summary>
     /// A run on the card table (RunScene), dealt up to the player's first step: the player on the
-    /// entry (1, 1), beside the room (1, 0), whose encounter adds gold, and the side room (2, 1);
-    /// with the interface's input, through which the player moves the map's selection.
+    /// entry (1, 1), beside the room (1, 0), whose encounter adds gold, and the side room (2, 1).
     /// </summary>
-    static RunScene Run(AssetBundleTests.BundleFolder a_folder)
+    static RunScene Run()
     {
         EncounterTree tree = RunScene.Tree();
         SetGoldTask gold = new SetGoldTask { Operation = ParadoxNotion.OperationMethod.Add, valueB = new BBParameter<int>(5) };
         gold.m_announce = new BBParameter<bool>(false);
         RunScene.Action(tree, gold);
-        RunScene run = RunScene.Build(a_folder, tree);
+        RunScene run = RunScene.Build(tree);
         // The dungeon's size: its one layout is its one level.
         Dungeon dungeon = run.ChallengeCard.ChallengePrefab.DungeonPrefab;
         SceneLoader.Set(dungeon, "m_dungeonSize", SceneLoader.Add<DungeonSizeLevelIndex>(dungeon.gameObject));
-        SceneLoader.Add<GlobalStrings>(SceneLoader.Root("GlobalStrings"));
-        SceneLoader.Add<Fentera.InputManager>(SceneLoader.Root("InputManager"));
-        SceneLoader.Add<UIInputManager>(SceneLoader.Root("UIInputManager"));
         return run;
     }
 
@@ -142,33 +138,30 @@ public class MapTests
     [Fact]
     public void AfterAStepThePlayerReachesAndSeesFromTheSlotHeStandsOn()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            RunScene run = Run(folder);
-            run.Start();
-            MapLayout layout = run.Map.MapLayout;
-            MapLayoutSlot side = layout.GetSlot(2, 1);
-            Assert.True(side.CanMoveTo);
+        RunScene.Fresh();
+        RunScene run = Run();
+        run.Start();
+        MapLayout layout = run.Map.MapLayout;
+        MapLayoutSlot side = layout.GetSlot(2, 1);
+        Assert.True(side.CanMoveTo);
 
-            Step(run.Room, InControl.Key.D, InControl.Key.W);
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
-            Assert.False(run.Room.CanMoveTo);
-            Assert.False(side.CanMoveTo);
-            // Two steps away, across the entry.
-            SimplePath path = run.Map.FindActionablePath(run.Room.SimplePathNode, side.SimplePathNode);
-            Assert.True(path.Successful);
-            Assert.Equal(2, path.Distance);
-            Assert.Same(layout.Entry.SimplePathNode, path.Nodes[0]);
+        Step(run.Room, InControl.Key.D, InControl.Key.W);
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+        Assert.False(run.Room.CanMoveTo);
+        Assert.False(side.CanMoveTo);
+        // Two steps away, across the entry.
+        SimplePath path = run.Map.FindActionablePath(run.Room.SimplePathNode, side.SimplePathNode);
+        Assert.True(path.Successful);
+        Assert.Equal(2, path.Distance);
+        Assert.Same(layout.Entry.SimplePathNode, path.Nodes[0]);
 
-            // The range is counted from the slot the player stands on.
-            RunVisibilityTask(1);
-            Assert.True(side.Hidden);
-            Assert.False(layout.Entry.Hidden);
-            Assert.False(run.Room.Hidden);
-            TableScene.AssertNoErrors();
-        }
+        // The range is counted from the slot the player stands on.
+        RunVisibilityTask(1);
+        Assert.True(side.Hidden);
+        Assert.False(layout.Entry.Hidden);
+        Assert.False(run.Room.Hidden);
+        CardTableScene.AssertNoErrors();
     }
 
     static MapLayoutMapWall Wall(MapLayout a_layout, MapWall.Direction a_direction, int a_index)
@@ -288,34 +281,31 @@ public class MapTests
     [Fact]
     public void SlotAppliesItsSpicesOfTheTriggerInTurnAndAStoppingSpiceHaltsThePlayer()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            RunScene run = Run(folder);
-            run.Start();
-            MapLayout layout = run.Map.MapLayout;
-            MapLayoutSlot side = layout.GetSlot(2, 1);
-            Spice trap = Spice.Create(AdventureScene.SpicePrefab("trap", Spice.ActivationTriggerType.PreMove, false, false), side);
-            Spice thorns = Spice.Create(AdventureScene.SpicePrefab("thorns", Spice.ActivationTriggerType.PreMove, true, true), side);
-            Spice shrine = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), run.Room);
-            Assert.True(side.SpiceBlocked);
+        RunScene.Fresh();
+        RunScene run = Run();
+        run.Start();
+        MapLayout layout = run.Map.MapLayout;
+        MapLayoutSlot side = layout.GetSlot(2, 1);
+        Spice trap = Spice.Create(AdventureScene.SpicePrefab("trap", Spice.ActivationTriggerType.PreMove, false, false), side);
+        Spice thorns = Spice.Create(AdventureScene.SpicePrefab("thorns", Spice.ActivationTriggerType.PreMove, true, true), side);
+        Spice shrine = Spice.Create(AdventureScene.SpicePrefab("shrine", Spice.ActivationTriggerType.PostMove, false, false), run.Room);
+        Assert.True(side.SpiceBlocked);
 
-            Step(side, InControl.Key.D);
-            TableScene.AssertNoErrors();
-            Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
-            Assert.True(trap == null);
-            Assert.Equal(new List<Spice> { thorns }, side.Spices);
+        Step(side, InControl.Key.D);
+        CardTableScene.AssertNoErrors();
+        Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
+        Assert.True(trap == null);
+        Assert.Equal(new List<Spice> { thorns }, side.Spices);
 
-            Step(side, InControl.Key.D);
-            Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
-            Assert.Equal(new List<Spice> { thorns }, side.Spices);
+        Step(side, InControl.Key.D);
+        Assert.Same(layout.Entry, run.Map.PlayerCounter.CurrentSlot);
+        Assert.Equal(new List<Spice> { thorns }, side.Spices);
 
-            Step(run.Room, InControl.Key.D, InControl.Key.W);
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
-            Assert.True(shrine == null);
-            Assert.Empty(run.Room.Spices);
-        }
+        Step(run.Room, InControl.Key.D, InControl.Key.W);
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Room, run.Map.PlayerCounter.CurrentSlot);
+        Assert.True(shrine == null);
+        Assert.Empty(run.Room.Spices);
     }
 
     [Fact]

@@ -25,129 +25,120 @@ public class MinigameEncounterTests
     [Fact]
     public void TheDiceAreRolledRerolledAsMarkedAndTheirTotalGoesOn()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            // A target no roll reaches, one reroll, then the total as gold.
-            EncounterTree tree = RunScene.Tree();
-            DiceRollTask dice = new DiceRollTask();
-            dice.m_target = new BBParameter<int>(19);
-            dice.m_bonusRerolls = new BBParameter<int>(1);
-            dice.m_result = new BBParameter<int> { name = "total" };
-            tree.ConnectNodes(RunScene.Action(tree, dice), RunScene.Action(tree, Gold(0, "total")));
-            RunScene run = RunScene.Build(folder, tree, b => b.SetValue("total", 0));
-            run.Start();
-            run.EnterRoom();
-            TableScene.AssertNoErrors();
+        RunScene.Fresh();
+        // A target no roll reaches, one reroll, then the total as gold.
+        EncounterTree tree = RunScene.Tree();
+        DiceRollTask dice = new DiceRollTask();
+        dice.m_target = new BBParameter<int>(19);
+        dice.m_bonusRerolls = new BBParameter<int>(1);
+        dice.m_result = new BBParameter<int> { name = "total" };
+        tree.ConnectNodes(RunScene.Action(tree, dice), RunScene.Action(tree, Gold(0, "total")));
+        RunScene run = RunScene.Build(tree, b => b.SetValue("total", 0));
+        run.Start();
+        run.EnterRoom();
+        CardTableScene.AssertNoErrors();
 
-            // The player marks the middle die and rerolls it (the nav bar's F3).
-            DiceRoller roller = run.DiceRoller;
-            Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
-            Assert.Equal(3, roller.ActiveDice.Count);
-            Die marked = roller.ActiveDice[1];
-            RunScene.Click(marked);
-            Assert.True(marked.Marked);
-            Quaternion[] before = roller.ActiveDice.Select(d => d.transform.rotation).ToArray();
-            NavBarButton reroll = UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>().First(b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
-            RunScene.Click(reroll);
-            EngineLoop.RunFrames(300);
-            TableScene.AssertNoErrors();
-            Assert.Equal(before[0], roller.ActiveDice[0].transform.rotation);
-            Assert.Equal(before[2], roller.ActiveDice[2].transform.rotation);
-            int total = roller.ActiveDice.Sum(d => d.GetSideValue(Vector3.up));
+        // The player marks the middle die and rerolls it (the nav bar's F3).
+        DiceRoller roller = run.DiceRoller;
+        Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
+        Assert.Equal(3, roller.ActiveDice.Count);
+        Die marked = roller.ActiveDice[1];
+        RunScene.Click(marked);
+        Assert.True(marked.Marked);
+        Quaternion[] before = roller.ActiveDice.Select(d => d.transform.rotation).ToArray();
+        NavBarButton reroll = UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>().First(b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
+        RunScene.Click(reroll);
+        EngineLoop.RunFrames(300);
+        CardTableScene.AssertNoErrors();
+        Assert.Equal(before[0], roller.ActiveDice[0].transform.rotation);
+        Assert.Equal(before[2], roller.ActiveDice[2].transform.rotation);
+        int total = roller.ActiveDice.Sum(d => d.GetSideValue(Vector3.up));
 
-            // No roll is left: the player carries on.
-            Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
-            RunScene.Click(roller.SelectableGroup.DefaultSelectable);
-            EngineLoop.RunFrames(300);
-            TableScene.AssertNoErrors();
-            Assert.Null(Encounter.Instance);
-            Assert.Equal(total, Player.Instance.Gold.Get());
-            Assert.True(total >= 3);
-        }
+        // No roll is left: the player carries on.
+        Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
+        RunScene.Click(roller.SelectableGroup.DefaultSelectable);
+        EngineLoop.RunFrames(300);
+        CardTableScene.AssertNoErrors();
+        Assert.Null(Encounter.Instance);
+        Assert.Equal(total, Player.Instance.Gold.Get());
+        Assert.True(total >= 3);
     }
 
     [Fact]
     public void TheWheelFlickedByTheDealerStopsWhenThePlayerPressesAndItsExitGoesOn()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        RunScene.Fresh();
+        // Two segments of chance cards, made for the wheel; on exit, 7 gold.
+        ChanceCard lucky = CardTableScene.CardPrefab<ChanceCard>("lucky");
+        ChanceCard unlucky = CardTableScene.CardPrefab<ChanceCard>("unlucky");
+        EncounterTree tree = RunScene.Tree();
+        WheelSpinTask wheel = new WheelSpinTask();
+        foreach (ChanceCard chance in new[] { lucky, unlucky })
         {
-            // Two segments of chance cards, made for the wheel; on exit, 7 gold.
-            ChanceCard lucky = CardFixture.Prefab<ChanceCard>("lucky");
-            ChanceCard unlucky = CardFixture.Prefab<ChanceCard>("unlucky");
-            EncounterTree tree = RunScene.Tree();
-            WheelSpinTask wheel = new WheelSpinTask();
-            foreach (ChanceCard chance in new[] { lucky, unlucky })
-            {
-                WheelOfFortune.SegmentData segment = new WheelOfFortune.SegmentData { Id = chance.CardData.Id };
-                segment.BBCards.value = new System.Collections.Generic.List<CardLink> { new CardLink(chance) };
-                wheel.m_wheelData.Segments.Add(segment);
-            }
-            wheel.m_exitActionTask = Gold(7);
-            RunScene.Action(tree, wheel);
-            RunScene run = RunScene.Build(folder, tree);
-            run.Start();
-            // The dealer's flick (its "wheel_spin" event, not the wait for it to fail) spins the
-            // wheel up to speed: then the player's press stops it.
-            RunScene.Click(run.Room.Selectable);
-            EngineLoop.RunFrames(200);
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Wheel.SelectableGroup, RunScene.SelectedGroup);
-            Assert.Equal(new[] { "lucky", "unlucky", "lucky", "unlucky" }, run.Wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
-            Card[] dealt = run.Wheel.Segments.Select(s => s.card).ToArray();
-            RunScene.Click(run.Wheel.SelectableGroup.DefaultSelectable);
-            EngineLoop.RunFrames(600);
-            TableScene.AssertNoErrors();
-            Assert.Null(Encounter.Instance);
-            Assert.Equal(7, Player.Instance.Gold.Get());
-            Assert.Empty(run.Wheel.SpinContainer.Cards);
-            Assert.All(dealt, c => Assert.NotSame(run.Wheel.SpinContainer, c.Container));
+            WheelOfFortune.SegmentData segment = new WheelOfFortune.SegmentData { Id = chance.CardData.Id };
+            segment.BBCards.value = new System.Collections.Generic.List<CardLink> { new CardLink(chance) };
+            wheel.m_wheelData.Segments.Add(segment);
         }
+        wheel.m_exitActionTask = Gold(7);
+        RunScene.Action(tree, wheel);
+        RunScene run = RunScene.Build(tree);
+        run.Start();
+        // The dealer's flick (its "wheel_spin" event, not the wait for it to fail) spins the
+        // wheel up to speed: then the player's press stops it.
+        RunScene.Click(run.Room.Selectable);
+        EngineLoop.RunFrames(200);
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Wheel.SelectableGroup, RunScene.SelectedGroup);
+        Assert.Equal(new[] { "lucky", "unlucky", "lucky", "unlucky" }, run.Wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
+        Card[] dealt = run.Wheel.Segments.Select(s => s.card).ToArray();
+        RunScene.Click(run.Wheel.SelectableGroup.DefaultSelectable);
+        EngineLoop.RunFrames(600);
+        CardTableScene.AssertNoErrors();
+        Assert.Null(Encounter.Instance);
+        Assert.Equal(7, Player.Instance.Gold.Get());
+        Assert.Empty(run.Wheel.SpinContainer.Cards);
+        Assert.All(dealt, c => Assert.NotSame(run.Wheel.SpinContainer, c.Container));
     }
 
     [Fact]
     public void ThePendulumStoppedByThePlayerOverTheBestZoneTakesTheEncountersBranchForIt()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
+        RunScene.Fresh();
+        // Five zones, the best in the middle; a huge success gives 50 gold, else 5.
+        EncounterTree tree = RunScene.Tree();
+        PendulumTask pendulum = new PendulumTask();
+        pendulum.m_chanceVar = new BBParameter<ChanceType> { name = "chance" };
+        PendulumZoneGroup.Data zones = new PendulumZoneGroup.Data();
+        foreach (ChanceType type in new[] { ChanceType.HugeFailure, ChanceType.Success, ChanceType.HugeSuccess, ChanceType.Success, ChanceType.Failure })
         {
-            // Five zones, the best in the middle; a huge success gives 50 gold, else 5.
-            EncounterTree tree = RunScene.Tree();
-            PendulumTask pendulum = new PendulumTask();
-            pendulum.m_chanceVar = new BBParameter<ChanceType> { name = "chance" };
-            PendulumZoneGroup.Data zones = new PendulumZoneGroup.Data();
-            foreach (ChanceType type in new[] { ChanceType.HugeFailure, ChanceType.Success, ChanceType.HugeSuccess, ChanceType.Success, ChanceType.Failure })
-            {
-                zones.Zones.Add(new BBParameter<ChanceType>(type));
-            }
-            pendulum.m_pendulumData.ZoneGroupData.Add(zones);
-            ActionNode swing = RunScene.Action(tree, pendulum);
-            JunctionNode result = tree.AddNode<JunctionNode>();
-            tree.ConnectNodes(swing, result);
-            tree.ConnectNodes(result, RunScene.Action(tree, Gold(50)));
-            tree.ConnectNodes(result, RunScene.Action(tree, Gold(5)));
-            ConditionTaskChance best = new ConditionTaskChance();
-            best.m_sourceChanceType = new BBParameter<ChanceType> { name = "chance" };
-            best.m_chanceType = ChanceType.HugeSuccess;
-            result.m_conditions[0] = best;
-            RunScene run = RunScene.Build(folder, tree, b => b.SetValue("chance", ChanceType.HugeFailure));
-            run.Start();
-            RunScene.Click(run.Room.Selectable);
-            for (int i = 0; i < 600 && RunScene.SelectedGroup != run.Pendulum.SelectableGroup; i++)
-            {
-                EngineLoop.RunFrame();
-            }
-            TableScene.AssertNoErrors();
-            Assert.Same(run.Pendulum.SelectableGroup, RunScene.SelectedGroup);
-
-            // Half a sweep on, the beam hangs straight down over the middle zone.
-            EngineLoop.RunFrames(29);
-            RunScene.Click(run.Pendulum.SelectableGroup.DefaultSelectable);
-            EngineLoop.RunFrames(600);
-            TableScene.AssertNoErrors();
-            Assert.Null(Encounter.Instance);
-            Assert.Equal(50, Player.Instance.Gold.Get());
+            zones.Zones.Add(new BBParameter<ChanceType>(type));
         }
+        pendulum.m_pendulumData.ZoneGroupData.Add(zones);
+        ActionNode swing = RunScene.Action(tree, pendulum);
+        JunctionNode result = tree.AddNode<JunctionNode>();
+        tree.ConnectNodes(swing, result);
+        tree.ConnectNodes(result, RunScene.Action(tree, Gold(50)));
+        tree.ConnectNodes(result, RunScene.Action(tree, Gold(5)));
+        ConditionTaskChance best = new ConditionTaskChance();
+        best.m_sourceChanceType = new BBParameter<ChanceType> { name = "chance" };
+        best.m_chanceType = ChanceType.HugeSuccess;
+        result.m_conditions[0] = best;
+        RunScene run = RunScene.Build(tree, b => b.SetValue("chance", ChanceType.HugeFailure));
+        run.Start();
+        RunScene.Click(run.Room.Selectable);
+        for (int i = 0; i < 600 && RunScene.SelectedGroup != run.Pendulum.SelectableGroup; i++)
+        {
+            EngineLoop.RunFrame();
+        }
+        CardTableScene.AssertNoErrors();
+        Assert.Same(run.Pendulum.SelectableGroup, RunScene.SelectedGroup);
+
+        // Half a sweep on, the beam hangs straight down over the middle zone.
+        EngineLoop.RunFrames(29);
+        RunScene.Click(run.Pendulum.SelectableGroup.DefaultSelectable);
+        EngineLoop.RunFrames(600);
+        CardTableScene.AssertNoErrors();
+        Assert.Null(Encounter.Instance);
+        Assert.Equal(50, Player.Instance.Gold.Get());
     }
 }

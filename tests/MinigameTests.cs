@@ -28,36 +28,33 @@ public class MinigameTests
     [Fact]
     public void TheWheelDealsItsListsRoundRobinOrListByListCycledToItsFewestSegments()
     {
-        TableScene.Fresh();
-        using (AssetBundleTests.BundleFolder folder = new AssetBundleTests.BundleFolder())
-        {
-            // Two wheels, one after the other, on a wheel of at least four segments.
-            ChanceCard[] cards = new[] { "gold", "food", "sword" }.Select(id => CardFixture.Prefab<ChanceCard>(id)).ToArray();
-            EncounterTree tree = RunScene.Tree();
-            tree.ConnectNodes(RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.RoundRobin, cards)), RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.ListByList, cards)));
-            RunScene run = RunScene.Build(folder, tree);
-            run.Start();
-            RunScene.Click(run.Room.Selectable);
-            EngineLoop.RunFrames(200);
-            TableScene.AssertNoErrors();
-            WheelOfFortune wheel = run.Wheel;
-            Assert.Same(wheel.SelectableGroup, RunScene.SelectedGroup);
-            Assert.Equal(new[] { "gain", "loot", "gain", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
-            Assert.Equal(new[] { "gold", "sword", "food", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
-            // A chance card is made for each segment, the first card twice; the spread puts them on the wheel.
-            Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.CreatedChanceCards.Cast<Card>().ToList());
-            Assert.NotSame(wheel.Segments[0].card, wheel.Segments[3].card);
-            Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.SpinContainer.Cards);
+        RunScene.Fresh();
+        // Two wheels, one after the other, on a wheel of at least four segments.
+        ChanceCard[] cards = new[] { "gold", "food", "sword" }.Select(id => CardTableScene.CardPrefab<ChanceCard>(id)).ToArray();
+        EncounterTree tree = RunScene.Tree();
+        tree.ConnectNodes(RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.RoundRobin, cards)), RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.ListByList, cards)));
+        RunScene run = RunScene.Build(tree);
+        run.Start();
+        RunScene.Click(run.Room.Selectable);
+        EngineLoop.RunFrames(200);
+        CardTableScene.AssertNoErrors();
+        WheelOfFortune wheel = run.Wheel;
+        Assert.Same(wheel.SelectableGroup, RunScene.SelectedGroup);
+        Assert.Equal(new[] { "gain", "loot", "gain", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
+        Assert.Equal(new[] { "gold", "sword", "food", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
+        // A chance card is made for each segment, the first card twice; the spread puts them on the wheel.
+        Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.CreatedChanceCards.Cast<Card>().ToList());
+        Assert.NotSame(wheel.Segments[0].card, wheel.Segments[3].card);
+        Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.SpinContainer.Cards);
 
-            // The player stops the first wheel; the second deals list by list.
-            RunScene.Click(wheel.SelectableGroup.DefaultSelectable);
-            for (int i = 0; i < 1200 && wheel.Segments.Select(s => s.Id).SequenceEqual(new[] { "gain", "loot", "gain", "gain" }); i++)
-            {
-                EngineLoop.RunFrame();
-            }
-            TableScene.AssertNoErrors();
-            Assert.Equal(new[] { "gain", "gain", "loot", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
-            Assert.Equal(new[] { "gold", "food", "sword", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
+        // The player stops the first wheel; the second deals list by list.
+        RunScene.Click(wheel.SelectableGroup.DefaultSelectable);
+        for (int i = 0; i < 1200 && wheel.Segments.Select(s => s.Id).SequenceEqual(new[] { "gain", "loot", "gain", "gain" }); i++)
+        {
+            EngineLoop.RunFrame();
         }
+        CardTableScene.AssertNoErrors();
+        Assert.Equal(new[] { "gain", "gain", "loot", "gain" }, wheel.Segments.Select(s => s.Id).ToArray());
+        Assert.Equal(new[] { "gold", "food", "sword", "gold" }, wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
     }
 }
