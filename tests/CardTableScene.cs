@@ -217,9 +217,9 @@ internal static class CardTableScene
     /// A challenge card prefab, in the bundle of the asset manager's cards, whose challenge plays
     /// a_dungeon and fills the slots dealt without a card from a_fallback; by default, a dungeon
     /// of one level of two slots, the entry and an encounter's, both its entrance card, which is
-    /// the fallback.
+    /// the fallback. a_setFields sets the challenge's other fields.
     /// </summary>
-    internal static ChallengeCard ChallengeCardPrefab(string a_id, bool a_scored = false, Dungeon a_dungeon = null, CardSet a_fallback = null)
+    internal static ChallengeCard ChallengeCardPrefab(string a_id, bool a_scored = false, Dungeon a_dungeon = null, CardSet a_fallback = null, Action<Challenge> a_setFields = null)
     {
         if (a_dungeon == null)
         {
@@ -241,6 +241,10 @@ internal static class CardTableScene
             TestEngine.Set(c, "m_data", new ChallengeData { Id = a_id });
             TestEngine.Set(c, "m_dungeonPrefab", a_dungeon);
             TestEngine.Set(c, "m_localFallbackCardSets", new List<CardSet> { a_fallback });
+            if (a_setFields != null)
+            {
+                a_setFields(c);
+            }
         });
         return CardPrefab<ChallengeCard>(a_id, c =>
         {
@@ -446,6 +450,9 @@ internal static class CardTableScene
     private static void BuildTable()
     {
         CardContainerLayout layout = SceneLoader.Add<CardContainerLayout>(SceneLoader.Prefab("Layout"));
+        SceneLoader.Set(layout, "m_layoutModel", SceneLoader.Add<CardContainerLayoutModel>(layout.gameObject, "Model"));
+        LimitCardContainerLayout limitLayout = SceneLoader.Add<LimitCardContainerLayout>(SceneLoader.Prefab("LimitLayout"));
+        SceneLoader.Set(limitLayout, "m_layoutModel", SceneLoader.Add<CardContainerLayoutModel>(limitLayout.gameObject, "Model"));
         AltCardBrowserLayout browserLayout = SceneLoader.Add<AltCardBrowserLayout>(SceneLoader.Prefab("BrowserLayout"));
         UILabel valuePrefab = SceneLoader.Add<UILabel>(SceneLoader.Prefab("ShopValue"));
         PlayerCounter counterPrefab = SceneLoader.Add<PlayerCounter>(SceneLoader.Prefab("PlayerCounter"));
@@ -491,6 +498,7 @@ internal static class CardTableScene
         Menu activationMenu = Menu(menus, "TokenActivationMenu");
         Menu tokenUnlockMenu = Menu(menus, "TokenUnlockMenu");
         Menu introMenu = Menu(menus, "IntroMenu");
+        SceneLoader.Set(menuManager, "m_deckBuilderSelectModeMenu", Menu(menus, "DeckBuilderSelectModeMenu"));
 
         GameObject table = SceneLoader.Root("CardTable");
         DeckManager deckManager = SceneLoader.Add<DeckManager>(table);
@@ -550,10 +558,6 @@ internal static class CardTableScene
         SceneLoader.Set(tableManager, "m_encounterPanel", panel);
         DealSequenceCardContainerController ring = DealRing(table, "DealRing", layout);
         SceneLoader.Set(tableManager, "m_cardController", ring);
-        ChallengeMap challengeMap = SceneLoader.Add<ChallengeMap>(table, "ChallengeMap");
-        SceneLoader.Add<UISelectableGroup>(challengeMap.gameObject);
-        SceneLoader.Set(challengeMap, "m_challengeCardContainer", Container(challengeMap.gameObject, "ChallengeCards", layout));
-        SceneLoader.Set(challengeMap, "m_locations", SceneLoader.Add<ChallengeMapLocations>(challengeMap.gameObject, "Locations"));
         CardTable cardTable = SceneLoader.Add<CardTable>(table, "Table");
         AnimatedProp tableProp = SceneLoader.Add<AnimatedProp>(cardTable.gameObject, "Prop");
         SceneLoader.Set(tableProp, "m_model", Model(tableProp.gameObject));
@@ -561,10 +565,7 @@ internal static class CardTableScene
         Minigames(cardTable, deckManager);
         SceneLoader.Add<CardTableChallengeProps>(table, "ChallengeProps");
 
-        // The deck builder the deal takes its decks from (none here).
-        DeckBuilder deckBuilder = SceneLoader.Add<DeckBuilder>(table, "DeckBuilder");
-        SceneLoader.Set(deckBuilder, "m_stateMachine", SceneLoader.Add<DeckBuilderStateMachine>(deckBuilder.gameObject, "States"));
-        SceneLoader.Set(deckBuilder, "m_modeSelectableGroup", SceneLoader.Add<UISelectableGroup>(deckBuilder.gameObject, "Modes"));
+        ChallengeMapScreens(table, menus, layout, limitLayout);
         SceneLoader.Add<EquipmentStats>(table, "EquipmentStats");
 
         // The sweep of the table at the end of a run: the cards orbit, then fall to a point.
@@ -639,7 +640,7 @@ internal static class CardTableScene
         GameObject cameras = SceneLoader.Root("CardCamera");
         CardCamera cardCamera = SceneLoader.Add<CardCamera>(cameras);
         SceneLoader.Set(cardCamera, "m_startCamera", SceneLoader.Add<FixedCamera>(cameras, "StartCamera"));
-        foreach (string view in new[] { "m_mapCamera", "m_diceCamera", "m_diceSelectCamera", "m_wheelCamera", "m_pendulumCamera" })
+        foreach (string view in new[] { "m_mapCamera", "m_diceCamera", "m_diceSelectCamera", "m_wheelCamera", "m_pendulumCamera", "m_challengeMapCamera", "m_deckBuilderCamera" })
         {
             SceneLoader.Set(cardCamera, view, SceneLoader.Add<FixedCamera>(cameras, view));
         }
@@ -647,6 +648,9 @@ internal static class CardTableScene
         SceneLoader.Set(introCamera, "m_camera", SceneLoader.Add<Camera>(introCamera.gameObject));
         SceneLoader.Add<Animation>(introCamera.gameObject).clip = new AnimationClip { name = "Intro", length = 1f };
         SceneLoader.Set(cardCamera, "m_introCamera", introCamera);
+        AttractCamera attractCamera = SceneLoader.Add<AttractCamera>(cameras, "AttractCamera");
+        SceneLoader.Set(attractCamera, "m_camera", SceneLoader.Add<Camera>(attractCamera.gameObject));
+        SceneLoader.Set(cardCamera, "m_attractCamera", attractCamera);
 
         // The dealer's animations that the game waits for: the end of the deal's tamper, and the
         // flick that spins the wheel (its event "wheel_spin").
@@ -669,9 +673,7 @@ internal static class CardTableScene
         SceneLoader.Set(intro, "m_dofLerpTime", 1f);
         SceneLoader.Set(intro, "m_initialVoiceDelay", 0.5f);
         SceneLoader.Set(intro, "m_introductionCardStartContainer", Container(intro.gameObject, "StartCards", layout));
-        LimitCardContainerLayout introLayout = SceneLoader.Add<LimitCardContainerLayout>(SceneLoader.Prefab("IntroLayout"));
-        SceneLoader.Set(introLayout, "m_layoutModel", SceneLoader.Add<CardContainerLayoutModel>(introLayout.gameObject, "Model"));
-        SceneLoader.Set(intro, "m_cardController", DealRing(intro.gameObject, "Cards", introLayout));
+        SceneLoader.Set(intro, "m_cardController", DealRing(intro.gameObject, "Cards", limitLayout));
 
         // The 2D interface with its primary nav bar.
         GameObject ui2d = SceneLoader.Root("UI2D");
@@ -742,6 +744,116 @@ internal static class CardTableScene
         GameState mapState = game.GetGameState<GameState_Map>();
         SceneLoader.Set(mapState, "m_skipSelectable", SceneLoader.Add<UISelectable>(menus, "Skip"));
         SceneLoader.Set(mapState, "m_dealAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+    }
+
+    /// <summary>
+    /// The screens between runs: the attract screen (its menu, its start button and the ring of
+    /// challenge cards it shows), the challenge map (its cards, places and unlock sequence) with
+    /// its menu (its one section, the game's, and the row of challenge tabs), the deck builder
+    /// (its mode selection and start, and its one mode, the companion's), the splash screen of a
+    /// challenge's introduction, and the game states that show them.
+    /// </summary>
+    private static void ChallengeMapScreens(GameObject a_table, GameObject a_menus, CardContainerLayout a_layout, CardContainerLayout a_limitLayout)
+    {
+        Game game = Game.Instance;
+        Menu attractMenu = Menu(a_menus, "AttractMenu");
+        AttractScreen attract = SceneLoader.Add<AttractScreen>(attractMenu.gameObject, "AttractScreen");
+        UISelectable attractStart = SceneLoader.Add<UISelectable>(attract.gameObject, "Start");
+        SceneLoader.Set(SceneLoader.Add<UISelectableGroup>(attract.gameObject), "m_defaultSelectable", attractStart);
+        SceneLoader.Set(attract, "m_selectable", attractStart);
+        foreach (string transition in new[] { "m_topPanelTransition", "m_bottomPanelTransition", "m_buttonTransition" })
+        {
+            SceneLoader.Set(attract, transition, SceneLoader.Add<Transition>(attract.gameObject, transition));
+        }
+        AttractCardContainerController attractCards = SceneLoader.Add<AttractCardContainerController>(a_table, "AttractCards");
+        SceneLoader.Set(attractCards, "m_container", Container(attractCards.gameObject, "Cards", a_limitLayout));
+        SceneLoader.Set(attractCards, "m_cardParticleWorld", SceneLoader.Add<Fentera.Particles.CardParticleWorld>(attractCards.gameObject, "World"));
+        SceneLoader.Set(attractCards, "m_orbitForce", SceneLoader.Add<Fentera.Particles.Forces.CardParticleOrbitForce>(attractCards.gameObject, "Orbit"));
+        SceneLoader.Set(attract, "m_cardController", attractCards);
+        SoundSet attractMusic = SceneLoader.Add<SoundSet>(attract.gameObject, "Music");
+        attractMusic.Clips = new[] { new AudioClip { name = "AttractMusic" } };
+        GameState attractState = game.GetGameState<GameState_Attract>();
+        SceneLoader.Set(attractState, "m_attractMenu", attractMenu);
+        SceneLoader.Set(attractState, "m_attractScreen", attract);
+        SceneLoader.Set(attractState, "m_music", attractMusic);
+        SceneLoader.Set(attractState, "m_cardController", attractCards);
+
+        ChallengeMap map = SceneLoader.Add<ChallengeMap>(a_table, "ChallengeMap");
+        SceneLoader.Add<UISelectableGroup>(map.gameObject);
+        SceneLoader.Set(map, "m_challengeCardContainer", Container(map.gameObject, "ChallengeCards", a_layout));
+        ChallengeMapLocations locations = SceneLoader.Add<ChallengeMapLocations>(map.gameObject, "Locations");
+        SceneLoader.Set(map, "m_locations", locations);
+        ChallengeMapUnlockSequence unlockSequence = SceneLoader.Add<ChallengeMapUnlockSequence>(map.gameObject, "UnlockSequence");
+        SceneLoader.Set(unlockSequence, "m_challengeMap", map);
+        SceneLoader.Set(unlockSequence, "m_locations", locations);
+        SceneLoader.Set(map, "m_unlockSequence", unlockSequence);
+
+        // The map's menu: its section buttons and the row of challenge tabs.
+        Menu unlockMenu = Menu(a_menus, "UnlockMenu");
+        Menu challengeMapMenu = Menu(a_menus, "ChallengeMapMenu");
+        GameObject navObject = SceneLoader.Root("ChallengeNav");
+        UIChallengeNav nav = SceneLoader.Add<UIChallengeNav>(navObject);
+        SceneLoader.Set(nav, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(navObject));
+        SceneLoader.Set(nav, "m_grid", SceneLoader.Add<UIGrid>(navObject, "Grid"));
+        SceneLoader.Set(nav, "m_defaultDisplay", SceneLoader.Add<UIChallengeNavDisplay>(navObject, "Display"));
+        UIChallengeNavTab tab = SceneLoader.Add<UIChallengeNavTab>(SceneLoader.Prefab("ChallengeTab"));
+        SceneLoader.Set(tab, "m_selectable", SceneLoader.Add<UISelectable>(tab.gameObject));
+        SceneLoader.Set(tab, "m_titleLabel", Label(tab.gameObject, "Title"));
+        SceneLoader.Set(nav, "m_tabPrefab", tab);
+
+        GameObject menuObject = SceneLoader.Root("ChallengeMapMenuUI");
+        UIChallengeMapMenu menuUI = SceneLoader.Add<UIChallengeMapMenu>(menuObject);
+        SceneLoader.Set(menuUI, "m_challengeMapMenu", challengeMapMenu);
+        SceneLoader.Set(menuUI, "m_unlockMenu", unlockMenu);
+        SceneLoader.Set(menuUI, "m_challengeNav", nav);
+        SceneLoader.Set(menuUI, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(menuObject));
+        UISelectableGroup buttonGroup = SceneLoader.Add<UISelectableGroup>(menuObject, "Buttons");
+        SceneLoader.Set(menuUI, "m_gridSelectableGroup", buttonGroup);
+        SceneLoader.Set(menuUI, "m_buttonGrid", SceneLoader.Add<UIGrid>(buttonGroup.gameObject));
+        GameObject sections = SceneLoader.Child(menuObject, "SectionData");
+        SceneLoader.Set(menuUI, "m_sectionLocation", sections.transform);
+        SceneLoader.Add<UIChallengeMapSection>(sections, "Game");
+        UIChallengeMapMenuButton button = SceneLoader.Add<UIChallengeMapMenuButton>(SceneLoader.Prefab("SectionButton"));
+        SceneLoader.Add<UISelectable>(button.gameObject);
+        SceneLoader.Add<Transition>(button.gameObject);
+        foreach (string label in new[] { "m_titleLabel", "m_subheadingLabel" })
+        {
+            SceneLoader.Set(button, label, Label(button.gameObject, label));
+        }
+        SceneLoader.Set(button, "m_sprite", SceneLoader.Add<UISprite>(button.gameObject, "Sprite"));
+        SceneLoader.Set(menuUI, "m_sectionButtonPrefab", button);
+        GameState mapState = game.GetGameState<GameState_ChallengeMap>();
+        SceneLoader.Set(mapState, "m_challengeMapMenu", challengeMapMenu);
+        SceneLoader.Set(mapState, "m_unlockMenu", unlockMenu);
+        SceneLoader.Set(mapState, "m_challengeMapMenuUI", menuUI);
+        SceneLoader.Set(mapState, "m_challengeNav", nav);
+
+        // The deck builder: its select-mode and start states, and its one mode, the companion's.
+        DeckBuilder deckBuilder = SceneLoader.Add<DeckBuilder>(a_table, "DeckBuilder");
+        DeckBuilderStateMachine stateMachine = SceneLoader.Add<DeckBuilderStateMachine>(deckBuilder.gameObject, "States");
+        DeckBuilderState_SelectMode selectMode = SceneLoader.Add<DeckBuilderState_SelectMode>(stateMachine.gameObject, "SelectMode");
+        DeckBuilderState_StartGame startGame = SceneLoader.Add<DeckBuilderState_StartGame>(stateMachine.gameObject, "StartGame");
+        Transition description = SceneLoader.Add<Transition>(deckBuilder.gameObject, "ChallengeDescription");
+        SceneLoader.Set(selectMode, "m_challengeDescriptionTransition", description);
+        SceneLoader.Set(startGame, "m_challengeDescriptionTransition", description);
+        SceneLoader.Set(stateMachine, "m_states", new DeckBuilderState[] { selectMode, startGame });
+        SceneLoader.Set(deckBuilder, "m_stateMachine", stateMachine);
+        UISelectableGroup modeGroup = SceneLoader.Add<UISelectableGroup>(deckBuilder.gameObject, "Modes");
+        SceneLoader.Set(deckBuilder, "m_modeSelectableGroup", modeGroup);
+        CompanionDeckBuilderMode companionMode = SceneLoader.Add<CompanionDeckBuilderMode>(modeGroup.gameObject, "Companion");
+        companionMode.gameObject.SetActive(false);
+        DeckBuilderDeck companionDeck = SceneLoader.Add<DeckBuilderDeck>(companionMode.gameObject, "Deck");
+        SceneLoader.Set(companionDeck, "m_container", Container(companionDeck.gameObject, "Cards", a_layout));
+        SceneLoader.Set(companionMode, "m_deck", companionDeck);
+        SceneLoader.Set(deckBuilder, "m_modes", new DeckBuilderMode[] { companionMode });
+
+        // The splash screen that a challenge's introduction shows, its picture from its bundle.
+        GameObject splashObject = SceneLoader.Root("SplashScreen");
+        SplashScreenUI splash = SceneLoader.Add<SplashScreenUI>(splashObject);
+        SceneLoader.Set(SceneLoader.Add<Menu>(splashObject), "m_deactivateOnHide", false);
+        SceneLoader.Set(SceneLoader.Add<Transition>(splashObject, "Fade"), "m_deactivateOnHide", false);
+        SceneLoader.Set(splash, "m_texture", SceneLoader.Add<UITexture>(splashObject, "Picture"));
+        SceneLoader.Set(splash, "m_label", Label(splashObject, "Title"));
     }
 
     /// <summary>
