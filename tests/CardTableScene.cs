@@ -56,11 +56,19 @@ internal static class CardTableScene
         File.Delete(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile"));
         if (a_collection != null)
         {
-            IPlatform platform = PlatformLocator.GetCurrentPlatform();
-            platform.SaveProfileAsync(a_collection);
-            RunUntil(() => !platform.PerformingAsyncIO);
-            NextSession();
+            SaveProfile(a_collection);
         }
+    }
+
+    /// <summary>
+    /// The profile file holding a_collection, as a session saves it; the game is started again.
+    /// </summary>
+    internal static void SaveProfile(ProfileCollectionData a_collection)
+    {
+        IPlatform platform = PlatformLocator.GetCurrentPlatform();
+        platform.SaveProfileAsync(a_collection);
+        RunUntil(() => !platform.PerformingAsyncIO);
+        NextSession();
     }
 
     /// <summary>
@@ -420,24 +428,26 @@ internal static class CardTableScene
     }
 
     /// <summary>
-    /// The card table scene as the engine loads it (GameState_Profile loads it from its bundle):
-    /// its objects are built in it, then loaded.
+    /// The card table scene as the engine loads it (GameState_Profile loads it from its bundle,
+    /// and a fight unloads it and loads it back): the table's environment, which is art, missing.
+    /// The game's objects of the table (BuildTable) are built as it first loads, in the boot
+    /// scene, where they stay while a fight unloads the table's scene.
     /// </summary>
     private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene a_scene, LoadSceneMode a_mode)
     {
-        if (a_scene.name != SceneName)
+        if (a_scene.name != SceneName || DeckManager.Instance != null)
         {
             return;
         }
         UnityEngine.SceneManagement.Scene active = SceneManager.GetActiveScene();
-        SceneManager.SetActiveScene(a_scene);
+        SceneManager.SetActiveScene(SceneManager.GetSceneByName(global::Boot.BootSceneName));
         BuildTable();
         SceneLoader.Load();
         SceneManager.SetActiveScene(active);
     }
 
     /// <summary>
-    /// The card table scene's objects: the table's menus (the map's, the encounters', the end of
+    /// The game's objects of the card table: the table's menus (the map's, the encounters', the end of
     /// run's and the scoreboard, the tokens'), the decks and hands with the reward display, the
     /// map, the encounter panel, the challenge map, the sweep of the table, the token bowl and
     /// its floater, the equipment stats, the 3D interface's card choice and zoom, the shop's
