@@ -18,6 +18,7 @@ public class PlayerCustomisation : MonoBehaviour
 	[SerializeField] private PlayerWarpaintSet m_warpaintSet;
 	
 	private Coroutine m_cacheCoroutine;
+	private bool m_cacheFinished;
 	
 	private PlayerGender? m_gender;
 	private PlayerGenderSet m_genderSet;
@@ -316,7 +317,10 @@ public class PlayerCustomisation : MonoBehaviour
 			StopCoroutine(m_cacheCoroutine);
 		}
 		
-		m_cacheCoroutine = StartCoroutine(DoCache());
+		m_cacheFinished = false;
+		Coroutine cache = StartCoroutine(DoCache());
+		// A rebuild with nothing to load finishes within StartCoroutine: nothing is left to wait for.
+		m_cacheCoroutine = m_cacheFinished ? null : cache;
 	}
 
 	/// <summary>
@@ -596,6 +600,7 @@ public class PlayerCustomisation : MonoBehaviour
 		}
 		
 		// Null marks the rebuild as finished. WaitForCache and Cache rely on it.
+		m_cacheFinished = true;
 		m_cacheCoroutine = null;
 	}
 

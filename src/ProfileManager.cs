@@ -312,8 +312,8 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
 
     /// <summary>
     /// Restores the run a_saveData holds: the challenge and its progress, the player and the
-    /// tokens in the bowl, what the player wears, carries and follows, the table's decks and the
-    /// map, in that order.
+    /// tokens in the bowl, what the player wears, carries and follows, the table's decks, the
+    /// player's stat cards and the map, in that order.
     /// </summary>
     public void LoadProgress(SaveData a_saveData)
     {
@@ -367,6 +367,7 @@ public class ProfileManager : MonoBehaviour, IGlobalSingleton
         }
 
         LoadDecks(a_saveData.DeckData);
+        deckManager.StatHand.Init();
         Map.Instance.Load(a_saveData.MapData);
 
         m_isLoadingProgress = false;

@@ -177,9 +177,9 @@ public static class Boot
 
     /// <summary>
     /// The card manager with the parts beside it on its object: its card frames (one blank frame,
-    /// a pooled bare model carrying the card template, for every kind of card: the frames are
-    /// art) and its rarity appearances (none); its common traits (the high score ones) link the
-    /// blank trait.
+    /// a pooled bare model with its collider carrying the card template, for every kind of card:
+    /// the frames are art) and its rarity appearances (none); its common traits (the high score
+    /// ones) link the blank trait.
     /// </summary>
     public static CardManager CardManager()
     {
@@ -193,6 +193,7 @@ public static class Boot
         GameObject frame = SceneLoader.Prefab("CardFrame");
         Model model = SceneLoader.Add<Model>(frame);
         SceneLoader.Add<Animator>(frame);
+        SceneLoader.Add<BoxCollider>(frame);
         SceneLoader.Set(SceneLoader.Add<AnimatedProp>(frame), "m_model", model);
         CardTemplate template = SceneLoader.Add<CardTemplate>(frame);
         // The frame definitions are structs: each is set on a copy, put back.

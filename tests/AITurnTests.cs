@@ -16,7 +16,7 @@ public class AITurnTests
         {
             scene.BuildTable();
             scene.BuildFight(2);
-            scene.BeginEncounter();
+            scene.EnterRoom();
             ActionDashAI[] dashes = Object.FindObjectsOfType<AI>().Select(a => a.GetComponentInChildren<ActionDashAI>()).ToArray();
             Assert.Equal(2, dashes.Length);
 

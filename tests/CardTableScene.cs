@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Fentera.Data;
 using Fentera.Platform;
@@ -33,6 +34,8 @@ internal static class CardTableScene
     private static AssetBundleTests.BundleFolder s_bundles;
     private static GameObject s_menus;
     private static CardMark s_dealerMark;
+    private static HealthStatCard s_healthCard;
+    private static Action<GameObject> s_tableParts;
 
     static CardTableScene()
     {
@@ -74,12 +77,14 @@ internal static class CardTableScene
     /// <summary>
     /// The game started again on the same machine: a fresh engine (and the game's statics as a new
     /// process has them), the files kept; a bundle folder of its own, holding the card table's
-    /// scene and the dealer's card mark, where the test registers the content it needs.
+    /// scene, the dealer's card mark and the player's health card, where the test registers the
+    /// content it needs.
     /// </summary>
     internal static void NextSession()
     {
         TestEngine.Fresh();
         s_errors.Clear();
+        s_tableParts = null;
         s_bundles = new AssetBundleTests.BundleFolder();
         s_bundles.Register(k_sceneBundle, "Assets/Scenes/" + SceneName + ".unity", EngineLoop.CreatePrefab(SceneName), true);
         // The mark of the cards the dealer deals, in the bundle of the asset manager's card marks.
@@ -88,6 +93,8 @@ internal static class CardTableScene
         SceneLoader.Set(s_dealerMark, "m_id", "DealerMark");
         SceneLoader.Set(s_dealerMark, "m_assetGuid", "DealerMark-guid");
         s_bundles.Register("cardmarks", "DealerMark", s_dealerMark, true);
+        // The player's health card, which the table's stat hand holds, in the cards' bundle.
+        s_healthCard = CardPrefab<HealthStatCard>("health", c => c.gameObject.AddComponent<MultiColourCardTemplateFillArtConfig>());
     }
 
     /// <summary>
@@ -139,6 +146,30 @@ internal static class CardTableScene
         }
         Assert.Equal(a_button, selection.HoveredObject.name);
         Press(p => Input.SetKey(KeyCode.Return, p));
+    }
+
+    /// <summary>
+    /// More of the table's game objects, which a test's run reaches: a_parts builds them (under
+    /// the table's root, which it is given) as the table first loads, before it is loaded.
+    /// </summary>
+    internal static void AddToTable(Action<GameObject> a_parts)
+    {
+        s_tableParts += a_parts;
+    }
+
+    /// <summary>
+    /// From the attract screen that GameState_Start leads a player between runs to, its button
+    /// pressed (a key shows the hover on it, Return presses it): the challenge map.
+    /// </summary>
+    internal static void ToChallengeMap()
+    {
+        UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        AttractScreen attract = null;
+        RunUntil(() => (attract = UnityEngine.Object.FindObjectOfType<AttractScreen>()) != null && selection.SelectedGroup == attract.Selectable.Group && attract.Selectable.IsValid, 30f);
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
+        Assert.Same(attract.Selectable, selection.HoveredObject);
+        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunUntil(() => Game.Instance.ActiveGameState is GameState_ChallengeMap);
     }
 
     /// <summary>
@@ -541,6 +572,7 @@ internal static class CardTableScene
             SceneLoader.Set(hand, "m_hiddenContainer", Container(hand.gameObject, "Hidden", layout));
         }
         SceneLoader.Set(deckManager, "m_statHand", statHand);
+        SceneLoader.Set(statHand, "m_statCardPrefabs", new StatCard[] { s_healthCard });
         SceneLoader.Set(deckManager, "m_playerCompanionHand", companionHand);
 
         Map map = SceneLoader.Add<Map>(table, "Map");
@@ -566,6 +598,7 @@ internal static class CardTableScene
         SceneLoader.Set(panel, "m_optionGroup", options);
         SceneLoader.Set(panel, "m_options", optionButtons);
         SceneLoader.Set(tableManager, "m_encounterPanel", panel);
+        Blank(panel, 1);
         DealSequenceCardContainerController ring = DealRing(table, "DealRing", layout);
         SceneLoader.Set(tableManager, "m_cardController", ring);
         CardTable cardTable = SceneLoader.Add<CardTable>(table, "Table");
@@ -661,6 +694,7 @@ internal static class CardTableScene
         AttractCamera attractCamera = SceneLoader.Add<AttractCamera>(cameras, "AttractCamera");
         SceneLoader.Set(attractCamera, "m_camera", SceneLoader.Add<Camera>(attractCamera.gameObject));
         SceneLoader.Set(cardCamera, "m_attractCamera", attractCamera);
+        Blank(cardCamera, 2, "m_enterCombatCamera", "m_exitCombatCamera", "m_enterCustomisationMapCamera", "m_exitCustomisationMapCamera");
 
         // The dealer's animations that the game waits for: the end of the deal's tamper, and the
         // flick that spins the wheel (its event "wheel_spin").
@@ -672,7 +706,8 @@ internal static class CardTableScene
         dealerModel.GetComponent<Animator>().runtimeAnimatorController.animationClips = new[] { new AnimationClip { name = "DealTamperEnd", length = 0.5f }, flick };
         SceneLoader.Set(dealerModel, "m_animator", dealerModel.GetComponent<Animator>());
         SceneLoader.Set(dealer, "m_model", dealerModel);
-        SceneLoader.Add<Voice>(SceneLoader.Root("Voice"));
+        Blank(dealer, 1);
+        SceneLoader.Add<AudioSource>(SceneLoader.Add<Voice>(SceneLoader.Root("Voice")).gameObject);
 
         // The introduction of a first run: the sunset's quad, and the cards it deals (none).
         Intro intro = SceneLoader.Add<Intro>(SceneLoader.Root("Intro"));
@@ -712,6 +747,7 @@ internal static class CardTableScene
         CardInfoPanel infoPanel = SceneLoader.Add<CardInfoPanel>(ui2d, "NewCardInfoPanel");
         SceneLoader.Set(infoPanel, "m_transition", SceneLoader.Add<Transition>(infoPanel.gameObject, "Fade"));
         SceneLoader.Set(ui2D, "m_newCardInfoPanel", infoPanel);
+        Blank(ui2D, 2, "m_uiCamera", "m_combatHud");
 
         // The inventory screen, closed: its states and its slots, each a container of cards with
         // its browser and the tween that pushes it back.
@@ -736,10 +772,16 @@ internal static class CardTableScene
             SceneLoader.Set(inventory, slotField, slot);
         }
         SceneLoader.Add<UIModels>(SceneLoader.Root("UIModels"));
-        TableScene.Events();
+        Events();
 
         // The card manager's mark on the cards the dealer deals.
         SceneLoader.Set(CardManager.Instance, "m_dealerCardMark", s_dealerMark);
+
+        Combat(menus);
+        if (s_tableParts != null)
+        {
+            s_tableParts(table);
+        }
 
         // The game states' menus and parts on the table.
         Game game = Game.Instance;
@@ -754,6 +796,64 @@ internal static class CardTableScene
         GameState mapState = game.GetGameState<GameState_Map>();
         SceneLoader.Set(mapState, "m_skipSelectable", SceneLoader.Add<UISelectable>(menus, "Skip"));
         SceneLoader.Set(mapState, "m_dealAnimationCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+    }
+
+    /// <summary>
+    /// What the way into and out of a fight reaches of the table: the level's states, their menus
+    /// and the intro's camera shot; the blank art of the 3D interface (the wormhole that a fight
+    /// is entered through), of the 2D interface (its camera and the combat's HUD), of the
+    /// interface's effects, of the table's cameras and of the lighting; the floating texts; and the
+    /// player's links to its controller (in the bundle "player", where a fight registers it) and
+    /// its camera.
+    /// </summary>
+    private static void Combat(GameObject a_menus)
+    {
+        Game game = Game.Instance;
+        GameObject combat = SceneLoader.Root("Combat");
+        GameState levelIn = game.GetGameState<GameState_Level_In>();
+        Blank(levelIn, 2);
+        Menu playMenu = Menu(a_menus, "PlayMenu");
+        SceneLoader.Set(levelIn, "m_levelInMenu", Menu(a_menus, "LevelInMenu"));
+        SceneLoader.Set(levelIn, "m_playMenu", playMenu);
+        SceneLoader.Set(levelIn, "m_introCameras", new GameState_Level_In.IntroCamData { wormholeNormal = AnimatedCameraPrefab("WormholeIntro", 1.0f) });
+        // The intro's skip, a selectable of the state's group.
+        SceneLoader.Add<UISelectableGroup>(levelIn.gameObject);
+        SceneLoader.Add<UISelectable>(levelIn.GetComponentsInChildren<Transform>(true).First(t => t.name == "m_skipObject").gameObject);
+        SceneLoader.Set(game.GetGameState<GameState_Level_Play>(), "m_playMenu", playMenu);
+        GameState levelOut = game.GetGameState<GameState_Level_Out>();
+        SceneLoader.Set(levelOut, "m_defaultMenu", Menu(a_menus, "LevelOutMenu"));
+        Menu deathMenu = Menu(a_menus, "DeathWoundsMenu");
+        EndRunMenu deathWounds = SceneLoader.Add<EndRunMenu>(deathMenu.gameObject);
+        SceneLoader.Set(deathWounds, "m_titleLabel", Label(deathMenu.gameObject, "m_titleLabel"));
+        SceneLoader.Set(deathWounds, "m_subtitleLabel", Label(deathMenu.gameObject, "m_subtitleLabel"));
+        SceneLoader.Set(levelOut, "m_deathWoundsMenu", deathWounds);
+        SceneLoader.Set(game.GetGameState<GameState_Level_Pause>(), "m_pauseMenu", Menu(a_menus, "PausedMenu"));
+        Blank(game.GetGameState<GameState_Map>(), 1);
+
+        UI3D ui3D = UI3D.Instance;
+        Blank(ui3D, combat, 3, new string[0]);
+        MeshWormhole wormhole = combat.transform.GetComponentInChildren<MeshWormhole>(true);
+        GameObject cameraAttach = wormhole.GetComponentsInChildren<Transform>(true).First(t => t.name == "m_cameraAttach").gameObject;
+        SceneLoader.Add<UVScroller>(cameraAttach, "Scroller").gameObject.AddComponent<MeshRenderer>();
+        SceneLoader.Set(wormhole, "m_defaultColours", new MeshWormhole.WormholeColours
+        {
+            AttachmentRampUpValues = new Gradient(),
+            AttachmentRampDownCombatValues = new Gradient(),
+            AttachmentRampDownTableValues = new Gradient(),
+            SoundOverrides = new MeshWormhole.WormholeSoundOverride[0],
+        });
+        Blank(UIManager.Instance, combat, 1, new string[0]);
+        SceneLoader.Add<FloatingTextManager>(combat, "FloatingText");
+        Blank(SceneLoader.Add<LightingManager>(combat, "LightingManager"), 1);
+
+        Player player = Player.Instance;
+        SceneLoader.Set(player, "m_playerControllerPrefab", "player:PlayerController");
+        GameObject playerCamera = SceneLoader.Prefab("PlayerCamera");
+        SceneLoader.Add<Camera>(playerCamera);
+        SceneLoader.Add<CameraFade>(playerCamera);
+        SceneLoader.Add<Fentera.PostProcess.WorldDarken>(playerCamera);
+        SceneLoader.Add<AudioListener>(playerCamera, "Listener");
+        SceneLoader.Set(player, "m_playerCameraPrefab", SceneLoader.Add<Fentera.Cameras.PlayerCamera>(playerCamera));
     }
 
     /// <summary>
@@ -805,13 +905,13 @@ internal static class CardTableScene
         UIChallengeNav nav = SceneLoader.Add<UIChallengeNav>(navObject);
         SceneLoader.Set(nav, "m_selectableGroup", SceneLoader.Add<UISelectableGroup>(navObject));
         SceneLoader.Set(nav, "m_grid", SceneLoader.Add<UIGrid>(navObject, "Grid"));
-        SceneLoader.Set(nav, "m_defaultDisplay", SceneLoader.Add<UIChallengeNavDisplay>(navObject, "Display"));
+        SceneLoader.Set(nav, "m_defaultDisplay", Labelled(SceneLoader.Add<UIChallengeNavDisplay>(navObject, "Display")));
         UIChallengeNavTab tab = SceneLoader.Add<UIChallengeNavTab>(SceneLoader.Prefab("ChallengeTab"));
         SceneLoader.Set(tab, "m_selectable", SceneLoader.Add<UISelectable>(tab.gameObject));
         SceneLoader.Set(tab, "m_titleLabel", Label(tab.gameObject, "Title"));
         SceneLoader.Set(nav, "m_tabPrefab", tab);
 
-        GameObject menuObject = SceneLoader.Root("ChallengeMapMenuUI");
+        GameObject menuObject = SceneLoader.Child(a_table, "ChallengeMapMenuUI");
         UIChallengeMapMenu menuUI = SceneLoader.Add<UIChallengeMapMenu>(menuObject);
         SceneLoader.Set(menuUI, "m_challengeMapMenu", challengeMapMenu);
         SceneLoader.Set(menuUI, "m_unlockMenu", unlockMenu);
@@ -956,6 +1056,131 @@ internal static class CardTableScene
             SceneLoader.Set(pendulum, field, new PendulumSwingDifficultyLink { m_id = PendulumDifficulty, m_assetGuid = PendulumDifficulty + "-guid" });
         }
         SceneLoader.Set(a_table, "m_pendulum", pendulum);
+    }
+
+    /// <summary>
+    /// Blank placeholders for the art and presentation a scene object links to: each of its
+    /// serialized fields of a component type (a concrete one), GameObject or Transform that is
+    /// still unset gets a child object of its own holding a bare one, and so on a_depth levels
+    /// down.
+    /// </summary>
+    internal static T Blank<T>(T a_component, int a_depth = 2, params string[] a_fields) where T : Component
+    {
+        Blank(a_component, a_component.gameObject, a_depth, a_fields);
+        return a_component;
+    }
+
+    /// <summary>
+    /// As above for an object of the scene object a_owner: a component, or a serializable class it
+    /// holds (whose own fields are blanked too, as part of it).
+    /// </summary>
+    internal static void Blank(object a_target, GameObject a_owner, int a_depth, string[] a_fields)
+    {
+        for (Type type = a_target.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly && type != typeof(object); type = type.BaseType)
+        {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                object value = field.GetValue(a_target);
+                if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), true)) || value as UnityEngine.Object != null || (a_fields.Length > 0 && Array.IndexOf(a_fields, field.Name) < 0))
+                {
+                    continue;
+                }
+
+                Type fieldType = field.FieldType;
+                GameObject child = null;
+                if (fieldType == typeof(GameObject) || fieldType == typeof(Transform))
+                {
+                    child = SceneLoader.Child(a_owner, field.Name);
+                    field.SetValue(a_target, fieldType == typeof(GameObject) ? (object)child : child.transform);
+                }
+                else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+                {
+                    child = SceneLoader.Child(a_owner, field.Name);
+                    Component added = SceneLoader.Add(child, fieldType);
+                    field.SetValue(a_target, added);
+                    if (added is AnimatedProp)
+                    {
+                        SceneLoader.Set(added, "m_model", BareModel(child, null));
+                    }
+                    if (added is AnimatedCamera)
+                    {
+                        child.AddComponent<Animation>().clip = new AnimationClip { name = field.Name, length = 1.0f };
+                    }
+                    // Renderers (those the component requires too) draw a blank material.
+                    foreach (Renderer renderer in child.GetComponentsInChildren<Renderer>(true))
+                    {
+                        renderer.sharedMaterial = new Material((Shader)null);
+                        child.AddComponent<MaterialInstanceRef>();
+                    }
+                    if (a_depth > 1)
+                    {
+                        Blank(added, child, a_depth - 1, new string[0]);
+                    }
+                }
+                else if (fieldType.IsClass && fieldType.IsDefined(typeof(SerializableAttribute), false) && fieldType.Assembly != typeof(GameObject).Assembly && !fieldType.IsArray && !fieldType.IsGenericType && fieldType.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    if (value == null)
+                    {
+                        value = Activator.CreateInstance(fieldType);
+                        field.SetValue(a_target, value);
+                    }
+                    Blank(value, a_owner, a_depth, new string[0]);
+                }
+            }
+        }
+    }
+
+    /// <summary>A model with no art: its animator (playing a_controller's clips) and its proxy.</summary>
+    internal static Model BareModel(GameObject a_parent, RuntimeAnimatorController a_controller)
+    {
+        GameObject modelObject = SceneLoader.Child(a_parent, "Model");
+        Animator animator = modelObject.AddComponent<Animator>();
+        animator.runtimeAnimatorController = a_controller;
+        AnimatorProxy proxy = modelObject.AddComponent<AnimatorProxy>();
+        SceneLoader.Set(proxy, "m_animator", animator);
+        Model model = modelObject.AddComponent<Model>();
+        SceneLoader.Set(model, "m_animator", animator);
+        SceneLoader.Set(model, "m_animatorProxy", proxy);
+        return model;
+    }
+
+    /// <summary>A camera shot: its camera and the clip of a_length seconds that moves it.</summary>
+    internal static AnimatedCamera AnimatedCameraPrefab(string a_name, float a_length)
+    {
+        GameObject prefab = SceneLoader.Prefab(a_name);
+        prefab.AddComponent<Animation>().clip = new AnimationClip { name = a_name, length = a_length };
+        AnimatedCamera camera = prefab.AddComponent<AnimatedCamera>();
+        SceneLoader.Set(camera, "m_camera", SceneLoader.Add<Camera>(prefab, "Camera"));
+        return camera;
+    }
+
+    /// <summary>An interface element whose labels localise their texts, the rest blank.</summary>
+    internal static T Labelled<T>(T a_component) where T : Component
+    {
+        CardTableScene.Blank(a_component, 1);
+        foreach (UILabel label in a_component.GetComponentsInChildren<UILabel>(true))
+        {
+            label.gameObject.AddComponent<UILocalize>();
+        }
+        return a_component;
+    }
+
+    /// <summary>
+    /// The event manager with a child for each kind of event the game raises and the agents it
+    /// hands out, one of each kind.
+    /// </summary>
+    private static Fentera.EventManager Events()
+    {
+        GameObject root = SceneLoader.Root("EventManager");
+        foreach (Type type in typeof(Fentera.Event).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(Fentera.Event)) && !t.IsAbstract && !t.IsGenericTypeDefinition))
+        {
+            SceneLoader.Add(SceneLoader.Child(root, type.Name), type);
+        }
+        foreach (Type type in typeof(ValueTypeAgent).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ValueTypeAgent)) && !t.IsAbstract && !t.IsGenericTypeDefinition))
+        {
+            SceneLoader.Add(root, type);
+        }
+        return SceneLoader.Add<Fentera.EventManager>(root);
     }
 
     private static CardContainer Container(GameObject a_parent, string a_name, CardContainerLayout a_layout)

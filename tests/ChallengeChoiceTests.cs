@@ -70,16 +70,10 @@ public class ChallengeChoiceTests
 
         CardTableScene.Boot();
         CardTableScene.Choose("Continue");
+        CardTableScene.ToChallengeMap();
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-        AttractScreen attract = null;
-        CardTableScene.RunUntil(() => (attract = Object.FindObjectOfType<AttractScreen>()) != null && selection.SelectedGroup == attract.Selectable.Group && attract.Selectable.IsValid, 30f);
-        // The first key shows the hover on the attract screen's button.
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
-        Assert.Same(attract.Selectable, selection.HoveredObject);
-        Press(p => Input.SetKey(KeyCode.Return, p));
         Game game = Game.Instance;
         GameState mapState = game.GetGameState<GameState_ChallengeMap>();
-        CardTableScene.RunUntil(() => game.ActiveGameState == mapState);
         UIChallengeNav nav = Object.FindObjectOfType<UIChallengeNav>();
         UISelectableGroup navGroup = nav.GetComponent<UISelectableGroup>();
         ChallengeMap map = ChallengeMap.Instance;

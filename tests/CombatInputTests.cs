@@ -15,7 +15,7 @@ public class CombatInputTests
         {
             scene.BuildTable();
             scene.BuildFight();
-            scene.BeginEncounter();
+            scene.EnterRoom();
             AI skeleton = Object.FindObjectOfType<AI>();
             ActionDashAI dash = skeleton.GetComponentInChildren<ActionDashAI>();
             Destroyable player = PlayerController.Instance.GetComponent<Destroyable>();

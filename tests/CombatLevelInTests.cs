@@ -18,7 +18,7 @@ public class CombatLevelInTests
             scene.PlayerSpawnPosition = new Vector3(2.0f, 0.0f, -1.0f);
             scene.PlayerSpawnRotation = Quaternion.Euler(0.0f, 30.0f, 0.0f);
 
-            scene.BeginEncounter();
+            scene.EnterRoom();
 
             Assert.Equal(CombatScene.LevelSceneName, LevelManager.Instance.LastLoadedSceneName);
             Assert.Same(scene.Level, LevelManager.Instance.CurrentLevel);

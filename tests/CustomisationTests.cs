@@ -149,10 +149,15 @@ public class CustomisationTests
         {
             scene.BuildTable();
             scene.BuildChallengeMapCustomisation();
-            // The game goes on to the challenge map, as the attract screen's button does.
-            Game.Instance.SetActiveGameState<GameState_ChallengeMap>();
             UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-            CombatScene.RunUntil(() => selection.SelectedGroup == scene.CustomisationTab.Selectable.Group, 300, "the map's tabs are up");
+            // From the game's section, whose challenges' tabs are up, Down goes to the menu's
+            // sections, onto the customisation's, which Return shows.
+            UIChallengeNavTab challengeTab = null;
+            CombatScene.RunUntil(() => (challengeTab = Object.FindObjectOfType<UIChallengeNavTab>()) != null && selection.SelectedGroup == challengeTab.Selectable.Group, 300, "the map's challenge tabs are up");
+            CombatScene.Press(InControl.Key.S);
+            Assert.Equal(UIChallengeMapMenu.Instance.GridSelectableGroup, selection.SelectedGroup);
+            Press(KeyCode.Return);
+            CombatScene.RunUntil(() => selection.SelectedGroup == scene.CustomisationTab.Selectable.Group, 300, "the customisation's tab is up");
             CombatScene.Press(InControl.Key.D);
             Assert.Same(scene.CustomisationTab.Selectable, selection.HoveredObject);
             Press(KeyCode.Return);
@@ -187,13 +192,10 @@ public class CustomisationTests
         }
 
         // The next session reads the colour from the profile file.
+        CardTableScene.NextSession();
         ProfileManager profiles = AdventureScene.Create<ProfileManager>("ProfileManager");
         profiles.LoadAsync();
-        for (int i = 0; i < 600 && !profiles.IsProfileLoaded; i++)
-        {
-            EngineLoop.RunFrame();
-        }
-        Assert.True(profiles.IsProfileLoaded);
+        CardTableScene.RunUntil(() => profiles.IsProfileLoaded);
         profiles.LoadMostRecentSave();
         Assert.Equal(1, profiles.Profile.CustomisationData.Colour);
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Fentera.Data;
 using InControl;
 using UnityEngine;
@@ -96,7 +97,18 @@ public class EndOfRunTests
         Click(buttons[2]);
         Assert.Equal("falcon", scoreboard.CurrentCompanion.CardData.Id);
         Click(buttons[1]);
-        CardTableScene.RunUntil(() => Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0, 30f);
+        // The table is swept: the cards orbiting the sweep pass through its trigger (the engine's
+        // physics, which the stand-in has not), and the run starts again.
+        CardTableDiscard sweep = UnityEngine.Object.FindObjectOfType<CardTableDiscard>();
+        CardContainer orbit = sweep.GetComponentsInChildren<CardParticleContainerController>()[0].Container;
+        CardTableScene.RunUntil(() =>
+        {
+            foreach (Card card in orbit.Cards.ToArray())
+            {
+                sweep.gameObject.SendMessage("OnTriggerEnter", card.GetComponentInChildren<Collider>(), SendMessageOptions.DontRequireReceiver);
+            }
+            return Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0;
+        }, 30f);
         Assert.Equal("falcon", Assert.Single(Challenge.Instance.PlayerDeckData.CompanionCardData).Id);
 
         // The next session finds the run ended and scored in the profile file.

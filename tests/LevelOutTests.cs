@@ -19,7 +19,7 @@ public class LevelOutTests
         {
             scene.BuildTable();
             scene.BuildFight();
-            scene.BeginEncounter();
+            scene.EnterRoom();
             Destroyable skeleton = Object.FindObjectOfType<AI>().GetComponent<Destroyable>();
             ActionMelee attack = CombatScene.PlayerAction<ActionMelee>();
             ActionLevelOut levelOut = CombatScene.PlayerAction<ActionLevelOut>();
@@ -28,6 +28,8 @@ public class LevelOutTests
             // The amulet is used once in the fight: it heals, and the use is spent at its end.
             List<float> heals = new List<float>();
             player.OnHealed += (a_destroyable, a_heal) => heals.Add(a_heal.Amount);
+            ActionDashAI dash = skeleton.GetComponentInChildren<ActionDashAI>();
+            CombatScene.RunUntil(() => !dash.IsRunning && !CombatScene.PlayerAction<ActionHit>().IsRunning, 300, "the player is free to act");
             CombatScene.Press(Key.Q);
             CombatScene.RunUntil(() => heals.Count > 0, 60, "the amulet heals");
             Assert.Single(heals);
@@ -44,7 +46,7 @@ public class LevelOutTests
             CombatScene.RunUntil(() => CombatScene.InState<GameState_Map>(), 3000, "the game is back on the map");
             Assert.False(levelOut.IsRunning);
             Assert.False(UnityEngine.SceneManagement.SceneManager.GetSceneByName(CombatScene.LevelSceneName).isLoaded);
-            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("CardTable").isLoaded);
+            Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName(CardTableScene.SceneName).isLoaded);
             Assert.Equal(1, scene.Amulet.ArtifactQuantity);
             Assert.True(((NodeCanvas.Framework.Variable<bool>)scene.Blackboard.GetVariable("success", typeof(bool))).value);
             CombatScene.AssertNoErrors();

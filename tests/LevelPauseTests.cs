@@ -16,10 +16,8 @@ public class LevelPauseTests
         {
             scene.BuildTable();
             scene.BuildFight();
-            scene.BeginEncounter();
+            scene.EnterRoom();
             PauseMenuManager pause = MenuManager.Instance.PauseMenuManager;
-            // The interface's input, which raises the Pause button for the pause menu.
-            new GameObject("UIInputManager").AddComponent<UIInputManager>();
 
             CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the play menu is in");
             CombatScene.Press(Key.P);
