@@ -1,13 +1,11 @@
 using System;
-using System.Reflection;
 using Fentera.Data;
 using UnityEngine;
 
 /// <summary>
 /// Builds, as the scene loader would, the objects of the game scene that the adventure tests need:
-/// the asset and card managers with a card template, card prefabs in the asset library, card
-/// containers, the map with its slot prefab, and the player. Art is missing: a template is a bare
-/// model. The start's SceneLoader gives the serialized fields left unset their empty values.
+/// card prefabs in the asset library, card containers, the map with its slot prefab, and the
+/// player. The start's SceneLoader gives the serialized fields left unset their empty values.
 /// </summary>
 internal static class AdventureScene
 {
@@ -38,36 +36,6 @@ internal static class AdventureScene
         }
         SceneLoader.Load();
         return component;
-    }
-
-    /// <summary>
-    /// The asset manager and the card manager, whose every card template definition is one bare
-    /// pooled model.
-    /// </summary>
-    internal static CardManager CardManagers()
-    {
-        Create<AssetManager>("AssetManager");
-
-        CardTemplate template = Prefab<CardTemplate>("CardTemplate", t =>
-        {
-            Model model = t.gameObject.AddComponent<Model>();
-            TestEngine.Set(t.gameObject.AddComponent<AnimatedProp>(), "m_model", model);
-        });
-
-        return Create<CardManager>("CardManager", manager =>
-        {
-            TestEngine.Set(manager, "m_rarityAppearances", manager.gameObject.AddComponent<CardManagerRarityAppearances>());
-            CardManagerTemplates templates = manager.gameObject.AddComponent<CardManagerTemplates>();
-            foreach (FieldInfo field in typeof(CardManagerTemplates).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-            {
-                if (field.FieldType.Name == "CardTemplateDefinition")
-                {
-                    object definition = Activator.CreateInstance(field.FieldType);
-                    field.FieldType.GetField("Template").SetValue(definition, template);
-                    field.SetValue(templates, definition);
-                }
-            }
-        });
     }
 
     /// <summary>

@@ -92,39 +92,12 @@ internal static class CardFixture
     }
 
     /// <summary>
-    /// The card manager with its card frame: a pooled model (its animator's clips are art, missing)
-    /// carrying the template.
+    /// The card manager as the boot scene holds it (the start's Boot.CardManager), loaded.
     /// </summary>
     public static CardManager Manager()
     {
-        GameObject gameObject = new GameObject("CardManager");
-        gameObject.SetActive(false);
-        CardManagerTemplates templates = gameObject.AddComponent<CardManagerTemplates>();
-        CardManager manager = gameObject.AddComponent<CardManager>();
-        TestEngine.Set(manager, "m_cardFlightPaths", new CardManager.CardFlightPath[0]);
-        TestEngine.Set(manager, "m_tokenCardTraits", new CardManager.CardTraitBinding[0]);
-        TestEngine.Set(manager, "m_unseenCardTraits", new CardManager.CardTraitBinding[0]);
-        CardManagerRarityAppearances appearances = gameObject.AddComponent<CardManagerRarityAppearances>();
-        TestEngine.Set(appearances, "m_bindings", new CardManagerRarityAppearances.Binding[0]);
-        TestEngine.Set(manager, "m_rarityAppearances", appearances);
-
-        GameObject frame = EngineLoop.CreatePrefab("CardFrame");
-        Model model = frame.AddComponent<Model>();
-        frame.AddComponent<Animator>();
-        TestEngine.Set(frame.AddComponent<AnimatedProp>(), "m_model", model);
-        CardTemplate template = frame.AddComponent<CardTemplate>();
-        // Every kind of card takes this frame.
-        foreach (System.Reflection.FieldInfo definitionField in typeof(CardManagerTemplates).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-        {
-            if (definitionField.FieldType.IsValueType && definitionField.FieldType.GetField("Template") != null)
-            {
-                object definition = System.Activator.CreateInstance(definitionField.FieldType);
-                definitionField.FieldType.GetField("Template").SetValue(definition, template);
-                definitionField.SetValue(templates, definition);
-            }
-        }
-
-        gameObject.SetActive(true);
+        CardManager manager = Boot.CardManager();
+        SceneLoader.Load();
         return manager;
     }
 

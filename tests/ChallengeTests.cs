@@ -40,8 +40,7 @@ public class ChallengeTests
     [Fact]
     public void ChallengeTiersOpenAsTheProfilesCompletedChallengesReachTheirRequisites()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         ProfileManager profileManager = AdventureScene.Create<ProfileManager>("ProfileManager");
         profileManager.SetPlayerProfile(0);
         ProfileData profile = profileManager.Profile;
@@ -146,8 +145,7 @@ public class ChallengeTests
     [Fact]
     public void RuleChangeTasksEquipAnInstanceOfTheLinkedRuleChangeAndTakeItOffAgain()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         Player player = AdventureScene.Player();
         RuleChange prefab = AdventureScene.Prefab<RuleChange>("NoHealing", r =>
         {
@@ -189,8 +187,7 @@ public class ChallengeTests
     [Fact]
     public void TrialBossCardsTakeAHarderVariantAndMoreSupportsOfTheSupportFactionAtHigherDifficulty()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         MonsterCard[] bosses = Enumerable.Range(0, 3).Select(i => AdventureScene.CardPrefab<MonsterCard>("ogre boss " + i)).ToArray();
         MonsterCard ogre = AdventureScene.CardPrefab<MonsterCard>("ogre");
         MonsterCard goblin = AdventureScene.CardPrefab<MonsterCard>("goblin");

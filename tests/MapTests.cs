@@ -36,8 +36,7 @@ public class MapTests
     [Fact]
     public void LayoutDataBuildsSlotsOnTheirCellsWithTheEntrysNeighboursLinked()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         Map map = AdventureScene.Map();
         MapLayoutData data = LayoutData();
 
@@ -73,8 +72,7 @@ public class MapTests
     [Fact]
     public void PlayerCanStepOnlyToANeighbouringSlotWithCards()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         Map map = AdventureScene.Map();
         map.CreateLayout(null, LayoutData(), false);
@@ -191,8 +189,7 @@ public class MapTests
     [Fact]
     public void VisibilityRangeHidesSlotsTheirCardsAndLoneWallsFurtherThanItsStepsFromThePlayer()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         Map map = AdventureScene.Map();
         map.CreateLayout(null, LayoutData(), false);
@@ -236,8 +233,7 @@ public class MapTests
     [Fact]
     public void SavedLayoutLoadsBackWithItsCardsVisibilityAndExit()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         EquipmentCard sword = AdventureScene.CardPrefab<EquipmentCard>("sword");
         Map map = AdventureScene.Map();
@@ -311,8 +307,7 @@ public class MapTests
     [Fact]
     public void AWallBetweenTwoSlotsBarsTheStepUntilItIsRemoved()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         MapWall wallPrefab = AdventureScene.Prefab<MapWall>("ruin", w => TestEngine.Set(w, "m_id", "ruin"));
         AssetManager.Instance.MapWalls.Add(wallPrefab);
@@ -349,8 +344,7 @@ public class MapTests
     [Fact]
     public void SlotAddedToALoadedLayoutJoinsItsPathsAndWalls()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         Map map = AdventureScene.Map();
         map.CreateLayout(null, LayoutData(), false);

@@ -35,8 +35,7 @@ public class PlayerCounterTests
     [Fact]
     public void TravelWalksTheShortestPathSlotBySlotUsingFoodForEachStep()
     {
-        TestEngine.Fresh();
-        AdventureScene.CardManagers();
+        CardFixture.Setup();
         Player player = MakePlayer(10);
         Map map = AdventureScene.Map();
         // A 3 x 2 layout with no slot on (1, 0), between the entry and the goal: the walk goes round.
