@@ -21,11 +21,7 @@ public class BossBattleTests
             // The deck builder's start, the nav bar's F3: the pointer on it, and a click.
             NavBarButton start = ((NavBar<SelectionNavBar.ControlSet>)UI2D.Instance.PrimaryNavBar).ControlSet.F3Button;
             CombatScene.RunUntil(() => start.Action != null, 120, "the deck builder offers its start");
-            UICamera.hoveredObject = start.gameObject;
-            Input.SetKey(KeyCode.Mouse0, true);
-            EngineLoop.RunFrame();
-            Input.SetKey(KeyCode.Mouse0, false);
-            EngineLoop.RunFrame();
+            CardTableScene.PointAndClick(start);
             CombatScene.RunUntil(() => CombatScene.InState<GameState_BossBattle_In>(), 60, "the battle begins");
             CombatScene.RunUntil(() => CombatScene.InState<GameState_Level_Play>(), 3000, "the battle is in level play");
             Assert.Equal(CombatScene.BossSceneName, LevelManager.Instance.LastLoadedSceneName);

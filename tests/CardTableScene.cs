@@ -173,6 +173,16 @@ internal static class CardTableScene
     }
 
     /// <summary>
+    /// A button meant for the mouse (the nav bar's) clicked: the pointer on it (the interface
+    /// camera's hovered object: the stand-in has no pointer to move), Mouse0 pressed and let go.
+    /// </summary>
+    internal static void PointAndClick(Component a_button)
+    {
+        UICamera.hoveredObject = a_button.gameObject;
+        Press(p => Input.SetKey(KeyCode.Mouse0, p));
+    }
+
+    /// <summary>
     /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
     /// Return and Escape through the engine's input, which the interface camera sends to the
     /// hovered button.
@@ -526,9 +536,10 @@ internal static class CardTableScene
         UIScoreDisplay scoreboard = SceneLoader.Add<UIScoreDisplay>(scoreMenu.gameObject, "Scoreboard");
         UISelectableGroup scoreButtons = SceneLoader.Add<UISelectableGroup>(scoreboard.gameObject, "Buttons");
         SceneLoader.Set(scoreboard, "m_selectableGroup", scoreButtons);
-        foreach (string button in new[] { "m_continueButton", "m_restartButton", "m_companionButton" })
+        string[] scoreButtonFields = { "m_continueButton", "m_restartButton", "m_companionButton" };
+        for (int i = 0; i < scoreButtonFields.Length; i++)
         {
-            SceneLoader.Set(scoreboard, button, SceneLoader.Add<UISelectable>(scoreButtons.gameObject, button));
+            SceneLoader.Set(scoreboard, scoreButtonFields[i], Widgets.Button(scoreButtons.gameObject, scoreButtonFields[i], i));
         }
         foreach (string label in new[] { "m_scoreLabel", "m_bestScoreLabel", "m_companionLabel" })
         {

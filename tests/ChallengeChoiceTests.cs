@@ -11,11 +11,6 @@ using Xunit;
 /// </summary>
 public class ChallengeChoiceTests
 {
-    private static void Click(Component a_component)
-    {
-        a_component.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-    }
-
     private static void Press(System.Action<bool> a_key)
     {
         a_key(true);
@@ -108,8 +103,9 @@ public class ChallengeChoiceTests
         Assert.True(deckBuilder.IsActive);
         Assert.Same(modeGroup, selection.SelectedGroup);
 
-        // Backing out of the deck builder (the interface camera's Escape falls through to the
-        // mode group) returns to the map, where the challenge is chosen again, in place of the last.
+        // Backing out of the deck builder (Escape falls through to the mode group, where nothing
+        // is hovered for the interface camera to send it to) returns to the map, where the
+        // challenge is chosen again, in place of the last.
         modeGroup.FallthroughSelectable.gameObject.SendMessage("OnKey", KeyCode.Escape, SendMessageOptions.DontRequireReceiver);
         EngineLoop.RunFrames(60);
         Assert.False(deckBuilder.gameObject.activeSelf);
@@ -126,7 +122,7 @@ public class ChallengeChoiceTests
         Assert.False(companionMode.gameObject.activeSelf);
 
         NavBarButton start = UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>().First(b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
-        Click(start);
+        CardTableScene.PointAndClick(start);
         EngineLoop.RunFrames(120);
         CardTableScene.AssertNoErrors();
         Assert.Same(setupState, game.ActiveGameState);

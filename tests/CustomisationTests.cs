@@ -182,7 +182,7 @@ public class CustomisationTests
 
             // Play (the nav bar's F3, clicked) ends the customisation.
             NavBarButton play = System.Array.Find(UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>(), b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
-            play.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+            CardTableScene.PointAndClick(play);
             CombatScene.RunUntil(CombatScene.InState<GameState_Start>, 3000, "the game starts again");
             Assert.Equal(1, ProfileManager.Instance.Profile.CustomisationData.Colour);
             Assert.True(ProfileManager.Instance.Profile.CustomisationData.ColourSet);

@@ -22,6 +22,11 @@ public class DialogueTests
         SceneLoader.Add<Transition>(m_screenMenu.gameObject, "Fade");
         m_screen = SceneLoader.Add<UISelectableGroup>(SceneLoader.Root("ScreenButtons"));
         m_play = SceneLoader.Add<UISelectable>(m_screen.gameObject, "Play");
+        // The input, which the interface's input poller turns into navigation, and the interface
+        // camera, which sends Return to the hovered object.
+        SceneLoader.Add<GlobalStrings>(SceneLoader.Root("GlobalStrings"));
+        SceneLoader.Add<UIInputManager>(SceneLoader.Add<Fentera.InputManager>(SceneLoader.Root("InputManager")).gameObject);
+        SceneLoader.Add<UICamera>(SceneLoader.Add<Camera>(SceneLoader.Root("UICamera")).gameObject);
         SceneLoader.Load();
         EngineLoop.RunFrame();
 
@@ -47,6 +52,17 @@ public class DialogueTests
         return dialogue;
     }
 
+    /// <summary>
+    /// A key pressed and let go, as a player presses it.
+    /// </summary>
+    private static void Press(System.Action<bool> a_key)
+    {
+        a_key(true);
+        EngineLoop.RunFrame();
+        a_key(false);
+        EngineLoop.RunFrame();
+    }
+
     private static UISelection Main
     {
         get { return UISelectionManager.GetSelection(SelectionCategory.Main); }
@@ -67,12 +83,13 @@ public class DialogueTests
         Assert.False(UISelection.TrySetGroup(m_screen));
         EngineLoop.RunFrames(20);
 
-        yes.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.Equal(new List<string> { "yes" }, chosen);
         Assert.True(Dialogue.IsOpen(dialogue));
 
-        UIInputManager.OnNavigate(InputButton.Down);
-        Main.HoveredObject.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
+        Assert.Equal("No", Main.HoveredObject.name);
+        Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.False(Dialogue.IsOpen(dialogue));
         Assert.Same(m_play, Main.HoveredObject);
         Assert.Same(m_screen, Main.LockedGroup);

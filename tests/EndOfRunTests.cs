@@ -12,11 +12,6 @@ using Xunit;
 /// </summary>
 public class EndOfRunTests
 {
-    private static void Click(Component a_button)
-    {
-        a_button.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-    }
-
     /// <summary>
     /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
     /// Return through the engine's input, which the interface camera sends to the hovered button.
@@ -89,14 +84,15 @@ public class EndOfRunTests
         Assert.Equal("lantern", Assert.Single(DeckManager.Instance.CardSetModifierContainer.Cards).CardData.Id);
 
         // The board counts the score up, then takes the selection. The player steps the
-        // companion on twice, to the second of the deck, and restarts.
+        // companion on twice (its button, the third, Down from the first), to the second of the
+        // deck, and restarts (Up).
         UISelectable[] buttons = scoreboard.GetComponentsInChildren<UISelectable>();
         CardTableScene.RunUntil(() => UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup == buttons[0].Group);
         Assert.Equal("40", scoreboard.GetComponentsInChildren<UILabel>()[0].text);
-        Click(buttons[2]);
-        Click(buttons[2]);
+        RunScene.Choose(buttons[2], Key.S, Key.S, Key.S);
+        RunScene.Choose(buttons[2]);
         Assert.Equal("falcon", scoreboard.CurrentCompanion.CardData.Id);
-        Click(buttons[1]);
+        RunScene.Choose(buttons[1], Key.W);
         // The table is swept: the cards orbiting the sweep pass through its trigger (the engine's
         // physics, which the stand-in has not), and the run starts again.
         CardTableDiscard sweep = UnityEngine.Object.FindObjectOfType<CardTableDiscard>();

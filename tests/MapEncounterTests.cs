@@ -45,8 +45,7 @@ public class MapEncounterTests
         Assert.Same(run.Options, RunScene.SelectedGroup);
 
         // The second option (navigated to) is picked: 50 gold.
-        UIInputManager.OnNavigate(InputButton.Down);
-        RunScene.Click(run.OptionButtons[1]);
+        RunScene.Choose(run.OptionButtons[1], InControl.Key.S);
         EngineLoop.RunFrames(300);
         CardTableScene.AssertNoErrors();
         Assert.Equal(50, Player.Instance.Gold.Get());

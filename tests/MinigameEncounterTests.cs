@@ -43,11 +43,11 @@ public class MinigameEncounterTests
         Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
         Assert.Equal(3, roller.ActiveDice.Count);
         Die marked = roller.ActiveDice[1];
-        RunScene.Click(marked);
+        RunScene.Choose(marked.GetComponent<UISelectable>(), InControl.Key.D, InControl.Key.D);
         Assert.True(marked.Marked);
         Quaternion[] before = roller.ActiveDice.Select(d => d.transform.rotation).ToArray();
         NavBarButton reroll = UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>().First(b => b.name == "m_f3Button" && b.gameObject.activeInHierarchy);
-        RunScene.Click(reroll);
+        CardTableScene.PointAndClick(reroll);
         EngineLoop.RunFrames(300);
         CardTableScene.AssertNoErrors();
         Assert.Equal(before[0], roller.ActiveDice[0].transform.rotation);
@@ -56,7 +56,7 @@ public class MinigameEncounterTests
 
         // No roll is left: the player carries on.
         Assert.Same(roller.SelectableGroup, RunScene.SelectedGroup);
-        RunScene.Click(roller.SelectableGroup.DefaultSelectable);
+        RunScene.Choose(roller.SelectableGroup.DefaultSelectable, InControl.Key.A);
         EngineLoop.RunFrames(300);
         CardTableScene.AssertNoErrors();
         Assert.Null(Encounter.Instance);
@@ -85,13 +85,13 @@ public class MinigameEncounterTests
         run.Start();
         // The dealer's flick (its "wheel_spin" event, not the wait for it to fail) spins the
         // wheel up to speed: then the player's press stops it.
-        RunScene.Click(run.Room.Selectable);
+        run.ChooseRoom();
         EngineLoop.RunFrames(200);
         CardTableScene.AssertNoErrors();
         Assert.Same(run.Wheel.SelectableGroup, RunScene.SelectedGroup);
         Assert.Equal(new[] { "lucky", "unlucky", "lucky", "unlucky" }, run.Wheel.Segments.Select(s => s.card.CardData.Id).ToArray());
         Card[] dealt = run.Wheel.Segments.Select(s => s.card).ToArray();
-        RunScene.Click(run.Wheel.SelectableGroup.DefaultSelectable);
+        RunScene.Choose(run.Wheel.SelectableGroup.DefaultSelectable, InControl.Key.S);
         EngineLoop.RunFrames(600);
         CardTableScene.AssertNoErrors();
         Assert.Null(Encounter.Instance);
@@ -125,7 +125,7 @@ public class MinigameEncounterTests
         result.m_conditions[0] = best;
         RunScene run = RunScene.Build(tree, b => b.SetValue("chance", ChanceType.HugeFailure));
         run.Start();
-        RunScene.Click(run.Room.Selectable);
+        run.ChooseRoom();
         for (int i = 0; i < 600 && RunScene.SelectedGroup != run.Pendulum.SelectableGroup; i++)
         {
             EngineLoop.RunFrame();
@@ -135,7 +135,7 @@ public class MinigameEncounterTests
 
         // Half a sweep on, the beam hangs straight down over the middle zone.
         EngineLoop.RunFrames(29);
-        RunScene.Click(run.Pendulum.SelectableGroup.DefaultSelectable);
+        RunScene.Choose(run.Pendulum.SelectableGroup.DefaultSelectable, InControl.Key.S);
         EngineLoop.RunFrames(600);
         CardTableScene.AssertNoErrors();
         Assert.Null(Encounter.Instance);

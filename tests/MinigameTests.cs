@@ -35,7 +35,7 @@ public class MinigameTests
         tree.ConnectNodes(RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.RoundRobin, cards)), RunScene.Action(tree, Wheel(WheelSpinTask.SHUFFLE_TYPE.ListByList, cards)));
         RunScene run = RunScene.Build(tree);
         run.Start();
-        RunScene.Click(run.Room.Selectable);
+        run.ChooseRoom();
         EngineLoop.RunFrames(200);
         CardTableScene.AssertNoErrors();
         WheelOfFortune wheel = run.Wheel;
@@ -48,7 +48,7 @@ public class MinigameTests
         Assert.Equal(wheel.Segments.Select(s => s.card).ToList(), wheel.SpinContainer.Cards);
 
         // The player stops the first wheel; the second deals list by list.
-        RunScene.Click(wheel.SelectableGroup.DefaultSelectable);
+        RunScene.Choose(wheel.SelectableGroup.DefaultSelectable, InControl.Key.S);
         for (int i = 0; i < 1200 && wheel.Segments.Select(s => s.Id).SequenceEqual(new[] { "gain", "loot", "gain", "gain" }); i++)
         {
             EngineLoop.RunFrame();

@@ -53,9 +53,20 @@ internal class RunScene
         get { return Object.FindObjectOfType<Pendulum>(); }
     }
 
-    public static void Click(Component a_component)
+    /// <summary>
+    /// The player takes a_selectable with the keys, as a player does: a_keys (navigation keys,
+    /// through InControl) move the hover onto it (the first shows the hover on its group's
+    /// default, when nothing is hovered), and Return, which the interface camera sends to the
+    /// hovered object, takes it.
+    /// </summary>
+    public static void Choose(UISelectable a_selectable, params InControl.Key[] a_keys)
     {
-        a_component.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+        foreach (InControl.Key key in a_keys)
+        {
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(key, p));
+        }
+        Xunit.Assert.Same(a_selectable, UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
     }
 
     public static UISelectableGroup SelectedGroup
@@ -196,11 +207,20 @@ internal class RunScene
     }
 
     /// <summary>
+    /// The player chooses the encounter's room (the first key shows the hover on the map's default
+    /// slot, the side room; Up moves it to the room) and the counter goes there.
+    /// </summary>
+    public void ChooseRoom()
+    {
+        Choose(Room.Selectable, InControl.Key.D, InControl.Key.W);
+    }
+
+    /// <summary>
     /// The player chooses the encounter's room and the counter goes there.
     /// </summary>
     public void EnterRoom()
     {
-        Click(Room.Selectable);
+        ChooseRoom();
         EngineLoop.RunFrames(300);
     }
 }

@@ -11,11 +11,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-    private static void Click(Component a_component)
-    {
-        a_component.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-    }
-
     private static EquipmentCard EquipmentPrefab(string a_id, int a_gold)
     {
         WeaponRef weapon = AdventureScene.Prefab<WeaponRef>(a_id + " ref");
@@ -95,22 +90,23 @@ public class ShopTests
         CardTableScene.Choose("Continue");
         CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
 
-        // The player goes to the merchant's slot: the shop lays out its stock, each card under
-        // its price.
+        // The player goes to the merchant's slot (the first key shows the hover on it): the shop
+        // lays out its stock, each card under its price.
         MapLayoutSlot merchantSlot = Map.Instance.MapLayout.GetSlot(1, 0);
         CardTableScene.RunUntil(() => merchantSlot.Selectable.IsValid);
-        Click(merchantSlot.Selectable);
+        RunScene.Choose(merchantSlot.Selectable, InControl.Key.D);
         CardChoice choice = UI3D.Instance.CardChoice;
         CardTableScene.RunUntil(() => UIShop.Instance.GetComponentsInChildren<UILabel>().Length == 2, 30f);
         Assert.Equal(new[] { "5", "6" }, UIShop.Instance.GetComponentsInChildren<UILabel>().Select(l => l.text).OrderBy(t => t));
 
-        // The sword is examined, then confirmed: it costs 6 of the 10 gold.
+        // The sword is examined, then confirmed (in the row, then in the zoom, the first key shows
+        // the hover on it): it costs 6 of the 10 gold.
         Card chosen = choice.Container.Cards.First(c => c.CardData.Id == "sword");
-        CardTableScene.RunUntil(() => chosen.Selectable.IsValid);
-        Click(chosen.Selectable);
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
+        CardTableScene.RunUntil(() => selection.SelectedGroup == choice.Container.SelectableGroup && !selection.IsBlocked && chosen.Selectable.IsValid);
+        RunScene.Choose(chosen.Selectable, InControl.Key.D);
         CardTableScene.RunUntil(() => selection.SelectedGroup == UI3D.Instance.CardZoom.Container.SelectableGroup && !selection.IsBlocked && chosen.Selectable.IsValid);
-        Click(chosen.Selectable);
+        RunScene.Choose(chosen.Selectable, InControl.Key.D);
         CardTableScene.RunUntil(() => Encounter.Instance == null, 30f);
         Assert.Equal(4, Player.Instance.Gold.Get());
     }
