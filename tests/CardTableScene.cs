@@ -12,12 +12,12 @@ using Xunit;
 
 /// <summary>
 /// The game past its start screen: the card table scene ("card_table" of the bundle "cardtable",
-/// the default of CardTableLoader.m_cardTableScenes), whose objects are built in code as it loads,
-/// the game's content registered in the bundles that the asset manager loads its libraries from,
-/// and the profile file as an earlier session saved it. The game is booted as the start boots it
-/// (Boot) and enters the table through its own states, from the start screen's New Game or
-/// Continue. Art is missing: a model is a bare object with a renderer and a collider. What the
-/// game logs as an error or an exception past the start screen fails the test.
+/// the default of CardTableLoader.m_cardTableScenes), whose game objects are built in code as it
+/// first loads, the game's content registered in the bundles that the asset manager loads its
+/// libraries from, and the profile file as an earlier session saved it. The game is booted as the
+/// start boots it (Boot) and enters the table through its own states, from the start screen's New
+/// Game or Continue. Art is missing: a model is a bare object with a renderer and a collider. What
+/// the game logs as an error or an exception past the start screen fails the test.
 /// </summary>
 internal static class CardTableScene
 {
@@ -32,7 +32,6 @@ internal static class CardTableScene
 
     private static readonly List<string> s_errors = new List<string>();
     private static AssetBundleTests.BundleFolder s_bundles;
-    private static GameObject s_menus;
     private static CardMark s_dealerMark;
     private static HealthStatCard s_healthCard;
     private static Action<GameObject> s_tableParts;
@@ -388,7 +387,7 @@ internal static class CardTableScene
     /// <summary>
     /// A bare model: a renderer, a collider and an animator with no clips.
     /// </summary>
-    internal static Model ModelPrefab(string a_name)
+    private static Model ModelPrefab(string a_name)
     {
         return AdventureScene.Prefab<Model>(a_name, AddModelParts);
     }
@@ -396,7 +395,7 @@ internal static class CardTableScene
     /// <summary>
     /// A bare model of the scene's, on a child of a_prop.
     /// </summary>
-    internal static Model Model(GameObject a_prop)
+    private static Model Model(GameObject a_prop)
     {
         Model model = SceneLoader.Add<Model>(a_prop, "Model");
         AddModelParts(model);
@@ -517,7 +516,6 @@ internal static class CardTableScene
         SceneLoader.Set(nodePrefab, "m_AnimationTransform", nodePrefab.transform);
 
         GameObject menus = SceneLoader.Root("Menus");
-        s_menus = menus;
         MenuManager menuManager = MenuManager.Instance;
         SceneLoader.Set(menuManager, "m_mapMenu", Menu(menus, "MapMenu"));
         SceneLoader.Set(menuManager, "m_encounterMenu", Menu(menus, "EncounterMenu"));
@@ -1206,14 +1204,6 @@ internal static class CardTableScene
         UILabel label = SceneLoader.Add<UILabel>(a_parent, a_name);
         SceneLoader.Add<UILocalize>(label.gameObject);
         return label;
-    }
-
-    /// <summary>
-    /// The table's menu of that name.
-    /// </summary>
-    internal static Menu Menu(string a_name)
-    {
-        return Array.Find(s_menus.GetComponentsInChildren<Menu>(true), m => m.name == a_name);
     }
 
     private static Menu Menu(GameObject a_menuManager, string a_name)
