@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Fentera.Data;
 using InControl;
 using UnityEngine;
@@ -11,11 +12,6 @@ using Xunit;
 /// </summary>
 public class EndOfRunTests
 {
-    private static void Click(Component a_button)
-    {
-        a_button.gameObject.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-    }
-
     /// <summary>
     /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
     /// Return through the engine's input, which the interface camera sends to the hovered button.
@@ -28,6 +24,21 @@ public class EndOfRunTests
         EngineLoop.RunFrames(2);
     }
 
+    /// <summary>
+    /// The game's content that the run needs: the scored challenge, and two add-ons' tokens: one
+    /// whose reward is the two companions, and one found when the run is taken up again and again
+    /// when it ends.
+    /// </summary>
+    private static void Content()
+    {
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first", true));
+        TokenAppearance appearance = CardTableScene.TokenAppearance("gold");
+        Token.Data companions = CardTableScene.Reward(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), new StringLink(), null);
+        companions.Rewards.Add.AddRange(CardTableScene.Reward(CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn), new StringLink(), null).Rewards.Add);
+        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
+        CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("kennel_token", appearance, companions), CardTableScene.TokenAddon("lantern_token", appearance, CardTableScene.Reward(lantern, new StringLink(), null)));
+    }
+
     [Fact]
     public void AForfeitedRunIsScoredOnTheScoreboardAndARestartTakesTheCompanionPickedThere()
     {
@@ -36,16 +47,17 @@ public class EndOfRunTests
         SaveData run = CardTableScene.SavedRun(profile);
         run.PlayerData.RunScore.ChallengeCard = "first";
         run.PlayerData.RunScore.Entries.Add(new ScoreData.Entry { Category = ScoreCategoryEnum.CompletedAdventureCards, Id = "chest", Value = 40 });
+        // The player's deck holds two companions, the reward of an add-on's token owned.
+        profile.TokenOwners.Add("kennel_token");
+        profile.AddonTokenOwners.Add("kennel_token");
+        profile.DeckCardSetData.CardData.Add(new CompanionCardData { Id = "hound" });
+        profile.DeckCardSetData.CardData.Add(new CompanionCardData { Id = "falcon" });
         CardTableScene.Fresh(CardTableScene.Collection(profile));
-        ProfileManager profileManager = CardTableScene.Globals();
-        CardTableScene.Table(CardTableScene.CompanionCardPrefab("hound", CompanionType.Ariadne), CardTableScene.CompanionCardPrefab("falcon", CompanionType.Colbjorn));
-        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first", true));
-        // An add-on's token: found when the run is taken up again and again when it ends.
-        EncounterCard lantern = CardTableScene.EncounterCardPrefab("lantern");
-        CardTableScene.FreeAddonSet(CardTableScene.TokenAddon("lantern_token", CardTableScene.TokenAppearance("gold"), CardTableScene.Reward(lantern, new StringLink(), null)));
-
-        CardTableScene.Game(typeof(GameState_Start), typeof(GameState_Map), typeof(GameState_Post));
+        Content();
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
         CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        ProfileManager profileManager = ProfileManager.Instance;
 
         // The player forfeits from the pause menu: Pause, Down to Forfeit (the first Down hovers
         // Resume), Return, and Return on the prompt's first option.
@@ -68,26 +80,40 @@ public class EndOfRunTests
         Assert.Null(profileManager.Profile.SaveData);
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.HighScores)));
-        Assert.Equal(new[] { "lantern_token" }, profileManager.Profile.AddonTokenOwners);
+        Assert.Equal(new[] { "kennel_token", "lantern_token" }, profileManager.Profile.AddonTokenOwners);
         Assert.Equal("lantern", Assert.Single(DeckManager.Instance.CardSetModifierContainer.Cards).CardData.Id);
 
         // The board counts the score up, then takes the selection. The player steps the
-        // companion on twice, to the second of the deck, and restarts.
+        // companion on twice (its button, the third, Down from the first), to the second of the
+        // deck, and restarts (Up).
         UISelectable[] buttons = scoreboard.GetComponentsInChildren<UISelectable>();
         CardTableScene.RunUntil(() => UISelectionManager.GetSelection(SelectionCategory.Main).SelectedGroup == buttons[0].Group);
         Assert.Equal("40", scoreboard.GetComponentsInChildren<UILabel>()[0].text);
-        Click(buttons[2]);
-        Click(buttons[2]);
+        RunScene.Choose(buttons[2], Key.S, Key.S, Key.S);
+        RunScene.Choose(buttons[2]);
         Assert.Equal("falcon", scoreboard.CurrentCompanion.CardData.Id);
-        Click(buttons[1]);
-        CardTableScene.RunUntil(() => Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0, 30f);
+        RunScene.Choose(buttons[1], Key.W);
+        // The table is swept: the cards orbiting the sweep pass through its trigger (the engine's
+        // physics, which the stand-in has not), and the run starts again.
+        CardTableDiscard sweep = UnityEngine.Object.FindObjectOfType<CardTableDiscard>();
+        CardContainer orbit = sweep.GetComponentsInChildren<CardParticleContainerController>()[0].Container;
+        CardTableScene.RunUntil(() =>
+        {
+            foreach (Card card in orbit.Cards.ToArray())
+            {
+                sweep.gameObject.SendMessage("OnTriggerEnter", card.GetComponentInChildren<Collider>(), SendMessageOptions.DontRequireReceiver);
+            }
+            return Challenge.Instance.PlayerDeckData.CompanionCardData.Count > 0;
+        }, 30f);
         Assert.Equal("falcon", Assert.Single(Challenge.Instance.PlayerDeckData.CompanionCardData).Id);
 
         // The next session finds the run ended and scored in the profile file.
         Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
         CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
         CardTableScene.NextSession();
-        profileManager = CardTableScene.Globals();
+        Content();
+        CardTableScene.Boot();
+        profileManager = ProfileManager.Instance;
         Assert.Null(profileManager.Profile.SaveData);
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
     }
