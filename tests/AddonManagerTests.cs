@@ -63,7 +63,8 @@ public class AddonManagerTests
             Assert.Equal(1, updates);
             Assert.True(paid.IsUnlocked);
             Assert.Empty(AddonManager.GetNewUnseenPaidAddons(collection));
-            RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO, 600);
+            // The file is written on a worker thread: waited for in time, not in frames.
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { EngineLoop.RunFrame(); return !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO; }, 10000));
             Assert.Contains(paid.AssetId, File.ReadAllText(Path.Combine(Application.persistentDataPath, ProfileUtils.PlayerProfileName + ".profile")));
 
             SteamApps.SetDlcInstalledForTest(new AppId_t(paid.StoreId), false);

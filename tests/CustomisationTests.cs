@@ -188,7 +188,7 @@ public class CustomisationTests
             Assert.True(ProfileManager.Instance.Profile.CustomisationData.ColourSet);
             Assert.Equal(new[] { "campfire" }, ChallengeMap.Instance.ChallengeCardContainer.Cards.Select(c => c.CardData.Id));
             Fentera.Platform.IPlatform platform = Fentera.Platform.PlatformLocator.GetCurrentPlatform();
-            CombatScene.RunUntil(() => !platform.PerformingAsyncIO, 600, "the profile is saved");
+            CardTableScene.RunUntil(() => !platform.PerformingAsyncIO);
         }
 
         // The next session reads the colour from the profile file.

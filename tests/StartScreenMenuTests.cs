@@ -67,7 +67,7 @@ public class StartScreenMenuTests
         RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Slot1", 600);
         Press(p => Input.SetKey(KeyCode.Return, p));
         RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Ok", 600);
-        RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO, 600);
+        CardTableScene.RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO);
         Assert.Contains(BundlePlaceholders.InitialCard, File.ReadAllText(Path.Combine(dataPath, "profile.profile")));
 
         Press(p => Input.SetKey(KeyCode.Return, p));
