@@ -29,21 +29,6 @@ public class AchievementManagerTests
         return task.ExecuteAction(Agent.Null, blackboard, null);
     }
 
-    private static void RunUntil(Func<bool> a_condition, int a_maxFrames)
-    {
-        for (int i = 0; i < a_maxFrames && !a_condition(); i++)
-            EngineLoop.RunFrame();
-        Assert.True(a_condition());
-    }
-
-    private static void Press(Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
-    }
-
     /// <summary>
     /// A player saved on a slot played with mods: at the start screen the counts add up; Continue
     /// goes through the mods dialog, whose Play enters GameState_Profile, and from then on the
@@ -58,7 +43,7 @@ public class AchievementManagerTests
         Boot.Build();
         Assert.True(Boot.RunToStartScreen(3600));
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-        RunUntil(() => selection.HoveredObject != null, 600);
+        StartScreenMenuTests.RunUntil(() => selection.HoveredObject != null, 600);
         int start = Stat();
 
         Assert.Equal(Status.Success, ReportCount(2));
@@ -66,10 +51,10 @@ public class AchievementManagerTests
         Assert.Equal(start + 5, Stat());
 
         Assert.Equal("Continue", selection.HoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
-        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Play", 600);
-        Press(p => Input.SetKey(KeyCode.Return, p));
-        RunUntil(() => Boot.StatesEntered.Contains("GameState_Profile"), 600);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        StartScreenMenuTests.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Play", 600);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        StartScreenMenuTests.RunUntil(() => Boot.StatesEntered.Contains("GameState_Profile"), 600);
         EngineLoop.RunFrame();
 
         Assert.Equal(Status.Success, ReportCount(4));

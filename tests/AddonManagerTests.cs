@@ -11,21 +11,6 @@ using Xunit;
 /// </summary>
 public class AddonManagerTests
 {
-    private static void RunUntil(Func<bool> a_condition, int a_maxFrames)
-    {
-        for (int i = 0; i < a_maxFrames && !a_condition(); i++)
-            EngineLoop.RunFrame();
-        Assert.True(a_condition());
-    }
-
-    private static void Press(Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
-    }
-
     /// <summary>
     /// The store's page of the start's paid add-on, not owned; its Claim opens the platform's store
     /// and waits for the purchase, which the page then shows once (the add-on seen, and saved), and
@@ -38,28 +23,28 @@ public class AddonManagerTests
         Boot.Build();
         Assert.True(Boot.RunToStartScreen(3600));
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
-        RunUntil(() => selection.HoveredObject != null, 600);
+        StartScreenMenuTests.RunUntil(() => selection.HoveredObject != null, 600);
         AddonSet paid = System.Linq.Enumerable.Single(AssetManager.Instance.AddonSets.Assets);
         Fentera.Data.ProfileCollectionData collection = ProfileManager.Instance.ProfileCollection;
 
         for (int i = 0; i < 3; i++)
-            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         Assert.Equal("Store", selection.HoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
-        RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Claim", 600);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        StartScreenMenuTests.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Claim", 600);
         Assert.False(paid.IsUnlocked);
         Assert.Empty(AddonManager.GetNewUnseenPaidAddons(collection));
         int updates = 0;
         AddonManager.Instance.OnAddonsUpdated += () => updates++;
 
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(130);
         Assert.Equal(0, updates);
         try
         {
             // Bought in the platform's store.
             SteamApps.SetDlcInstalledForTest(new AppId_t(paid.StoreId), true);
-            RunUntil(() => collection.SeenPaidAddons.Contains(paid.AssetId), 600);
+            StartScreenMenuTests.RunUntil(() => collection.SeenPaidAddons.Contains(paid.AssetId), 600);
             Assert.Equal(1, updates);
             Assert.True(paid.IsUnlocked);
             Assert.Empty(AddonManager.GetNewUnseenPaidAddons(collection));

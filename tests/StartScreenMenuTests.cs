@@ -16,19 +16,12 @@ using Xunit;
 /// </summary>
 public class StartScreenMenuTests
 {
-    private static void RunUntil(Func<bool> a_condition, int a_maxFrames)
+    /// <summary>Runs frames until a_condition, for a_maxFrames at most.</summary>
+    internal static void RunUntil(Func<bool> a_condition, int a_maxFrames)
     {
         for (int i = 0; i < a_maxFrames && !a_condition(); i++)
             EngineLoop.RunFrame();
         Assert.True(a_condition());
-    }
-
-    private static void Press(Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
     }
 
     /// <summary>
@@ -53,24 +46,24 @@ public class StartScreenMenuTests
         Assert.Equal("NewGame", selection.HoveredObject.name);
         Assert.Same(buttons, selection.LockedGroup);
 
-        Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         Assert.Equal("Settings", selection.HoveredObject.name);
-        Press(p => InControl.InputManager.SetKeyPressed(Key.W, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.W, p));
         Assert.Equal("NewGame", selection.HoveredObject.name);
 
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         RunUntil(() => Boot.StatesEntered.Count == 3, 600);
         Assert.Equal(new List<string> { "GameState_Init", "GameState_StartScreen", "GameState_Profile" }, Boot.StatesEntered);
 
         // The first slot; the profile update gives the new player its initial deck and saves it,
         // then tells of the update in a dialogue.
         RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Slot1", 600);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Ok", 600);
         CardTableScene.RunUntil(() => !Fentera.Platform.PlatformLocator.GetCurrentPlatform().PerformingAsyncIO);
         Assert.Contains(BundlePlaceholders.InitialCard, File.ReadAllText(Path.Combine(dataPath, "profile.profile")));
 
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         CardTableScene.RunUntil(() => Boot.StatesEntered.Count == 5);
         Assert.Equal(new List<string> { "GameState_Init", "GameState_StartScreen", "GameState_Profile", "GameState_Start", "GameState_Intro" }, Boot.StatesEntered);
         Assert.True(SceneManager.GetSceneByName(CardTableScene.SceneName).isLoaded);
@@ -91,12 +84,12 @@ public class StartScreenMenuTests
         Player player = Player.Instance;
 
         // Down from the top to Exit: Forfeit, disabled without a run, is passed over.
-        Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
         RunUntil(() => !MenuManager.Instance.IsTransitioning, 600);
         for (int i = 0; i < 5; i++)
-            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         Assert.Equal("Exit", UISelectionManager.GetSelection(SelectionCategory.Pause).HoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
 
         RunUntil(() => Boot.StatesEntered.Count == 4 && Boot.IsAtStartScreen, 3600);
         Assert.Equal(new List<string> { "GameState_Init", "GameState_StartScreen", "GameState_Init", "GameState_StartScreen" }, Boot.StatesEntered);
