@@ -140,16 +140,16 @@ public class GameState_Customisation_In : GameState, ITransition, IUISelectionOb
 
             yield return StartCoroutine(LoadLevel());
 
-            // Load actual companions
-            CustomisationManager.Instance.ApplyCompanionEffects();
-
-            yield return StartCoroutine(LevelTransition());
-
             if (Origin == CustomisationOrigin.CardTable)
             {
+                // Load actual companions
+                CustomisationManager.Instance.ApplyCompanionEffects();
+
                 // The encounter's cards went in as into a combat, so the way back is a combat's.
                 Origin = CustomisationOrigin.Combat;
             }
+
+            yield return StartCoroutine(LevelTransition());
         }
 
         CompleteStartup();

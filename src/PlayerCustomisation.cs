@@ -599,7 +599,7 @@ public class PlayerCustomisation : MonoBehaviour
 			m_helmModelPrefab = helmModelPrefab.GetComponent<Model>();
 		}
 		
-		// Null marks the rebuild as finished. WaitForCache and Cache rely on it.
+		// Both mark the rebuild as finished: Cache relies on the flag, WaitForCache on the null.
 		m_cacheFinished = true;
 		m_cacheCoroutine = null;
 	}

@@ -119,7 +119,7 @@ public static class Prefabs
     /// <summary>
     /// The sound manager: the mixer and a channel of each type, whose volumes come from the settings.
     /// </summary>
-    public static GameObject SoundManager()
+    private static GameObject SoundManager()
     {
         GameObject prefab = SceneLoader.Prefab("SoundManager");
         SoundManager sound = SceneLoader.Add<SoundManager>(prefab);
