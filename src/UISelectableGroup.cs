@@ -15,6 +15,7 @@ public class UISelectableGroup : MonoBehaviour, IUISelectionObject
     [SerializeField] private UISelectable m_defaultSelectable;
     [SerializeField] private UISelectable m_fallthroughSelectable;
     [SerializeField] private bool m_useHistory = true;
+    [SerializeField] private StringLink m_cancelContextText;
 
     /// <summary>
     /// Raised with true when the group takes the selection and false when it loses it.
@@ -31,6 +32,7 @@ public class UISelectableGroup : MonoBehaviour, IUISelectionObject
     private readonly List<UISelectable> m_selectables = new List<UISelectable>();
     private readonly List<UISelectableGroup> m_groups = new List<UISelectableGroup>();
     private UISelectable m_lastHovered;
+    private IStringLibraryReader m_cancelText;
 
     #endregion
 
@@ -43,7 +45,16 @@ public class UISelectableGroup : MonoBehaviour, IUISelectionObject
     public IStringLibraryReader TitleContextText { get; set; }
     public object[] TitleContextParams { get; set; }
     public IStringLibraryReader SelectContextText { get; set; }
-    public IStringLibraryReader CancelContextText { get; set; }
+
+    /// <summary>
+    /// The cancel text set on the group, or else the one the scene gives it.
+    /// </summary>
+    public IStringLibraryReader CancelContextText
+    {
+        get { return m_cancelText ?? m_cancelContextText; }
+        set { m_cancelText = value; }
+    }
+
     public StringLibrary ContextStringLibrary { get; set; }
 
     /// <summary>

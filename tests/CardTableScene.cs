@@ -958,6 +958,7 @@ internal static class CardTableScene
         SceneLoader.Set(stateMachine, "m_states", new DeckBuilderState[] { selectMode, startGame });
         SceneLoader.Set(deckBuilder, "m_stateMachine", stateMachine);
         UISelectableGroup modeGroup = SceneLoader.Add<UISelectableGroup>(deckBuilder.gameObject, "Modes");
+        SceneLoader.Set(modeGroup, "m_cancelContextText", new StringLink());
         SceneLoader.Set(deckBuilder, "m_modeSelectableGroup", modeGroup);
         CompanionDeckBuilderMode companionMode = SceneLoader.Add<CompanionDeckBuilderMode>(modeGroup.gameObject, "Companion");
         companionMode.gameObject.SetActive(false);

@@ -11,14 +11,6 @@ using Xunit;
 /// </summary>
 public class ChallengeChoiceTests
 {
-    private static void Press(System.Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
-    }
-
     /// <summary>
     /// A challenge card prefab, in the bundle of the asset manager's cards, whose dungeon needs no
     /// companion and whose challenge has an introduction: the splash of its picture (in the bundle
@@ -87,32 +79,31 @@ public class ChallengeChoiceTests
 
         // The second tier is not open: its tab (D moves the hover there, Return chooses) makes
         // nothing; the first's makes its challenge and opens the deck builder.
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
         Assert.Same(tabs[1].Selectable, selection.HoveredObject);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(120);
         Assert.Null(Challenge.Instance);
         Assert.False(deckBuilder.IsActive);
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
         Assert.Same(tabs[0].Selectable, selection.HoveredObject);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(120);
         CardTableScene.AssertNoErrors();
         Assert.Equal("first", Challenge.Instance.Id);
         Assert.True(deckBuilder.IsActive);
         Assert.Same(modeGroup, selection.SelectedGroup);
 
-        // Backing out of the deck builder (Escape falls through to the mode group, where nothing
-        // is hovered for the interface camera to send it to) returns to the map, where the
-        // challenge is chosen again, in place of the last.
-        modeGroup.FallthroughSelectable.gameObject.SendMessage("OnKey", KeyCode.Escape, SendMessageOptions.DontRequireReceiver);
+        // Backing out of the deck builder with the nav bar's cancel button returns to the map,
+        // where the challenge is chosen again, in place of the last.
+        CardTableScene.PointAndClick(UI2D.Instance.PrimaryNavBar.GetComponentsInChildren<NavBarButton>().First(b => b.name == "m_cancelButton" && b.gameObject.activeInHierarchy));
         EngineLoop.RunFrames(60);
         Assert.False(deckBuilder.gameObject.activeSelf);
         Assert.Same(navGroup, selection.SelectedGroup);
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.A, p));
         Assert.Same(nav.GetComponentsInChildren<UIChallengeNavTab>()[0].Selectable, selection.HoveredObject);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(120);
         CardTableScene.AssertNoErrors();
         Assert.Equal("first", Challenge.Instance.Id);
