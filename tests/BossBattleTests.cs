@@ -39,7 +39,7 @@ public class BossBattleTests
             CombatScene.Click(Mouse.LeftButton);
             ActionProne prone = kallas.GetComponentInChildren<ActionProne>();
             CombatScene.RunUntil(() => prone.IsRunning && !prone.IsProne, 120, "Kallas lies on the ground");
-            CombatScene.Press(Key.F);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.F, p));
             Assert.True(CombatScene.PlayerAction<ActionMelee>("Finisher").IsRunning);
             Assert.Equal(BossBattleManager.State.FinishBoss, BossBattleManager.Instance.CurrentState);
             Animator kallasAnimator = kallas.GetComponent<Controller>().Model.Animator;

@@ -151,33 +151,32 @@ public class CustomisationTests
             scene.BuildChallengeMapCustomisation();
             UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Main);
             // From the game's section, whose challenges' tabs are up, Down goes to the menu's
-            // sections, onto the customisation's, which Return shows.
+            // sections, onto the customisation's, which Return shows, its tab hovered.
             UIChallengeNavTab challengeTab = null;
             CombatScene.RunUntil(() => (challengeTab = Object.FindObjectOfType<UIChallengeNavTab>()) != null && selection.SelectedGroup == challengeTab.Selectable.Group, 300, "the map's challenge tabs are up");
-            CombatScene.Press(InControl.Key.S);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
             Assert.Equal(UIChallengeMapMenu.Instance.GridSelectableGroup, selection.SelectedGroup);
-            Press(KeyCode.Return);
+            CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
             CombatScene.RunUntil(() => selection.SelectedGroup == scene.CustomisationTab.Selectable.Group, 300, "the customisation's tab is up");
-            CombatScene.Press(InControl.Key.D);
             Assert.Same(scene.CustomisationTab.Selectable, selection.HoveredObject);
-            Press(KeyCode.Return);
+            CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
             CombatScene.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Gender", 3000, "the customisation's slots are up");
             Assert.True(CombatScene.InState<GameState_Customisation>());
 
             // The colour slot (the fourth), and its second card in the carousel.
             for (int i = 0; i < 3; i++)
             {
-                CombatScene.Press(InControl.Key.D);
+                CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
             }
             Assert.Equal("Colour", selection.HoveredObject.name);
-            Press(KeyCode.Return);
+            CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
             CombatScene.RunUntil(() => selection.SelectedGroup != null && selection.SelectedGroup.name == "Cards", 300, "the colours are dealt");
-            CombatScene.Press(InControl.Key.D);
-            CombatScene.Press(InControl.Key.D);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.D, p));
             Assert.Equal("colour1", selection.HoveredObject.name);
             CustomisationModel model = CustomisationManager.Instance.CustomModelDisplay.CurrentModel;
             Assert.Equal(1, model.CurrentValues.GetValue(CustomisationCard.CustomisationType.Colour));
-            Press(KeyCode.Return);
+            CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
             CombatScene.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Colour", 300, "back to the slots");
 
             // Play (the nav bar's F3, clicked) ends the customisation.
@@ -198,15 +197,6 @@ public class CustomisationTests
         CardTableScene.RunUntil(() => profiles.IsProfileLoaded);
         profiles.LoadMostRecentSave();
         Assert.Equal(1, profiles.Profile.CustomisationData.Colour);
-    }
-
-    /// <summary>The player presses the key and lets it go, as the engine's input reads it.</summary>
-    private static void Press(KeyCode a_key)
-    {
-        Input.SetKey(a_key, true);
-        EngineLoop.RunFrame();
-        Input.SetKey(a_key, false);
-        EngineLoop.RunFrame();
     }
 
     private static Model FindHead(CustomisationModel a_model, Model a_prefab)

@@ -52,17 +52,6 @@ public class DialogueTests
         return dialogue;
     }
 
-    /// <summary>
-    /// A key pressed and let go, as a player presses it.
-    /// </summary>
-    private static void Press(System.Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrame();
-    }
-
     private static UISelection Main
     {
         get { return UISelectionManager.GetSelection(SelectionCategory.Main); }
@@ -83,13 +72,13 @@ public class DialogueTests
         Assert.False(UISelection.TrySetGroup(m_screen));
         EngineLoop.RunFrames(20);
 
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.Equal(new List<string> { "yes" }, chosen);
         Assert.True(Dialogue.IsOpen(dialogue));
 
-        Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(InControl.Key.S, p));
         Assert.Equal("No", Main.HoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.False(Dialogue.IsOpen(dialogue));
         Assert.Same(m_play, Main.HoveredObject);
         Assert.Same(m_screen, Main.LockedGroup);

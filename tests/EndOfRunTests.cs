@@ -1,29 +1,19 @@
-using System;
+using System.IO;
 using System.Linq;
 using Fentera.Data;
 using InControl;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The end of a run as GameState_Post plays it, after a forfeit through the pause screen: the run
 /// is scored into the profile and shown on the scoreboard, the tokens waiting are activated, the
-/// profile file keeps the run ended, and a restart takes the companion picked on the scoreboard.
+/// profile file keeps the run ended, the platform's leaderboard its score, and a restart takes the
+/// companion picked on the scoreboard.
 /// </summary>
 public class EndOfRunTests
 {
-    /// <summary>
-    /// A key pressed for a frame, as a player presses it: the navigation keys through InControl,
-    /// Return through the engine's input, which the interface camera sends to the hovered button.
-    /// </summary>
-    private static void Press(Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
-    }
-
     /// <summary>
     /// The game's content that the run needs: the scored challenge, and two add-ons' tokens: one
     /// whose reward is the two companions, and one found when the run is taken up again and again
@@ -62,18 +52,18 @@ public class EndOfRunTests
         // The player forfeits from the pause menu: Pause, Down to Forfeit (the first Down hovers
         // Resume), Return, and Return on the prompt's first option.
         CardTableScene.RunUntil(() => !MenuManager.Instance.IsTransitioning);
-        Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
         CardTableScene.RunUntil(() => !MenuManager.Instance.IsTransitioning);
         for (int i = 0; i < 4; i++)
         {
-            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         }
         Assert.Equal("Forfeit", UICamera.hoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         CardTableScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue) != null && !MenuManager.Instance.IsTransitioning);
         Assert.Same(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue), UICamera.hoveredObject.transform.GetComponentInParent<Dialogue>());
         Assert.Equal("Forfeit", UICamera.hoveredObject.name);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         UIScoreDisplay scoreboard = MenuManager.Instance.ScoreMenu.GetComponentInChildren<UIScoreDisplay>(true);
         CardTableScene.RunUntil(() => MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Primary) == MenuManager.Instance.ScoreMenu, 30f);
 
@@ -116,5 +106,11 @@ public class EndOfRunTests
         profileManager = ProfileManager.Instance;
         Assert.Null(profileManager.Profile.SaveData);
         Assert.Equal(40, ScoreUtils.CalculateTotal(Assert.Single(profileManager.Profile.ScoreHistory)));
+
+        // The platform keeps the run's score on its leaderboard, the challenge's and the
+        // companion's number (none: 0).
+        JObject stats = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "SteamLocalStats.json")));
+        JToken board = stats["Leaderboards"].Single(b => (string)b["Name"] == "first_0");
+        Assert.Equal(40, (int)Assert.Single(board["Entries"])["Score"]);
     }
 }

@@ -30,7 +30,7 @@ public class LevelOutTests
             player.OnHealed += (a_destroyable, a_heal) => heals.Add(a_heal.Amount);
             ActionDashAI dash = skeleton.GetComponentInChildren<ActionDashAI>();
             CombatScene.RunUntil(() => !dash.IsRunning && !CombatScene.PlayerAction<ActionHit>().IsRunning, 300, "the player is free to act");
-            CombatScene.Press(Key.Q);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.Q, p));
             CombatScene.RunUntil(() => heals.Count > 0, 60, "the amulet heals");
             Assert.Single(heals);
 

@@ -20,7 +20,7 @@ public class LevelPauseTests
             PauseMenuManager pause = MenuManager.Instance.PauseMenuManager;
 
             CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the play menu is in");
-            CombatScene.Press(Key.P);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
             CombatScene.RunUntil(() => !MenuManager.Instance.IsTransitioning, 120, "the pause menu opens");
             Assert.True(CombatScene.InState<GameState_Level_Pause>());
             Assert.Equal(PauseMenuManager.StateType.Pause, pause.CurrentState);
@@ -31,7 +31,7 @@ public class LevelPauseTests
             EngineLoop.RunFrames(30);
             Assert.Equal(paused, CombatEncounter.Instance.TimeElapsed);
 
-            CombatScene.Press(Key.P);
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
             CombatScene.RunUntil(() => pause.CurrentState == PauseMenuManager.StateType.Closed && !MenuManager.Instance.IsTransitioning, 120, "the pause menu closes");
             Assert.True(CombatScene.InState<GameState_Level_Play>());
             Assert.Null(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Pause));

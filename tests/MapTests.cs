@@ -105,14 +105,6 @@ public class MapTests
         return run;
     }
 
-    static void Press(System.Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrame();
-        a_key(false);
-        EngineLoop.RunFrames(2);
-    }
-
     /// <summary>
     /// The player moves the map's selection with a_keys to a_slot (the first key shows it on the
     /// map's default slot, the side room), takes it with Return, and the step (and what it meets)
@@ -120,12 +112,7 @@ public class MapTests
     /// </summary>
     static void Step(MapLayoutSlot a_slot, params InControl.Key[] a_keys)
     {
-        foreach (InControl.Key key in a_keys)
-        {
-            Press(p => InControl.InputManager.SetKeyPressed(key, p));
-        }
-        Assert.Same(a_slot.Selectable, UISelectionManager.GetSelection(SelectionCategory.Main).HoveredObject);
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        RunScene.Choose(a_slot.Selectable, a_keys);
         EngineLoop.RunFrames(300);
     }
 
@@ -236,6 +223,7 @@ public class MapTests
         CardFixture.Setup();
         FortuneCard fortune = AdventureScene.CardPrefab<FortuneCard>("fortune");
         EquipmentCard sword = AdventureScene.CardPrefab<EquipmentCard>("sword");
+        CardFixture.Decks("m_mapDeck", AdventureScene.Container("MapDeck"));
         Map map = AdventureScene.Map();
         MapLayoutData data = LayoutData();
         data.HorizontalWallData = new[] { new MapWallData(), new MapWallData(), new MapWallData { Visible = true, WallModel = "ruin" } };
@@ -247,7 +235,7 @@ public class MapTests
         RunVisibilityTask(1);
 
         MapLayoutData saved = layout.Save();
-        MapData mapData = new MapData { ExitSlotIndex = MapLayout.GetSlotIndex(layout, layout.ExitSlot) };
+        MapData mapData = map.Save();
         Object.Destroy(layout.gameObject);
         EngineLoop.RunFrames(1);
         map.CreateLayout(mapData, saved, true);

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using Fentera.Settings;
+using Fentera.Settings.Models;
 using InControl;
 using UnityEngine;
 using Xunit;
@@ -35,17 +37,9 @@ public class PauseMenuManagerTests
         m_settings = m_pauseMenu.GetComponentInChildren<PauseSubMenu>(true);
     }
 
-    private static void Press(Action<bool> a_key)
-    {
-        a_key(true);
-        EngineLoop.RunFrames(2);
-        a_key(false);
-        EngineLoop.RunFrame();
-    }
-
     private static void PressPause()
     {
-        Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.P, p));
     }
 
     /// <summary>Down until the selection hovers the button of that name.</summary>
@@ -53,7 +47,7 @@ public class PauseMenuManagerTests
     {
         UISelection selection = UISelectionManager.GetSelection(a_category);
         for (int i = 0; i < 10 && (selection.HoveredObject == null || selection.HoveredObject.name != a_button); i++)
-            Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         Assert.Equal(a_button, selection.HoveredObject.name);
     }
 
@@ -76,7 +70,7 @@ public class PauseMenuManagerTests
 
         // The pause screen's Switch User dialogue, above the pause menu, takes the button.
         HoverDown(SelectionCategory.Pause, "SwitchUser");
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(20);
         Menu dialogue = MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue);
         Assert.NotNull(dialogue);
@@ -86,7 +80,7 @@ public class PauseMenuManagerTests
         Assert.Same(dialogue, MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue));
         // Its Cancel closes it; then Pause closes the pause menu.
         HoverDown(SelectionCategory.Pause, "Cancel");
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         EngineLoop.RunFrames(20);
         Assert.Null(MenuManager.Instance.CurrentMenu(MenuManager.StackPriority.Dialogue));
 
@@ -97,15 +91,20 @@ public class PauseMenuManagerTests
         Assert.False(m_pauseMenu.gameObject.activeSelf);
     }
 
+    /// <summary>
+    /// The start screen's Settings opens the pause menu on its settings page: Down hovers its
+    /// first section, General, Return goes into its rows and Return on the first changes the
+    /// language. The cancel key goes back to the sections, and there it closes the menu that the
+    /// page was opened on; the change is kept for the next session.
+    /// </summary>
     [Fact]
-    public void SettingsOpensThePauseMenuOnItsSettingsPageAndLeavingThePageClosesIt()
+    public void SettingsOpensThePauseMenuOnItsSettingsPageWhoseChangeIsKeptAndLeavingThePageClosesIt()
     {
         BootWithPauseMenu();
         UISelection selection = UISelectionManager.GetSelection(SelectionCategory.Pause);
 
-        // The start screen's Settings button.
         HoverDown(SelectionCategory.Main, "Settings");
-        Press(p => Input.SetKey(KeyCode.Return, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
         Assert.Equal(PauseMenuManager.StateType.Pause, m_manager.CurrentState);
         Assert.Same(m_pauseMenu.Menu, PauseStackTop);
         EngineLoop.RunFrames(20);
@@ -113,11 +112,18 @@ public class PauseMenuManagerTests
         Assert.True(m_settings.gameObject.activeSelf);
         Assert.Same(m_settings.GridSelectableGroup, selection.SelectedGroup);
 
-        // Down hovers the page's first section; the cancel key on it goes back, which closes the
-        // menu that the page was opened on.
-        Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
         Assert.Same(m_settings.GridSelectableGroup, selection.HoveredObject.Group);
-        Press(p => Input.SetKey(KeyCode.Escape, p));
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(30);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(30);
+        Assert.Equal(TextLanguage.French, SettingsManager.Instance.GeneralSettings.Language);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Escape, p));
+        EngineLoop.RunFrames(30);
+        CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        Assert.Same(m_settings.GridSelectableGroup, selection.HoveredObject.Group);
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Escape, p));
         EngineLoop.RunFrames(20);
         Assert.Equal(PauseMenuManager.StateType.Closed, m_manager.CurrentState);
         Assert.Null(PauseStackTop);
@@ -129,5 +135,39 @@ public class PauseMenuManagerTests
         EngineLoop.RunFrames(20);
         Assert.True(m_pauseScreen.activeSelf);
         Assert.False(m_settings.gameObject.activeSelf);
+
+        TestEngine.Fresh();
+        Boot.Build();
+        Assert.True(Boot.RunToStartScreen(600));
+        Assert.Equal(TextLanguage.French, SettingsManager.Instance.GeneralSettings.Language);
+    }
+
+    /// <summary>
+    /// A volume lowered on the settings page takes effect on its channel at once: the Audio
+    /// section (Down three times), Return into its rows, and Left held on the first, MusicVolume.
+    /// </summary>
+    [Fact]
+    public void AVolumeLoweredOnTheSettingsPageTakesEffectOnItsChannelAtOnce()
+    {
+        BootWithPauseMenu();
+        HoverDown(SelectionCategory.Main, "Settings");
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(20);
+        for (int i = 0; i < 3; i++)
+        {
+            CardTableScene.Press(p => InControl.InputManager.SetKeyPressed(Key.S, p));
+        }
+        CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
+        EngineLoop.RunFrames(30);
+
+        InControl.InputManager.SetKeyPressed(Key.A, true);
+        EngineLoop.RunFrames(60);
+        InControl.InputManager.SetKeyPressed(Key.A, false);
+        EngineLoop.RunFrame();
+        float decibels;
+        SoundManager.Instance.Mixer.GetFloat("MusicVolume", out decibels);
+        Assert.True(decibels < 0f);
+        SoundManager.Instance.Mixer.GetFloat("SFXVolume", out decibels);
+        Assert.Equal(0f, decibels, 3);
     }
 }

@@ -5,15 +5,13 @@ using Fentera.Settings;
 using Fentera.Settings.Models;
 using Sapphire.PostProcess;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityStandardAssets.CinematicEffects;
 using Xunit;
 
 /// <summary>
 /// The settings and quality settings as GameState_Init loads them and the settings menu applies,
 /// reverts and saves them, seen where they take effect: the camera's effects (CameraQualityManager),
-/// the light's shadows (LightQualityManager), the engine's quality level, the sound channels'
-/// volumes and the language.
+/// the light's shadows (LightQualityManager), the engine's quality level and the language.
 /// </summary>
 public class SettingsTests
 {
@@ -26,7 +24,6 @@ public class SettingsTests
         public DepthOfField DepthOfField;
         public Glare Glare;
         public Light Light;
-        public AudioMixer Mixer;
     }
 
     private static void FreshMachine()
@@ -44,18 +41,9 @@ public class SettingsTests
         return level;
     }
 
-    private static SoundChannel Channel(SoundChannel.Type a_type)
-    {
-        SoundChannel channel = new SoundChannel();
-        TestEngine.Set(channel, "m_type", a_type);
-        TestEngine.Set(channel, "m_attenuateVariables", new string[0]);
-        return channel;
-    }
-
     /// <summary>
-    /// A fresh engine with the settings managers (two presets, High the default), the sound manager
-    /// with its channels, a camera whose effects and a light whose shadows the quality settings
-    /// control, as a scene holds them; then the boot, whose GameState_Init loads the settings (the
+    /// A fresh engine with the settings managers (two presets, High the default), a camera whose
+    /// effects and a light whose shadows the quality settings control, as a scene holds them; then the boot, whose GameState_Init loads the settings (the
     /// boot's global singletons leave the scene's managers in place), with its language manager.
     /// </summary>
     private static Session StartSession()
@@ -73,10 +61,6 @@ public class SettingsTests
             Level("High", DualLevelToggleQualitySetting.High, DualLevelToggleQualitySetting.High),
         });
         TestEngine.Set(session.Quality, "m_defaultQualityLevel", 1);
-        SoundManager sound = managers.AddComponent<SoundManager>();
-        session.Mixer = new AudioMixer();
-        TestEngine.Set(sound, "m_mixer", session.Mixer);
-        TestEngine.Set(sound, "m_channels", new[] { Channel(SoundChannel.Type.SFX), Channel(SoundChannel.Type.Voice), Channel(SoundChannel.Type.Music) });
         managers.SetActive(true);
 
         GameObject camera = new GameObject("Camera");
@@ -199,23 +183,5 @@ public class SettingsTests
         session.Quality.CameraSettings.Dithering = false;
         session.Quality.QualityLevelChanged();
         Assert.False(session.Quality.CameraSettings.Dithering);
-    }
-
-    [Fact]
-    public void AVolumeChangedInTheSettingsMenuTakesEffectOnItsChannelAtOnce()
-    {
-        FreshMachine();
-        Session session = StartSession();
-        float decibels;
-        Assert.True(session.Mixer.GetFloat("MusicVolume", out decibels));
-        Assert.Equal(0f, decibels, 3);
-
-        // The audio section applies each change at once.
-        session.Settings.AudioSettings.MusicVolume = 10f;
-        session.Settings.ApplyCurrentSettings(true);
-        session.Mixer.GetFloat("MusicVolume", out decibels);
-        Assert.Equal(-10f, decibels, 3);
-        session.Mixer.GetFloat("SFXVolume", out decibels);
-        Assert.Equal(0f, decibels, 3);
     }
 }
