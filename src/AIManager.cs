@@ -250,7 +250,10 @@ public class AIManager : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		AIManager.m_instance = null;
+		if (AIManager.m_instance == this)
+		{
+			AIManager.m_instance = null;
+		}
 	}
 
 	/// <summary>
