@@ -21,6 +21,9 @@ public class AISpawnerSurvival : AISpawner
     private List<AI> m_ai = new List<AI>();
     private List<AI> m_deadAI = new List<AI>();
 
+    private GameObject m_lastDestroyedObject;
+    private ICombatEffectContainer m_lastDestroyedContainer;
+
     public override IEnumerable<AI> AI
     {
         get { return m_ai; }
@@ -36,6 +39,11 @@ public class AISpawnerSurvival : AISpawner
     private void StopSpawning()
     {
         m_spawningStopped = true;
+
+        if (m_ai.Count == 0 && m_lastDestroyedObject != null)
+        {
+            Complete(m_lastDestroyedObject, m_lastDestroyedContainer);
+        }
     }
 
     private void OnAIDestroyed(Destroyable a_destroyable, ICombatEffectContainer a_container)
@@ -46,6 +54,8 @@ public class AISpawnerSurvival : AISpawner
         AI destroyedAI = a_destroyable.GetComponent<AI>();
         m_ai.Remove(destroyedAI);
         m_deadAI.Add(destroyedAI);
+        m_lastDestroyedObject = a_destroyable.gameObject;
+        m_lastDestroyedContainer = a_container;
 
         if (m_spawningStopped)
         {

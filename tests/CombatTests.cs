@@ -467,4 +467,40 @@ public class CombatTests
             CombatScene.AssertNoErrors();
         }
     }
+
+    /// <summary>
+    /// A room whose card brings its skeletons in waves for a while: the fight is won once that
+    /// time is up with every skeleton dead, although the wave that would replace them is still
+    /// waiting to come.
+    /// </summary>
+    [Fact]
+    public void ASurvivalFightIsWonWhenItsTimeRunsOutWithEveryEnemyDeadWhileTheNextWaveWaits()
+    {
+        using (CombatScene scene = new CombatScene())
+        {
+            scene.BuildTable();
+            scene.BuildSavedRun(100.0f);
+            // One skeleton at a time, each 4 s after the last died, for 7 s from the level-in.
+            AISpawnerSurvival waves = SceneLoader.Add<AISpawnerSurvival>(SceneLoader.Prefab("SkeletonWaves"));
+            AISpawner.Template template = new AISpawner.Template { Source = SceneLoader.Child(waves.gameObject, "Source").transform };
+            AIRefLink link = new AIRefLink();
+            link.Set(scene.Skeleton);
+            SceneLoader.Set(template, "m_refLink", link);
+            SceneLoader.Set(waves, "m_templates", new[] { template });
+            SceneLoader.Set(waves, "m_goal", 1);
+            SceneLoader.Set(waves, "m_delay", 4.0f);
+            SceneLoader.Set(waves, "m_interval", 1.0f);
+            SceneLoader.Set(waves, "m_duration", 7.0f);
+            SceneLoader.Set(scene.Monster, "m_aiSpawner", waves);
+            scene.EnterRoom();
+
+            // The first skeleton falls at once; the time runs out before the next one comes.
+            Object.FindObjectOfType<AI>().GetComponent<Destroyable>().ForceKill(null);
+            CombatScene.RunUntil(() => CombatEncounter.Instance.IsComplete, 300, "the fight is over once its time is up");
+            Assert.True(CombatEncounter.Instance.EncounterCompleteContext.Success);
+            Assert.Single(Object.FindObjectsOfType<AI>());
+            CombatScene.RunUntil(() => CombatScene.InState<GameState_Map>(), 3000, "the game is back on the map");
+            CombatScene.AssertNoErrors();
+        }
+    }
 }
