@@ -163,6 +163,10 @@ public class ActionDashMinotaur : Fentera.Action, IActionCondition, IActionParry
         OnParryWindowClose();
 
         m_lastDistance = 0.0f;
+        if (m_isPlayingAntic && animator != null)
+        {
+            animator.SetGlobalSpeed(1.0f);
+        }
         m_isPlayingAntic = false;
 
         StopAllCoroutines();
