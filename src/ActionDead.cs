@@ -65,6 +65,7 @@ public class ActionDead : Action {
 			return false;
 		}
 		m_time = Time.time;
+		m_lastDistance = 0f;
 		m_isFinisher = false;
 		m_hasAnimatorMove = false;
 		m_dieEffectFired = false;
