@@ -33,7 +33,7 @@ public class AddMapWallTask : ActionTask
 
         // With no location set, no wall is added, but the action still ends.
         if (!m_mapWallLocation.isNull)
-            m_mapWallLocation.value.AddWall(m_mapWallType.value.Id, true);
+            m_mapWallLocation.value.AddWall(!m_mapWallType.isNull ? m_mapWallType.value.Id : null, true);
 
         EndAction();
     }
