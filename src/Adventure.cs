@@ -467,7 +467,7 @@ public class Adventure : MonoBehaviour, IMapLayoutDataSource, IEncounterSource, 
 
 		// The tutorial pass of the setup encounter runs only before any adventure has been
 		// completed.
-		if (Challenge.Instance.AdventuresTrackingData.CompletedAdventures.Count == 0)
+		if (a_setupEncounter != null && Challenge.Instance.AdventuresTrackingData.CompletedAdventures.Count == 0)
 		{
 			CardTableManager.Instance.EncounterPanel.AttachEncounter(a_setupEncounter);
 			a_setupEncounter.Begin(a_card, () => { Setup_DeckBuild(a_card, a_setupEncounter, a_callback); });
