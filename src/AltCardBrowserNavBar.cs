@@ -159,8 +159,8 @@ public class AltCardBrowserNavBar : NavBar<AltCardBrowserNavBarControlSet>
 
 	public void SetControlActions(AltCardBrowserNavBarControlSet a_controlSet)
 	{
-		// Counts whole pages only. For example, 10 cards at page size 4 give 2.
-		int pageCount = Mathf.FloorToInt((float)m_browser.Container.Cards.Count / (float)m_browser.Layout.PageSize);
+		// Counts a partial last page as a page. For example, 10 cards at page size 4 give 3.
+		int pageCount = Mathf.CeilToInt((float)m_browser.Container.Cards.Count / (float)m_browser.Layout.PageSize);
 
 		if (a_controlSet.PrevPageButton != null)
 		{
