@@ -24,6 +24,8 @@ public class ArtCardTemplateComponent : CardTemplateComponent
 
     private Material m_cardArtMaterial;
 
+    private Material m_artMaterialCopy;
+
     private Coroutine m_loadCoroutine;
 
     private bool m_artHasLoaded;
@@ -55,6 +57,15 @@ public class ArtCardTemplateComponent : CardTemplateComponent
     private void Awake()
     {
         this.SetConfig(CardRarity.Common);
+    }
+
+    private void OnDestroy()
+    {
+        if (this.m_artMaterialCopy != null)
+        {
+            Destroy(this.m_artMaterialCopy);
+            this.m_artMaterialCopy = null;
+        }
     }
 
     private void OnEnable()
@@ -178,7 +189,17 @@ public class ArtCardTemplateComponent : CardTemplateComponent
                 // material unchanged.
                 Material material = new Material(this.m_cardArtMaterial);
                 material.SetTexture("_MainTex", asset);
+                Material previous = this.m_config.Texture.material;
                 this.m_config.Texture.material = material;
+                if (previous != null && previous == this.m_artMaterialCopy)
+                {
+                    if (this.m_textureMaterial == previous)
+                    {
+                        this.m_textureMaterial = material;
+                    }
+                    Destroy(previous);
+                }
+                this.m_artMaterialCopy = material;
                 this.m_config.Texture.enabled = true;
                 this.m_artHasLoaded = true;
             }
