@@ -35,6 +35,7 @@ public class ActionDashAI : Fentera.Action, IActionCondition, IActionParry, IAct
 	private bool m_countered = false;
 	private bool m_wasBlockable = false;
 	private CombatEffect[] m_cachedCombatEffects = null;
+	private Coroutine m_pause;
 
 	private AnimatorProxy Animator { get { return m_controller.Animator; } }
 	/// <summary>
@@ -369,13 +370,16 @@ public class ActionDashAI : Fentera.Action, IActionCondition, IActionParry, IAct
 		m_countered = true;
 		if (a_pause)
 		{
-			StartCoroutine(PlayPause());
+			m_pause = StartCoroutine(PlayPause());
 		}
 	}
 
 	public void CounterCancel()
 	{
-		StopCoroutine("PlayPause");
+		if (m_pause != null)
+		{
+			StopCoroutine(m_pause);
+		}
 		StartCoroutine(PlayUnpause());
 	}
 

@@ -25,6 +25,8 @@ public class BillboardEffectController : EffectController
 
     private bool m_hasPlayed;
 
+    private Coroutine m_fadeIn;
+
     /// <summary>
     /// Assigning any value starts the fade-out, whatever the value. CancelInvoke drops a pending
     /// timed Stop so it cannot run a second time.
@@ -33,7 +35,10 @@ public class BillboardEffectController : EffectController
     {
         set
         {
-            StopCoroutine("FadeIn");
+            if (m_fadeIn != null)
+            {
+                StopCoroutine(m_fadeIn);
+            }
             m_hasPlayed = true;
             // Coroutines cannot start on an inactive object, so the alpha is cleared straight
             // away.
@@ -89,7 +94,7 @@ public class BillboardEffectController : EffectController
 
     private void Play()
     {
-        StartCoroutine(FadeIn());
+        m_fadeIn = StartCoroutine(FadeIn());
         if (m_duration > 0)
         {
             // A zero or negative duration leaves the effect visible until emit is set.
