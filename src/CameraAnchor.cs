@@ -23,6 +23,11 @@ public class CameraAnchor : MonoBehaviour
         UICamera.onScreenResize += ScreenSizeChanged;
     }
 
+    void OnDestroy()
+    {
+        UICamera.onScreenResize -= ScreenSizeChanged;
+    }
+
 	void OnEnable()
     {
         UpdatePosition();
@@ -55,7 +60,7 @@ public class CameraAnchor : MonoBehaviour
             float screenSafeYOffsetPixels = UIAnchor.GlobalScreenSafeOffset * m_camera.pixelRect.height;
 
             pixelRect.x += screenSafeXOffsetPixles * 0.5f;
-            pixelRect.y -= screenSafeYOffsetPixels * 0.5f;
+            pixelRect.y += screenSafeYOffsetPixels * 0.5f;
             pixelRect.width -= screenSafeXOffsetPixles;
             pixelRect.height -= screenSafeYOffsetPixels;
         }
