@@ -2602,7 +2602,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	{
 		get
 		{
-			foreach (CardTrait cardTrait in CardTraits)
+			foreach (CardTrait cardTrait in m_cardTraits)
 			{
 				yield return cardTrait;
 			}
@@ -2641,7 +2641,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		}
 		// Blackboard fields are refreshed before the traits are checked.
 		UpdateBBFields();
-		foreach (CardTrait cardTrait in CardTraits)
+		foreach (CardTrait cardTrait in m_cardTraits)
 		{
 			if (cardTrait == null || cardTrait.Trait == null)
 			{
