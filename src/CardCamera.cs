@@ -162,7 +162,7 @@ public class CardCamera : MonoBehaviour
     /// </summary>
     public void Remove(ICameraProperties a_camera, float a_duration, float a_delay = 0.0f)
     {        
-        if(m_cameraStack[m_cameraStack.Count - 1] == a_camera)
+        if(m_cameraStack.Count > 1 && m_cameraStack[m_cameraStack.Count - 1] == a_camera)
         {
             StopCurrentBlend();
 
