@@ -148,7 +148,7 @@ public class CardContainerLights : MonoBehaviour
 
         // Only a change from zero cards fades the lights on. More arrivals to a lit pile leave the
         // tweens alone.
-        bool wasOff = (m_previousCardCount == 0);
+        bool wasOff = (m_previousCardCount == 0) && !m_disabled && m_cardContainer.Cards.Count > 0;
         if (wasOff)
         {
             // Transition from off to on
