@@ -108,6 +108,7 @@ public class CardParticleContainerController : MonoBehaviour
         a_to.Container.AcquireCard(a_card, a_to.Container.Cards.Count);
         var newCardParticle = a_to.Add(a_card);
         newCardParticle.Velocity = cardParticle.Velocity;
+        a_to.CardParticleWorld.Particles[a_to.Cards.Count - 1] = newCardParticle;
     }
 
     // Add an existing card to the container
@@ -142,6 +143,17 @@ public class CardParticleContainerController : MonoBehaviour
     /// container card removal,
     public CardParticle RemoveCard(Card a_card)
     {
+        // Move the card's particle to the end, keeping the order of the rest, so RemoveParticle takes it.
+        int index = m_cards.IndexOf(a_card);
+        if (index >= 0)
+        {
+            var removed = m_cardParticleWorld.Particles[index];
+            for (int j = index; j < m_cards.Count - 1; ++j)
+            {
+                m_cardParticleWorld.Particles[j] = m_cardParticleWorld.Particles[j + 1];
+            }
+            m_cardParticleWorld.Particles[m_cards.Count - 1] = removed;
+        }
         var particle = m_cardParticleWorld.RemoveParticle();
 
         // Remove the card
