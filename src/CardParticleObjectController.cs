@@ -31,6 +31,7 @@ public class CardParticleObjectController : UnityEngine.MonoBehaviour
     CardParticle fromParticle = a_from.RemoveObject(a_object);
     CardParticle toParticle = a_to.AddObject(a_object);
     toParticle.Velocity = fromParticle.Velocity;
+    a_to.m_cardParticleWorld.Particles[a_to.m_objects.Count - 1] = toParticle;
   }
 
   public CardParticle AddObject(UnityEngine.GameObject a_object)
@@ -55,8 +56,13 @@ public class CardParticleObjectController : UnityEngine.MonoBehaviour
 
   public CardParticle RemoveObject(UnityEngine.GameObject a_object)
   {
+    // Shifts later particles down so each object keeps its own particle, then drops the last slot.
+    int index = m_objects.IndexOf(a_object);
+    CardParticle removed = index >= 0 ? m_cardParticleWorld.Particles[index] : default(CardParticle);
+    for (int i = index; i >= 0 && i < m_objects.Count - 1; i++)
+      m_cardParticleWorld.Particles[i] = m_cardParticleWorld.Particles[i + 1];
     var result = m_cardParticleWorld.RemoveParticle();
     m_objects.RemoveRef(a_object);
-    return result;
+    return index >= 0 ? removed : result;
   }
 }
