@@ -433,11 +433,11 @@ public class CardSetModifierContainer : CardContainer
                 }
                 else if (token is EncounterToken)
                 {
-                    // A shuffle token ends the whole coroutine. Later tokens and the final deal
-                    // are skipped.
+                    // A shuffle token creates no card and is skipped. Later tokens and the final
+                    // deal still run.
                     if (token.Id == CardRewards.SHUFFLE_ID)
                     {
-                        yield break;
+                        continue;
                     }
 
                     EncounterToken encounterToken = token as EncounterToken;
