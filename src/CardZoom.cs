@@ -120,7 +120,7 @@ public class CardZoom : MonoBehaviour
     {
         // Counts down only while timed data is pending. Confirm clears m_timedData through
         // ExecuteAction, so the timer fires once.
-        if (m_timedData != null && m_confirmTimer > 0.0f)
+        if (m_timedData != null)
         {
             m_confirmTimer -= Time.deltaTime;
             if (m_confirmTimer <= 0.0f)
