@@ -746,7 +746,7 @@ public class CombatTask : ObservableTask, IKeywordOwner, ICardHolderProxy
         // is used as the final object instead.
         if (completeContext != null && completeContext.Success && completeContext.IsInCameraFrustum)
             yield return StartCoroutine(WatchFinalObjectDestruction(a_transition, completeContext));
-        else if (Player.Instance.Health.Get() <= 0.0f)
+        else if (completeContext != null && Player.Instance.Health.Get() <= 0.0f)
         {
             completeContext.FinalObject = playerController.gameObject;
             yield return StartCoroutine(WatchFinalObjectDestruction(a_transition, completeContext));
