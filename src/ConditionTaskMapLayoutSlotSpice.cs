@@ -33,7 +33,7 @@ public class ConditionTaskMapLayoutSlotSpice : ConditionTaskMapLayoutSlot, ITask
             for (int i = 0; i < agentObject.Spices.Count; i++)
             {
                 Spice spice = agentObject.Spices[i];
-                if (spice.Id == spicePrefab.Id)
+                if (spicePrefab != null && spice.Id == spicePrefab.Id)
                 {
                     return true;
                 }
