@@ -188,7 +188,10 @@ public class ControlBindElement : MonoBehaviour
     {
         // Removing first makes the captured binding take the slot instead of sitting beside the
         // old one.
-        a_playerAction.RemoveFirstBindingOfType(a_bindingField.BindingSource.BindingSourceType);
+        if (a_bindingField.BindingSource != null)
+        {
+            a_playerAction.RemoveFirstBindingOfType(a_bindingField.BindingSource.BindingSourceType);
+        }
         // Assigning the field's own value only reruns the setter to refresh the label text.
         a_bindingField.BindingSource = a_bindingField.BindingSource;
         a_playerAction.ListenForBinding();
@@ -198,7 +201,7 @@ public class ControlBindElement : MonoBehaviour
             yield return null;
         }
         // Refreshes again after listening ends, whether or not a binding was captured.
-        a_bindingField.BindingSource = a_bindingField.BindingSource;
+        a_bindingField.BindingSource = (a_bindingField == m_bindingFields[1]) ? a_playerAction.Bindings.FirstOrDefault((BindingSource b) => b.BindingSourceType == BindingSourceType.DeviceBindingSource) : a_playerAction.Bindings.FirstOrDefault((BindingSource b) => b.BindingSourceType != BindingSourceType.DeviceBindingSource);
         if (m_onBind != null)
         {
             m_onBind();
