@@ -316,7 +316,7 @@ public class CustomisationModel : AnimatedProp
 
 			m_originHeadModel = originHeadModel;
 
-			PlayerSkinReplacement originSkinReplacement = m_originHeadModel.GetComponentInChildren<PlayerSkinReplacement>();
+			PlayerSkinReplacement originSkinReplacement = m_originHeadModel != null ? m_originHeadModel.GetComponentInChildren<PlayerSkinReplacement>() : null;
 			if (originSkinReplacement != null)
 			{
 				originSkinReplacement.ApplySkinReplacement();
@@ -606,7 +606,10 @@ public class CustomisationModel : AnimatedProp
 		m_warpaint = a_warpaint;
 		m_warpaintColour = a_warpaintColour;
 
-		UpdateHairOcclusion(m_currentEthnicitySet, m_currentStyleSet);
+		if (m_currentStyleSet != null)
+		{
+			UpdateHairOcclusion(m_currentEthnicitySet, m_currentStyleSet);
+		}
 	}
 
 	private void UpdateFromSet(PlayerColourSet a_colourSet, PlayerColourTexture a_colour)
