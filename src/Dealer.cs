@@ -486,6 +486,9 @@ public class Dealer : AnimatedProp
 		{
 			StopCoroutine(m_twitchEnvironmentCoroutine);
 			m_twitchEnvironmentCoroutine = null;
+			var uber = UI3D.Instance.UICamera.GetComponent<HoFUberPostProcessing>();
+			uber.EnableOverlayTexture = false;
+			uber.OverlayTexture = null;
 		}
 		foreach (var material in m_twitchEnvironmentMaterials)
 		{
