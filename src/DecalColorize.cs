@@ -17,6 +17,8 @@ public class DecalColorize : Decal
 
     private Coroutine m_blend;
     private bool m_isVisible;
+    private bool m_hasOriginalColor;
+    private Color m_originalColor;
 
     public override bool IsVisible
     {
@@ -63,8 +65,13 @@ public class DecalColorize : Decal
         }
 
         Material mat = m_renderer.material;
+        if (!m_hasOriginalColor)
+        {
+            m_originalColor = mat.color;
+            m_hasOriginalColor = true;
+        }
         Color color = mat.color;
-        mat.color = new Color(color.r, color.g, color.b, color.a * alpha);
+        mat.color = new Color(color.r, color.g, color.b, m_originalColor.a * alpha);
     }
 
     private IEnumerator DoBlend()
@@ -72,7 +79,13 @@ public class DecalColorize : Decal
         // The original colour is captured once, so each fade step scales from it rather than from
         // the previous step.
         Material material = m_renderer.material;
-        Color originalColor = material.color;
+        if (!m_hasOriginalColor)
+        {
+            m_originalColor = material.color;
+            m_hasOriginalColor = true;
+        }
+        Color originalColor = m_originalColor;
+        material.color = originalColor;
         m_isVisible = true;
         float startTime = Time.time;
         while(Time.time - startTime < m_duration)
