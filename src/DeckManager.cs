@@ -892,7 +892,7 @@ public class DeckManager : MonoBehaviour
             m_playerChallengeHand.Show();
             m_mapDeck.Show();
             PlayerCompanionHand.Container.Show();
-            PlayerCompanionHand.HiddenContainer.Hide();
+            PlayerCompanionHand.HiddenContainer.Show();
             StatHand.Container.Show();
             StatHand.HiddenContainer.Show();
             m_encounterContainer.Show();
