@@ -185,7 +185,7 @@ public class DrawCardCustomisationTask : ActionTask, ICardSetHolder, IKeywordOwn
     /// </summary>
     public IEnumerable<CardSet> GetCardSets()
     {
-        var cardSet = m_customisationCardSet.value.Resolve();
+        var cardSet = m_customisationCardSet.isNull ? null : m_customisationCardSet.value.Resolve();
 
         if (cardSet != null)
         {
