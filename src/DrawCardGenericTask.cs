@@ -485,7 +485,7 @@ public class DrawCardGenericTask : ActionTask, IKeywordOwner, ITaskAssignable<Co
 
         // Safeguard against not finding the correct card and being stuck in a loop. At that moment we create a new card from the prefab.
         // Only for prefabs and does not support inventory.
-        if(drawCardInfo == null && m_cardCategory.value != CARD_CATEGORY.Inventory && cardContainers.Count > 0 && m_conditionType.value == CONDITION_TYPE.Prefab && cardPrefab != null)
+        if(drawCardInfo == null && m_cardCategory.value != CARD_CATEGORY.Inventory && cardContainers.Count > 0 && m_conditionType.value == CONDITION_TYPE.Prefab && cardPrefab != null && (m_num >= 0 || m_prefabsExhaustive))
         {
             // Use the first card container as the origin and destination.
             CardContainer cardContainer = cardContainers[0];
