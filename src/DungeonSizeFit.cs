@@ -244,13 +244,13 @@ public class DungeonSizeFit : DungeonSize
     {
         List<int> mapLayoutSizes = new List<int>();
 
-        // Get all the unique sizes of all map layouts
+        // Get all the unique sizes of all map layouts, skipping size 0 when the level count is free
         foreach (MapLayoutSet mapLayoutSet in a_dungeon.LocalMapLayoutSets)
         {
             foreach (MapLayoutSet.Entry entry in mapLayoutSet.Entries)
             {
                 int unreservedSlotDataCount = entry.Definition.Data.UnreservedSlotDataCount;
-                if (!mapLayoutSizes.Contains(unreservedSlotDataCount))
+                if ((unreservedSlotDataCount > 0 || m_numLevels != 0) && !mapLayoutSizes.Contains(unreservedSlotDataCount))
                     mapLayoutSizes.Add(unreservedSlotDataCount);
             }
         }

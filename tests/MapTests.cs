@@ -149,6 +149,51 @@ public class MapTests
         CardTableScene.AssertNoErrors();
     }
 
+    /// <summary>
+    /// A dungeon whose levels are fitted to its encounter cards, its layout set holding beside a
+    /// layout of four free rooms a hall whose one room past the entry comes with its card: the
+    /// hall has no room for the dungeon's cards, so the four cards make one level of four rooms.
+    /// </summary>
+    [Fact]
+    public void FittedDungeonLaysItsCardsOutOnLayoutsWithFreeRoomsOnly()
+    {
+        RunScene.Fresh();
+        RunScene run = RunScene.Build(RunScene.Tree());
+        MapLayoutData rooms = LayoutData();
+        MapLayoutData hall = new MapLayoutData { GridWidth = 1, GridHeight = 2, EntrySlotIndex = 1 };
+        hall.SlotData = new[]
+        {
+            new MapSlotData { X = 0, Y = 0, AllowedCategories = MapLayoutSlot.Category.Encounter },
+            new MapSlotData { X = 0, Y = 1, AllowedCategories = MapLayoutSlot.Category.Unmarked },
+        };
+        hall.SlotData[0].CardData.Add(new EncounterCardData { Id = "room" });
+        MapLayoutSet layouts = CardTableScene.Content("maplayoutsets", AdventureScene.Prefab<MapLayoutSet>("Layouts fit", l =>
+        {
+            SceneLoader.Set(l, "m_id", "Layouts fit");
+            foreach (MapLayoutData data in new[] { rooms, hall })
+            {
+                string id = "Layout of " + data.SlotData.Length;
+                MapLayoutSet.Entry entry = new MapLayoutSet.Entry();
+                entry.Definition = CardTableScene.Content("maplayoutdefinitions", AdventureScene.Prefab<MapLayoutDefinition>(id, d =>
+                {
+                    SceneLoader.Set(d, "m_id", id);
+                    SceneLoader.Set(d, "m_data", data);
+                }));
+                l.Entries.Add(entry);
+            }
+        }));
+        Dungeon dungeon = run.ChallengeCard.ChallengePrefab.DungeonPrefab;
+        SceneLoader.Set(dungeon, "m_mapLayoutSetLinks", new List<MapLayoutSetLink> { new MapLayoutSetLink(layouts) });
+        SceneLoader.Set(dungeon, "m_encounterCardCount", 4);
+        SceneLoader.Set(dungeon, "m_dungeonSize", SceneLoader.Add<DungeonSizeFit>(dungeon.gameObject));
+
+        run.Start();
+
+        Dungeon running = Challenge.Instance.Dungeon;
+        Assert.Same(rooms, running.Size.GetMapLayoutData(running));
+        Assert.Null(running.Size.GetMapLayoutData(running));
+    }
+
     static MapLayoutMapWall Wall(MapLayout a_layout, MapWall.Direction a_direction, int a_index)
     {
         foreach (MapLayoutMapWall wall in a_layout.GetComponentsInChildren<MapLayoutMapWall>(true))
