@@ -245,7 +245,7 @@ public class Effect : MonoBehaviour, IEffect
                 : PoolManager.Instance[effectController].Get(attachTransform) as EffectController;
 
         // Overwrite the position and rotation if there was a context passed in
-        if (attachTransform != null && a_context.HasValue)
+        if (effectInstance != null && attachTransform != null && a_context.HasValue)
         {
             if (a_context.Value.Position.HasValue)
             {
