@@ -43,7 +43,7 @@ public class EffectController : MonoBehaviour
             for (int i = m_activeEffects.Count - 1; i >= 0; i--)
             {
                 EffectController instance = m_activeEffects[i];
-                if (!ReferenceEquals(instance, null) && instance.gameObject.activeInHierarchy && !instance.IsDone)
+                if (instance != null && instance.gameObject.activeInHierarchy && !instance.IsDone)
                 {
                     return false;
                 }
@@ -66,6 +66,7 @@ public class EffectController : MonoBehaviour
         {
             // Each enable refills the active list with every child, because IsDone drops children
             // as they finish.
+            m_activeEffects.Clear();
             m_activeEffects.AddRange(m_childEffects);
 
             if (EffectManager.Instance)
