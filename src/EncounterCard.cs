@@ -893,8 +893,8 @@ public class EncounterCard : Card, IEncounterSource
 		Type type = typeof(T);
 		if (m_taskTypes != null)
 		{
-			// This matches when a stored task type is T itself, or a base type or interface of T.
-			return m_taskTypes.Any((SerializableSystemType t) => t.SystemType.IsAssignableFrom(type));
+			// This matches when a stored task type is T itself, or a type derived from or implementing T.
+			return m_taskTypes.Any((SerializableSystemType t) => type.IsAssignableFrom(t.SystemType));
 		}
 		return false;
 	}
