@@ -19,6 +19,7 @@ public class EncounterMusicManager : MonoBehaviour, IGlobalSingleton
     private static EncounterMusicManager m_instance;
 
     int m_lastCombatTier;
+    int m_playingCombatTier;
     SoundSet m_selectedSoundSet;
 
     private string m_loadedMusicRef;
@@ -191,18 +192,23 @@ public class EncounterMusicManager : MonoBehaviour, IGlobalSingleton
     {
         float delay = m_tierIncreaseDelay;
         float crossfadeTime = m_tierIncreaseFade;
-        if (a_combatTier < m_lastCombatTier)
+        if (a_combatTier < m_playingCombatTier)
         {
             delay = m_tierDecreaseDelay;
             crossfadeTime = m_tierDecreaseFade;
         }
 
-        int oldTier = m_lastCombatTier;
+        int oldTier = m_playingCombatTier;
         int newTier = a_combatTier;
         // The tier is recorded before the delay so the polling loop does not restart this switch
         // every frame. A combo falling from 25 to 3 moves tier 2 to 0, waits 5 s by default, then
         // crossfades over 2 s.
         m_lastCombatTier = a_combatTier;
+
+        if (oldTier == newTier)
+        {
+            yield break;
+        }
 
         if (delay > 0)
         {
@@ -210,6 +216,7 @@ public class EncounterMusicManager : MonoBehaviour, IGlobalSingleton
         }
 
         MusicManager.Instance.CurrentChannel.CrossFade(oldTier, newTier, crossfadeTime);
+        m_playingCombatTier = newTier;
     }
 
     public void PostCombat(bool a_success)
@@ -227,6 +234,13 @@ public class EncounterMusicManager : MonoBehaviour, IGlobalSingleton
         {
             StopCoroutine(m_musicEscalation);
             m_musicEscalation = null;
+        }
+
+        if (m_switchTier != null)
+        {
+            StopCoroutine(m_switchTier);
+            m_switchTier = null;
+            m_lastCombatTier = m_playingCombatTier;
         }
     }
     #endregion
