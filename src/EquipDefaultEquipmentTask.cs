@@ -50,7 +50,7 @@ public class EquipDefaultEquipmentTask : ActionTask
         {
             EquipmentCard cardToEquip = Inventory.GetDefaultCard(inventory, Equipment.EquipmentType.Shield);
 
-            if (!cardToEquip.IsEquipped)
+            if (cardToEquip != null && !cardToEquip.IsEquipped)
             {
                 newShieldCard = cardToEquip;
             }
