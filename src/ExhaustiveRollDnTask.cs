@@ -20,7 +20,7 @@ public class ExhaustiveRollDnTask : ActionTask
         // the pool refills again.
         if (m_values.value.Count == 0)
         {
-            m_values = new System.Collections.Generic.List<int>();
+            m_values.value = new System.Collections.Generic.List<int>();
             for (int i = 0; i < m_size.value; ++i)
                 m_values.value.Add(i);
         }
