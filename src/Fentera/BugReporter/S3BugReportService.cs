@@ -36,6 +36,7 @@ namespace Fentera.BugReporter
 
         int m_currentUploadCount = 0;
         int m_svnRevision = -1;
+        bool m_uploadFailed = false;
 
         readonly string m_AWSAccessKeyBase64 = "AWS_ACCESS_KEY_BASE64_PLACEHOLDER";
         readonly string m_AWSSecretKeyBase64 = "AWS_SECRET_KEY_BASE64_PLACEHOLDER";
@@ -126,8 +127,9 @@ namespace Fentera.BugReporter
             if(!SkipBugReportUpload)
             {
                 bool isUserSubmitted = a_bugReport.Type == BugReportType.UserGenerated;
-                // Each upload raises the pending count. Success fires when the last callback
-                // brings it back to zero.
+                m_uploadFailed = false;
+                // Each upload raises the pending count. Success or failure fires when the last
+                // callback brings it back to zero.
                 UploadFileIfExists(reportPath, bugReportName, "Report.txt", isUserSubmitted);
                 UploadFileIfExists(logPath, bugReportName, "OutputLog.txt.gz", isUserSubmitted);
                 UploadFileIfExists(savePath, bugReportName, ProfileUtils.PlayerProfileName + ".profile", isUserSubmitted);
@@ -239,19 +241,30 @@ namespace Fentera.BugReporter
             Client.PostObjectAsync(request, (responseObj) =>
             {
                 m_currentUploadCount--;
-                // Runs when the last pending upload completes. Each upload's own result is only
-                // logged.
-                if(m_currentUploadCount == 0 && OnReportSucceeded != null)
-                {
-                    OnReportSucceeded.Invoke();
-                }
                 if (responseObj.Exception == null)
                 {
                     Debug.Log("Upload success");
                 }
                 else
                 {
+                    m_uploadFailed = true;
                     Debug.LogException(responseObj.Exception);
+                }
+                // Runs when the last pending upload completes. Failure is reported if any upload
+                // failed.
+                if(m_currentUploadCount == 0)
+                {
+                    if(m_uploadFailed)
+                    {
+                        if(OnReportFailed != null)
+                        {
+                            OnReportFailed.Invoke();
+                        }
+                    }
+                    else if(OnReportSucceeded != null)
+                    {
+                        OnReportSucceeded.Invoke();
+                    }
                 }
             });
         }
