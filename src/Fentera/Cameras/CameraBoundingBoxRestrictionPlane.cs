@@ -68,7 +68,7 @@ namespace Fentera.Cameras
         {
             if (PlayerCamera.Instance)
             {
-                PlayerCamera.Instance.Add(this);
+                PlayerCamera.Instance.Remove(this);
             }
         }
 

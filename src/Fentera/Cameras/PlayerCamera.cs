@@ -255,6 +255,11 @@ namespace Fentera.Cameras
             }
         }
 
+        public void Remove(CameraBoundingBoxRestrictionPlane a_plane)
+        {
+            m_restrictionPlanes.Remove(a_plane);
+        }
+
         #endregion
 
         /// <summary>
