@@ -13,6 +13,12 @@ namespace Fentera.Environment {
 
         private LightningSource m_currentSource;
 
+        private Coroutine m_strikeCoroutine;
+
+        private float m_originalLightIntensity;
+
+        private bool m_isStriking;
+
         public float StrikeLightIntensity {
             get { return m_strikeLightIntensity; }
             set { m_strikeLightIntensity = value; }
@@ -31,17 +37,27 @@ namespace Fentera.Environment {
         }
 
         /// <summary>
-        /// Overlapping strikes share this field, so a newer strike's source also drives any
-        /// coroutine still running.
+        /// A strike still running is stopped and its light put back before the new one starts.
         /// </summary>
         public void StartStrikeLighting( LightningSource a_source ) {
+            if (m_isStriking) {
+                if (m_strikeCoroutine != null) {
+                    StopCoroutine(m_strikeCoroutine);
+                }
+                if (m_light != null) {
+                    m_light.intensity = m_originalLightIntensity;
+                }
+                m_isStriking = false;
+            }
             m_currentSource = a_source;
-            StartCoroutine(ProcessStrikeLighting());
+            m_strikeCoroutine = StartCoroutine(ProcessStrikeLighting());
         }
 
         private IEnumerator ProcessStrikeLighting() {
             if (m_light != null && m_currentSource != null) {
                 float originalLightIntensity = m_light.intensity;
+                m_originalLightIntensity = originalLightIntensity;
+                m_isStriking = true;
                 // The strike adds to whatever intensity the light has when the strike starts.
                 float strikeLightIntensity = m_light.intensity + StrikeLightIntensity;
 
@@ -72,6 +88,7 @@ namespace Fentera.Environment {
                 if( m_light != null ) {
                     m_light.intensity = originalLightIntensity;
                 }
+                m_isStriking = false;
             }
         }
     }
