@@ -888,10 +888,7 @@ namespace Fentera.EnvironmentalStates
 				{
 					DestroyImmediate (m_sunLightGO);
 				}
-				if (Application.isPlaying) 
-				{
-					m_sunLightGO = (GameObject)Instantiate (a_state.SunLight);
-				}
+				m_sunLightGO = (GameObject)Instantiate (a_state.SunLight);
 
 				Transform t = m_sunLightGO.GetComponent<Transform> ();
 				t.parent = transform;
