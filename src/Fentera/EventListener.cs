@@ -249,9 +249,9 @@ namespace Fentera
     private CardProcessor m_cardProcessor = new CardProcessor();
     public CardProcessor CardProcessor { get { return m_cardProcessor; } }
     /// <summary>
-    /// Enumeration assumes m_actionTask is set. SendTaskOwnerDefaults, and so Init, walk this list.
+    /// Enumeration yields nothing when m_actionTask is not set. SendTaskOwnerDefaults, and so Init, walk this list.
     /// </summary>
-    public IEnumerable<Task> Tasks { get { foreach (Task task in m_actionTask.GetTasks()) { yield return task; } } }
+    public IEnumerable<Task> Tasks { get { if (m_actionTask != null) { foreach (Task task in m_actionTask.GetTasks()) { yield return task; } } } }
     public IEnumerable<Keyword> Keywords { get { foreach (Keyword k in ((IKeywordOwner)m_actionTask).Keywords) { yield return k; } } }
     public Card Card { get { return GetComponent<Card>(); } }
 
