@@ -62,7 +62,7 @@ namespace Fentera.News
 
 				int currentColumn = 0;
 				int languageColumn = 0;
-				while (currentColumn < newsFeedEntryLine.Length)
+				while (currentColumn + k_columnsPerLanguage <= newsFeedEntryLine.Length && languageColumn < numLanguages)
 				{
 					NewsFeedEntry newsFeedEntry = new NewsFeedEntry();
 					newsFeedEntry.Title = CleanString(newsFeedEntryLine[currentColumn + 0]);
