@@ -365,12 +365,13 @@ namespace Fentera.PostProcess
             // Convert distance from [above,camera-far-plane] to [0,1] then evaluate curve... make my LUT
             // Essentially we normalise the distance first, then interpret the curve to match that normalised distance.
             float dUVToValue = GetDistanceLightFarPlane() / (float)k_distanceLightCurveLUTResolution;
-            for( float uv = 0f; uv <= 1f; uv += 1f / ( k_distanceLightCurveLUTResolution - 1f ) )
+            for( int i = 0; i < k_distanceLightCurveLUTResolution; ++i )
             {
+                float uv = i / ( k_distanceLightCurveLUTResolution - 1f );
                 float distanceValue = Mathf.Clamp( m_distanceLightCurve.Evaluate( uv * k_distanceLightCurveLUTResolution * dUVToValue ), 0f, 1f );
-                // The texel index is floor(uv * 511), so uv 0 fills texel 0 and uv 1 fills texel
+                // The texel index is i, with uv = i / 511, so uv 0 fills texel 0 and uv 1 fills texel
                 // 511.
-                pixels[(int)Mathf.Floor( uv * ( k_distanceLightCurveLUTResolution - 1f ) )] = new Color( distanceValue, distanceValue, distanceValue, distanceValue );
+                pixels[i] = new Color( distanceValue, distanceValue, distanceValue, distanceValue );
             }
 
             m_distanceFogCurveLUT.SetPixels( pixels );
