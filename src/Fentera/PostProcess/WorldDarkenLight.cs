@@ -37,6 +37,7 @@ namespace Fentera.PostProcess
 
                 yield return null;
             }
+            if( a_time > 0 ) { m_radius = a_radius; }
         }
 
         // MonoBehaviour
