@@ -524,9 +524,8 @@ namespace Fentera.PostProcess
         // The cache copies below take this wrap mode from the source.
         source.wrapMode = TextureWrapMode.Repeat;
         this.m_currentOffsetTime += Time.deltaTime;
-        this.Speed = 1f;
         this.m_currentPosition += this.Speed * Time.deltaTime;
-        this.m_currentRotation = 0.0f;
+        this.m_currentRotation += this.RotationSpeed * Time.deltaTime;
         if ((double) this.m_currentRotation >= 6.28318548276138)
           this.m_currentRotation -= 6.28318548f;
         if ((double) this.m_currentRotation <= -6.28318548276138)
