@@ -59,6 +59,11 @@ namespace Fentera.PostProcess
                 timer += Time.deltaTime;
                 yield return null;
             }
+
+            if (a_time > 0.0f)
+            {
+                m_radius = a_radius;
+            }
         }
 
         private void Awake()
