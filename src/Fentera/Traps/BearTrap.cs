@@ -220,6 +220,12 @@ namespace Fentera.Traps
                 EffectSet.Trigger(m_onActivateEffect, Model);
             }
 
+            if (m_playableGraph.IsValid())
+            {
+                m_playableGraph.Stop();
+                m_playableGraph.Destroy();
+            }
+
             AnimationPlayableUtilities.PlayClip(m_animator, m_closeAnimationClip, out m_playableGraph);
 
             m_openCollider.enabled = false;
