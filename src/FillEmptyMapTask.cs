@@ -104,6 +104,7 @@ public class FillEmptyMapTask : ActionTask, ICardHolder
 			}
 		}
 
+		m_cards.Clear();
 		m_cards.Add(a_card);
 		
 		// The loop starts at 1 because the zoomed card fills the first empty slot. For example, 4
