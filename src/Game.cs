@@ -153,6 +153,7 @@ public class Game : MonoBehaviour
     public void ClearOverrideTimeScale()
     {
         m_overrideTimeScale = null;
+        TimeScale = m_timeScale;
     }
 
     #endregion
@@ -301,7 +302,7 @@ public class Game : MonoBehaviour
     {
         foreach (var levelName in m_additiveLevels)
         {
-            SceneManager.LoadScene(levelName);
+            SceneManager.LoadScene(levelName, LoadSceneMode.Additive);
         }
     }
     
