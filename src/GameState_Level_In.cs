@@ -1328,7 +1328,6 @@ public class GameState_Level_In : GameState, ITransition, IUISelectionObject, IS
 			SpawnerInfo spawnerInfo = a_spawnerInfos[i];
 			AISpawner spawner = CombatEncounter.Instance.CreateSpawner(spawnerInfo);
 			spawnerInfo.Card.ActiveSpawner = spawner;
-			spawnerInfo.Card.ActiveSpawner = null;
 
 			bool isIntro = spawnerInfo.Card == a_introCard;
 			if(isIntro)
