@@ -67,7 +67,7 @@ public class GameState_TokenUnlock : GameState {
 
         Debug.Log("[TOKENUNLOCK] Return Token");
 
-        if ( tokenManager.HasUnclaimedChallengeTokens && SHOW_CHALLENGE_CARD && challenge.Card != null ) {
+        if ( tokenManager.HasUnclaimedChallengeTokens && SHOW_CHALLENGE_CARD && challenge != null && challenge.Card != null ) {
             yield return StartCoroutine( tokenManager.PlayLoseBetAnimation( challenge.Card ) );
         }
 			
