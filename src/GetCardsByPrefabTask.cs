@@ -112,6 +112,10 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 		}
 		for (int i = 0; i < m_cardPrefabList.value.Count; i++)
 		{
+			if (m_cardPrefabList.value[i] == null)
+			{
+				continue;
+			}
 			Card card2 = m_cardPrefabList.value[i].Resolve();
 			if ((bool)card2)
 			{
