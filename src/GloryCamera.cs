@@ -332,6 +332,9 @@ public class GloryCamera : MonoBehaviour, ICameraProperties
 				m_depthOfField.focus.fStops = m_originalDOFFStop;
 				m_depthOfField.blur.farRadius = m_originalDOFFarRadius;
 			}
+
+			m_hoFUberPostProcessing = null;
+			m_depthOfField = null;
 		}
 
 		// restore the camera
