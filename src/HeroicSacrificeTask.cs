@@ -63,6 +63,12 @@ public class HeroicSacrificeTask : ActionTask, ITaskHolder
             cards.Add(monsterCard);
         }
 
+        if (cards.Count == 0)
+        {
+            this.EndAction();
+            return;
+        }
+
         // The int overload excludes the upper bound: with 3 candidates the index is 0, 1 or 2.
         int index = UnityEngine.Random.Range(0, cards.Count);
 
