@@ -82,8 +82,8 @@ public class HighlightCardTemplateComponent : CardTemplateComponent
         if (this.m_stack.Count > 0)
         {
             Card.HighlightType key = this.m_stack.Pop();
-            // If the entry below is the same type, its object stays on.
-            if ((this.m_stack.Count == 0 || this.m_stack.Peek() != key))
+            // On a single pop, if the entry below is the same type, its object stays on.
+            if ((a_popAll || this.m_stack.Count == 0 || this.m_stack.Peek() != key))
             {
                 this.m_activeBindings[key].SetActive(false);
             }
