@@ -36,7 +36,7 @@ public class InstantiateCardTask : ActionTaskCard
 				cloneC.SetMark(cardMark);
 			}
 
-			if (m_storeIn.value != null)
+			if (!m_storeIn.isNone)
 			{
 				m_storeIn.value = new CardLink(cloneC);
 			}
