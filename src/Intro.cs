@@ -132,7 +132,10 @@ public class Intro : MonoBehaviour, ITransition
         {
             m_dofComponent.enabled = false;
         }
-        Destroy(m_sunsetQuad.gameObject);
+        if (m_sunsetQuad != null)
+        {
+            Destroy(m_sunsetQuad.gameObject);
+        }
 
         CardCamera.Instance.Add(CardCamera.Instance.MapCamera, 0.0f, 5.0f);
     }
@@ -215,7 +218,7 @@ public class Intro : MonoBehaviour, ITransition
         float timer = 0;
         float time = m_sunsetLerpTime;
         Color value;
-        while (timer < time)
+        while (timer < time && m_sunsetQuad != null)
         {
             timer += Time.deltaTime;
             // Color.Lerp clamps past 1, so an overshooting last frame still gives the end colour.
@@ -226,7 +229,10 @@ public class Intro : MonoBehaviour, ITransition
             m_sunsetQuad.SetPropertyBlock(m_propertyBlock);
             yield return null;
         }
-        Destroy(m_sunsetQuad.gameObject);
+        if (m_sunsetQuad != null)
+        {
+            Destroy(m_sunsetQuad.gameObject);
+        }
     }
 
     /// <summary>
