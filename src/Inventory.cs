@@ -731,8 +731,7 @@ public class Inventory : MonoBehaviour
 																	
 	/// <summary>
 	/// a_card must not be null. IsEquipped returns false for null, and the category read below then
-	/// throws. A shield can be readied only when a last shield exists and this card is a different
-	/// one.
+	/// throws. A shield cannot be readied when it is already the last shield.
 	/// </summary>
 	public static bool CanReady( Data a_data, EquipmentCard a_card )
 	{
@@ -743,7 +742,7 @@ public class Inventory : MonoBehaviour
 
 		if( a_card.EquipmentCategory == Equipment.EquipmentType.Shield )
 		{
-			if( a_data.LastShield == null || a_data.LastShield.Card == a_card )
+			if( a_data.LastShield != null && a_data.LastShield.Card == a_card )
 			{
 				return false;
 			}

@@ -66,6 +66,27 @@ public class CardKindTests
     }
 
     [Fact]
+    public void FirstShieldCanBeEquippedWithNoLastShieldRecordedAndThenBecomesTheLastShield()
+    {
+        CardFixture.Setup();
+        Player player = CardFixture.Player(10f);
+        EquipmentCard prefab = EquipmentPrefab<ShieldRef>("buckler");
+        CardContainer inventory = CardFixture.Container("Inventory", Vector3.zero);
+        EquipmentCard buckler = (EquipmentCard)Card.Create(prefab, inventory);
+        EquipmentCard spare = (EquipmentCard)Card.Create(prefab, inventory);
+        Inventory.Data data = player.InventoryData;
+
+        Assert.True(Inventory.CanEquip(data, buckler));
+        Inventory.Equip(data, buckler);
+
+        Assert.True(buckler.IsEquipped);
+        Assert.Same(buckler, data.LastShield.Card);
+        Assert.False(Inventory.CanEquip(data, buckler));
+        Assert.True(Inventory.CanEquip(data, spare));
+        Assert.Empty(CardFixture.Errors);
+    }
+
+    [Fact]
     public void EquipmentCardStatsStartFromTheEquipmentAndChangesLastUntilCleared()
     {
         CardFixture.Setup();
