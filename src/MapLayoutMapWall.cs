@@ -104,13 +104,14 @@ public class MapLayoutMapWall : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the flag is set from the data here; the GameObject's active state changes only through
-    /// SetVisibility, which does nothing while the value already matches.
+    /// The flag and the GameObject's active state are both set from the data here, so later calls
+    /// to SetVisibility, which do nothing while the value already matches, stay consistent.
     /// </summary>
     public void LoadMapWallData( MapWallData a_data, bool a_spawnEffect )
     {
         m_prefillData = a_data;
         m_visible = a_data.Visible;
+        gameObject.SetActive( m_visible );
         m_wallModel = a_data.WallModel;
 
         if ( a_data.HasWall )
