@@ -107,8 +107,9 @@ public class Menu : MonoBehaviour
 		{
 			Transition transition = m_externalSetAutoTransitions[i];
 			bool state = transition.AutoShow;
-			if (prevTransitionStates != null)
-				prevTransitionStates.TryGetValue(transition, out state);
+			bool prevState;
+			if (prevTransitionStates != null && prevTransitionStates.TryGetValue(transition, out prevState))
+				state = prevState;
 			m_externalAutoStates.Add(transition, state);
 			transition.SetAutoShow(delay, false);
 		}
