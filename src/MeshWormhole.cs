@@ -393,7 +393,7 @@ public class MeshWormhole : MonoBehaviour
 		m_finalUVOffsetTween.Show();
 
 		//Then do the phase 2 of it, where they will all come out in a line
-		if (mCardList.Count > 0 || mFeatureCard != null)
+		if ((mCardList != null && mCardList.Count > 0) || mFeatureCard != null)
 		{
 			// A one second pause lets the white pulse start before the cards leave. The card exit
 			// runs alongside the feature card display, and only the display is awaited.
@@ -603,7 +603,7 @@ public class MeshWormhole : MonoBehaviour
 		float currentAngle = UnityEngine.Random.Range(0f, 360f) * Mathf.Deg2Rad;
 		float currentHeight = m_initialHeightRange.y;
 
-		for (int i = 0; i < mCardList.Count; i++)
+		for (int i = 0; mCardList != null && i < mCardList.Count; i++)
 		{
 			var card = mCardList[i];
 
@@ -831,7 +831,7 @@ public class MeshWormhole : MonoBehaviour
 	{
 		// The wormhole listener and the scene's listener are always set opposite, so one listener
 		// is active at a time. The player camera's listener is used when the target has none.
-		AudioListener audioListener = a_targetCamera.GetComponent<AudioListener>();
+		AudioListener audioListener = a_targetCamera != null ? a_targetCamera.GetComponent<AudioListener>() : null;
 		if (audioListener == null && PlayerCamera.Instance != null)
 		{
 			audioListener = PlayerCamera.Instance.Listener;
