@@ -177,11 +177,11 @@ public abstract class MetaModifier : MonoBehaviour, ITaskSystem, ITaskHolder, IS
     private void Update()
     {
         // The next queued revert starts only after OnCurrentRevertComplete clears m_currentRevert.
-        // Queued reverts run with Agent.Null.
+        // Queued reverts run with this modifier's agent.
         if (m_currentRevert == null && m_revertQueue.Count > 0)
         {
             m_currentRevert = m_revertQueue.Dequeue();
-            m_currentRevert.ExecuteAction(Agent.Null, OnCurrentRevertComplete);
+            m_currentRevert.ExecuteAction(agent, OnCurrentRevertComplete);
         }
     }
 
@@ -248,6 +248,8 @@ public abstract class MetaModifier : MonoBehaviour, ITaskSystem, ITaskHolder, IS
     {
         EventManager.Unsubscribe(m_applyListener);
         EventManager.Unsubscribe(m_revertListener);
+        EventManager.Unsubscribe(m_attachListener);
+        EventManager.Instance.Subscribe(m_attachListener);
 
         // With nothing applied there is nothing to revert, so the callback reports success at
         // once.

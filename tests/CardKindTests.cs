@@ -136,6 +136,39 @@ public class CardKindTests
     }
 
     [Fact]
+    public void EquipmentCardMetaModifierAppliesAgainWhenTheCardIsEquippedAgain()
+    {
+        CardFixture.Setup();
+        Player player = CardFixture.Player(10f);
+        EquipmentCard prefab = EquipmentPrefab<ArmourRef>("plate", r => TestEngine.Set(r, "m_defenceValue", 3f));
+        EquipmentCardMetaModifier modifier = prefab.gameObject.AddComponent<EquipmentCardMetaModifier>();
+        modifier.AttachEventBindings.Add(new Fentera.EventListener.EventBinding(typeof(Fentera.SimpleEventOnEquipmentCardEquipped), 0));
+        modifier.DetachEventBindings.Add(new Fentera.EventListener.EventBinding(typeof(Fentera.SimpleEventOnEquipmentCardUnequipped), 0));
+        ActionTask apply = new ModifyDefenceValue { m_value = new BBParameter<int> { value = -1 } };
+        TestEngine.Set(modifier, "m_applyActionString", ParadoxNotion.Serialization.JSONSerializer.Serialize(typeof(ActionTask), apply));
+        TestEngine.Set(prefab, "m_metaModifiers", new List<MetaModifier> { modifier });
+        GameObject events = SceneLoader.Root("EventManager");
+        SceneLoader.Add<Fentera.SimpleEventOnEquipmentCardEquipped>(events, "SimpleEventOnEquipmentCardEquipped");
+        SceneLoader.Add<Fentera.SimpleEventOnEquipmentCardUnequipped>(events, "SimpleEventOnEquipmentCardUnequipped");
+        SceneLoader.Add<Fentera.EventManager>(events);
+        SceneLoader.Load();
+        CardContainer inventory = CardFixture.Container("Inventory", Vector3.zero);
+        EquipmentCard plate = (EquipmentCard)Card.Create(prefab, inventory);
+        EngineLoop.RunFrame();
+
+        PlayerEquipment.Equip(plate, inventory, 0f);
+        CardFixture.Run(0.1f);
+        Assert.Equal(2f, plate.DefenceValue);
+        PlayerEquipment.Unequip(plate, false, null);
+        CardFixture.Run(0.1f);
+        PlayerEquipment.Equip(plate, inventory, 0f);
+        CardFixture.Run(0.1f);
+
+        Assert.Equal(1f, plate.DefenceValue);
+        Assert.Empty(CardFixture.Errors);
+    }
+
+    [Fact]
     public void FortuneCardTakesItsTextsFromItsFortuneTaskAndTheFortuneStrings()
     {
         CardFixture.Setup();
