@@ -69,7 +69,11 @@ public class MovementControlledAudioSource : MonoBehaviour
         }
         else
         {
-            m_deltaRotation = (transform.eulerAngles - m_previousEulerRotation).magnitude / Time.deltaTime;
+            Vector3 euler = transform.eulerAngles;
+            m_deltaRotation = new Vector3(
+                Mathf.DeltaAngle(m_previousEulerRotation.x, euler.x),
+                Mathf.DeltaAngle(m_previousEulerRotation.y, euler.y),
+                Mathf.DeltaAngle(m_previousEulerRotation.z, euler.z)).magnitude / Time.deltaTime;
             factor = (m_deltaRotation - m_minSpeed) / (m_maxSpeed - m_minSpeed);
             volumeScalar = Mathf.Lerp(m_minVolumeScalar, m_maxVolumeScalar, factor);
             pitchScalar = Mathf.Lerp(m_minPitchScalar, m_maxPitchScalar, factor);

@@ -82,6 +82,15 @@ namespace UnityEngine
             return current + Sign(target - current) * maxDelta;
         }
 
+        /// <summary>The shortest signed turn in degrees from current to target, in -180..180.</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta > 180f) delta -= 360f;
+            if (delta < -180f) delta += 360f;
+            return delta;
+        }
+
         /// <summary>Interpolates with ease in and out (3t^2 - 2t^3), t clamped to 0..1.</summary>
         public static float SmoothStep(float from, float to, float t)
         {
