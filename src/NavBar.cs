@@ -134,6 +134,8 @@ public abstract class NavBar<T> : NavBar where T : NavBarControlSet
 		get
 		{
 			// Only the current set is checked; the inactive set is ignored.
+			if (ControlSet == null)
+				return true;
 			foreach (NavBarControl control in ControlSet.AllControls)
 			{
 				if (control.gameObject.activeSelf == true)
