@@ -96,7 +96,7 @@ public abstract class ObservableTask : ActionTask
         if (nextCamera == null && Menu != null)
         {
             MenuManager menuManager = MenuManager.Instance;
-            while (!menuManager.Pop(MenuManager.StackPriority.Primary))
+            while (!menuManager.Pop(Menu.Priority))
             {
                 yield return null;
             }
