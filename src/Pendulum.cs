@@ -147,10 +147,10 @@ public class Pendulum : AnimatedProp
             // Reset
             if ( m_replay != null )
             {
-                // The previous replay's offsets are passed negated before the new replay's are
+                // The base multiplier is restored before the new replay's offsets are
                 // applied. Each call recomputes the multiplier from the dungeon totals plus only
                 // the offsets it is given.
-                SetDifficulty( -m_replay.Value.DifficultyOffset, -m_replay.Value.TimeOffset );
+                SetDifficulty( 0, 0 );
             }
 
             m_replay = value;
@@ -353,7 +353,7 @@ public class Pendulum : AnimatedProp
             // closes in from wherever the pivot is now, not from where the reset began.
             float closestToZero = MathUtils.WrapDegrees( m_pivot.localEulerAngles.z );
 
-            m_pivot.localRotation = Quaternion.Euler( 0f, 0f, Mathf.SmoothStep( closestToZero, 326f, m_resetTimer ) );
+            m_pivot.localRotation = Quaternion.Euler( 0f, 0f, Mathf.SmoothStep( closestToZero, -34f, m_resetTimer ) );
 
             if ( m_resetTimer >= 1f )
             {
@@ -1268,10 +1268,10 @@ public class Pendulum : AnimatedProp
             difficultyOffset = Challenge.Instance.Dungeon.PendulumDifficultyOffset;
         }
 
-        // Offsets are added to the raw enum value, so the cap and the fallback below work on that
-        // integer. For example, Medium (1) with an offset of -2 gives -1, which falls back to
+        // Offsets are added to the enum value, with VeryEasy counted as one below Easy, so the cap
+        // and the fallback below work on that integer. For example, Medium (1) with an offset of -2 gives -1, which falls back to
         // VeryEasy. Hard (2) with +3 gives 5, which is capped to SuperHard (4).
-        int difficulty = (int)a_difficulty + difficultyOffset;
+        int difficulty = ( a_difficulty == PendulumDifficulty.VeryEasy ? (int)PendulumDifficulty.Easy - 1 : (int)a_difficulty ) + difficultyOffset;
 
         // Cap to max difficulty
         difficulty = Mathf.Min(difficulty, (int)PendulumDifficulty.SuperHard);
