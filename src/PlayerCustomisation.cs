@@ -352,9 +352,9 @@ public class PlayerCustomisation : MonoBehaviour
 			LoadEquipmentAsync(artifactRef, ref m_artifactRef, ref m_artifact, ref artifactLoad);
 			
 			List<Ring.Data> ringsData = inventoryData.Rings;
-			// Rings are rebuilt only when the count changes. Both lists are always changed
-			// together, so index i in m_ringRefs matches index i in m_rings.
-			if (ringsData.Count != m_ringRefs.Count)
+			// Rings are rebuilt when the count changes or an equipped ring is not cached. Both lists
+			// are always changed together, so index i in m_ringRefs matches index i in m_rings.
+			if ((ringsData.Count != m_ringRefs.Count) || ringsData.Any(r => !m_ringRefs.Contains((r == null) ? null : r.Prefab)))
 			{
 				m_ringRefs.Clear();
 				m_rings.Clear();
@@ -381,9 +381,9 @@ public class PlayerCustomisation : MonoBehaviour
 			GameObject genderSetPrefab = genderSetLoad.GetAsset<GameObject>();
 			m_genderSet = genderSetPrefab.GetComponent<PlayerGenderSet>();
 			m_gender = newGender;
-			// Nulling these keys forces the gender-specific sets, weapon and armour to reload
-			// below. Reloading the weapon and armour in turn resets the animator controller and
-			// armour model.
+			// Nulling these keys forces the gender-specific sets, weapon, armour and helm to reload
+			// below. Reloading the weapon, armour and helm in turn resets the animator controller and
+			// the armour and helm models.
 			ClearGenderDependencies();
 		}
 		
@@ -640,8 +640,8 @@ public class PlayerCustomisation : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Weapon and armour refs are nulled so that, if equipped, they compare unequal and reload for
-	/// the new gender.
+	/// Weapon, armour and helm refs are nulled so that, if equipped, they compare unequal and reload
+	/// for the new gender.
 	/// </summary>
 	private void ClearGenderDependencies()
 	{
@@ -650,6 +650,7 @@ public class PlayerCustomisation : MonoBehaviour
 		m_colour = null;
 		m_weaponRef = null;
 		m_armourRef = null;
+		m_helmRef = null;
 	}
 
 	private void ClearWeaponDependencies()
