@@ -41,6 +41,7 @@ public class PoisonCardTemplateComponent : CardTemplateComponent
 		}
 		this.m_sprite.enabled = false;
 		this.m_label.enabled = false;
+		this.m_counterLabel.enabled = false;
 	}
 
 	private void OnPoison()
