@@ -284,7 +284,7 @@ public static class ProfileUpdateHelper
 			for (int i = 0; i < profile.ChallengeData.Count; i++)
 			{
 				ChallengeData challengeData = profile.ChallengeData[i];
-				flag = flag || UpdateChallengePlayerDecks(challengeData, profile.SaveData, processData, a_processContext);
+				flag |= UpdateChallengePlayerDecks(challengeData, profile.SaveData, processData, a_processContext);
 			}
 			// The save is also cleared when its challenge card no longer exists or its challenge
 			// was not kept.
@@ -607,9 +607,9 @@ public static class ProfileUpdateHelper
 		}
 		foreach (CardData cardDatum2 in a_processData.OldDeckCardData.CardData)
 		{
-			result = result || UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EncounterCardData, cardDatum2, a_saveData, a_processContext);
-			result = result || UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EquipmentCardData, cardDatum2, a_saveData, a_processContext);
-			result = result || UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.CompanionCardData, cardDatum2, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EncounterCardData, cardDatum2, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EquipmentCardData, cardDatum2, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.CompanionCardData, cardDatum2, a_saveData, a_processContext);
 		}
 		return result;
 	}
@@ -620,7 +620,8 @@ public static class ProfileUpdateHelper
 	/// </summary>
 	private static bool UpdateChallengePlayerDeck(List<CardData> a_deckData, CardData a_cardData, SaveData a_saveData, ProcessContext a_processContext)
 	{
-		if (a_deckData.Remove(a_cardData))
+		// The challenge deck holds copies of the player's cards, so they are matched by InstanceId.
+		if (a_deckData.RemoveAll((CardData c) => c.InstanceId == a_cardData.InstanceId) > 0)
 		{
 			return !CanResolve(a_cardData, a_processContext);
 		}

@@ -152,4 +152,26 @@ public class ProfileManagerTests
             Assert.Equal(contents, File.ReadAllText(ProfilePath));
         }
     }
+
+    [Fact]
+    public void ACardGoneFromTheGameIsTakenOutOfTheSavedDeckOfEveryChallengeKept()
+    {
+        ProfileData profile = new ProfileData();
+        foreach (string id in new[] { "first", "second" })
+        {
+            ChallengeData challenge = new ChallengeData { Id = id, TimesAttempted = 1 };
+            challenge.PlayerDeckData.EncounterCardData.Add(new CardData { Id = "old_lantern", InstanceId = "lantern-1" });
+            profile.ChallengeData.Add(challenge);
+        }
+        profile.DeckCardSetData.CardData.Add(new CardData { Id = "old_lantern", InstanceId = "lantern-1" });
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"), CardTableScene.ChallengeCardPrefab("second"));
+
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        // GameState_Profile brings the profile up to date with the game's content and says so.
+        CardTableScene.RunUntil(() => UnityEngine.Object.FindObjectOfType<Dialogue>() != null, 30f);
+
+        Assert.All(ProfileManager.Instance.Profile.ChallengeData, c => Assert.Empty(c.PlayerDeckData.EncounterCardData));
+    }
 }
