@@ -24,6 +24,7 @@ public class PromptCardTask : ActionTaskCard, ITaskHolder
     public ActionTask m_cancelTask;
 
     private UISelectable m_selectable;
+    private bool m_choicePending;
 
     public ActionTask ConfirmAction
     {
@@ -81,11 +82,22 @@ public class PromptCardTask : ActionTaskCard, ITaskHolder
 
         // Each choice handler pops this highlight once.
         Card.PushHighlight(Card.HighlightType.Focus);
+        m_choicePending = true;
     }
 
     protected override void OnStop()
     {
         base.OnStop();
+
+        if (m_choicePending)
+        {
+            m_choicePending = false;
+            UI2D.Instance.PrimaryNavBar.ClearF3Button();
+            UISelectableGroup group = m_selectable.GetComponent<UISelectableGroup>();
+            UISelection.UnlockHoveredObject(group);
+            UISelection.UnlockGroup(group);
+            Card.PopHighlight(false);
+        }
 
         ObjectUtils.Destroy(m_selectable.gameObject);
         m_selectable = null;
@@ -97,6 +109,7 @@ public class PromptCardTask : ActionTaskCard, ITaskHolder
     /// </summary>
     private void OnCardConfirm(UISelectable a_selectable)
     {
+        m_choicePending = false;
         SelectionNavBar navBar = UI2D.Instance.PrimaryNavBar;
         navBar.ClearF3Button();
 
@@ -119,6 +132,7 @@ public class PromptCardTask : ActionTaskCard, ITaskHolder
     /// </summary>
     private void OnCardCancel(UISelectable a_selectable)
     {
+        m_choicePending = false;
         SelectionNavBar navBar = UI2D.Instance.PrimaryNavBar;
         navBar.ClearF3Button();
 
