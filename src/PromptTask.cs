@@ -61,12 +61,22 @@ public class PromptTask : ActionTask, ITaskHolder
         m_dialogue.SetOptionLabel(1, m_cancelText);
     }
 
+    protected override void OnStop()
+    {
+        if (m_dialogue != null)
+        {
+            m_dialogue.Close();
+            m_dialogue = null;
+        }
+    }
+
     /// <summary>
     /// With no confirm action, the prompt finishes as soon as the dialogue closes.
     /// </summary>
     private void Confirm()
     {
         m_dialogue.Close();
+        m_dialogue = null;
 
         if (m_confirmAction != null)
         {
@@ -82,6 +92,7 @@ public class PromptTask : ActionTask, ITaskHolder
     private void Cancel()
     {
         m_dialogue.Close();
+        m_dialogue = null;
 
         if (m_cancelAction != null)
         {
@@ -95,7 +106,7 @@ public class PromptTask : ActionTask, ITaskHolder
 
     private void OnActionComplete(bool a_success)
     {
-        EndAction();
+        EndAction(a_success);
     }
 
     /// <summary>
