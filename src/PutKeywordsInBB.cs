@@ -38,8 +38,7 @@ public class PutKeywordsInBB : ActionTaskCard
 
     protected override void OnExecute()
     {
-        // The result starts from Gold, so it always includes Gold even for a card with no
-        // keywords.
+        // Gold is the keyword 0, so the result starts empty and holds only the card's own keywords.
         Keyword keywords = Keyword.Gold;
 
         foreach (Keyword keyword in Card.Keywords)
