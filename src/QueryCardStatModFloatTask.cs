@@ -17,6 +17,7 @@ public abstract class QueryCardStatModFloatTask : ActionTaskCard
         public Query(IStat<float> a_sourceStat)
         {
             m_source = a_sourceStat;
+            m_value = a_sourceStat.Get();
         }
 
         public float Diff
