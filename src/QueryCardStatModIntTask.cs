@@ -17,6 +17,7 @@ public abstract class QueryCardStatModIntTask : ActionTaskCard
         public Query(IStat<int> a_sourceStat)
         {
             m_source = a_sourceStat;
+            m_value = a_sourceStat.Get();
         }
 
         public int Diff
