@@ -492,6 +492,7 @@ public class QuestTask : ActionTask, ICardHolder, IKeywordOwner
         {
             if (m_complete)
             {
+                EndAction(true);
                 return;
             }
             else
