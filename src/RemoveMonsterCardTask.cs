@@ -33,6 +33,11 @@ public class RemoveMonsterCardTask : ActionTask
     /// </summary>
     private int m_counter = 0;
 
+    /// <summary>
+    /// Number of candidate cards still offered in the player choice.
+    /// </summary>
+    private int m_choiceCount = 0;
+
     protected override void OnExecute()
     {
         m_cardChoice = UI3D.Instance.CardChoice;
@@ -55,6 +60,7 @@ public class RemoveMonsterCardTask : ActionTask
         {
             if (m_choice.value)
             {
+                m_choiceCount = cards.Count;
                 CardChoice.ChoiceData choiceData = new CardChoice.ChoiceData
                 {
                     text = (int)m_num <= 1 ? UIStrings.Instance.DiscardCardPrompt : UIStrings.Instance.DiscardCardsPrompt,
@@ -134,10 +140,11 @@ public class RemoveMonsterCardTask : ActionTask
             }
             Card.Discard(card, null);
             m_counter--;
+            m_choiceCount--;
             UISelectableGroup group = m_cardChoice.SelectableGroup;
             // Once enough cards are discarded, the remaining choice cards are dealt back to their
             // activation containers and the group is unlocked before the action ends.
-            if(m_counter <= 0)
+            if(m_counter <= 0 || m_choiceCount <= 0)
             {
                 // Settle the remaining cards back into their containers
                 List<Card> cards = m_cardChoice.EndChoice(true);

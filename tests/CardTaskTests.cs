@@ -167,4 +167,52 @@ public class CardTaskTests
         Assert.Equal(new List<Card> { drawn }, deck.Cards);
         Assert.Empty(CardFixture.Errors);
     }
+
+    [Fact]
+    public void RemovingMoreMonsterCardsByChoiceThanTheTableHoldsEndsOnceEveryOfferedCardIsTaken()
+    {
+        Fentera.Data.ProfileData profile = new Fentera.Data.ProfileData();
+        profile.ChallengeData.Add(new Fentera.Data.ChallengeData { Id = "first", TimesAttempted = 1 });
+        CardTableScene.SavedRun(profile);
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        // A wolf: its spawner brings a creature of the Norse.
+        CreatureRefLink norse = new CreatureRefLink();
+        norse.Set(CardTableScene.Content("creaturerefs", AdventureScene.Prefab<CreatureRef>("norse", c =>
+        {
+            TestEngine.Set(c, "m_assetId", "norse");
+            TestEngine.Set(c, "m_assetGuid", "guid-norse");
+            TestEngine.Set(c, "m_creatureType", CreatureType.Norse);
+        })));
+        AIRefLink wolfRef = new AIRefLink();
+        wolfRef.Set(CardTableScene.Content("airefs", AdventureScene.Prefab<AIRef>("wolf_ref", r =>
+        {
+            TestEngine.Set(r, "m_assetId", "wolf_ref");
+            TestEngine.Set(r, "m_assetGuid", "guid-wolf_ref");
+            TestEngine.Set(r, "m_creatureRefLink", norse);
+        })));
+        AISpawner.Template template = new AISpawner.Template();
+        TestEngine.Set(template, "m_refLink", wolfRef);
+        AISpawner spawner = AdventureScene.Prefab<AISpawnerSimple>("wolf spawner", sp => TestEngine.Set(sp, "m_templates", new[] { template }));
+        MonsterCard prefab = CardTableScene.CardPrefab<MonsterCard>("wolf", c => TestEngine.Set(c, "m_aiSpawner", spawner));
+        // The saved run taken up from the start screen, on the map of the card table.
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        // One wolf on the table, and the task asks the player to discard two monsters.
+        Card wolf = Card.Create(prefab, DeckManager.Instance.EnemyContainer);
+        RemoveMonsterCardTask task = new RemoveMonsterCardTask();
+        task.m_num = new BBParameter<int>(2);
+        List<bool> result = new List<bool>();
+
+        Run(task, Agent.Null, Board(), result);
+        CardContainer offered = UI3D.Instance.CardChoice.Container;
+        CardTableScene.RunUntil(() => RunScene.SelectedGroup == offered.SelectableGroup && wolf.Selectable.IsValid);
+        // The player takes the one wolf offered (the first key shows the hover on it).
+        RunScene.Choose(wolf.Selectable, InControl.Key.D);
+
+        Assert.Equal(new List<bool> { true }, result);
+        Assert.Same(DeckManager.Instance.MonsterDiscardDeck, wolf.Container);
+        CardTableScene.AssertNoErrors();
+    }
 }
