@@ -160,13 +160,15 @@ public class RevealMapLayoutSlots : MonoBehaviour
         // The group is relocked only if it was locked before and restoring it worked.
         bool hasCache = m_cachedLockedGroup;
 
-        UISelection.UnlockGroup(m_cachedSelectedGroup);
+        if (m_cachedSelectedGroup != null) {
+            UISelection.UnlockGroup(m_cachedSelectedGroup);
+        }
         if (m_cachedSelectedObject != null) {
             if (!UISelection.TrySetGroup(m_cachedSelectedGroup, m_cachedSelectedObject, false)) {
                 hasCache = false;
             }
         }
-        else if (UISelectionManager.GetSelection(m_cachedSelectedGroup.SelectionCategory).SelectedGroup != m_cachedSelectedGroup) {
+        else if (m_cachedSelectedGroup != null && UISelectionManager.GetSelection(m_cachedSelectedGroup.SelectionCategory).SelectedGroup != m_cachedSelectedGroup) {
             if (!UISelection.TrySetGroup(m_cachedSelectedGroup, false)) {
                 hasCache = false;
             }
