@@ -42,8 +42,14 @@ public class RingOfPrecautionTask : ActionTask
 			}
 		}
 
-		// Random.Range with int arguments excludes the maximum, so the index is always a valid
-		// position in choices.
+		if (choices.Count == 0)
+		{
+			EndAction();
+			return;
+		}
+
+		// Random.Range with int arguments excludes the maximum, so the index is a valid
+		// position in choices once it is non-empty.
 		int replacementCardIndex = UnityEngine.Random.Range(0, choices.Count);
 		choices[replacementCardIndex].Appearance = m_cardAppearancePrefab.Resolve();
 
