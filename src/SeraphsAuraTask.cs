@@ -30,8 +30,11 @@ public class SeraphsAuraTask : ActionTask
 		}
 
 		// The int form of Random.Range excludes the maximum, so the index stays in range.
-		int replacementCardIndex = UnityEngine.Random.Range(0, choices.Count);
-		choices[replacementCardIndex].Appearance = m_cardAppearancePrefab.Resolve();
+		if (choices.Count > 0)
+		{
+			int replacementCardIndex = UnityEngine.Random.Range(0, choices.Count);
+			choices[replacementCardIndex].Appearance = m_cardAppearancePrefab.Resolve();
+		}
 
 		EndAction();
 	}
