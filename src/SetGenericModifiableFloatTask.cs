@@ -64,7 +64,7 @@ public abstract class SetGenericModifiableFloatTask : SetModifiableFloatTaskTemp
     /// </summary>
     public void ExecuteOnBase(ModifiableFloat a_value, Action a_callback = null)
     {
-        var current = a_value.Value;
+        var current = a_value.BaseValue;
         var next = Operate(current);
         a_value.BaseValue = next;
         if (a_callback != null)
