@@ -57,8 +57,8 @@ public class SetupAdventureDungeonTask : ActionTask, ICardHolder
 			// data.
 			var data = new Adventure.DungeonData()
 			{
-				EndEncounterCardPrefab = m_endEncounterPrefab.value.Resolve() as EncounterCard,
-				ExitEncounterCardPrefab = m_exitEncounterPrefab.value.Resolve() as EncounterCard,
+				EndEncounterCardPrefab = m_endEncounterPrefab.value != null ? m_endEncounterPrefab.value.Resolve() as EncounterCard : null,
+				ExitEncounterCardPrefab = m_exitEncounterPrefab.value != null ? m_exitEncounterPrefab.value.Resolve() as EncounterCard : null,
 			};
 
 			// Set end encounter names
