@@ -88,6 +88,8 @@ public class ShaderPropertyTween : MonoBehaviour
 			Value = Mathf.Clamp01(Mathf.Lerp(m_startValue, a_value, lerpValue));
 			yield return null;
 		}
+		if(a_time <= 0f)
+			Value = a_value;
 
 		if(! Obj.IsNull(m_callback))
 			m_callback();
