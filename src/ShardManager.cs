@@ -368,7 +368,7 @@ public class ShardManager : MonoBehaviour
         // Zero-based index of the last completed token. For example, progress 10 with
         // ShardsPerToken 5 gives index 1, the second reward.
         int rewardIndex = (progress / shard.ShardsPerToken) - 1;
-        if (rewardIndex < shard.Rewards.Length)
+        if (rewardIndex >= 0 && rewardIndex < shard.Rewards.Length)
         {
             Debug.Log("Getting Shard Reward " + rewardIndex);
             return shard.Rewards[rewardIndex];
