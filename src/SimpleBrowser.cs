@@ -186,7 +186,9 @@ public class SimpleBrowser : MonoBehaviour
         UISelectable selectable = a_child.GetComponent<UISelectable>();
         if (selectable != null)
         {
+            selectable.OnSelectEvent -= HandleOnSelected;
             selectable.OnSelectEvent += HandleOnSelected;
+            selectable.OnNavigateEvent -= HandleOnNavigate;
             selectable.OnNavigateEvent += HandleOnNavigate;
             selectable.ScrollAction = HandleOnScrolled;
         }
