@@ -61,6 +61,7 @@ public class SoundEffectController : EffectController
 			// Stopping emission first cancels a Play still waiting on its delay and any running
 			// fade-in.
 			CancelInvoke();
+			m_hasPlayed = true;
 
 			if (!ReferenceEquals( m_fadeInCoroutine, null ) )
 			{
@@ -193,7 +194,7 @@ public override void PreSimulate(float a_time, float a_dt, bool a_playing, bool 
 	{
 		base.PreSimulate(a_time, a_dt, a_playing, a_jump);
 
-		if(m_audioSource != null && m_audioSource.enabled)
+		if(m_audioSource != null && m_audioSource.enabled && m_audioSource.clip != null)
 		{
 			var time = a_time + a_dt;
 			// While paused or jumping, the source is stopped and moved to the new time, so the
