@@ -300,6 +300,10 @@ public class Spice : MonoBehaviour, ITaskSystem, ICardProcessorOwner, ISerializa
             else
             {
                 m_state = StateType.Idle;
+                if ( m_moveTarget != null )
+                {
+                    OnMoveComplete();
+                }
             }
         }
     }
@@ -493,7 +497,7 @@ public class Spice : MonoBehaviour, ITaskSystem, ICardProcessorOwner, ISerializa
         m_slot.MoveSpice(this,a_target);
         m_slot = a_target;
 
-        if ( m_faceFrom != a_faceDirection )
+        if ( this.transform.localRotation != a_faceDirection )
         {
             m_faceTime = Game.RealTime;
             m_faceFrom = this.transform.localRotation;
@@ -537,7 +541,7 @@ public class Spice : MonoBehaviour, ITaskSystem, ICardProcessorOwner, ISerializa
         {
             bool hasModel = HasModel;
 
-            if ( m_faceFrom != a_faceDirection )
+            if ( this.transform.localRotation != a_faceDirection )
             {
                 m_faceTime = Game.RealTime;
                 m_faceFrom = this.transform.localRotation;

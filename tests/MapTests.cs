@@ -337,6 +337,38 @@ public class MapTests
         Assert.Empty(run.Room.Spices);
     }
 
+    /// <summary>
+    /// An encounter moves a spice and, while it slides, turns it: the turn comes after the slide,
+    /// and the spice still arrives, so the move ends.
+    /// </summary>
+    [Fact]
+    public void SpiceTurnedWhileItMovesStillArrivesAndEndsTheMove()
+    {
+        CardFixture.Setup();
+        Map map = AdventureScene.Map();
+        map.CreateLayout(null, LayoutData(), false);
+        MapLayout layout = map.MapLayout;
+        Spice prefab = AdventureScene.SpicePrefab("golem", Spice.ActivationTriggerType.PostMove, false, false);
+        Spice spice = Spice.Create(prefab, layout.GetSlot(1, 0));
+        EngineLoop.RunFrames(1);
+
+        MoveSpiceTask move = new MoveSpiceTask();
+        move.m_spicePrefab = new SpiceLink(prefab);
+        move.m_direction = new BBParameter<Vector2>(new Vector2(1, 0));
+        move.m_position = new BBParameter<Vector2>();
+        bool? moved = null;
+        move.ExecuteAction(Agent.Null, null, null, success => moved = success);
+        RotateSpiceTask rotate = new RotateSpiceTask();
+        rotate.m_rotation = new BBParameter<Spice.Direction>(Spice.Direction.Right);
+        Assert.Equal(NodeCanvas.Status.Success, rotate.ExecuteAction(Agent.Make(spice.This), null, null));
+        EngineLoop.RunFrames(60);
+
+        Assert.True(moved);
+        Assert.Same(layout.GetSlot(2, 0), spice.Slot);
+        Assert.Null(spice.MoveTarget);
+        Assert.Equal(Spice.Direction.Right, Spice.GetDirection(spice.transform.localRotation));
+    }
+
     [Fact]
     public void AWallBetweenTwoSlotsBarsTheStepUntilItIsRemoved()
     {
