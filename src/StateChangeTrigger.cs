@@ -12,6 +12,11 @@ public class StateChangeTrigger : MonoBehaviour {
 		Game.Instance.OnGameStateEntered += OnGameStateEntered;
 	}
 
+    private void OnDestroy () {
+		if (Game.Instance)
+			Game.Instance.OnGameStateEntered -= OnGameStateEntered;
+	}
+
     public void OnGameStateEntered(GameState a_gameState) {
         // Instantiated states carry a "(Clone)" suffix. Stripping it lets them match the names in
         // m_watchStates. The action fires at most once per entry.
