@@ -288,7 +288,7 @@ public class Subtitle : MonoBehaviour
                         i = part.Length;
                     }
                     // forceAdd guarantees the chunk is placed even if it exceeds the line target.
-                    AddLine(toAdd, c_targetLineCharacterLength, c_abolutMaximumCharacters, ref line, ref lineIndex, r_lines, ref lines, sentencesNeedASpaceToConcatinate, false);
+                    AddLine(toAdd, c_targetLineCharacterLength, c_abolutMaximumCharacters, ref line, ref lineIndex, r_lines, ref lines, true, false);
                 }
 
             }
