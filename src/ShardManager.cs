@@ -802,6 +802,8 @@ public class ShardManager : MonoBehaviour
                 Debug.Log("[ShardManager] Creating Token Owner : " + reward.Id);
                 TokenManager.Instance.Pending.Add(tokenInstance);
                 tokenInstance.BoneIndex = TokenManager.Instance.GetNodeIndex();
+                // Freed again so that InsertBet reserves this same index for the token's node.
+                TokenManager.Instance.ReturnIndex(tokenInstance.BoneIndex);
                 TokenManager.Instance.InsertBet(tokenInstance);
 
                 if ( OnTokenOwnerCreated!= null)

@@ -239,6 +239,13 @@ public class TokenManager : MonoBehaviour
 				m_cardTemplateComponents[i].OnCardWin(m_cardBet);
 			}
 
+			if(m_currentBetHidden)
+			{
+				ShowCurrentBets();
+
+				yield return new WaitForSeconds(1f);
+			}
+
 			// m_cardBet is cleared by BetTokenToPending on the next line, so the win animation
 			// must run on this saved reference rather than on m_cardBet.
 			Card temp = m_cardBet;
@@ -1545,8 +1552,8 @@ public class TokenManager : MonoBehaviour
 	{
 		a_tokenOwner.BuildTokenInstance();
 
-		// The index is reserved here, and InsertBet then creates the node from this BoneIndex.
-		a_tokenOwner.TokenInstance.BoneIndex = GetNodeIndex(-1);
+		// The lowest free index is picked here, and InsertBet reserves it when creating the node from this BoneIndex.
+		a_tokenOwner.TokenInstance.BoneIndex = m_nodeIndexes.Count > 0 ? m_nodeIndexes[0] : 0;
 
 		InsertBet(a_tokenOwner.TokenInstance);
 
