@@ -32,6 +32,11 @@ public class Spline
 		m_points.Add(a_point);
 	}
 
+	public void RemoveFirst()
+	{
+		m_points.RemoveAt(0);
+	}
+
 	public void Clear()
 	{
 		m_points.Clear();

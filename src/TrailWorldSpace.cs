@@ -112,7 +112,9 @@ public class TrailWorldSpace : MonoBehaviour
 		{
 			if (m_trailTime.Count == 96)
 			{
-				Debug.LogWarning("TrailWorldSpace has sampled more points than geometry allows", this);
+				m_trailTime.RemoveAt(0);
+				m_splineA.RemoveFirst();
+				m_splineB.RemoveFirst();
 			}
 			m_lastSampleTime = Time.fixedTime;
 			m_splineA.Add(parentTransform.TransformPoint(pointA));
