@@ -131,6 +131,11 @@ public class TraitIcon : MonoBehaviour
             }
         }
 
+        if (a_trait == null)
+        {
+            return null;
+        }
+
         if( a_trait.TraitType == Trait.Type.Neutral)
         {
             return m_defaultState;
