@@ -26,6 +26,7 @@ public class UIAdventureDeckBuilderStatusManager : MonoBehaviour
 
     private AdventureDeckBuilder m_deckBuilder = null;
     private UIAdventureDeckBuilderStatus m_current = null;
+    private AdventureDeckBuilderMode m_currentMode = null;
 
     private void Awake()
     {
@@ -78,10 +79,11 @@ public class UIAdventureDeckBuilderStatusManager : MonoBehaviour
     private void OnDeckBuilderModeSet(AdventureDeckBuilderMode a_mode)
     {
         UIAdventureDeckBuilderStatus status = GetStatus(a_mode);
-        // If the new mode maps to the panel already shown, nothing is called, and that panel keeps
-        // the mode it was shown with.
-        if (m_current != status)
+        // If the new mode is the one already shown on the same panel, nothing is called. Otherwise
+        // the panel is hidden and shown again with the new mode.
+        if (m_current != status || m_currentMode != a_mode)
         {
+            m_currentMode = a_mode;
             if (m_current != null)
             {
                 m_current.Hide();
