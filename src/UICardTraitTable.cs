@@ -31,6 +31,9 @@ public class UICardTraitTable : UITraitTable
     /// </summary>
     IEnumerable<IconData> GetIconData(Card a_card)
     {
+        if(a_card == null) {
+            yield break;
+        }
         foreach(var item in a_card.Traits) {
             yield return new IconData
             {
