@@ -225,7 +225,7 @@ public class UICustomisationState_ChooseCarousel : UICustomisationState
         m_carouselBrowser.DetachInput();
 
         // The chosen card goes to index 0 of its slot, so the slot's NextCard returns it.
-        CardContainer chosenContainer = UICustomisation.GetSlot(m_lastZoomedCard.Type).Container;
+        CardContainer chosenContainer = m_lastZoomedCard != null ? UICustomisation.GetSlot(m_lastZoomedCard.Type).Container : UICustomisation.ActiveSlot.Container;
 
         if (m_lastZoomedCard != null)
         {
@@ -255,7 +255,7 @@ public class UICustomisationState_ChooseCarousel : UICustomisationState
 
         // For colour-capable types, every other card of the type takes the chosen card's colour
         // index, so the whole set shows one colour.
-        if (m_lastZoomedCard.CanHaveColour)
+        if (m_lastZoomedCard != null && m_lastZoomedCard.CanHaveColour)
         {
             UICustomisation.RefreshFromSlot(m_lastZoomedCard.Type);
 
