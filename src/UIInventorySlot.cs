@@ -146,7 +146,7 @@ public class UIInventorySlot : MonoBehaviour
 
             for (int i = 0; i < Mathf.Abs(leftSummaryOverflow); i++) {
                 InventoryCardSummary summary = AddSummary(startIndex + i);
-                m_cardSummaries.Insert(0, summary);
+                m_cardSummaries.Insert(i, summary);
             }
         }
         else if (rightSummaryOverflow > 0) {
