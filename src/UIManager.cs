@@ -314,6 +314,10 @@ public class UIManager : MonoBehaviour
 		}
 
         var mouseSource = GetBindingSource<MouseBindingSource>(action);
+		if(mouseSource != null && MouseButtonIndex(mouseSource) == -1)
+		{
+			return new UIInputBinding.BindingData(KeySpriteName, mouseSource.Name);
+		}
 		return mouseSource != null ? m_mouseBindings.Bindings[MouseButtonIndex(mouseSource)].Data : new UIInputBinding.BindingData(KeySpriteName, string.Empty);
 	}
     
