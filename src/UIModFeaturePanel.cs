@@ -152,6 +152,11 @@ public class UIModFeaturePanel : MonoBehaviour
 
     private void UpdateFeaturedItem(uint a_numResults)
     {
+        if (a_numResults == 0)
+        {
+            m_featuredItem.SetState(UIModFeaturePanelItem.State.Hidden);
+            return;
+        }
         uint a_index = ChooseRandomIndex(a_numResults);
         UIModFeaturePanelItem.FeatureItemData a_data = SteamPlatform.Instance.GetModDisplayData(m_featuredItemHandle, a_index);
         m_featuredItem.Load(a_data);
@@ -163,20 +168,22 @@ public class UIModFeaturePanel : MonoBehaviour
         // This read cursor is separate from the slot index. Each skipped duplicate of the featured
         // mod moves later results up one slot.
         int num = 0;
+        // With no featured mod shown there is nothing to skip.
+        ulong featuredId = m_featuredItem.Data != null ? m_featuredItem.Data.Id : 0;
         for (int i = 0; i < m_panelItems.Length; i++)
         {
             UIModFeaturePanelItem uIModFeaturePanelItem = m_panelItems[i];
             if (i < a_numResults)
             {
                 UIModFeaturePanelItem.FeatureItemData modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)num);
-                while (modDisplayData.Id == m_featuredItem.Data.Id && num < a_numResults)
+                while (modDisplayData.Id == featuredId && num < a_numResults)
                 {
                     num++;
                     modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)num);
                 }
                 // The skip loop can run out of results while still on the featured mod. That slot
                 // is then hidden.
-                if (modDisplayData.Id != m_featuredItem.Data.Id)
+                if (modDisplayData.Id != featuredId)
                 {
                     uIModFeaturePanelItem.Load(modDisplayData);
                 }
