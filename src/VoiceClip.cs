@@ -467,7 +467,7 @@ public class VoiceClip : MonoBehaviour, IVoiceClip, ISerializationCallbackReceiv
         if (voiceGroup != null)
         {
             m_localAudioSource = voiceGroup.GetComponent<AudioSource>();
-            FindLocalAudioSource(parent.parent);
+            if (parent.parent != null) FindLocalAudioSource(parent.parent);
         }
     }
 
