@@ -354,8 +354,8 @@ namespace Fentera.PostProcess
     /// </summary>
     public void ClearCaches()
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.m_startCache);
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.m_endCache);
+      UnityEngine.Object.Destroy(this.m_startCache);
+      UnityEngine.Object.Destroy(this.m_endCache);
       this.m_startCache = (RenderTexture) null;
       this.m_endCache = (RenderTexture) null;
     }
@@ -367,7 +367,7 @@ namespace Fentera.PostProcess
     /// </summary>
     public IEnumerator StartTransitionToMidFade()
     {
-      yield return (object) null;
+      yield return null;
       this.m_startTextureIsCameraTexture = true;
       this.m_speed = -1f;
       this.m_fadeIn = 0.0f;
@@ -376,17 +376,17 @@ namespace Fentera.PostProcess
       this.m_rotationSpeed = 0.0f;
       // Enabling the camera is what makes OnRenderImage run. Awake leaves it off.
       this.GetComponent<Camera>().enabled = true;
-      if ((bool) (UnityEngine.Object) this.m_introSoundEffectController)
-        ((Component) this.m_introSoundEffectController).gameObject.SetActive(true);
-      if ((bool) (UnityEngine.Object) this.m_loadingSoundEffectController)
+      if ((bool) this.m_introSoundEffectController)
+        this.m_introSoundEffectController.gameObject.SetActive(true);
+      if ((bool) this.m_loadingSoundEffectController)
       {
         // The outro fades this volume to 0, so it is reset here before each new intro.
         this.m_loadingSoundEffectController.Volume = 1f;
-        ((Component) this.m_loadingSoundEffectController).gameObject.SetActive(true);
+        this.m_loadingSoundEffectController.gameObject.SetActive(true);
       }
       float duration = 3f;
       float timer = 0.0f;
-      while ((double) timer < (double) duration)
+      while (timer < duration)
       {
         // The timer only advances while the game is not paused. Each frame adds at most 0.1 s, so
         // a long loading hitch cannot skip the fade; the 3 s fade takes at least 30 frames.
@@ -397,21 +397,21 @@ namespace Fentera.PostProcess
         // The curve value is quartered, e.g. a curve value of 1 gives a rotation speed of 0.25.
         this.m_rotationSpeed = this.m_rotationSpeedCurve.Evaluate(ratio) * 0.25f;
         this.m_rotationOffsetAlpha = Mathf.Lerp(0.0f, 1f, this.m_rotationOffsetAlphaCurve.Evaluate(ratio));
-        yield return (object) null;
+        yield return null;
       }
-      Debug.Log((object) "Mid Phase 1 complete");
+      Debug.Log("Mid Phase 1 complete");
       // Holds the tunnel for as long as m_infiniteLoad stays true. The remaining steps run only
       // once it is false.
       while (this.m_infiniteLoad)
-        yield return (object) null;
-      if ((bool) (UnityEngine.Object) this.m_introSoundEffectController)
-        ((Component) this.m_introSoundEffectController).gameObject.SetActive(false);
-      Debug.Log((object) "Mid Phase 2 complete");
+        yield return null;
+      if ((bool) this.m_introSoundEffectController)
+        this.m_introSoundEffectController.gameObject.SetActive(false);
+      Debug.Log("Mid Phase 2 complete");
       // The order matters: the flag queues the copy, and the start texture switches to the cache
       // in the same frame the copy is made.
       this.CopyMainTextureToStartCache();
       this.m_startTextureIsCameraTexture = false;
-      yield return (object) null;
+      yield return null;
     }
 
     /// <summary>
@@ -422,8 +422,8 @@ namespace Fentera.PostProcess
     {
       this.m_fadeIn = 1f;
       this.GetComponent<Camera>().enabled = true;
-      if ((bool) (UnityEngine.Object) this.m_outroSoundEffectController)
-        ((Component) this.m_outroSoundEffectController).gameObject.SetActive(true);
+      if ((bool) this.m_outroSoundEffectController)
+        this.m_outroSoundEffectController.gameObject.SetActive(true);
       this.m_rotationSpeed = 0.0f;
       // Shifts the rotation by one turn into (-2π, 0] for inputs within one turn. For example, 1.0
       // becomes -5.283, while -1.0 becomes -7.283 and is wrapped back to -1.0. That value is then
@@ -434,7 +434,7 @@ namespace Fentera.PostProcess
       float startRotation = this.m_currentRotation;
       float duration = 0.5f;
       float timer = 0.0f;
-      while ((double) timer < (double) duration)
+      while (timer < duration)
       {
         // The 0.1 s cap per frame means this 0.5 s phase spans at least 5 frames.
         timer += Mathf.Clamp(Time.deltaTime, 0.0f, 0.1f);
@@ -443,25 +443,25 @@ namespace Fentera.PostProcess
         this.m_speed = Mathf.SmoothStep(-0.1f, 1f, ratio);
         // _Transition goes from 0 (start image only) to 1 (end image only).
         this.m_transition = Mathf.SmoothStep(0.0f, 1f, ratio);
-        if ((bool) (UnityEngine.Object) this.m_loadingSoundEffectController)
+        if ((bool) this.m_loadingSoundEffectController)
           this.m_loadingSoundEffectController.Volume = Mathf.SmoothStep(1f, 0.0f, ratio);
         this.m_currentRotation = Mathf.Lerp(startRotation, 0.0f, this.m_rotationOutCurve.Evaluate(ratio));
         this.m_rotationOffsetAlpha = Mathf.Lerp(1f, 0.0f, this.m_rotationOffsetAlphaCurve.Evaluate(ratio));
-        yield return (object) null;
+        yield return null;
       }
       float fadeDuration = 2f;
       timer = 0.0f;
-      while ((double) timer < (double) fadeDuration)
+      while (timer < fadeDuration)
       {
         timer += Mathf.Clamp(Time.deltaTime, 0.0f, 0.1f);
         float fadeRatio = Mathf.Clamp01(timer / fadeDuration);
         this.m_fadeIn = Mathf.SmoothStep(1f, 0.0f, fadeRatio);
-        yield return (object) null;
+        yield return null;
       }
-      if ((bool) (UnityEngine.Object) this.m_loadingSoundEffectController)
-        ((Component) this.m_loadingSoundEffectController).gameObject.SetActive(false);
-      if ((bool) (UnityEngine.Object) this.m_outroSoundEffectController)
-        ((Component) this.m_outroSoundEffectController).gameObject.SetActive(false);
+      if ((bool) this.m_loadingSoundEffectController)
+        this.m_loadingSoundEffectController.gameObject.SetActive(false);
+      if ((bool) this.m_outroSoundEffectController)
+        this.m_outroSoundEffectController.gameObject.SetActive(false);
       // The camera is disabled before the caches are destroyed, so no further render reads them.
       this.GetComponent<Camera>().enabled = false;
       this.ClearCaches();
@@ -479,11 +479,11 @@ namespace Fentera.PostProcess
 
     private void OnDisable()
     {
-      if (!((UnityEngine.Object) this.m_material))
+      if (!this.m_material)
         return;
       // DestroyImmediate is used because this also runs in edit mode. The next CheckResources
       // builds a new material, since the reference then tests as null.
-      UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.m_material);
+      UnityEngine.Object.DestroyImmediate(this.m_material);
     }
 
     private void Update()
@@ -503,9 +503,9 @@ namespace Fentera.PostProcess
       this.m_noiseStrength = Mathf.Lerp(0.0f, 1f, this.m_noiseStrengthCurve.Evaluate(this.FadeIn));
       // Stretch spans 0 to 2.5; e.g. a curve value of 0.4 gives a stretch of 1.0.
       this.m_textureStretch = Mathf.Lerp(0.0f, 2.5f, this.m_textureStretchCurve.Evaluate(this.FadeIn));
-      if ((UnityEngine.Object) this.m_chromaticAberration)
+      if (this.m_chromaticAberration)
         this.m_chromaticAberration.Dispersion = this.m_chromaticAberrationCurve.Evaluate(this.m_fadeIn) * this.m_chromaticAberrationStrength;
-      if (!(bool) (UnityEngine.Object) this.m_bloom)
+      if (!(bool) this.m_bloom)
         return;
       this.m_bloom.Strength = this.FadeIn;
       // Lens dirt is forced off whenever this effect renders.
@@ -564,12 +564,12 @@ namespace Fentera.PostProcess
           this.m_material.SetTexture("_StartColorTexture", (Texture) source);
           this.m_material.SetInt("_StartColorTextureIsSource", 1);
           // During the intro an end image is bound only if one has been cached.
-          if ((bool) (UnityEngine.Object) this.m_endCache)
+          if ((bool) this.m_endCache)
             this.m_material.SetTexture("_EndColorTexture", (Texture) this.m_endCache);
         }
         else
         {
-          if ((bool) (UnityEngine.Object) this.m_startCache)
+          if ((bool) this.m_startCache)
             this.m_material.SetTexture("_StartColorTexture", (Texture) this.m_startCache);
           this.m_material.SetTexture("_EndColorTexture", (Texture) source);
           this.m_material.SetInt("_EndColorTextureIsSource", 1);
@@ -585,23 +585,23 @@ namespace Fentera.PostProcess
         return;
       // Spawned as inactive children. The controller check stops repeat calls from spawning
       // duplicates.
-      if ((bool) (UnityEngine.Object) this.m_introSoundEffectPrefab && !(bool) (UnityEngine.Object) this.m_introSoundEffectController)
+      if ((bool) this.m_introSoundEffectPrefab && !(bool) this.m_introSoundEffectController)
       {
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(((Component) this.m_introSoundEffectPrefab).gameObject, this.transform);
+        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_introSoundEffectPrefab.gameObject, this.transform);
         this.m_introSoundEffectController = gameObject.GetComponent<SoundEffectController>();
-        ((Component) this.m_introSoundEffectController).gameObject.SetActive(false);
+        this.m_introSoundEffectController.gameObject.SetActive(false);
       }
-      if ((bool) (UnityEngine.Object) this.m_loadingSoundEffectPrefab && !(bool) (UnityEngine.Object) this.m_loadingSoundEffectController)
+      if ((bool) this.m_loadingSoundEffectPrefab && !(bool) this.m_loadingSoundEffectController)
       {
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(((Component) this.m_loadingSoundEffectPrefab).gameObject, this.transform);
+        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_loadingSoundEffectPrefab.gameObject, this.transform);
         this.m_loadingSoundEffectController = gameObject.GetComponent<SoundEffectController>();
-        ((Component) this.m_loadingSoundEffectController).gameObject.SetActive(false);
+        this.m_loadingSoundEffectController.gameObject.SetActive(false);
       }
-      if (!(bool) (UnityEngine.Object) this.m_outroSoundEffectPrefab || (bool) (UnityEngine.Object) this.m_outroSoundEffectController)
+      if (!(bool) this.m_outroSoundEffectPrefab || (bool) this.m_outroSoundEffectController)
         return;
-      GameObject gameObject1 = UnityEngine.Object.Instantiate<GameObject>(((Component) this.m_outroSoundEffectPrefab).gameObject, this.transform);
+      GameObject gameObject1 = UnityEngine.Object.Instantiate<GameObject>(this.m_outroSoundEffectPrefab.gameObject, this.transform);
       this.m_outroSoundEffectController = gameObject1.GetComponent<SoundEffectController>();
-      ((Component) this.m_outroSoundEffectController).gameObject.SetActive(false);
+      this.m_outroSoundEffectController.gameObject.SetActive(false);
     }
 
     /// <summary>
@@ -619,24 +619,24 @@ namespace Fentera.PostProcess
     private Material CheckShaderAndCreateMaterial(Shader s, Material m2Create)
     {
       // A missing shader disables the component and yields no material.
-      if (!(bool) (UnityEngine.Object) s)
+      if (!(bool) s)
       {
-        Debug.Log((object) ("Missing shader in " + this.ToString()));
+        Debug.Log("Missing shader in " + this.ToString());
         this.enabled = false;
         return (Material) null;
       }
-      if (s.isSupported && (bool) (UnityEngine.Object) m2Create && (UnityEngine.Object) m2Create.shader == (UnityEngine.Object) s)
+      if (s.isSupported && (bool) m2Create && m2Create.shader == s)
         return m2Create;
       if (!s.isSupported)
       {
         this.NotSupported();
-        Debug.Log((object) ("The shader " + s.ToString() + " on effect " + this.ToString() + " is not supported on this platform!"));
+        Debug.Log("The shader " + s.ToString() + " on effect " + this.ToString() + " is not supported on this platform!");
         return (Material) null;
       }
       m2Create = new Material(s);
       // DontSave keeps the runtime material out of saved scenes.
       m2Create.hideFlags = HideFlags.DontSave;
-      if ((bool) (UnityEngine.Object) m2Create)
+      if ((bool) m2Create)
         return m2Create;
       return (Material) null;
     }
@@ -669,7 +669,7 @@ namespace Fentera.PostProcess
 
     private void ReportAutoDisable()
     {
-      Debug.LogWarning((object) ("The image effect " + this.ToString() + " has been disabled as it's not supported on the current platform."));
+      Debug.LogWarning("The image effect " + this.ToString() + " has been disabled as it's not supported on the current platform.");
     }
   }
 }
