@@ -587,20 +587,20 @@ namespace Fentera.PostProcess
       // duplicates.
       if ((bool) this.m_introSoundEffectPrefab && !(bool) this.m_introSoundEffectController)
       {
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_introSoundEffectPrefab.gameObject, this.transform);
-        this.m_introSoundEffectController = gameObject.GetComponent<SoundEffectController>();
+        GameObject introObject = UnityEngine.Object.Instantiate<GameObject>(this.m_introSoundEffectPrefab.gameObject, this.transform);
+        this.m_introSoundEffectController = introObject.GetComponent<SoundEffectController>();
         this.m_introSoundEffectController.gameObject.SetActive(false);
       }
       if ((bool) this.m_loadingSoundEffectPrefab && !(bool) this.m_loadingSoundEffectController)
       {
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_loadingSoundEffectPrefab.gameObject, this.transform);
-        this.m_loadingSoundEffectController = gameObject.GetComponent<SoundEffectController>();
+        GameObject loadingObject = UnityEngine.Object.Instantiate<GameObject>(this.m_loadingSoundEffectPrefab.gameObject, this.transform);
+        this.m_loadingSoundEffectController = loadingObject.GetComponent<SoundEffectController>();
         this.m_loadingSoundEffectController.gameObject.SetActive(false);
       }
       if (!(bool) this.m_outroSoundEffectPrefab || (bool) this.m_outroSoundEffectController)
         return;
-      GameObject gameObject1 = UnityEngine.Object.Instantiate<GameObject>(this.m_outroSoundEffectPrefab.gameObject, this.transform);
-      this.m_outroSoundEffectController = gameObject1.GetComponent<SoundEffectController>();
+      GameObject outroObject = UnityEngine.Object.Instantiate<GameObject>(this.m_outroSoundEffectPrefab.gameObject, this.transform);
+      this.m_outroSoundEffectController = outroObject.GetComponent<SoundEffectController>();
       this.m_outroSoundEffectController.gameObject.SetActive(false);
     }
 
