@@ -283,13 +283,13 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     Game instance = Game.Instance;
     // Subscriptions are made only for singletons that exist at Start. Without UI2D, idle detection
     // is never wired.
-    if ((bool) (UnityEngine.Object) instance)
+    if ((bool) instance)
     {
       instance.OnGameStateExited = (Game.GameStateDelegate) Delegate.Combine((Delegate) instance.OnGameStateExited, (Delegate) new Game.GameStateDelegate(this.OnGameStateExited));
       instance.OnGameStateEntered = (Game.GameStateDelegate) Delegate.Combine((Delegate) instance.OnGameStateEntered, (Delegate) new Game.GameStateDelegate(this.OnGameStateEntered));
     }
     UI2D instance1 = UI2D.Instance;
-    if (!(bool) (UnityEngine.Object) instance1)
+    if (!(bool) instance1)
       return;
     instance1.PrimaryNavBar.OnObjectSelected = (SelectionNavBar.SelectableDelegate) Delegate.Combine((Delegate) instance1.PrimaryNavBar.OnObjectSelected, (Delegate) new SelectionNavBar.SelectableDelegate(this.OnObjectSelected));
     instance1.PrimaryNavBar.OnButtonVisibilityChanged = (NavBar.ButtonVisibilityDelegate) Delegate.Combine((Delegate) instance1.PrimaryNavBar.OnButtonVisibilityChanged, (Delegate) new NavBar.ButtonVisibilityDelegate(this.OnButtonVisibilityChanged));
@@ -310,7 +310,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
   /// </summary>
   public static bool Add(VoiceClip a_clip)
   {
-    if ((UnityEngine.Object) ((Component) a_clip).GetComponent<Card>() != (UnityEngine.Object) null)
+    if (a_clip.GetComponent<Card>() != null)
       return true;
     bool flag = true;
     for (int index = 0; index < Voice.m_allClips.Count; ++index)
@@ -437,7 +437,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
   public void PostTrigger(Voice.Trigger a_trigger, params object[] a_params)
   {
     // With no loaded profile, triggers are dropped.
-    if ((UnityEngine.Object) ProfileManager.Instance == (UnityEngine.Object) null || ProfileManager.Instance.Profile == null)
+    if (ProfileManager.Instance == null || ProfileManager.Instance.Profile == null)
       return;
     // The trigger and params are set only for the synchronous Evaluate call, so groups must read
     // them there. The play and queue frames are reset afterwards.
@@ -510,7 +510,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     float currentTime = a_source.time;
     VoiceClipTriggers.Trigger[] triggers = a_triggers.Triggers;
     Dealer dealer = Dealer.Instance;
-    if ((UnityEngine.Object) dealer == (UnityEngine.Object) null)
+    if (dealer == null)
       yield break;
     int index = 0;
     while (index < a_triggers.Triggers.Length)
@@ -520,7 +520,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
       {
         // Gestures play only while the dealer is in its Idle sub-tag, so speech never cuts into
         // another animation.
-        if ((bool) (UnityEngine.Object) dealer && dealer.IsInSubTag("Idle"))
+        if ((bool) dealer && dealer.IsInSubTag("Idle"))
           dealer.PlayAnimation(triggers[index].Name);
         ++index;
       }
@@ -534,9 +534,9 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     AudioClip clip = a_source.clip;
     // After the last trigger, waits out the rest of the clip before returning the dealer to a
     // random idle. A null clip means no wait.
-    float remainingTime = !((UnityEngine.Object) clip != (UnityEngine.Object) null) ? 0.0f : clip.length - a_source.time;
+    float remainingTime = !(clip != null) ? 0.0f : clip.length - a_source.time;
     yield return new WaitForSeconds(remainingTime);
-    if ((bool) (UnityEngine.Object) dealer && dealer.IsInSubTag("Idle"))
+    if ((bool) dealer && dealer.IsInSubTag("Idle"))
       dealer.PlayAnimation("Idle_Random");
     this.m_processTriggersRoutine = (Coroutine) null;
   }
@@ -546,7 +546,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     for (int index = 0; index < this.m_groups.Count; ++index)
     {
       VoiceGroup group = this.m_groups[index];
-      if ((bool) (UnityEngine.Object) group)
+      if ((bool) group)
         group.Evaluate();
     }
   }
@@ -563,7 +563,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     // only for a valid selectable that is not under a GameState, and only while nav bar controls
     // are shown.
     this.CancelInvoke();
-    if (!((UnityEngine.Object) a_selectable != (UnityEngine.Object) null && a_selectable.IsValid) || !((UnityEngine.Object) ObjectUtils.GetParent<GameState>(a_selectable.transform.parent) == (UnityEngine.Object) null) || UI2D.Instance.PrimaryNavBar.AllControlsHidden)
+    if (!(a_selectable != null && a_selectable.IsValid) || !(ObjectUtils.GetParent<GameState>(a_selectable.transform.parent) == null) || UI2D.Instance.PrimaryNavBar.AllControlsHidden)
       return;
     this.Invoke("OnIdle", this.m_idleTime);
   }
@@ -578,7 +578,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     // Leaving the start state reloads every group from the profile.
     if (a_gameState is GameState_Start)
       this.LoadFromProfile();
-    this.OnObjectSelected(!((UnityEngine.Object) UI2D.Instance != (UnityEngine.Object) null) ? (UISelectable) null : UI2D.Instance.PrimaryNavBar.HoveredObject);
+    this.OnObjectSelected(!(UI2D.Instance != null) ? (UISelectable) null : UI2D.Instance.PrimaryNavBar.HoveredObject);
   }
 
   private void OnGameStateEntered(GameState a_state)
@@ -628,7 +628,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
       if (this.m_delayPlayTime > 0.0f)
         yield return new WaitForSeconds(this.m_delayPlayTime);
       // Once speech ends, the idle countdown is re-armed from the current hover.
-      if ((UnityEngine.Object) UI2D.Instance != (UnityEngine.Object) null)
+      if (UI2D.Instance != null)
         this.OnObjectSelected(UI2D.Instance.PrimaryNavBar.HoveredObject);
     }
     this.m_playRoutine = (Coroutine) null;
