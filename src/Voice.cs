@@ -280,19 +280,19 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
 
   private void Start()
   {
-    Game instance = Game.Instance;
+    Game game = Game.Instance;
     // Subscriptions are made only for singletons that exist at Start. Without UI2D, idle detection
     // is never wired.
-    if ((bool) instance)
+    if ((bool) game)
     {
-      instance.OnGameStateExited = (Game.GameStateDelegate) Delegate.Combine((Delegate) instance.OnGameStateExited, (Delegate) new Game.GameStateDelegate(this.OnGameStateExited));
-      instance.OnGameStateEntered = (Game.GameStateDelegate) Delegate.Combine((Delegate) instance.OnGameStateEntered, (Delegate) new Game.GameStateDelegate(this.OnGameStateEntered));
+      game.OnGameStateExited = (Game.GameStateDelegate) Delegate.Combine((Delegate) game.OnGameStateExited, (Delegate) new Game.GameStateDelegate(this.OnGameStateExited));
+      game.OnGameStateEntered = (Game.GameStateDelegate) Delegate.Combine((Delegate) game.OnGameStateEntered, (Delegate) new Game.GameStateDelegate(this.OnGameStateEntered));
     }
-    UI2D instance1 = UI2D.Instance;
-    if (!(bool) instance1)
+    UI2D ui2d = UI2D.Instance;
+    if (!(bool) ui2d)
       return;
-    instance1.PrimaryNavBar.OnObjectSelected = (SelectionNavBar.SelectableDelegate) Delegate.Combine((Delegate) instance1.PrimaryNavBar.OnObjectSelected, (Delegate) new SelectionNavBar.SelectableDelegate(this.OnObjectSelected));
-    instance1.PrimaryNavBar.OnButtonVisibilityChanged = (NavBar.ButtonVisibilityDelegate) Delegate.Combine((Delegate) instance1.PrimaryNavBar.OnButtonVisibilityChanged, (Delegate) new NavBar.ButtonVisibilityDelegate(this.OnButtonVisibilityChanged));
+    ui2d.PrimaryNavBar.OnObjectSelected = (SelectionNavBar.SelectableDelegate) Delegate.Combine((Delegate) ui2d.PrimaryNavBar.OnObjectSelected, (Delegate) new SelectionNavBar.SelectableDelegate(this.OnObjectSelected));
+    ui2d.PrimaryNavBar.OnButtonVisibilityChanged = (NavBar.ButtonVisibilityDelegate) Delegate.Combine((Delegate) ui2d.PrimaryNavBar.OnButtonVisibilityChanged, (Delegate) new NavBar.ButtonVisibilityDelegate(this.OnButtonVisibilityChanged));
   }
 
   private void Update()
@@ -312,17 +312,17 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
   {
     if (a_clip.GetComponent<Card>() != null)
       return true;
-    bool flag = true;
+    bool isNewId = true;
     for (int index = 0; index < Voice.m_allClips.Count; ++index)
     {
       if (Voice.m_allClips[index].Id == a_clip.Id)
       {
-        flag = false;
+        isNewId = false;
         break;
       }
     }
     Voice.m_allClips.Add(a_clip);
-    return flag;
+    return isNewId;
   }
 
   public static void Remove(VoiceClip a_clip)
@@ -375,12 +375,12 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
   public void Remove(VoiceGroup a_group)
   {
     this.m_groups.Remove(a_group);
-    Transform transform = a_group.transform;
+    Transform groupTransform = a_group.transform;
     // A queued clip under the removed group is dropped first, so any replacement below comes from
     // another group.
-    if (this.m_queuedClip != null && ObjectUtils.HasParent(transform, this.m_queuedClip.transform))
+    if (this.m_queuedClip != null && ObjectUtils.HasParent(groupTransform, this.m_queuedClip.transform))
       this.m_queuedClip = (IVoiceClip) null;
-    if (this.m_currentClip == null || !ObjectUtils.HasParent(transform, this.m_currentClip.transform))
+    if (this.m_currentClip == null || !ObjectUtils.HasParent(groupTransform, this.m_currentClip.transform))
       return;
     // If the current clip belonged to the group, play the surviving queued clip. Otherwise stop
     // every routine and the clip.
@@ -467,18 +467,18 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
       this.StopCoroutine(this.m_processTriggersRoutine);
       this.m_processTriggersRoutine = (Coroutine) null;
     }
-    float a_initialDelay = 0.0f;
+    float initialDelay = 0.0f;
     // A clip still sounding is stopped, and the new one waits m_stopTime before it starts.
     if (this.m_currentClip != null)
     {
       this.m_currentClip.Stop();
-      a_initialDelay = this.m_stopTime;
+      initialDelay = this.m_stopTime;
     }
     this.m_currentClip = a_clip;
     // Play replaces any queued clip.
     this.m_queuedClip = (IVoiceClip) null;
     this.m_activePlayFrame = Time.frameCount;
-    this.m_playRoutine = this.StartCoroutine(this.DoPlay(a_initialDelay));
+    this.m_playRoutine = this.StartCoroutine(this.DoPlay(initialDelay));
   }
 
   public void Queue(IVoiceClip a_clip)
