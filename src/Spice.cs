@@ -988,7 +988,7 @@ public class Spice : MonoBehaviour, ITaskSystem, ICardProcessorOwner, ISerializa
     {
         if ( HasModel )
         {
-    	    m_spiceModel.TriggerEffect("spice_destroyed");
+    	    m_spiceModel.TriggerEffect(kDestroyedEffect);
         }
     }
     void DoShowSpice()

@@ -40,9 +40,9 @@ public class TrailWorldSpace : MonoBehaviour
 
 	private float m_lastSampleTime;
 
-	private Spline m_splineA = new Spline(96);
+	private Spline m_splineA = new Spline(m_maxSamples);
 
-	private Spline m_splineB = new Spline(96);
+	private Spline m_splineB = new Spline(m_maxSamples);
 
 	private List<float> m_trailTime = new List<float>();
 
@@ -108,9 +108,9 @@ public class TrailWorldSpace : MonoBehaviour
 	{
 		// Samples at most once per 1/60 s of fixed time; with no parent, no points are added and
 		// the ribbon only fades.
-		if ((bool)parentTransform && Time.fixedTime - m_lastSampleTime >= 1f / 60f)
+		if ((bool)parentTransform && Time.fixedTime - m_lastSampleTime >= m_sampleInterval)
 		{
-			if (m_trailTime.Count == 96)
+			if (m_trailTime.Count == m_maxSamples)
 			{
 				m_trailTime.RemoveAt(0);
 				m_splineA.RemoveFirst();
@@ -126,7 +126,7 @@ public class TrailWorldSpace : MonoBehaviour
 		{
 			return;
 		}
-		int sampleCount = Mathf.Min(m_trailTime.Count, 96);
+		int sampleCount = Mathf.Min(m_trailTime.Count, m_maxSamples);
 		int firstSample = -1;
 		for (int i = 0; i < m_trailTime.Count; i++)
 		{
@@ -144,20 +144,20 @@ public class TrailWorldSpace : MonoBehaviour
 		// triangles that draw nothing.
 		Array.Clear(m_meshIndices, 0, m_meshIndices.Length);
 		float distanceV = 0f;
-		float subdivisionStep = 1f / 4f;
+		float subdivisionStep = 1f / m_subdivision;
 		// The spline parameter is spread over sampleCount × 4 points: 10 samples give a step of
 		// 0.025.
-		float splineStep = 1f / (float)(sampleCount * 4);
+		float splineStep = 1f / (float)(sampleCount * m_subdivision);
 		float inverseFadeTime = 1f / fadeTime;
 		for (int sample = sampleCount - 1; sample >= firstSample; sample--)
 		{
 			bool isLast = sample == sampleCount - 1;
-			int baseIndex = sample * 4;
+			int baseIndex = sample * m_subdivision;
 			float sampleTime = m_trailTime[sample];
 			float nextTime = ((!isLast) ? m_trailTime[sample + 1] : sampleTime);
 			for (int sub = 3; sub >= 0; sub--)
 			{
-				int vertexA = ((sample - firstSample) * 4 + sub) * 2;
+				int vertexA = ((sample - firstSample) * m_subdivision + sub) * 2;
 				int vertexB = vertexA + 1;
 				int splineIndex = baseIndex + sub;
 				float splineTime = (float)splineIndex * splineStep;

@@ -144,28 +144,28 @@ namespace Fentera.GC
         #region static methods
 
         [Debug("Grow Mono Heap 50MB", "Makse large 50mb allocation to grow mono heap")]
-        [DebugCategory("Experiments")]
+        [DebugCategory(k_category)]
         private static void PerformLargeAllocation50MB()
         {
             PerformLargeAllocation(50);
         }
 
         [Debug("Grow Mono Heap 100MB", "Makse large 100mb allocation to grow mono heap")]
-        [DebugCategory("Experiments")]
+        [DebugCategory(k_category)]
         private static void PerformLargeAllocation100MB()
         {
             PerformLargeAllocation(100);
         }
 
         [Debug("Grow Mono Heap 200MB", "Makse large 200mb allocation to grow mono heap")]
-        [DebugCategory("Experiments")]
+        [DebugCategory(k_category)]
         private static void PerformLargeAllocation200MB()
         {
             PerformLargeAllocation(200);
         }
 
         [Debug("Invoke GC", "")]
-        [DebugCategory("Experiments")]
+        [DebugCategory(k_category)]
         private static void InvokeGC()
         {
             InvokeGarbageCollector();

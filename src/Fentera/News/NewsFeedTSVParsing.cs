@@ -78,7 +78,7 @@ namespace Fentera.News
 					else
 					{
 						// The entry number counts from the first news row, so row 3 is entry 0.
-						Debug.LogWarning("Entry has no title or contents and will not be included. Entry: " + (i - 3) + " Language: " + languageLine[languageColumn * 4]);
+						Debug.LogWarning("Entry has no title or contents and will not be included. Entry: " + (i - 3) + " Language: " + languageLine[languageColumn * k_columnsPerLanguage]);
 					}
 
 					currentColumn += k_columnsPerLanguage;
@@ -92,7 +92,7 @@ namespace Fentera.News
 				allNewsFeeds[i] = new NewsFeed();
 				// A language with no kept entries still gets a feed with an empty array.
 				allNewsFeeds[i].Entries = allNewsFeedEntries[i].ToArray();
-				allNewsFeeds[i].LanguageCode = languageLine[i * 4];
+				allNewsFeeds[i].LanguageCode = languageLine[i * k_columnsPerLanguage];
 				allNewsFeeds[i].Version = version;
 			}
 
