@@ -78,24 +78,22 @@ public class ControllerScreen : SettingsScreen
     public void Refresh()
     {
         InputDevice activeDevice = InputManager.ActiveDevice;
-        PanelBinding[] panelBindings = m_panelBindings;
         // A panel is on only if both class and style match. Several panels, or none, can end up
         // active.
-        foreach (PanelBinding panelBinding in panelBindings)
+        foreach (PanelBinding panelBinding in m_panelBindings)
         {
-            bool flag = false;
+            bool showPanel = false;
             if (activeDevice.DeviceClass == panelBinding.Class)
             {
-                InputDeviceStyle[] style = panelBinding.Style;
-                foreach (InputDeviceStyle inputDeviceStyle in style)
+                foreach (InputDeviceStyle inputDeviceStyle in panelBinding.Style)
                 {
                     if (inputDeviceStyle == activeDevice.DeviceStyle)
                     {
-                        flag = true;
+                        showPanel = true;
                     }
                 }
             }
-            panelBinding.Panel.SetActive(flag);
+            panelBinding.Panel.SetActive(showPanel);
         }
         UpdateControllerLabel();
         UpdateVibrationLabel();
@@ -128,8 +126,8 @@ public class ControllerScreen : SettingsScreen
 
     private void UpdateVibrationLabel()
     {
-        bool flag = ProfileManager.Instance.Profile.KeyData.GetInt("VIBRATION", 1) == 1;
-        StringLink a_stringReader = (!flag) ? m_vibrationDisabledString : m_vibrationEnabledString;
-        m_vibrationLabel.SetText(a_stringReader, UIManager.StringLibrary);
+        bool vibrationOn = ProfileManager.Instance.Profile.KeyData.GetInt("VIBRATION", 1) == 1;
+        StringLink vibrationString = (!vibrationOn) ? m_vibrationDisabledString : m_vibrationEnabledString;
+        m_vibrationLabel.SetText(vibrationString, UIManager.StringLibrary);
     }
 }
