@@ -35,22 +35,22 @@ public class CompanionDisabledCardTemplateComponent : CardTemplateComponent
 
     private void OnDisabledUpdate(CompanionCard a_card)
     {
-        string text = string.Empty;
+        string badgeText = string.Empty;
         if (a_card != null)
         {
             if (a_card.DisabledCounter > 0)
             {
                 // The counter wins over steps: counter 1 with steps 3 shows "?".
-                text = "?";
+                badgeText = "?";
             }
             else if (a_card.DisabledSteps > 0)
             {
-                text = a_card.DisabledSteps.ToString();
+                badgeText = a_card.DisabledSteps.ToString();
             }
         }
-        bool flag = !string.IsNullOrEmpty(text);
-        this.m_sprite.enabled = flag;
-        this.m_label.enabled = flag;
-        this.m_label.text = text;
+        bool showBadge = !string.IsNullOrEmpty(badgeText);
+        this.m_sprite.enabled = showBadge;
+        this.m_label.enabled = showBadge;
+        this.m_label.text = badgeText;
     }
 }
