@@ -18,21 +18,21 @@ public class AddCardToContainerTask : SendCardTask
 	{
 		get
 		{
-			string text = "Card";
+			string cardName = "Card";
 			if (OverrideAgent != null)
 			{
-				text = OverrideAgent.ToString();
+				cardName = OverrideAgent.ToString();
 			}
-			string text2 = "<b>?</b>";
+			string containerName = "<b>?</b>";
 			if (m_useDefault != null && m_useDefault.value)
 			{
-				text2 = "Default Container";
+				containerName = "Default Container";
 			}
 			else if (m_container != null)
 			{
-				text2 = m_container.ToString();
+				containerName = m_container.ToString();
 			}
-			return string.Format("Add {0} to {1}", text, text2);
+			return string.Format("Add {0} to {1}", cardName, containerName);
 		}
 	}
 
