@@ -25,12 +25,12 @@ public class AddCardToEncounterContainerTask : ActionTaskCard
 	{
 		get
 		{
-			string text = "Card";
+			string cardName = "Card";
 			if (OverrideAgent != null)
 			{
-				text = OverrideAgent.ToString();
+				cardName = OverrideAgent.ToString();
 			}
-			return string.Format("Activate {0}", text);
+			return string.Format("Activate {0}", cardName);
 		}
 	}
 
@@ -61,20 +61,20 @@ public class AddCardToEncounterContainerTask : ActionTaskCard
 					// encounter card is returned before activation.
 					if (taskAssignable != null && node.outConnections.Count == 0)
 					{
-						bool flag = false;
+						bool endsGraph = false;
 						if (taskAssignable.task == this)
 						{
-							flag = true;
+							endsGraph = true;
 						}
 						else
 						{
 							ITaskHolder taskHolder = taskAssignable.task as ITaskHolder;
 							if (taskHolder != null && taskHolder.Tasks.Contains(this))
 							{
-								flag = true;
+								endsGraph = true;
 							}
 						}
-						if (flag)
+						if (endsGraph)
 						{
 							encounterCard.Return(null);
 						}
