@@ -116,10 +116,10 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 			{
 				continue;
 			}
-			Card card2 = m_cardPrefabList.value[i].Resolve();
-			if ((bool)card2)
+			Card listCard = m_cardPrefabList.value[i].Resolve();
+			if ((bool)listCard)
 			{
-				yield return card2;
+				yield return listCard;
 			}
 		}
 	}
@@ -134,8 +134,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 				{
 					continue;
 				}
-				IKeywordOwner[] components = card.GetComponents<IKeywordOwner>();
-				foreach (IKeywordOwner keywordOwner in components)
+				foreach (IKeywordOwner keywordOwner in card.GetComponents<IKeywordOwner>())
 				{
 					foreach (Keyword keyword in keywordOwner.Keywords)
 					{
@@ -143,21 +142,19 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 					}
 				}
 				// Injected conditions add keywords only while their injection is enabled and set.
-				IInjected[] components2 = card.GetComponents<IInjected>();
-				foreach (IInjected injected in components2)
+				foreach (IInjected injected in card.GetComponents<IInjected>())
 				{
 					if (!injected.IsInjectionEnabled || injected.Injection == null)
 					{
 						continue;
 					}
-					ConditionTask[] conditions = injected.Injection.m_conditions;
-					foreach (ConditionTask conditionTask in conditions)
+					foreach (ConditionTask conditionTask in injected.Injection.m_conditions)
 					{
-						if (conditionTask is IKeywordOwner keywordOwner2)
+						if (conditionTask is IKeywordOwner conditionKeywordOwner)
 						{
-							foreach (Keyword keyword2 in keywordOwner2.Keywords)
+							foreach (Keyword conditionKeyword in conditionKeywordOwner.Keywords)
 							{
-								yield return keyword2;
+								yield return conditionKeyword;
 							}
 						}
 					}
@@ -190,7 +187,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 	protected override bool PrepareDraw()
 	{
 		m_nextCardPrefab = null;
-		List<Card> list = new List<Card>();
+		List<Card> eligiblePrefabs = new List<Card>();
 		if (m_sourceType == SourceType.Prefab)
 		{
 			if (m_cardPrefab.value != null)
@@ -198,7 +195,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 				Card card = m_cardPrefab.value.Resolve();
 				if (card != null)
 				{
-					list.Add(card);
+					eligiblePrefabs.Add(card);
 				}
 			}
 		}
@@ -211,24 +208,24 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 				{
 					continue;
 				}
-				Card card2 = cardLink.Resolve();
+				Card listCard = cardLink.Resolve();
 				// In exhaustive mode each prefab is offered once per run. With A, B and C, the
 				// fourth draw finds nothing and PrepareDraw returns false.
-				if (card2 != null && (!m_exhaustive.value || !m_usedPrefabs.ContainsRef(card2)))
+				if (listCard != null && (!m_exhaustive.value || !m_usedPrefabs.ContainsRef(listCard)))
 				{
-					list.Add(card2);
+					eligiblePrefabs.Add(listCard);
 				}
 			}
 		}
-		if (list.Count > 0)
+		if (eligiblePrefabs.Count > 0)
 		{
 			int index = 0;
 			// Without random, the first eligible prefab is always taken.
 			if (m_random.value)
 			{
-				index = Random.Range(0, list.Count);
+				index = Random.Range(0, eligiblePrefabs.Count);
 			}
-			m_nextCardPrefab = list[index];
+			m_nextCardPrefab = eligiblePrefabs[index];
 			// Recorded in every mode but only consulted when exhaustive.
 			m_usedPrefabs.Add(m_nextCardPrefab);
 		}
@@ -265,7 +262,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 
 	public override string Validate()
 	{
-		string text = base.Validate();
+		string error = base.Validate();
 		// Reports only the first problem found. A missing source outranks bad list entries.
 		if (m_cardPrefab.isNone && m_cardPrefabList.isNone)
 		{
@@ -284,6 +281,6 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 				}
 			}
 		}
-		return text;
+		return error;
 	}
 }
