@@ -70,14 +70,14 @@ public abstract class GetCardsByConditionBaseTask : GetCardsTask, IKeywordOwner
 					}
 				}
 			}
-			IKeywordOwner keywordOwner2 = m_condition as IKeywordOwner;
-			if (keywordOwner2 == null)
+			IKeywordOwner extraKeywordOwner = m_condition as IKeywordOwner;
+			if (extraKeywordOwner == null)
 			{
 				yield break;
 			}
-			foreach (Keyword keyword2 in keywordOwner2.Keywords)
+			foreach (Keyword extraKeyword in extraKeywordOwner.Keywords)
 			{
-				yield return keyword2;
+				yield return extraKeyword;
 			}
 		}
 	}
