@@ -39,8 +39,8 @@ public class MonsterIconsCardTemplateComponent : CardTemplateComponent
 	{
 		MonsterCard monsterCard = a_card as MonsterCard;
 		// Goal-spawner monsters always use the infinite layout, whatever the icon count.
-		bool flag = monsterCard.AISpawnerPrefab is AISpawnerGoal;
-		if (flag)
+		bool isGoalSpawner = monsterCard.AISpawnerPrefab is AISpawnerGoal;
+		if (isGoalSpawner)
 		{
 			foreach (CardIconLayout cardIconLayout in this.m_standardLayouts)
 			{
@@ -55,18 +55,18 @@ public class MonsterIconsCardTemplateComponent : CardTemplateComponent
 			string[] icons = monsterCard.Icons;
 			for (int i = 0; i < this.m_standardLayouts.Count; i++)
 			{
-				CardIconLayout cardIconLayout2 = this.m_standardLayouts[i];
+				CardIconLayout standardLayout = this.m_standardLayouts[i];
 				// Standard layouts are indexed by icon count minus one, so three icons show only
 				// layout 2. With null icons, or more icons than layouts, every standard layout
 				// stays hidden.
 				if (icons != null && i == icons.Length - 1)
 				{
-					cardIconLayout2.Set(icons);
-					cardIconLayout2.gameObject.SetActive(true);
+					standardLayout.Set(icons);
+					standardLayout.gameObject.SetActive(true);
 				}
 				else
 				{
-					cardIconLayout2.gameObject.SetActive(false);
+					standardLayout.gameObject.SetActive(false);
 				}
 			}
 		}
