@@ -31,9 +31,9 @@ public class HairColourCardTemplateComponent : CardTemplateComponent
             PlayerStyleSet set = this.GetStyleSet(m_card);
             if (set != null)
             {
-                bool flag = set.m_hasColour;
-                this.m_colouredHairContainer.SetActive(flag);
-                this.m_uncolouredHairContainer.SetActive(!flag);
+                bool hasColour = set.m_hasColour;
+                this.m_colouredHairContainer.SetActive(hasColour);
+                this.m_uncolouredHairContainer.SetActive(!hasColour);
 
                 // Applies the current colour now instead of waiting for the first change event.
                 HandleOnColourChanged();
