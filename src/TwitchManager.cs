@@ -267,12 +267,12 @@ public class TwitchManager : MonoBehaviour, IGlobalSingleton
                     }
 
                     // ":viewer!viewer@viewer.tmi.twitch.tv PRIVMSG #channel :text"
-                    int command = line.IndexOf(" PRIVMSG ", StringComparison.Ordinal);
-                    int text = line.IndexOf(" :", command + 1, StringComparison.Ordinal);
+                    int commandStart = line.IndexOf(" PRIVMSG ", StringComparison.Ordinal);
+                    int textStart = line.IndexOf(" :", commandStart + 1, StringComparison.Ordinal);
                     int nameEnd = line.IndexOf('!');
-                    if (line.StartsWith(":", StringComparison.Ordinal) && command > 0 && text > 0 && nameEnd > 1)
+                    if (line.StartsWith(":", StringComparison.Ordinal) && commandStart > 0 && textStart > 0 && nameEnd > 1)
                     {
-                        m_messages.Enqueue(new KeyValuePair<string, string>(line.Substring(1, nameEnd - 1), line.Substring(text + 2)));
+                        m_messages.Enqueue(new KeyValuePair<string, string>(line.Substring(1, nameEnd - 1), line.Substring(textStart + 2)));
                     }
                 }
             }
