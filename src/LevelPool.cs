@@ -219,15 +219,15 @@ public partial class LevelPool : MonoBehaviour
 		m_ai = ai.ToArray();
 
 		// Duplicates are kept, so each occurrence of a model or tree gets its own pooled instance.
-		foreach (AI linq in m_ai)
+		foreach (AI aiPrefab in m_ai)
 		{
-			Controller controller = linq.GetComponent<Controller>();
+			Controller controller = aiPrefab.GetComponent<Controller>();
 			if (controller != null && controller.ModelPrefab != null)
 			{
 				models.Add(controller.ModelPrefab);
 			}
 
-			Actor actor = linq.GetComponent<Actor>();
+			Actor actor = aiPrefab.GetComponent<Actor>();
 			if (actor != null && actor.BehaviourTreePrefab != null)
 				behaviourTrees.Add(actor.BehaviourTreePrefab);
 		}
@@ -277,11 +277,8 @@ public partial class LevelPool : MonoBehaviour
 		Transform origin = Origin;
 		int startIndex = a_index;
 		// Create all instances and their prefabs, turn them off and populate the object pairs list.
-		foreach (Component obj in a_objects)
+		foreach (Component prefab in a_objects)
 		{
-			// Define prefab
-			Component prefab = obj;
-			
 			// Create instance
 			Component instance = ObjectUtils.Instantiate(prefab, transform, origin.position, origin.rotation, true);
 			
@@ -335,11 +332,8 @@ public partial class LevelPool : MonoBehaviour
 		int startIndex = mSlicedIndex;
 		
 		// Create all instances and their prefabs, turn them off and populate the object pairs list.
-		foreach (Component obj in a_objects)
+		foreach (Component prefab in a_objects)
 		{
-			// Define prefab
-			Component prefab = obj;
-			
 			// Create instance
 			Component instance = ObjectUtils.Instantiate(prefab, transform, origin.position, origin.rotation, true);
 			
