@@ -48,14 +48,14 @@ public class ControllerScreen : SettingsScreen
     protected override void Awake()
     {
         base.Awake();
-        if ((bool)m_controllerItem)
+        if (m_controllerItem)
         {
             m_controllerItem.OverrideOnClick = delegate
             {
                 OnController();
             };
         }
-        if ((bool)m_vibrationItem)
+        if (m_vibrationItem)
         {
             m_vibrationItem.OverrideOnClick = delegate
             {
@@ -106,7 +106,7 @@ public class ControllerScreen : SettingsScreen
 
     public void UpdateControllerLabel()
     {
-        if ((bool)m_controllerLabel)
+        if (m_controllerLabel)
         {
         }
     }
