@@ -101,7 +101,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 		if (!(m_cardPrefab.value == null) && !m_cardPrefab.value.IsNull)
 		{
 			Card card = m_cardPrefab.value.Resolve();
-			if ((bool)card)
+			if (card)
 			{
 				yield return card;
 			}
@@ -117,7 +117,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 				continue;
 			}
 			Card listCard = m_cardPrefabList.value[i].Resolve();
-			if ((bool)listCard)
+			if (listCard)
 			{
 				yield return listCard;
 			}
@@ -243,7 +243,7 @@ public class GetCardsByPrefabTask : GetCardsTask, ICardHolder, IKeywordOwner
 		{
 			// Null when backups are disabled or the agent has no backup container for the type.
 			CardContainer backupContainer = agentObject.GetBackupContainer(m_nextCardPrefab.CardType);
-			if ((bool)backupContainer)
+			if (backupContainer)
 			{
 				Card result = Card.Create(m_nextCardPrefab, backupContainer);
 				// The transient flag marks the copy as InstantiatedOnDemand.
