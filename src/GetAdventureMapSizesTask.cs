@@ -53,7 +53,7 @@ public class GetAdventureMapSizesTask : ActionTask
 		{
 			// Distinct slot counts only, so two layouts with the same count add one candidate
 			// size.
-			List<int> list = new List<int>();
+			List<int> slotCounts = new List<int>();
 			for (int i = 0; i < m_source.value.Count; i++)
 			{
 				MapLayoutSet mapLayoutSet = m_source.value[i].Resolve();
@@ -61,24 +61,24 @@ public class GetAdventureMapSizesTask : ActionTask
 				{
 					MapLayoutSet.Entry entry = mapLayoutSet.Entries[j];
 					int basicEncounterSlotCount = entry.Definition.Data.BasicEncounterSlotCount;
-					if (!list.Contains(basicEncounterSlotCount))
+					if (!slotCounts.Contains(basicEncounterSlotCount))
 					{
-						list.Add(basicEncounterSlotCount);
+						slotCounts.Add(basicEncounterSlotCount);
 					}
 				}
 			}
 			// Required total: encounter deck, DM cards, trial dealer cards, capped optional cards
 			// and filler cards. Only links that resolve to an EncounterCard count.
-			int num = DeckManager.Instance.EncounterDeck.Cards.Count;
+			int encounterCount = DeckManager.Instance.EncounterDeck.Cards.Count;
 			for (int k = 0; k < m_dmCards.value.Count; k++)
 			{
 				EncounterCard encounterCard = m_dmCards.value[k].Resolve() as EncounterCard;
 				if (encounterCard != null)
 				{
-					num++;
+					encounterCount++;
 				}
 			}
-			int num2 = 0;
+			int optionalCount = 0;
 			// The optional list may be null. The other lists are read without a check.
 			if (m_optionalDmCards.value != null)
 			{
@@ -87,7 +87,7 @@ public class GetAdventureMapSizesTask : ActionTask
 					EncounterCard encounterCard2 = m_optionalDmCards.value[l].Resolve() as EncounterCard;
 					if (encounterCard2 != null)
 					{
-						num2++;
+						optionalCount++;
 					}
 				}
 			}
@@ -100,45 +100,45 @@ public class GetAdventureMapSizesTask : ActionTask
 					EncounterCard encounterCard3 = trial.DealerCardPrefabs[n] as EncounterCard;
 					if (encounterCard3 != null)
 					{
-						num++;
+						encounterCount++;
 					}
 				}
-				for (int num3 = 0; num3 < trial.OptionalDealerCardPrefabs.Count; num3++)
+				for (int n = 0; n < trial.OptionalDealerCardPrefabs.Count; n++)
 				{
-					EncounterCard encounterCard4 = trial.OptionalDealerCardPrefabs[num3] as EncounterCard;
+					EncounterCard encounterCard4 = trial.OptionalDealerCardPrefabs[n] as EncounterCard;
 					if (encounterCard4 != null)
 					{
-						num2++;
+						optionalCount++;
 					}
 				}
 			}
 			// Optional cards from the parameter and from trials share one cap. For example, 3
 			// parameter plus 2 trial optionals with a limit of 4 adds 4.
-			num += Mathf.Min(num2, m_optionalDmCardLimit.value);
-			for (int num4 = 0; num4 < m_fillerCards.value.Count; num4++)
+			encounterCount += Mathf.Min(optionalCount, m_optionalDmCardLimit.value);
+			for (int i = 0; i < m_fillerCards.value.Count; i++)
 			{
-				EncounterCard encounterCard5 = m_fillerCards.value[num4].Resolve() as EncounterCard;
+				EncounterCard encounterCard5 = m_fillerCards.value[i].Resolve() as EncounterCard;
 				if (encounterCard5 != null)
 				{
-					num++;
+					encounterCount++;
 				}
 			}
-			List<DungeonSizeFit.Combo> combos = DungeonSizeFit.GetCombos(list, num, 0);
+			List<DungeonSizeFit.Combo> combos = DungeonSizeFit.GetCombos(slotCounts, encounterCount, 0);
 			// Random.Range with ints excludes the upper bound, so every combo index is reachable.
-			int num5 = UnityEngine.Random.Range(0, combos.Count);
-			m_target.value = new List<int>(combos[num5].MapSizes);
+			int comboIndex = UnityEngine.Random.Range(0, combos.Count);
+			m_target.value = new List<int>(combos[comboIndex].MapSizes);
 			if (m_target.value.Count > 0)
 			{
-				string text = string.Empty;
-				for (int num6 = 0; num6 < m_target.value.Count; num6++)
+				string sizes = string.Empty;
+				for (int i = 0; i < m_target.value.Count; i++)
 				{
-					if (num6 > 0)
+					if (i > 0)
 					{
-						text += ", ";
+						sizes += ", ";
 					}
-					text += m_target.value[num6];
+					sizes += m_target.value[i];
 				}
-				Debug.Log($"Found {m_target.value.Count} map layouts for Adventure {AdventureCard.CardData.Id}  with {num} encounters ({text})");
+				Debug.Log($"Found {m_target.value.Count} map layouts for Adventure {AdventureCard.CardData.Id}  with {encounterCount} encounters ({sizes})");
 			}
 		}
 		// Ends even with no adventure card, leaving m_target as it was.
