@@ -51,31 +51,31 @@ public class PoisonCardTemplateComponent : CardTemplateComponent
 
 	private void OnPoisonUpdated(StatModification a_mod, int a_diff)
 	{
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string poisonText = string.Empty;
+		string counterText = string.Empty;
 		if (Player.Instance != null)
 		{
-			int num = Player.Instance.Poison.Get();
+			int poisonValue = Player.Instance.Poison.Get();
 			int poisonStepsPerStack_Value = Player.Instance.PoisonStepsPerStack_Value;
-			int num2 = Player.Instance.PoisonCounter.Get();
+			int counterValue = Player.Instance.PoisonCounter.Get();
 			// At zero poison both texts stay empty, which hides the sprite and both labels.
-			if (num > 0)
+			if (poisonValue > 0)
 			{
-				text = num.ToString();
+				poisonText = poisonValue.ToString();
 				// Steps left until the next stack, never below 1. With 5 steps per stack and a
 				// counter of 3 it shows 2; a counter of 5 or more shows 1.
-				int num3 = Mathf.Max(1, poisonStepsPerStack_Value - num2);
-				text2 = num3.ToString();
+				int stepsLeft = Mathf.Max(1, poisonStepsPerStack_Value - counterValue);
+				counterText = stepsLeft.ToString();
 			}
 		}
-		bool flag = !string.IsNullOrEmpty(text);
-		bool flag2 = !string.IsNullOrEmpty(text2);
-		bool enabled = flag || flag2;
+		bool showPoison = !string.IsNullOrEmpty(poisonText);
+		bool showCounter = !string.IsNullOrEmpty(counterText);
+		bool enabled = showPoison || showCounter;
 		this.m_sprite.enabled = enabled;
-		this.m_label.enabled = flag;
-		this.m_label.text = text;
-		this.m_counterLabel.enabled = flag2;
-		this.m_counterLabel.text = text2;
+		this.m_label.enabled = showPoison;
+		this.m_label.text = poisonText;
+		this.m_counterLabel.enabled = showCounter;
+		this.m_counterLabel.text = counterText;
 	}
 
 	[SerializeField]
