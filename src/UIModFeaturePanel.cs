@@ -157,9 +157,9 @@ public class UIModFeaturePanel : MonoBehaviour
             m_featuredItem.SetState(UIModFeaturePanelItem.State.Hidden);
             return;
         }
-        uint a_index = ChooseRandomIndex(a_numResults);
-        UIModFeaturePanelItem.FeatureItemData a_data = SteamPlatform.Instance.GetModDisplayData(m_featuredItemHandle, a_index);
-        m_featuredItem.Load(a_data);
+        uint index = ChooseRandomIndex(a_numResults);
+        UIModFeaturePanelItem.FeatureItemData featuredData = SteamPlatform.Instance.GetModDisplayData(m_featuredItemHandle, index);
+        m_featuredItem.Load(featuredData);
     }
 
     private void UpdateTopItems(uint a_numResults)
@@ -167,51 +167,51 @@ public class UIModFeaturePanel : MonoBehaviour
         Debug.Log("Top Items: " + a_numResults);
         // This read cursor is separate from the slot index. Each skipped duplicate of the featured
         // mod moves later results up one slot.
-        int num = 0;
+        int resultIndex = 0;
         // With no featured mod shown there is nothing to skip.
         ulong featuredId = m_featuredItem.Data != null ? m_featuredItem.Data.Id : 0;
         for (int i = 0; i < m_panelItems.Length; i++)
         {
-            UIModFeaturePanelItem uIModFeaturePanelItem = m_panelItems[i];
+            UIModFeaturePanelItem panelItem = m_panelItems[i];
             if (i < a_numResults)
             {
-                UIModFeaturePanelItem.FeatureItemData modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)num);
-                while (modDisplayData.Id == featuredId && num < a_numResults)
+                UIModFeaturePanelItem.FeatureItemData modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)resultIndex);
+                while (modDisplayData.Id == featuredId && resultIndex < a_numResults)
                 {
-                    num++;
-                    modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)num);
+                    resultIndex++;
+                    modDisplayData = SteamPlatform.Instance.GetModDisplayData(m_topItemHandle, (uint)resultIndex);
                 }
                 // The skip loop can run out of results while still on the featured mod. That slot
                 // is then hidden.
                 if (modDisplayData.Id != featuredId)
                 {
-                    uIModFeaturePanelItem.Load(modDisplayData);
+                    panelItem.Load(modDisplayData);
                 }
                 else
                 {
-                    uIModFeaturePanelItem.SetState(UIModFeaturePanelItem.State.Hidden);
+                    panelItem.SetState(UIModFeaturePanelItem.State.Hidden);
                 }
-                num++;
+                resultIndex++;
             }
             else
             {
-                uIModFeaturePanelItem.SetState(UIModFeaturePanelItem.State.Hidden);
+                panelItem.SetState(UIModFeaturePanelItem.State.Hidden);
             }
         }
     }
 
     private uint ChooseRandomIndex(uint a_numValues)
     {
-        float num = UnityEngine.Random.Range(0f, 1f);
-        uint num2 = a_numValues * (a_numValues + 1) / 2;
-        float num3 = 0f;
+        float roll = UnityEngine.Random.Range(0f, 1f);
+        uint totalWeight = a_numValues * (a_numValues + 1) / 2;
+        float runningSum = 0f;
         for (int i = 0; i < a_numValues; i++)
         {
             // Slot i gets weight (n - i) out of n(n+1)/2, so earlier query results are favoured.
             // For n = 3 the total is 6 and the odds are 3/6, 2/6 and 1/6.
-            float num4 = (float)((ulong)(a_numValues - i)) / (float)num2;
-            num3 += num4;
-            if (num3 > num)
+            float weight = (float)((ulong)(a_numValues - i)) / (float)totalWeight;
+            runningSum += weight;
+            if (runningSum > roll)
             {
                 return (uint)i;
             }
