@@ -356,7 +356,7 @@ public class EncounterCard : Card, IEncounterSource
 	public static void Reveal(RevealData a_data)
 	{
 		List<Card> revealedCards = new List<Card>();
-		List<CardContainer> list = new List<CardContainer>();
+		List<CardContainer> repositionContainers = new List<CardContainer>();
 		foreach (EncounterCard card in a_data.Cards)
 		{
 			// Cards that are already revealed are skipped. They are neither repositioned nor
@@ -372,25 +372,25 @@ public class EncounterCard : Card, IEncounterSource
 				{
 					// Several revealed cards can share one container, and it must be repositioned
 					// only once.
-					if (!list.ContainsRef(card.Container))
+					if (!repositionContainers.ContainsRef(card.Container))
 					{
-						list.Add(card.Container);
+						repositionContainers.Add(card.Container);
 					}
 				}
 			}
 		}
 		// When nothing needs moving, the callback runs at once and
 		// CardEventOnEncounterCardRevealed is not triggered.
-		if (list.Count > 0)
+		if (repositionContainers.Count > 0)
 		{
 			float maxDelay = 0f;
-			if (a_data.AutoDelay && list.Count > 0)
+			if (a_data.AutoDelay && repositionContainers.Count > 0)
 			{
 				maxDelay = 0.5f;
 			}
 			CardContainer.RepositionCards(new BatchRepositionCardsProcess.Data
 			{
-				Containers = list,
+				Containers = repositionContainers,
 				Duration = a_data.Duration,
 				MinDelay = 0f,
 				MaxDelay = maxDelay,
@@ -466,16 +466,16 @@ public class EncounterCard : Card, IEncounterSource
 
 	public VoiceClip GetCompanionVoiceClip(Companion a_companion, int a_index)
 	{
-		int num = 0;
+		int matchIndex = 0;
 		CompanionType companionType = a_companion.CompanionType;
 		CompanionVoiceClip[] companionVoiceClips = m_companionVoiceClips;
 		foreach (CompanionVoiceClip companionVoiceClip in companionVoiceClips)
 		{
-			// The short-circuit means num advances only on entries whose flags match the
+			// The short-circuit means matchIndex advances only on entries whose flags match the
 			// companion, so a_index counts matching clips only. Example: with entries flagged A,
 			// B, A|B and companion A, index 1 returns the third entry. An index past the last
 			// match returns null.
-			if ((companionVoiceClip.Companion & companionType) != 0 && num++ == a_index)
+			if ((companionVoiceClip.Companion & companionType) != 0 && matchIndex++ == a_index)
 			{
 				return companionVoiceClip.Clip;
 			}
@@ -489,9 +489,9 @@ public class EncounterCard : Card, IEncounterSource
 		{
 			yield return card;
 		}
-		foreach (Card card2 in ReferencedCards)
+		foreach (Card card in ReferencedCards)
 		{
-			yield return card2;
+			yield return card;
 		}
 	}
 
@@ -532,13 +532,13 @@ public class EncounterCard : Card, IEncounterSource
 			// flag, so the card is not also returned after the encounter.
 			m_returnAfterActivate = true;
 			UISelection.BlockSelection(Selectable);
-			CardContainer card = DeckManager.Instance.EncounterContainer;
-			FlightPath a_flightPath = null;
+			CardContainer encounterContainer = DeckManager.Instance.EncounterContainer;
+			FlightPath flightPath = null;
 			// An encounter that starts inside another encounter reuses the open menu and only
 			// changes the flight path. The menu is removed once the stack is empty again.
 			if (Encounter.EncounterStack.Count > 0)
 			{
-				a_flightPath = CardTableManager.Instance.EncounterInterruptFlightPath;
+				flightPath = CardTableManager.Instance.EncounterInterruptFlightPath;
 			}
 			else
 			{
@@ -547,8 +547,8 @@ public class EncounterCard : Card, IEncounterSource
 			Deal(new DealData
 			{
 				Card = this,
-				ToContainer = card,
-				FlightPath = a_flightPath,
+				ToContainer = encounterContainer,
+				FlightPath = flightPath,
 				Callback = delegate
 				{
 					OnActivate_EncounterArrived(a_callback);
@@ -583,10 +583,10 @@ public class EncounterCard : Card, IEncounterSource
 			TriggerEffect(m_musicTrigger);
 		}
 		// Instantiation is held back until the pending voice or text delay has passed.
-		float num = Voice.Instance.CalculateTextDelay();
-		if (num > 0f)
+		float textDelay = Voice.Instance.CalculateTextDelay();
+		if (textDelay > 0f)
 		{
-			yield return new WaitForSeconds(num);
+			yield return new WaitForSeconds(textDelay);
 		}
 		Encounter encounter = UnityEngine.Object.Instantiate(EncounterPrefab);
 		CardTableManager.Instance.EncounterPanel.AttachEncounter(encounter);
@@ -951,10 +951,10 @@ public class EncounterCard : Card, IEncounterSource
 		// reported.
 		if (Rarity == CardRarity.Brimstone && string.IsNullOrEmpty(BrimstoneCardArt))
 		{
-			string text = "EncounterCard set to brimstone and is missing brimstone card art";
+			string message = "EncounterCard set to brimstone and is missing brimstone card art";
 			if (a_failCallback != null)
 			{
-				a_failCallback(this, text);
+				a_failCallback(this, message);
 			}
 		}
 	}
