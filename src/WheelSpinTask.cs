@@ -822,19 +822,19 @@ public class WheelSpinTask: ObservableTask, IMinigameTask, ITaskHolder, IKeyword
 
 	private void Nudge(int a_amount)
 	{
-		int num = m_wheel.GetCurrentIndex();
+		int currentIndex = m_wheel.GetCurrentIndex();
 		// C# % keeps the dividend's sign, so stepping back from index 0 on 8 segments gives -1,
 		// which the next check turns into 7; stepping forward from 7 wraps to 0. Option 0 of the
 		// prompt moves +1 and option 2 moves -1.
-		int num2 = (num + a_amount) % m_wheel.Segments.Count;
+		int targetIndex = (currentIndex + a_amount) % m_wheel.Segments.Count;
 
-		if (num2 < 0)
+		if (targetIndex < 0)
 		{
-			num2 = m_wheel.Segments.Count + num2;
+			targetIndex = m_wheel.Segments.Count + targetIndex;
 		}
 
 		m_wheel.OnSpinComplete += EvaluateNudge;
-		m_wheel.GoToSegment(num2);
+		m_wheel.GoToSegment(targetIndex);
 	}
 
 	private void EvaluateNudge(WheelOfFortune.CardSegment a_segment)
