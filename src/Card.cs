@@ -1188,7 +1188,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 
 	public static void Deal(Card a_card, CardContainer a_toContainer, float a_duration, int a_index, Action<Card, CardContainer> a_callback = null)
 	{
-		DealData obj = new DealData
+		DealData dealData = new DealData
 		{
 			Card = a_card,
 			ToContainer = a_toContainer,
@@ -1196,8 +1196,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 			Duration = a_duration,
 			Callback = a_callback
 		};
-		DealData a_dealData = obj;
-		Deal(a_dealData);
+		Deal(dealData);
 	}
 	
 	public static void Deal(CardContainer a_fromContainer, CardContainer a_toContainer, Action<Card, CardContainer> a_callback = null)
@@ -1293,15 +1292,14 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 
 	public static CardContainer Discard(Card a_card, CardContainer a_discardContainer, float a_duration, Action<Card, CardContainer> a_callback = null)
 	{
-		DealData obj = new DealData
+		DealData dealData = new DealData
 		{
 			Card = a_card,
 			ToContainer = a_discardContainer,
 			Duration = a_duration,
 			Callback = a_callback
 		};
-		DealData a_dealData = obj;
-		return Discard(a_dealData);
+		return Discard(dealData);
 	}
 	
 	public static CardContainer Discard(DealData a_dealData)
