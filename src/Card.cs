@@ -41,13 +41,13 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		{
 			if (a_cardTraits != null)
 			{
-				foreach (CardTrait a_cardTrait in a_cardTraits)
+				foreach (CardTrait cardTrait in a_cardTraits)
 				{
-					foreach (TraitCategory category in a_cardTrait.Trait.Categories)
+					foreach (TraitCategory category in cardTrait.Trait.Categories)
 					{
-						foreach (TraitCategory category2 in a_trait.Categories)
+						foreach (TraitCategory traitCategory in a_trait.Categories)
 						{
-							if (category2 == category)
+							if (traitCategory == category)
 							{
 								return true;
 							}
@@ -60,9 +60,9 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 
 		public static void UpdateBBFields(IEnumerable<CardTrait> a_cardTraits, IBlackboard a_bb, GameObject a_context)
 		{
-			foreach (CardTrait a_cardTrait in a_cardTraits)
+			foreach (CardTrait cardTrait in a_cardTraits)
 			{
-				UpdateBBFields(a_cardTrait, a_bb, a_context);
+				UpdateBBFields(cardTrait, a_bb, a_context);
 			}
 		}
 
@@ -95,8 +95,8 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 			Trait trait = Trait;
 			if (trait == null)
 			{
-				string arg = "CardTrait is missing a trait";
-				a_failCallback(a_context, arg);
+				string message = "CardTrait is missing a trait";
+				a_failCallback(a_context, message);
 			}
 		}
 	}
@@ -1382,13 +1382,13 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		// Asking for the card's own base rarity stores -1, meaning no override, so Rarity falls
 		// back to m_rarity. For example, overriding a Common card to Common stores -1, and
 		// overriding it to Platinum stores (int)Platinum.
-		int num = (int)a_rarity;
-		if ((int)a_card.BaseRarity == num)
+		int rarityOverride = (int)a_rarity;
+		if ((int)a_card.BaseRarity == rarityOverride)
 		{
-			num = -1;
+			rarityOverride = -1;
 		}
-		OverrideRarity(a_card.CardData, num, a_resetOnDiscard);
-		a_card.CardData.OverrideRarity = num;
+		OverrideRarity(a_card.CardData, rarityOverride, a_resetOnDiscard);
+		a_card.CardData.OverrideRarity = rarityOverride;
 		a_card.CardData.ResetOverrideOnDiscard = a_resetOnDiscard;
 	}
 	
@@ -1505,24 +1505,24 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public static void SubscribeEventListeners(Card a_card, IEnumerable<EventListener> a_eventListeners)
 	{
-		foreach (EventListener a_eventListener in a_eventListeners)
+		foreach (EventListener eventListener in a_eventListeners)
 		{
-			a_eventListener.Init();
-			EventManager.Instance.Subscribe(a_eventListener);
+			eventListener.Init();
+			EventManager.Instance.Subscribe(eventListener);
 			// The card's CanTriggerEvents is added as an extra gate, so a subclass can mute its
 			// listeners without unsubscribing them.
-			a_eventListener.ExternalConditions.Add(a_card.CanTriggerEvents);
+			eventListener.ExternalConditions.Add(a_card.CanTriggerEvents);
 		}
 	}
 	
 	public static void UnsubscribeEventListeners(Card a_card, IEnumerable<EventListener> a_eventListeners)
 	{
-		foreach (EventListener a_eventListener in a_eventListeners)
+		foreach (EventListener eventListener in a_eventListeners)
 		{
-			EventManager.Unsubscribe(a_eventListener);
+			EventManager.Unsubscribe(eventListener);
 			// Remove finds the delegate by target and method, so this removes the same condition
 			// added at subscribe time.
-			a_eventListener.ExternalConditions.Remove(a_card.CanTriggerEvents);
+			eventListener.ExternalConditions.Remove(a_card.CanTriggerEvents);
 		}
 	}
 	
@@ -1593,19 +1593,19 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		{
 			return "*NONE*";
 		}
-		string text = string.Empty;
-		List<Card> list = (List<Card>)a_obj;
-		for (int i = 0; i < list.Count; i++)
+		string titles = string.Empty;
+		List<Card> cards = (List<Card>)a_obj;
+		for (int i = 0; i < cards.Count; i++)
 		{
 			if (i > 0)
 			{
-				text += "\n";
+				titles += "\n";
 			}
-			Card card = list[i];
-			string text2 = LocaliseCard(card, card.StringLibrary);
-			text += text2;
+			Card card = cards[i];
+			string title = LocaliseCard(card, card.StringLibrary);
+			titles += title;
 		}
-		return text;
+		return titles;
 	}
 
 	public static bool CardHasTraitCategory(Card a_card, Trait a_trait)
@@ -1655,15 +1655,15 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	{
 		if (m_cardTemplate != null)
 		{
-			bool flag = true;
+			bool visible = true;
 			CardContainer container = Container;
 			// A disabled card that still has a template is only shown again if its container's
 			// layout says it is visible at its current index.
 			if (container != null && !container.Layout.GetVisibility(container, this, container.Cards, container.Cards.IndexOfRef(this)))
 			{
-				flag = false;
+				visible = false;
 			}
-			if (flag)
+			if (visible)
 			{
 				Show();
 			}
@@ -2217,45 +2217,45 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 
 	public List<Task> GetAllTasks()
 	{
-		List<Task> list = new List<Task>();
+		List<Task> worklist = new List<Task>();
 		IEnumerable<ITaskHolder> taskHolders = EnumerateTaskHolders();
-		foreach (ITaskHolder item in taskHolders)
+		foreach (ITaskHolder holder in taskHolders)
 		{
-			list.AddRange(item.Tasks);
+			worklist.AddRange(holder.Tasks);
 		}
 		IEnumerable<ITaskHolderProxy> taskHolderProxies = EnumerateTaskHolderProxies();
-		foreach (ITaskHolderProxy item2 in taskHolderProxies)
+		foreach (ITaskHolderProxy proxy in taskHolderProxies)
 		{
-			ProcessTaskHolderProxy(item2, list);
+			ProcessTaskHolderProxy(proxy, worklist);
 		}
 		// The tasks are walked breadth first, using a worklist and a visited set. Nested holders
 		// and proxies add their tasks to the end of the list. A task seen before is skipped, so
 		// shared or cyclic nesting neither repeats nor loops. Null tasks are marked as visited but
 		// left out of the result.
-		List<Task> list2 = new List<Task>();
-		HashSet<Task> hashSet = new HashSet<Task>();
-		while (list.Count > 0)
+		List<Task> result = new List<Task>();
+		HashSet<Task> visited = new HashSet<Task>();
+		while (worklist.Count > 0)
 		{
-			Task task = list[0];
-			if (!hashSet.Contains(task))
+			Task task = worklist[0];
+			if (!visited.Contains(task))
 			{
-				hashSet.Add(task);
+				visited.Add(task);
 				if (task is ITaskHolder taskHolder)
 				{
-					list.AddRange(taskHolder.Tasks);
+					worklist.AddRange(taskHolder.Tasks);
 				}
-				if (task is ITaskHolderProxy a_taskHolderProxy)
+				if (task is ITaskHolderProxy taskHolderProxy)
 				{
-					ProcessTaskHolderProxy(a_taskHolderProxy, list);
+					ProcessTaskHolderProxy(taskHolderProxy, worklist);
 				}
 				if (task != null)
 				{
-					list2.Add(task);
+					result.Add(task);
 				}
 			}
-			list.RemoveAt(0);
+			worklist.RemoveAt(0);
 		}
-		return list2;
+		return result;
 	}
 
 	protected virtual IEnumerable<ITaskHolder> EnumerateTaskHolders()
@@ -2307,32 +2307,32 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public IEnumerable<Card> GetAllCards(List<Task> a_cardTasks)
 	{
-		List<Card> list = new List<Card>();
+		List<Card> cards = new List<Card>();
 		IEnumerable<ICardHolder> cardHolders = EnumerateCardHolders();
-		foreach (ICardHolder item in cardHolders)
+		foreach (ICardHolder holder in cardHolders)
 		{
-			list.AddRange(item.GetCards());
+			cards.AddRange(holder.GetCards());
 		}
 		IEnumerable<ICardHolderProxy> cardHolderProxies = EnumerateCardHolderProxies();
-		foreach (ICardHolderProxy item2 in cardHolderProxies)
+		foreach (ICardHolderProxy proxy in cardHolderProxies)
 		{
-			ProcessCardHolderProxy(item2, list);
+			ProcessCardHolderProxy(proxy, cards);
 		}
 		for (int i = 0; i < a_cardTasks.Count; i++)
 		{
 			Task task = a_cardTasks[i];
 			if (task is ICardHolder cardHolder)
 			{
-				list.AddRange(cardHolder.GetCards());
+				cards.AddRange(cardHolder.GetCards());
 			}
-			if (task is ICardHolderProxy a_cardHolderProxy)
+			if (task is ICardHolderProxy cardHolderProxy)
 			{
-				ProcessCardHolderProxy(a_cardHolderProxy, list);
+				ProcessCardHolderProxy(cardHolderProxy, cards);
 			}
 		}
 
 		// The same card can come from several holders, so duplicates are removed before returning.
-		return list.Distinct<Card>();
+		return cards.Distinct<Card>();
 	}
 
 	protected virtual IEnumerable<ICardHolder> EnumerateCardHolders()
@@ -2373,18 +2373,18 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public IEnumerable<CardSet> GetAllCardSets(List<Task> a_cardTasks)
 	{
-		List<CardSet> list = new List<CardSet>();
+		List<CardSet> cardSets = new List<CardSet>();
 		IEnumerable<ICardSetHolder> cardSetHolders = EnumerateCardSetHolders();
-		foreach (ICardSetHolder item in cardSetHolders)
+		foreach (ICardSetHolder holder in cardSetHolders)
 		{
-			list.AddRange(item.GetCardSets());
+			cardSets.AddRange(holder.GetCardSets());
 		}
 		IEnumerable<ICardSetHolderProxy> cardSetHolderProxies = EnumerateCardSetHolderProxies();
-		foreach (ICardSetHolderProxy item2 in cardSetHolderProxies)
+		foreach (ICardSetHolderProxy proxy in cardSetHolderProxies)
 		{
-			foreach (ICardSetHolder item3 in item2.GetCardSetHolders())
+			foreach (ICardSetHolder proxyHolder in proxy.GetCardSetHolders())
 			{
-				list.AddRange(item3.GetCardSets());
+				cardSets.AddRange(proxyHolder.GetCardSets());
 			}
 		}
 		for (int i = 0; i < a_cardTasks.Count; i++)
@@ -2392,19 +2392,19 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 			Task task = a_cardTasks[i];
 			if (task is ICardSetHolder cardSetHolder)
 			{
-				list.AddRange(cardSetHolder.GetCardSets());
+				cardSets.AddRange(cardSetHolder.GetCardSets());
 			}
 			if (task is ICardSetHolderProxy cardSetHolderProxy)
 			{
-				foreach (ICardSetHolder item4 in cardSetHolderProxy.GetCardSetHolders())
+				foreach (ICardSetHolder proxyHolder in cardSetHolderProxy.GetCardSetHolders())
 				{
-					list.AddRange(item4.GetCardSets());
+					cardSets.AddRange(proxyHolder.GetCardSets());
 				}
 			}
 		}
 
 		// The same set can come from several holders, so duplicates are removed before returning.
-		return list.Distinct<CardSet>();
+		return cardSets.Distinct<CardSet>();
 	}
 
 	protected virtual IEnumerable<ICardSetHolder> EnumerateCardSetHolders()
@@ -2525,12 +2525,12 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public void SetOverrideTitle(IStringLibraryReader a_reader)
 	{
-		string a_key = null;
+		string key = null;
 		if (a_reader != null)
 		{
-			a_key = a_reader.Key;
+			key = a_reader.Key;
 		}
-		SetOverrideTitle(a_key);
+		SetOverrideTitle(key);
 	}
 	
 	public void UpdateRarityAppearance(bool a_triggerString)
@@ -2589,9 +2589,9 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 			{
 				yield return keyword;
 			}
-			foreach (Keyword keyword2 in m_keywords)
+			foreach (Keyword keyword in m_keywords)
 			{
-				yield return keyword2;
+				yield return keyword;
 			}
 		}
 	}
@@ -2610,12 +2610,12 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	public virtual void Validate(UnityEngine.Object a_context, Action<UnityEngine.Object, string> a_failCallback = null)
 	{
 		Blackboard[] components = GetComponents<Blackboard>();
-		string arg;
+		string message;
 		// More than one Blackboard component on the card is reported as a failure.
 		if (components.Length > 1)
 		{
-			arg = "Card as multiple blackboards";
-			a_failCallback?.Invoke(this, arg);
+			message = "Card as multiple blackboards";
+			a_failCallback?.Invoke(this, message);
 		}
 		EncounterCard self = this as EncounterCard;
 		List<Task> allTasks = GetAllTasks();
@@ -2631,10 +2631,10 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 					allTasks[i].SetOwnerSystem(encounterPrefab.graph);
 				}
 			}
-			string text = allTasks[i].Validate();
-			if (!string.IsNullOrEmpty(text) && a_failCallback != null)
+			string taskError = allTasks[i].Validate();
+			if (!string.IsNullOrEmpty(taskError) && a_failCallback != null)
 			{
-				a_failCallback.Invoke(this, " Card (owner: " + ((!(self != null)) ? "N/A" : self.Design.Owner.ToString()) + ") has TASK ERROR: " + text);
+				a_failCallback.Invoke(this, " Card (owner: " + ((!(self != null)) ? "N/A" : self.Design.Owner.ToString()) + ") has TASK ERROR: " + taskError);
 			}
 		}
 		// Blackboard fields are refreshed before the traits are checked.
@@ -2643,8 +2643,8 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 		{
 			if (cardTrait == null || cardTrait.Trait == null)
 			{
-				string arg2 = "Card has a null CardTrait";
-				a_failCallback?.Invoke(this, arg2);
+				string nullTraitMessage = "Card has a null CardTrait";
+				a_failCallback?.Invoke(this, nullTraitMessage);
 			}
 		}
 	}
