@@ -261,12 +261,11 @@ public static class ProfileUpdateHelper
 		CardSetInfo cardSetInfo = new CardSetInfo(CardRewards.TargetType.Deck, player.InitialDeck.Cards.ToList(), processData.OldDeckCardData);
 		CardSetInfo cardSetInfo2 = new CardSetInfo(CardRewards.TargetType.Loadout, player.InitialLoadout.Cards.ToList(), processData.OldLoadoutCardData);
 		CardSetInfo cardSetInfo3 = new CardSetInfo(CardRewards.TargetType.Customisation, new List<Card>(), processData.OldCustomisationCardData);
-		List<CardSetInfo> list = new List<CardSetInfo>();
-		list.Add(cardSetInfo);
-		list.Add(cardSetInfo2);
-		list.Add(cardSetInfo3);
-		List<CardSetInfo> a_cardSetInfo = list;
-		ProcessCards(a_cardSetInfo, processData, a_processContext);
+		List<CardSetInfo> cardSetInfos = new List<CardSetInfo>();
+		cardSetInfos.Add(cardSetInfo);
+		cardSetInfos.Add(cardSetInfo2);
+		cardSetInfos.Add(cardSetInfo3);
+		ProcessCards(cardSetInfos, processData, a_processContext);
 		profile.DeckCardSetData = cardSetInfo.NewData;
 		profile.LoadoutCardSetData = cardSetInfo2.NewData;
 		profile.CustomisationCardSetData = cardSetInfo3.NewData;
