@@ -243,33 +243,33 @@ public static class ProfileUpdateHelper
 	{
 		ProfileData profile = a_processContext.Profile;
 		// Used only in the log line. It is -1 when no build stamp is available.
-		int num = -1;
+		int currentRevision = -1;
 		if (BuildStampManager.Instance != null && BuildStampManager.Instance.Stamp != null)
 		{
-			num = BuildStampManager.Instance.Stamp.SvnRevision;
+			currentRevision = BuildStampManager.Instance.Stamp.SvnRevision;
 		}
 		// Silent suppresses this line and LogChanges. The token-bowl messages in UpdateShards and
 		// the conflict report are written regardless.
 		if (!a_processContext.Silent)
 		{
-			Debug.LogWarning("Checking for profile update from " + profile.LastSaveSVNBuild + " to " + num);
+			Debug.LogWarning("Checking for profile update from " + profile.LastSaveSVNBuild + " to " + currentRevision);
 		}
 		ProcessData processData = new ProcessData(profile);
 		Player player = a_processContext.Player;
 		// The deck and loadout start from the player's initial cards. Customisation starts empty
 		// and is filled only by rewards.
-		CardSetInfo cardSetInfo = new CardSetInfo(CardRewards.TargetType.Deck, player.InitialDeck.Cards.ToList(), processData.OldDeckCardData);
-		CardSetInfo cardSetInfo2 = new CardSetInfo(CardRewards.TargetType.Loadout, player.InitialLoadout.Cards.ToList(), processData.OldLoadoutCardData);
-		CardSetInfo cardSetInfo3 = new CardSetInfo(CardRewards.TargetType.Customisation, new List<Card>(), processData.OldCustomisationCardData);
+		CardSetInfo deckSetInfo = new CardSetInfo(CardRewards.TargetType.Deck, player.InitialDeck.Cards.ToList(), processData.OldDeckCardData);
+		CardSetInfo loadoutSetInfo = new CardSetInfo(CardRewards.TargetType.Loadout, player.InitialLoadout.Cards.ToList(), processData.OldLoadoutCardData);
+		CardSetInfo customisationSetInfo = new CardSetInfo(CardRewards.TargetType.Customisation, new List<Card>(), processData.OldCustomisationCardData);
 		List<CardSetInfo> cardSetInfos = new List<CardSetInfo>();
-		cardSetInfos.Add(cardSetInfo);
-		cardSetInfos.Add(cardSetInfo2);
-		cardSetInfos.Add(cardSetInfo3);
+		cardSetInfos.Add(deckSetInfo);
+		cardSetInfos.Add(loadoutSetInfo);
+		cardSetInfos.Add(customisationSetInfo);
 		ProcessCards(cardSetInfos, processData, a_processContext);
-		profile.DeckCardSetData = cardSetInfo.NewData;
-		profile.LoadoutCardSetData = cardSetInfo2.NewData;
-		profile.CustomisationCardSetData = cardSetInfo3.NewData;
-		bool flag = false;
+		profile.DeckCardSetData = deckSetInfo.NewData;
+		profile.LoadoutCardSetData = loadoutSetInfo.NewData;
+		profile.CustomisationCardSetData = customisationSetInfo.NewData;
+		bool clearSave = false;
 		if (processData.HasModifications)
 		{
 			if (!a_processContext.Silent)
@@ -279,25 +279,25 @@ public static class ProfileUpdateHelper
 			UpdateTokenOwners(profile, processData);
 			UpdateShards(profile, processData, a_processContext);
 			UpdateChallengeData(profile, processData);
-			// flag marks the running save for clearing.
+			// clearSave marks the running save for clearing.
 			for (int i = 0; i < profile.ChallengeData.Count; i++)
 			{
 				ChallengeData challengeData = profile.ChallengeData[i];
-				flag |= UpdateChallengePlayerDecks(challengeData, profile.SaveData, processData, a_processContext);
+				clearSave |= UpdateChallengePlayerDecks(challengeData, profile.SaveData, processData, a_processContext);
 			}
 			// The save is also cleared when its challenge card no longer exists or its challenge
 			// was not kept.
-			if (!flag && profile.SaveData != null)
+			if (!clearSave && profile.SaveData != null)
 			{
 				ChallengeCard challengeCard = a_processContext.CardQuery.GetById(profile.SaveData.ChallengeCardData.Id) as ChallengeCard;
 				if (challengeCard != null)
 				{
 					string challengeId = challengeCard.ChallengePrefab.Id;
-					flag = processData.OldChallengeData.Any((ChallengeData c) => c.Id == challengeId);
+					clearSave = processData.OldChallengeData.Any((ChallengeData c) => c.Id == challengeId);
 				}
 				else
 				{
-					flag = true;
+					clearSave = true;
 				}
 			}
 		}
@@ -307,15 +307,15 @@ public static class ProfileUpdateHelper
 		{
 			if (UpdateSavedCardData(profile.SaveData, a_processContext))
 			{
-				flag = true;
+				clearSave = true;
 			}
-			ChallengeCard challengeCard2 = a_processContext.CardQuery.GetById(profile.SaveData.ChallengeCardData.Id) as ChallengeCard;
+			ChallengeCard savedChallengeCard = a_processContext.CardQuery.GetById(profile.SaveData.ChallengeCardData.Id) as ChallengeCard;
 			// A change in the challenge prefab's Version invalidates the save.
-			if (challengeCard2 == null || challengeCard2.ChallengePrefab.Version != profile.SaveData.ChallengeSaveData.Version)
+			if (savedChallengeCard == null || savedChallengeCard.ChallengePrefab.Version != profile.SaveData.ChallengeSaveData.Version)
 			{
-				flag = true;
+				clearSave = true;
 			}
-			if (flag)
+			if (clearSave)
 			{
 				profile.SaveData = null;
 				if (!a_processContext.Silent)
@@ -325,7 +325,7 @@ public static class ProfileUpdateHelper
 			}
 		}
 		// True when the profile changed or the save was cleared.
-		return processData.HasModifications || flag;
+		return processData.HasModifications || clearSave;
 	}
 
 	private static void ProcessCards(List<CardSetInfo> a_cardSetInfo, ProcessData a_processData, ProcessContext a_processContext)
@@ -342,8 +342,8 @@ public static class ProfileUpdateHelper
 		// checked again until all queues are empty.
 		while (a_cardSetInfo.Where((CardSetInfo i) => i.CardsToProcess.Count > 0).Any())
 		{
-			CardSetInfo cardSetInfo2 = a_cardSetInfo.First((CardSetInfo i) => i.CardsToProcess.Count > 0);
-			List<CardData> cardsToProcess = cardSetInfo2.CardsToProcess;
+			CardSetInfo queuedSetInfo = a_cardSetInfo.First((CardSetInfo i) => i.CardsToProcess.Count > 0);
+			List<CardData> cardsToProcess = queuedSetInfo.CardsToProcess;
 			while (cardsToProcess.Count > 0)
 			{
 				CardData cardToProcess = cardsToProcess[0];
@@ -352,28 +352,28 @@ public static class ProfileUpdateHelper
 				// matched saved entry is taken out of OldData, so a second copy of the same Id
 				// matches the next saved entry. Anything still in OldData at the end counts as
 				// removed.
-				CardData cardData = cardSetInfo2.OldData.CardData.FirstOrDefault((CardData c) => c.Id == cardToProcess.Id);
+				CardData savedCardData = queuedSetInfo.OldData.CardData.FirstOrDefault((CardData c) => c.Id == cardToProcess.Id);
 				// This finds the entry that was added to NewData together with cardToProcess. Both
 				// lists hold the same object, so its fresh InstanceId is still unique here.
-				CardData cardData2 = cardSetInfo2.NewData.CardData.FirstOrDefault((CardData c) => c.InstanceId == cardToProcess.InstanceId);
-				if (cardData != null)
+				CardData newCardData = queuedSetInfo.NewData.CardData.FirstOrDefault((CardData c) => c.InstanceId == cardToProcess.InstanceId);
+				if (savedCardData != null)
 				{
 					// Carrying the saved InstanceId and scores across keeps the player's progress
 					// on that card.
-					cardData2.InstanceId = cardData.InstanceId;
-					cardData2.ScoreValue = cardData.ScoreValue;
-					cardData2.ModifiedScoreValue = cardData.ModifiedScoreValue;
-					cardSetInfo2.OldData.CardData.Remove(cardData);
-					a_processData.UsedCards.Add(cardData);
+					newCardData.InstanceId = savedCardData.InstanceId;
+					newCardData.ScoreValue = savedCardData.ScoreValue;
+					newCardData.ModifiedScoreValue = savedCardData.ModifiedScoreValue;
+					queuedSetInfo.OldData.CardData.Remove(savedCardData);
+					a_processData.UsedCards.Add(savedCardData);
 				}
 				else
 				{
-					a_processData.AddedCards.Add(cardData2);
+					a_processData.AddedCards.Add(newCardData);
 				}
-				Card byId = a_processContext.CardQuery.GetById(cardToProcess.Id);
-				if (byId != null)
+				Card card = a_processContext.CardQuery.GetById(cardToProcess.Id);
+				if (card != null)
 				{
-					ProcessCard(a_cardSetInfo, a_processData, byId);
+					ProcessCard(a_cardSetInfo, a_processData, card);
 				}
 			}
 		}
@@ -382,35 +382,35 @@ public static class ProfileUpdateHelper
 		// appends the entry to the pending list again.
 		for (int j = 0; j < a_cardSetInfo.Count; j++)
 		{
-			CardSetInfo cardSetInfo3 = a_cardSetInfo[j];
-			List<CardRewards.Entry> list = new List<CardRewards.Entry>(cardSetInfo3.PendingRemoveTokens);
-			for (int k = 0; k < list.Count; k++)
+			CardSetInfo cardSetInfo = a_cardSetInfo[j];
+			List<CardRewards.Entry> pendingRemoves = new List<CardRewards.Entry>(cardSetInfo.PendingRemoveTokens);
+			for (int k = 0; k < pendingRemoves.Count; k++)
 			{
-				CardRewards.Entry a_tokenRemoveInfo = list[k];
-				ProcessRemoveCard(a_tokenRemoveInfo, a_cardSetInfo, a_processData);
+				CardRewards.Entry tokenRemoveInfo = pendingRemoves[k];
+				ProcessRemoveCard(tokenRemoveInfo, a_cardSetInfo, a_processData);
 			}
-			List<CardRewards.Entry> list2 = new List<CardRewards.Entry>(cardSetInfo3.PendingUnpinTokens);
-			for (int l = 0; l < list2.Count; l++)
+			List<CardRewards.Entry> pendingUnpins = new List<CardRewards.Entry>(cardSetInfo.PendingUnpinTokens);
+			for (int l = 0; l < pendingUnpins.Count; l++)
 			{
-				CardRewards.Entry a_tokenUnpinInfo = list2[l];
-				ProcessUnpinCard(a_tokenUnpinInfo, a_cardSetInfo, a_processData);
+				CardRewards.Entry tokenUnpinInfo = pendingUnpins[l];
+				ProcessUnpinCard(tokenUnpinInfo, a_cardSetInfo, a_processData);
 			}
 		}
 	}
 
 	private static void LogChanges(ProcessData a_processData)
 	{
-		string format = "Cards added?" + a_processData.HasCardsAdded;
-		string format2 = "Token Owners added? " + a_processData.HasTokenOwnersAdded;
-		string format3 = "Challenges added? " + a_processData.HasChallengeDataAdded;
-		string format4 = "Shards added? " + a_processData.HasShardAdded;
-		string format5 = "Cards removed? " + a_processData.HasCardsRemoved;
-		string format6 = "Token Owners removed? " + a_processData.HasTokenOwnersRemoved;
-		string format7 = "Challenges removed? " + a_processData.HasChallengeDataRemoved;
-		string format8 = "Shards removed? " + a_processData.HasShardRemoved;
-		// The printed order puts shards before challenges, which differs from the variable
-		// numbering.
-		Debug.LogWarning(string.Format("{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}", format, format2, format4, format3, format5, format6, format8, format7));
+		string cardsAdded = "Cards added?" + a_processData.HasCardsAdded;
+		string tokenOwnersAdded = "Token Owners added? " + a_processData.HasTokenOwnersAdded;
+		string challengesAdded = "Challenges added? " + a_processData.HasChallengeDataAdded;
+		string shardsAdded = "Shards added? " + a_processData.HasShardAdded;
+		string cardsRemoved = "Cards removed? " + a_processData.HasCardsRemoved;
+		string tokenOwnersRemoved = "Token Owners removed? " + a_processData.HasTokenOwnersRemoved;
+		string challengesRemoved = "Challenges removed? " + a_processData.HasChallengeDataRemoved;
+		string shardsRemoved = "Shards removed? " + a_processData.HasShardRemoved;
+		// The printed order puts shards before challenges, which differs from the declaration
+		// order above.
+		Debug.LogWarning(string.Format("{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}", cardsAdded, tokenOwnersAdded, shardsAdded, challengesAdded, cardsRemoved, tokenOwnersRemoved, shardsRemoved, challengesRemoved));
 		if (a_processData.HasCardsAdded)
 		{
 			Debug.LogWarning("-Added cards:");
@@ -433,9 +433,9 @@ public static class ProfileUpdateHelper
 			foreach (KeyValuePair<string, List<string>> addedShardType in a_processData.AddedShardTypes)
 			{
 				Debug.LogWarning("--" + addedShardType.Key);
-				foreach (string item in addedShardType.Value)
+				foreach (string cardId in addedShardType.Value)
 				{
-					Debug.LogWarning("---" + item);
+					Debug.LogWarning("---" + cardId);
 				}
 			}
 		}
@@ -454,13 +454,13 @@ public static class ProfileUpdateHelper
 			{
 				Debug.LogWarning("--" + cardDatum.Id);
 			}
-			foreach (CardData cardDatum2 in a_processData.OldLoadoutCardData.CardData)
+			foreach (CardData cardDatum in a_processData.OldLoadoutCardData.CardData)
 			{
-				Debug.LogWarning("--" + cardDatum2.Id);
+				Debug.LogWarning("--" + cardDatum.Id);
 			}
-			foreach (CardData cardDatum3 in a_processData.OldCustomisationCardData.CardData)
+			foreach (CardData cardDatum in a_processData.OldCustomisationCardData.CardData)
 			{
-				Debug.LogWarning("--" + cardDatum3.Id);
+				Debug.LogWarning("--" + cardDatum.Id);
 			}
 		}
 		if (a_processData.HasTokenOwnersRemoved)
@@ -477,17 +477,17 @@ public static class ProfileUpdateHelper
 			foreach (KeyValuePair<string, List<string>> oldShardType in a_processData.OldShardTypes)
 			{
 				Debug.LogWarning("--" + oldShardType.Key);
-				foreach (string item2 in oldShardType.Value)
+				foreach (string cardId in oldShardType.Value)
 				{
-					Debug.LogWarning("---" + item2);
+					Debug.LogWarning("---" + cardId);
 				}
 			}
 			foreach (KeyValuePair<string, List<string>> removedShardType in a_processData.RemovedShardTypes)
 			{
 				Debug.LogWarning("--" + removedShardType.Key);
-				foreach (string item3 in removedShardType.Value)
+				foreach (string cardId in removedShardType.Value)
 				{
-					Debug.LogWarning("---" + item3);
+					Debug.LogWarning("---" + cardId);
 				}
 			}
 		}
@@ -526,15 +526,15 @@ public static class ProfileUpdateHelper
 		a_profile.RemovedShardTypeData = a_processData.RemovedShardTypes;
 		foreach (KeyValuePair<string, List<string>> oldShardType in a_processData.OldShardTypes)
 		{
-			List<string> value;
-			if (!a_profile.RemovedShardTypeData.TryGetValue(oldShardType.Key, out value))
+			List<string> removedCardIds;
+			if (!a_profile.RemovedShardTypeData.TryGetValue(oldShardType.Key, out removedCardIds))
 			{
-				value = new List<string>();
-				a_profile.RemovedShardTypeData.Add(oldShardType.Key, value);
+				removedCardIds = new List<string>();
+				a_profile.RemovedShardTypeData.Add(oldShardType.Key, removedCardIds);
 			}
-			foreach (string item in oldShardType.Value)
+			foreach (string cardId in oldShardType.Value)
 			{
-				value.Add(item);
+				removedCardIds.Add(cardId);
 			}
 		}
 		if (a_profile.SaveData == null)
@@ -546,22 +546,22 @@ public static class ProfileUpdateHelper
 		List<TokenOwnerData> tokenOwnerData = a_profile.SaveData.PlayerData.TokenOwnerData;
 		foreach (KeyValuePair<string, List<string>> shardType in a_profile.ShardTypeData)
 		{
-			ShardType a_shardType = a_processContext.ShardTypeQuery.GetById(shardType.Key);
-			List<string> pendingTokens = ShardManager.GetPendingTokens(a_shardType, a_profile);
-			for (int num = tokenOwnerData.Count - 1; num >= 0; num--)
+			ShardType shardTypeAsset = a_processContext.ShardTypeQuery.GetById(shardType.Key);
+			List<string> pendingTokens = ShardManager.GetPendingTokens(shardTypeAsset, a_profile);
+			for (int i = tokenOwnerData.Count - 1; i >= 0; i--)
 			{
-				string id = tokenOwnerData[num].Id;
+				string id = tokenOwnerData[i].Id;
 				// A bowl token belongs to a shard type when the text before its last underscore
 				// equals the type id. For example, "fire_3" has the prefix "fire". Ids with no
 				// underscore are left alone.
-				int num2 = id.LastIndexOf("_");
-				if (num2 != -1)
+				int underscoreIndex = id.LastIndexOf("_");
+				if (underscoreIndex != -1)
 				{
-					string text = id.Substring(0, num2);
-					if (text == shardType.Key && !pendingTokens.Contains(id))
+					string prefix = id.Substring(0, underscoreIndex);
+					if (prefix == shardType.Key && !pendingTokens.Contains(id))
 					{
 						Debug.LogWarning("Removing " + id + " from token bowl");
-						tokenOwnerData.RemoveAt(num);
+						tokenOwnerData.RemoveAt(i);
 					}
 				}
 			}
@@ -604,11 +604,11 @@ public static class ProfileUpdateHelper
 		{
 			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.LoadoutCardData, cardDatum, a_saveData, a_processContext);
 		}
-		foreach (CardData cardDatum2 in a_processData.OldDeckCardData.CardData)
+		foreach (CardData cardDatum in a_processData.OldDeckCardData.CardData)
 		{
-			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EncounterCardData, cardDatum2, a_saveData, a_processContext);
-			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EquipmentCardData, cardDatum2, a_saveData, a_processContext);
-			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.CompanionCardData, cardDatum2, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EncounterCardData, cardDatum, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.EquipmentCardData, cardDatum, a_saveData, a_processContext);
+			result |= UpdateChallengePlayerDeck(a_challengeData.PlayerDeckData.CompanionCardData, cardDatum, a_saveData, a_processContext);
 		}
 		return result;
 	}
@@ -770,38 +770,38 @@ public static class ProfileUpdateHelper
 	/// </summary>
 	private static bool UpdateSavedCardData(SaveData a_saveData, ProcessContext a_processContext)
 	{
-		string text = string.Empty;
+		string report = string.Empty;
 		bool result = false;
 		RemoveDuplicates(a_saveData.InventoryCardData);
 		RemoveDuplicates(a_saveData.ReserveCardData);
 		RemoveDuplicates(a_saveData.ModifierCardData);
 		RemoveDuplicates(a_saveData.UtilityCardData);
 		RemoveDuplicates(a_saveData.TrialsCardData);
-		foreach (CardData item in EnumerateInPlayCardData(a_saveData))
+		foreach (CardData cardData in EnumerateInPlayCardData(a_saveData))
 		{
-			VersionConflict a_versionConflict = null;
-			UpdateCardData(item, a_processContext, out a_versionConflict);
-			if (a_versionConflict != null)
+			VersionConflict versionConflict = null;
+			UpdateCardData(cardData, a_processContext, out versionConflict);
+			if (versionConflict != null)
 			{
 				result = true;
-				text = text + "\n" + a_versionConflict.GetClearReport();
+				report = report + "\n" + versionConflict.GetClearReport();
 			}
 		}
 		// Out-of-play cards with a version conflict keep their place but lose their
 		// BlackboardData.
-		foreach (CardData item2 in EnumerateOutOfPlayCardData(a_saveData))
+		foreach (CardData cardData in EnumerateOutOfPlayCardData(a_saveData))
 		{
-			VersionConflict a_versionConflict2 = null;
-			UpdateCardData(item2, a_processContext, out a_versionConflict2);
-			if (a_versionConflict2 != null)
+			VersionConflict versionConflict = null;
+			UpdateCardData(cardData, a_processContext, out versionConflict);
+			if (versionConflict != null)
 			{
-				item2.BlackboardData = null;
-				text += a_versionConflict2.GetBBReport();
+				cardData.BlackboardData = null;
+				report += versionConflict.GetBBReport();
 			}
 		}
-		if (!string.IsNullOrEmpty(text))
+		if (!string.IsNullOrEmpty(report))
 		{
-			Debug.LogWarning("CardData Version Conflicts found:" + text);
+			Debug.LogWarning("CardData Version Conflicts found:" + report);
 		}
 		return result;
 	}
@@ -817,8 +817,8 @@ public static class ProfileUpdateHelper
 			CardData cardData = a_cardData[i];
 			for (int j = i + 1; j < a_cardData.Count; j++)
 			{
-				CardData cardData2 = a_cardData[j];
-				if (cardData2.InstanceId == cardData.InstanceId)
+				CardData otherCardData = a_cardData[j];
+				if (otherCardData.InstanceId == cardData.InstanceId)
 				{
 					Debug.LogWarning("Removing duplicate CardData " + cardData.Id + " " + cardData.InstanceId);
 					a_cardData.RemoveAt(j);
@@ -872,16 +872,16 @@ public static class ProfileUpdateHelper
 			// once that count is at least its Requisite. For example, with requisites 0 and 2 and
 			// one completion in tier 0, tier 1 is skipped. Its challenges then stay in
 			// OldChallengeData and end up reported as removed.
-			int a_completedChallenges = 0;
+			int completedChallenges = 0;
 			foreach (ChallengeTier challengeTier in challengeSet.ChallengeTiers)
 			{
-				if (challengeTier.Requisite > a_completedChallenges)
+				if (challengeTier.Requisite > completedChallenges)
 				{
 					break;
 				}
 				foreach (ChallengeCard challengeCardPrefab in challengeTier.ChallengeCardPrefabs)
 				{
-					a_completedChallenges = ProcessChallengeCard(a_cardSetInfo, a_processData, a_processContext, challengeCardPrefab, a_completedChallenges);
+					completedChallenges = ProcessChallengeCard(a_cardSetInfo, a_processData, a_processContext, challengeCardPrefab, completedChallenges);
 				}
 			}
 		}
@@ -951,22 +951,22 @@ public static class ProfileUpdateHelper
 	{
 		// Walks backwards because granting a token owner removes entries from OldTokenOwners and
 		// RemovedTokenOwners. Owners are re-granted only for challenges that were kept this run.
-		for (int num = a_processData.OldTokenOwners.Count - 1; num >= 0; num--)
+		for (int i = a_processData.OldTokenOwners.Count - 1; i >= 0; i--)
 		{
-			string cardId = a_processData.OldTokenOwners[num];
+			string cardId = a_processData.OldTokenOwners[i];
 			ChallengeCard challengeCard = a_processContext.CardQuery.GetById(cardId) as ChallengeCard;
 			if (challengeCard != null && challengeCard.TokenOwner != null && a_processData.NewChallengeData.Any((ChallengeData c) => c.Id == challengeCard.ChallengePrefab.Id))
 			{
 				ProcessTokenOwner(a_cardSetInfo, a_processData, challengeCard.TokenOwner);
 			}
 		}
-		for (int num2 = a_processData.RemovedTokenOwners.Count - 1; num2 >= 0; num2--)
+		for (int i = a_processData.RemovedTokenOwners.Count - 1; i >= 0; i--)
 		{
-			string cardId2 = a_processData.RemovedTokenOwners[num2];
-			ChallengeCard challengeCard2 = a_processContext.CardQuery.GetById(cardId2) as ChallengeCard;
-			if (challengeCard2 != null && challengeCard2.TokenOwner != null && a_processData.NewChallengeData.Any((ChallengeData c) => c.Id == challengeCard2.ChallengePrefab.Id))
+			string cardId = a_processData.RemovedTokenOwners[i];
+			ChallengeCard challengeCard = a_processContext.CardQuery.GetById(cardId) as ChallengeCard;
+			if (challengeCard != null && challengeCard.TokenOwner != null && a_processData.NewChallengeData.Any((ChallengeData c) => c.Id == challengeCard.ChallengePrefab.Id))
 			{
-				ProcessTokenOwner(a_cardSetInfo, a_processData, challengeCard2.TokenOwner);
+				ProcessTokenOwner(a_cardSetInfo, a_processData, challengeCard.TokenOwner);
 			}
 		}
 	}
@@ -1025,9 +1025,9 @@ public static class ProfileUpdateHelper
 		{
 			return;
 		}
-		foreach (MapLayoutSet allMapLayoutSet in a_dungeon.AllMapLayoutSets)
+		foreach (MapLayoutSet mapLayoutSet in a_dungeon.AllMapLayoutSets)
 		{
-			foreach (MapLayoutSet.Entry entry in allMapLayoutSet.Entries)
+			foreach (MapLayoutSet.Entry entry in mapLayoutSet.Entries)
 			{
 				if (entry.Definition == null)
 				{
@@ -1041,10 +1041,10 @@ public static class ProfileUpdateHelper
 						string id = cardDatum.Id;
 						if (!string.IsNullOrEmpty(id))
 						{
-							Card byId = a_processContext.CardQuery.GetById(id);
-							if (byId != null)
+							Card card = a_processContext.CardQuery.GetById(id);
+							if (card != null)
 							{
-								ProcessCard(a_cardSetInfo, a_processData, byId);
+								ProcessCard(a_cardSetInfo, a_processData, card);
 							}
 						}
 					}
@@ -1088,9 +1088,9 @@ public static class ProfileUpdateHelper
 		ShardType shardType = a_card.ShardType;
 		if (shardType != null)
 		{
-			List<string> cardsForShard = GetCardsForShard(a_processData.OldShardTypes, shardType.Id);
-			List<string> cardsForShard2 = GetCardsForShard(a_processData.RemovedShardTypes, shardType.Id);
-			if (cardsForShard.Contains(a_card.CardData.Id) || cardsForShard2.Contains(a_card.CardData.Id))
+			List<string> oldShardCards = GetCardsForShard(a_processData.OldShardTypes, shardType.Id);
+			List<string> removedShardCards = GetCardsForShard(a_processData.RemovedShardTypes, shardType.Id);
+			if (oldShardCards.Contains(a_card.CardData.Id) || removedShardCards.Contains(a_card.CardData.Id))
 			{
 				ProcessShard(a_cardSetInfo, a_processData, a_card, shardType);
 			}
@@ -1098,14 +1098,14 @@ public static class ProfileUpdateHelper
 		if (a_card is EncounterCard encounterCard)
 		{
 			IEnumerable<Card> referencedCards = encounterCard.ReferencedCards;
-			foreach (Card a_card2 in referencedCards)
+			foreach (Card referencedCard in referencedCards)
 			{
 				// Challenge cards are not followed from references. Challenge content is reached
 				// only through ProcessChallenges and the addon passes, which apply their gating
 				// rules.
-				if (!(a_card2 is ChallengeCard))
+				if (!(referencedCard is ChallengeCard))
 				{
-					ProcessCard(a_cardSetInfo, a_processData, a_card2);
+					ProcessCard(a_cardSetInfo, a_processData, referencedCard);
 				}
 			}
 		}
@@ -1118,48 +1118,48 @@ public static class ProfileUpdateHelper
 	/// </summary>
 	private static List<string> GetCardsForShard(Dictionary<string, List<string>> a_shardCollection, string a_shardId)
 	{
-		List<string> value = null;
-		if (!a_shardCollection.TryGetValue(a_shardId, out value) || value == null)
+		List<string> cardIds = null;
+		if (!a_shardCollection.TryGetValue(a_shardId, out cardIds) || cardIds == null)
 		{
-			value = new List<string>();
-			a_shardCollection[a_shardId] = value;
+			cardIds = new List<string>();
+			a_shardCollection[a_shardId] = cardIds;
 		}
-		return value;
+		return cardIds;
 	}
 
 	private static void ProcessShard(List<CardSetInfo> a_cardSetInfo, ProcessData a_processData, Card a_card, ShardType a_shardType)
 	{
 		string id = a_card.CardData.Id;
-		List<string> cardsForShard = GetCardsForShard(a_processData.NewShardTypes, a_shardType.Id);
-		List<string> cardsForShard2 = GetCardsForShard(a_processData.OldShardTypes, a_shardType.Id);
-		List<string> cardsForShard3 = GetCardsForShard(a_processData.RemovedShardTypes, a_shardType.Id);
-		List<string> cardsForShard4 = GetCardsForShard(a_processData.AddedShardTypes, a_shardType.Id);
-		if (cardsForShard.Contains(id))
+		List<string> newShardCards = GetCardsForShard(a_processData.NewShardTypes, a_shardType.Id);
+		List<string> oldShardCards = GetCardsForShard(a_processData.OldShardTypes, a_shardType.Id);
+		List<string> removedShardCards = GetCardsForShard(a_processData.RemovedShardTypes, a_shardType.Id);
+		List<string> addedShardCards = GetCardsForShard(a_processData.AddedShardTypes, a_shardType.Id);
+		if (newShardCards.Contains(id))
 		{
 			return;
 		}
-		cardsForShard.Add(id);
-		if (cardsForShard2.Contains(id))
+		newShardCards.Add(id);
+		if (oldShardCards.Contains(id))
 		{
-			cardsForShard2.Remove(id);
+			oldShardCards.Remove(id);
 		}
 		else
 		{
-			if (cardsForShard3.Contains(id))
+			if (removedShardCards.Contains(id))
 			{
-				cardsForShard3.Remove(id);
+				removedShardCards.Remove(id);
 			}
-			cardsForShard4.Add(id);
+			addedShardCards.Add(id);
 		}
 		// A token reward is granted each time the new shard list for this type reaches a full
 		// multiple of ShardsPerToken. For example, with ShardsPerToken 3 the 6th shard gives index
 		// 6 / 3 - 1 = 1, the second reward. ShardsPerToken must be non-zero, and Rewards needs one
 		// entry for each full group.
-		if (cardsForShard.Count % a_shardType.ShardsPerToken == 0)
+		if (newShardCards.Count % a_shardType.ShardsPerToken == 0)
 		{
-			int index = cardsForShard.Count / a_shardType.ShardsPerToken - 1;
-			TokenOwner a_tokenOwner = a_shardType.Rewards[index];
-			ProcessTokenOwner(a_cardSetInfo, a_processData, a_tokenOwner);
+			int index = newShardCards.Count / a_shardType.ShardsPerToken - 1;
+			TokenOwner tokenOwner = a_shardType.Rewards[index];
+			ProcessTokenOwner(a_cardSetInfo, a_processData, tokenOwner);
 		}
 	}
 
@@ -1193,9 +1193,9 @@ public static class ProfileUpdateHelper
 			a_processData.AddedTokenOwners.Add(a_tokenOwner.Id);
 		}
 		IEnumerable<CardRewards> rewards = a_tokenOwner.GetRewards();
-		foreach (CardRewards item in rewards)
+		foreach (CardRewards cardRewards in rewards)
 		{
-			ProcessRewardData(item, a_cardSetInfo, a_processData);
+			ProcessRewardData(cardRewards, a_cardSetInfo, a_processData);
 		}
 	}
 
@@ -1207,8 +1207,8 @@ public static class ProfileUpdateHelper
 		}
 		for (int i = 0; i < rewardData.Add.Count; i++)
 		{
-			CardRewards.Entry a_tokenAddInfo = rewardData.Add[i];
-			ProcessAddCard(a_tokenAddInfo, a_cardSetInfo, a_processData);
+			CardRewards.Entry tokenAddInfo = rewardData.Add[i];
+			ProcessAddCard(tokenAddInfo, a_cardSetInfo, a_processData);
 		}
 		// With DebugDeckbuilder set, reward removals are skipped entirely, so nothing is queued as
 		// pending either.
@@ -1216,14 +1216,14 @@ public static class ProfileUpdateHelper
 		{
 			for (int j = 0; j < rewardData.Remove.Count; j++)
 			{
-				CardRewards.Entry a_tokenRemoveInfo = rewardData.Remove[j];
-				ProcessRemoveCard(a_tokenRemoveInfo, a_cardSetInfo, a_processData);
+				CardRewards.Entry tokenRemoveInfo = rewardData.Remove[j];
+				ProcessRemoveCard(tokenRemoveInfo, a_cardSetInfo, a_processData);
 			}
 		}
 		for (int k = 0; k < rewardData.Unpin.Count; k++)
 		{
-			CardRewards.Entry a_tokenUnpinInfo = rewardData.Unpin[k];
-			ProcessUnpinCard(a_tokenUnpinInfo, a_cardSetInfo, a_processData);
+			CardRewards.Entry tokenUnpinInfo = rewardData.Unpin[k];
+			ProcessUnpinCard(tokenUnpinInfo, a_cardSetInfo, a_processData);
 		}
 	}
 
@@ -1262,15 +1262,15 @@ public static class ProfileUpdateHelper
 			a_processData.AddedCards.Remove(cardData);
 			// A removed card that was still queued is dropped from the queue, so its own token
 			// owners and shards are never processed.
-			CardData cardData2 = cardSetInfo.CardsToProcess.FirstOrDefault((CardData c) => c.InstanceId == cardData.InstanceId);
-			if (cardData2 != null)
+			CardData queuedCardData = cardSetInfo.CardsToProcess.FirstOrDefault((CardData c) => c.InstanceId == cardData.InstanceId);
+			if (queuedCardData != null)
 			{
-				cardSetInfo.CardsToProcess.Remove(cardData2);
+				cardSetInfo.CardsToProcess.Remove(queuedCardData);
 			}
-			CardData cardData3 = a_processData.UsedCards.FirstOrDefault((CardData c) => c.InstanceId == cardData.InstanceId);
-			if (cardData3 != null)
+			CardData usedCardData = a_processData.UsedCards.FirstOrDefault((CardData c) => c.InstanceId == cardData.InstanceId);
+			if (usedCardData != null)
 			{
-				cardSetInfo.OldData.CardData.Add(cardData3);
+				cardSetInfo.OldData.CardData.Add(usedCardData);
 			}
 		}
 		else
@@ -1304,9 +1304,9 @@ public static class ProfileUpdateHelper
 	/// </summary>
 	private static bool ContainsCard(CardData a_cardData, SaveData a_saveData)
 	{
-		foreach (List<CardData> item in EnumerateDecks(a_saveData))
+		foreach (List<CardData> deck in EnumerateDecks(a_saveData))
 		{
-			if (item.Any((CardData c) => c.Id == a_cardData.Id))
+			if (deck.Any((CardData c) => c.Id == a_cardData.Id))
 			{
 				return true;
 			}
@@ -1353,11 +1353,11 @@ public static class ProfileUpdateHelper
 	{
 		foreach (CardData cardDatum in a_cardData)
 		{
-			VersionConflict a_versionConflict = null;
-			UpdateCardData(cardDatum, a_processContext, out a_versionConflict);
-			if (a_versionConflicts != null && a_versionConflict != null)
+			VersionConflict versionConflict = null;
+			UpdateCardData(cardDatum, a_processContext, out versionConflict);
+			if (a_versionConflicts != null && versionConflict != null)
 			{
-				a_versionConflicts.Add(a_versionConflict);
+				a_versionConflicts.Add(versionConflict);
 			}
 		}
 	}
@@ -1367,11 +1367,11 @@ public static class ProfileUpdateHelper
 		VersionConflict versionConflict = null;
 		if (a_cardData != null)
 		{
-			Card byId = a_processContext.CardQuery.GetById(a_cardData.Id);
+			Card currentCard = a_processContext.CardQuery.GetById(a_cardData.Id);
 			int versionID = -1;
-			if (byId != null)
+			if (currentCard != null)
 			{
-				versionID = byId.CardData.Version;
+				versionID = currentCard.CardData.Version;
 			}
 			// A card missing from current content has version -1. It conflicts unless its saved
 			// version is also -1. For example, saved 3 with the card gone is reported with
@@ -1384,9 +1384,9 @@ public static class ProfileUpdateHelper
 					CurrentVersion = versionID
 				};
 			}
-			if (a_cardData is EncounterCardData a_encounterCardData)
+			if (a_cardData is EncounterCardData encounterCardData)
 			{
-				UpdateEncounterCardData(a_encounterCardData, a_processContext);
+				UpdateEncounterCardData(encounterCardData, a_processContext);
 			}
 		}
 		a_versionConflict = versionConflict;
