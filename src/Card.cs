@@ -165,7 +165,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 
 		public int Index = -1;
 
-		public float Duration = 0.5f;
+		public float Duration = DefaultDealDuration;
 
 		public bool Arrange = true;
 
@@ -1173,7 +1173,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public static void Deal(Card a_card, CardContainer a_toContainer, Action<Card, CardContainer> a_callback = null)
 	{
-		Deal(a_card, a_toContainer, 0.5f, a_toContainer.Cards.Count, a_callback);
+		Deal(a_card, a_toContainer, DefaultDealDuration, a_toContainer.Cards.Count, a_callback);
 	}
 	
 	public static void Deal(Card a_card, CardContainer a_toContainer, float a_duration, Action<Card, CardContainer> a_callback = null)
@@ -1183,7 +1183,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public static void Deal(Card a_card, CardContainer a_toContainer, int a_index, Action<Card, CardContainer> a_callback = null)
 	{
-		Deal(a_card, a_toContainer, 0.5f, a_index, a_callback);
+		Deal(a_card, a_toContainer, DefaultDealDuration, a_index, a_callback);
 	}
 
 	public static void Deal(Card a_card, CardContainer a_toContainer, float a_duration, int a_index, Action<Card, CardContainer> a_callback = null)
@@ -1287,7 +1287,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	
 	public static CardContainer Discard(Card a_card, CardContainer a_discardContainer, Action<Card, CardContainer> a_callback = null)
 	{
-		return Discard(a_card, a_discardContainer, 0.5f, a_callback);
+		return Discard(a_card, a_discardContainer, DefaultDealDuration, a_callback);
 	}
 
 	public static CardContainer Discard(Card a_card, CardContainer a_discardContainer, float a_duration, Action<Card, CardContainer> a_callback = null)
