@@ -283,13 +283,13 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     Game game = Game.Instance;
     // Subscriptions are made only for singletons that exist at Start. Without UI2D, idle detection
     // is never wired.
-    if ((bool) game)
+    if (game)
     {
       game.OnGameStateExited = (Game.GameStateDelegate) Delegate.Combine((Delegate) game.OnGameStateExited, (Delegate) new Game.GameStateDelegate(this.OnGameStateExited));
       game.OnGameStateEntered = (Game.GameStateDelegate) Delegate.Combine((Delegate) game.OnGameStateEntered, (Delegate) new Game.GameStateDelegate(this.OnGameStateEntered));
     }
     UI2D ui2d = UI2D.Instance;
-    if (!(bool) ui2d)
+    if (!ui2d)
       return;
     ui2d.PrimaryNavBar.OnObjectSelected = (SelectionNavBar.SelectableDelegate) Delegate.Combine((Delegate) ui2d.PrimaryNavBar.OnObjectSelected, (Delegate) new SelectionNavBar.SelectableDelegate(this.OnObjectSelected));
     ui2d.PrimaryNavBar.OnButtonVisibilityChanged = (NavBar.ButtonVisibilityDelegate) Delegate.Combine((Delegate) ui2d.PrimaryNavBar.OnButtonVisibilityChanged, (Delegate) new NavBar.ButtonVisibilityDelegate(this.OnButtonVisibilityChanged));
@@ -520,7 +520,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
       {
         // Gestures play only while the dealer is in its Idle sub-tag, so speech never cuts into
         // another animation.
-        if ((bool) dealer && dealer.IsInSubTag("Idle"))
+        if (dealer && dealer.IsInSubTag("Idle"))
           dealer.PlayAnimation(triggers[index].Name);
         ++index;
       }
@@ -536,7 +536,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     // random idle. A null clip means no wait.
     float remainingTime = !(clip != null) ? 0.0f : clip.length - a_source.time;
     yield return new WaitForSeconds(remainingTime);
-    if ((bool) dealer && dealer.IsInSubTag("Idle"))
+    if (dealer && dealer.IsInSubTag("Idle"))
       dealer.PlayAnimation("Idle_Random");
     this.m_processTriggersRoutine = (Coroutine) null;
   }
@@ -546,7 +546,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     for (int index = 0; index < this.m_groups.Count; ++index)
     {
       VoiceGroup group = this.m_groups[index];
-      if ((bool) group)
+      if (group)
         group.Evaluate();
     }
   }

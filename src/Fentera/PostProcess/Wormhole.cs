@@ -376,9 +376,9 @@ namespace Fentera.PostProcess
       this.m_rotationSpeed = 0.0f;
       // Enabling the camera is what makes OnRenderImage run. Awake leaves it off.
       this.GetComponent<Camera>().enabled = true;
-      if ((bool) this.m_introSoundEffectController)
+      if (this.m_introSoundEffectController)
         this.m_introSoundEffectController.gameObject.SetActive(true);
-      if ((bool) this.m_loadingSoundEffectController)
+      if (this.m_loadingSoundEffectController)
       {
         // The outro fades this volume to 0, so it is reset here before each new intro.
         this.m_loadingSoundEffectController.Volume = 1f;
@@ -404,7 +404,7 @@ namespace Fentera.PostProcess
       // once it is false.
       while (this.m_infiniteLoad)
         yield return null;
-      if ((bool) this.m_introSoundEffectController)
+      if (this.m_introSoundEffectController)
         this.m_introSoundEffectController.gameObject.SetActive(false);
       Debug.Log("Mid Phase 2 complete");
       // The order matters: the flag queues the copy, and the start texture switches to the cache
@@ -422,7 +422,7 @@ namespace Fentera.PostProcess
     {
       this.m_fadeIn = 1f;
       this.GetComponent<Camera>().enabled = true;
-      if ((bool) this.m_outroSoundEffectController)
+      if (this.m_outroSoundEffectController)
         this.m_outroSoundEffectController.gameObject.SetActive(true);
       this.m_rotationSpeed = 0.0f;
       // Shifts the rotation by one turn into (-2π, 0] for inputs within one turn. For example, 1.0
@@ -443,7 +443,7 @@ namespace Fentera.PostProcess
         this.m_speed = Mathf.SmoothStep(-0.1f, 1f, ratio);
         // _Transition goes from 0 (start image only) to 1 (end image only).
         this.m_transition = Mathf.SmoothStep(0.0f, 1f, ratio);
-        if ((bool) this.m_loadingSoundEffectController)
+        if (this.m_loadingSoundEffectController)
           this.m_loadingSoundEffectController.Volume = Mathf.SmoothStep(1f, 0.0f, ratio);
         this.m_currentRotation = Mathf.Lerp(startRotation, 0.0f, this.m_rotationOutCurve.Evaluate(ratio));
         this.m_rotationOffsetAlpha = Mathf.Lerp(1f, 0.0f, this.m_rotationOffsetAlphaCurve.Evaluate(ratio));
@@ -458,9 +458,9 @@ namespace Fentera.PostProcess
         this.m_fadeIn = Mathf.SmoothStep(1f, 0.0f, fadeRatio);
         yield return null;
       }
-      if ((bool) this.m_loadingSoundEffectController)
+      if (this.m_loadingSoundEffectController)
         this.m_loadingSoundEffectController.gameObject.SetActive(false);
-      if ((bool) this.m_outroSoundEffectController)
+      if (this.m_outroSoundEffectController)
         this.m_outroSoundEffectController.gameObject.SetActive(false);
       // The camera is disabled before the caches are destroyed, so no further render reads them.
       this.GetComponent<Camera>().enabled = false;
@@ -505,7 +505,7 @@ namespace Fentera.PostProcess
       this.m_textureStretch = Mathf.Lerp(0.0f, 2.5f, this.m_textureStretchCurve.Evaluate(this.FadeIn));
       if (this.m_chromaticAberration)
         this.m_chromaticAberration.Dispersion = this.m_chromaticAberrationCurve.Evaluate(this.m_fadeIn) * this.m_chromaticAberrationStrength;
-      if (!(bool) this.m_bloom)
+      if (!this.m_bloom)
         return;
       this.m_bloom.Strength = this.FadeIn;
       // Lens dirt is forced off whenever this effect renders.
@@ -564,12 +564,12 @@ namespace Fentera.PostProcess
           this.m_material.SetTexture("_StartColorTexture", (Texture) source);
           this.m_material.SetInt("_StartColorTextureIsSource", 1);
           // During the intro an end image is bound only if one has been cached.
-          if ((bool) this.m_endCache)
+          if (this.m_endCache)
             this.m_material.SetTexture("_EndColorTexture", (Texture) this.m_endCache);
         }
         else
         {
-          if ((bool) this.m_startCache)
+          if (this.m_startCache)
             this.m_material.SetTexture("_StartColorTexture", (Texture) this.m_startCache);
           this.m_material.SetTexture("_EndColorTexture", (Texture) source);
           this.m_material.SetInt("_EndColorTextureIsSource", 1);
@@ -585,19 +585,19 @@ namespace Fentera.PostProcess
         return;
       // Spawned as inactive children. The controller check stops repeat calls from spawning
       // duplicates.
-      if ((bool) this.m_introSoundEffectPrefab && !(bool) this.m_introSoundEffectController)
+      if (this.m_introSoundEffectPrefab && !this.m_introSoundEffectController)
       {
         GameObject introObject = UnityEngine.Object.Instantiate<GameObject>(this.m_introSoundEffectPrefab.gameObject, this.transform);
         this.m_introSoundEffectController = introObject.GetComponent<SoundEffectController>();
         this.m_introSoundEffectController.gameObject.SetActive(false);
       }
-      if ((bool) this.m_loadingSoundEffectPrefab && !(bool) this.m_loadingSoundEffectController)
+      if (this.m_loadingSoundEffectPrefab && !this.m_loadingSoundEffectController)
       {
         GameObject loadingObject = UnityEngine.Object.Instantiate<GameObject>(this.m_loadingSoundEffectPrefab.gameObject, this.transform);
         this.m_loadingSoundEffectController = loadingObject.GetComponent<SoundEffectController>();
         this.m_loadingSoundEffectController.gameObject.SetActive(false);
       }
-      if (!(bool) this.m_outroSoundEffectPrefab || (bool) this.m_outroSoundEffectController)
+      if (!this.m_outroSoundEffectPrefab || this.m_outroSoundEffectController)
         return;
       GameObject outroObject = UnityEngine.Object.Instantiate<GameObject>(this.m_outroSoundEffectPrefab.gameObject, this.transform);
       this.m_outroSoundEffectController = outroObject.GetComponent<SoundEffectController>();
@@ -619,13 +619,13 @@ namespace Fentera.PostProcess
     private Material CheckShaderAndCreateMaterial(Shader s, Material m2Create)
     {
       // A missing shader disables the component and yields no material.
-      if (!(bool) s)
+      if (!s)
       {
         Debug.Log("Missing shader in " + this.ToString());
         this.enabled = false;
         return (Material) null;
       }
-      if (s.isSupported && (bool) m2Create && m2Create.shader == s)
+      if (s.isSupported && m2Create && m2Create.shader == s)
         return m2Create;
       if (!s.isSupported)
       {
@@ -636,7 +636,7 @@ namespace Fentera.PostProcess
       m2Create = new Material(s);
       // DontSave keeps the runtime material out of saved scenes.
       m2Create.hideFlags = HideFlags.DontSave;
-      if ((bool) m2Create)
+      if (m2Create)
         return m2Create;
       return (Material) null;
     }
