@@ -1064,7 +1064,7 @@ public abstract class Card : MonoBehaviour, IStringLibraryOwner, IStatModSource,
 	public static bool IsSeen(Card a_card, Fentera.Data.ProfileData a_profileData)
 	{
 		// The cheat only counts in play mode, so edit-time checks still see the real state.
-		if ((bool)DebugMenu_Cheats.IgnoreUnseen && Application.isPlaying)
+		if (DebugMenu_Cheats.IgnoreUnseen && Application.isPlaying)
 		{
 			return true;
 		}

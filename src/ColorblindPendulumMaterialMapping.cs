@@ -13,7 +13,7 @@ public struct ColorblindPendulumMaterialMapping
     {
         // The bool cast is Unity's object check, so a destroyed settings manager also falls
         // through to Off.
-        if ((bool)SettingsManager.Instance)
+        if (SettingsManager.Instance)
         {
             switch (SettingsManager.Instance.GeneralSettings.ColorBlindPendulum)
             {

@@ -19,7 +19,7 @@ public class ShardCardTemplateComponent : CardTemplateComponent
 	protected override void OnFree(Card a_card)
 	{
 		// The manager may already be gone during teardown, so removal is skipped then.
-		if((bool)ShardManager.Instance)
+		if(ShardManager.Instance)
 		{
 			ShardManager.Instance.Remove(this);
 		}

@@ -21,7 +21,7 @@ public class TokenCardTemplateComponent : CardTemplateComponent
 	protected override void OnFree(Card a_card)
 	{
 		// The manager may already be destroyed during teardown.
-		if((bool)TokenManager.Instance)
+		if(TokenManager.Instance)
 		{
 			TokenManager.Instance.Remove(this);
 		}

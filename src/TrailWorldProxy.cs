@@ -31,7 +31,7 @@ public class TrailWorldProxy : MonoBehaviour
 	{
 		get
 		{
-			if ((bool)trail)
+			if (trail)
 			{
 				return trail.ParentTransform;
 			}

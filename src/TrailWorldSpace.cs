@@ -108,7 +108,7 @@ public class TrailWorldSpace : MonoBehaviour
 	{
 		// Samples at most once per 1/60 s of fixed time; with no parent, no points are added and
 		// the ribbon only fades.
-		if ((bool)parentTransform && Time.fixedTime - m_lastSampleTime >= m_sampleInterval)
+		if (parentTransform && Time.fixedTime - m_lastSampleTime >= m_sampleInterval)
 		{
 			if (m_trailTime.Count == m_maxSamples)
 			{

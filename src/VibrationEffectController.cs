@@ -39,7 +39,7 @@ public class VibrationEffectController : EffectController
 		m_progress = 0f;
 		m_isDone = false;
 		// Without a SettingsManager, m_vibrate keeps its previous value.
-		if ((bool)SettingsManager.Instance)
+		if (SettingsManager.Instance)
 		{
 			m_vibrate = Fentera.InputManager.ActiveDeviceClass == InputDeviceClass.Controller && SettingsManager.Instance.ControlSettings.Vibration;
 		}
@@ -76,7 +76,7 @@ public class VibrationEffectController : EffectController
 		{
 			float intensity = m_curve.Evaluate(m_progress) * m_intensity;
 			// Pausing mutes the rumble but time keeps running, so the effect can end while paused.
-			if ((bool)MenuManager.Instance && MenuManager.Instance.Paused)
+			if (MenuManager.Instance && MenuManager.Instance.Paused)
 			{
 				intensity = 0f;
 			}

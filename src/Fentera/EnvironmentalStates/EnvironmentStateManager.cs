@@ -581,7 +581,7 @@ namespace Fentera.EnvironmentalStates
 			Shader.SetGlobalFloat("_gWindIntensity", -1f);
 			Shader.SetGlobalFloat("_gWindScale", -1f);
 
-            if ((bool)LightningManager.Instance)
+            if (LightningManager.Instance)
             {
                 LightningManager.Instance.DisableLightning();
             }
@@ -619,7 +619,7 @@ namespace Fentera.EnvironmentalStates
 			SetRenderSettings (a_state);
 			SetUpSunRealTime (a_state);
 
-            if ((bool)LightningManager.Instance)
+            if (LightningManager.Instance)
             {
 			    if(a_state.Lightning)
                 {
