@@ -31,6 +31,9 @@ public class AddToDeckTask : ActionTask, ICardHolder
     {
         base.OnExecute();
 
+        // A task run again, as a looping tree does, starts with no cards used.
+        m_usedCards.Clear();
+
         // Cards are shown one at a time. Each confirm calls CreateNextCard again until m_num cards
         // are used or none are left.
         CreateNextCard();

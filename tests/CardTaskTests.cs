@@ -215,4 +215,35 @@ public class CardTaskTests
         Assert.Same(DeckManager.Instance.MonsterDiscardDeck, wolf.Container);
         CardTableScene.AssertNoErrors();
     }
+
+    [Fact]
+    public void AddToDeckRunAgainZoomsItsCardAgainAndAddsItOnConfirm()
+    {
+        Fentera.Data.ProfileData profile = new Fentera.Data.ProfileData();
+        profile.ChallengeData.Add(new Fentera.Data.ChallengeData { Id = "first", TimesAttempted = 1 });
+        CardTableScene.SavedRun(profile);
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        ModifierCard blessing = CardTableScene.CardPrefab<ModifierCard>("blessing");
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        AddToDeckTask task = new AddToDeckTask { m_cardPrefabs = new[] { new CardLink(blessing) } };
+        CardContainer deck = DeckManager.Instance.GetDefaultContainer(blessing.CardType);
+        CardZoom zoom = UI3D.Instance.CardZoom;
+
+        // The same node entered twice (a looping tree): each time the card is zoomed, and the
+        // player's confirm adds it.
+        for (int times = 1; times <= 2; times++)
+        {
+            List<bool> result = new List<bool>();
+            Run(task, Agent.Null, Board(), result);
+            Card zoomed = null;
+            CardTableScene.RunUntil(() => (zoomed = zoom.Container.Cards.Find(c => c.CardData.Id == "blessing")) != null && RunScene.SelectedGroup == zoom.Container.SelectableGroup && zoomed.Selectable.IsValid);
+            RunScene.Choose(zoomed.Selectable, InControl.Key.D);
+            Assert.Equal(new List<bool> { true }, result);
+            Assert.Equal(times, deck.Cards.FindAll(c => c.CardData.Id == "blessing").Count);
+        }
+        CardTableScene.AssertNoErrors();
+    }
 }
