@@ -11,7 +11,7 @@ public class ConditionTargeted : Condition
 
 	/// <summary>
 	/// Passes only while the actor resolved through m_contextsContext runs an IActionTarget aimed
-	/// at something other than this targetable.
+	/// at this targetable.
 	/// </summary>
 	public override bool Check()
 	{
@@ -33,6 +33,6 @@ public class ConditionTargeted : Condition
 			return false;
 		}
 
-		return !ReferenceEquals(runningActionTarget.Target, a_targetable);
+		return ReferenceEquals(runningActionTarget.Target, a_targetable);
 	}
 }

@@ -243,6 +243,34 @@ public class CombatTests
     }
 
     [Fact]
+    public void AnActionThatWaitsForItsActorToBeTargetedBeginsOnceItsTargetsAttackIsAimedAtIt()
+    {
+        using (Fight())
+        {
+            // The knight's guard runs only while the one it targets attacks the knight.
+            GameObject knight = MakeCombatant("knight", TeamType.Player, 100.0f, new Vector3(0.0f, 0.0f, 3.0f));
+            ActionModeBandit guard = AddAction<ActionModeBandit>(knight);
+            new GameObject("ConditionTargeted").AddComponent<ConditionTargeted>().transform.SetParent(guard.transform, false);
+            GameObject goblin = MakeCombatant("goblin", TeamType.Enemy, 100.0f, Vector3.zero);
+            ActionDashAI dash = AddDash(goblin, 10.0f);
+            goblin.GetComponent<AIController>().CanAttackTarget = false;
+            knight.SetActive(true);
+            goblin.SetActive(true);
+            EngineLoop.RunFrames(3);
+            Assert.Same(goblin.GetComponent<Targetable>(), knight.GetComponent<AIController>().Target);
+            Assert.False(guard.IsRunning);
+
+            // The goblin's dash at the knight starts the guard.
+            goblin.GetComponent<AIController>().CanAttackTarget = true;
+            EngineLoop.RunFrames(4);
+            Assert.True(dash.IsRunning);
+            Assert.Same(knight.GetComponent<Targetable>(), dash.Target);
+            Assert.True(guard.IsRunning);
+            CombatScene.AssertNoErrors();
+        }
+    }
+
+    [Fact]
     public void AnAITargetsTheNearestVisibleLivingEnemyInSightAndLetsGoWhenItMayNotAttack()
     {
         using (Fight())
