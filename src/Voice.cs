@@ -337,7 +337,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     AudioSource source = this.m_audioSource;
     while (remaining > 0.0f)
     {
-      source.spatialBlend = 1f - remaining * inverseBlendTime;
+      source.spatialBlend = remaining * inverseBlendTime;
       // Unscaled time keeps the ramp running while the game is paused. A zero blend time skips the
       // loop and sets the final value at once.
       remaining -= Time.unscaledDeltaTime;
@@ -354,7 +354,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     AudioSource source = this.m_audioSource;
     while (remaining > 0.0f)
     {
-      source.spatialBlend = remaining * inverseBlendTime;
+      source.spatialBlend = 1f - remaining * inverseBlendTime;
       remaining -= Time.unscaledDeltaTime;
       yield return null;
     }
@@ -367,7 +367,7 @@ public class Voice : MonoBehaviour, IVoiceClipOwner
     // The group's profile state is loaded before it can take part in Evaluate.
     a_group.LoadFromProfile();
     int index = 0;
-    while (index < this.m_groups.Count && a_group.Precedence >= this.m_groups[index].Precedence)
+    while (index < this.m_groups.Count && a_group.Precedence <= this.m_groups[index].Precedence)
       checked { ++index; }
     this.m_groups.Insert(index, a_group);
   }

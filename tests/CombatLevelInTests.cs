@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +10,20 @@ using Xunit;
 /// </summary>
 public class CombatLevelInTests
 {
+    /// <summary>Notes, frame by frame in GameState_Level_In, the spatial blend of the narrator's voice.</summary>
+    private class BlendLog : MonoBehaviour
+    {
+        public readonly List<float> Blends = new List<float>();
+
+        private void Update()
+        {
+            if (CombatScene.InState<GameState_Level_In>())
+            {
+                Blends.Add(Voice.Instance.Source.spatialBlend);
+            }
+        }
+    }
+
     [Fact]
     public void AnEncountersCombatLoadsItsLevelAndItsPooledAIAndEquipsThePlayerIntoLevelPlay()
     {
@@ -17,6 +33,9 @@ public class CombatLevelInTests
             scene.BuildFight();
             scene.PlayerSpawnPosition = new Vector3(2.0f, 0.0f, -1.0f);
             scene.PlayerSpawnRotation = Quaternion.Euler(0.0f, 30.0f, 0.0f);
+
+            BlendLog log = new GameObject("blend log").AddComponent<BlendLog>();
+            Object.DontDestroyOnLoad(log.gameObject);
 
             scene.EnterRoom();
 
@@ -33,6 +52,9 @@ public class CombatLevelInTests
             float began = CombatEncounter.Instance.TimeElapsed;
             EngineLoop.RunFrames(10);
             Assert.True(CombatEncounter.Instance.TimeElapsed > began);
+            // The narrator's voice blends out of the world's space as the level came in.
+            Assert.InRange(log.Blends[0], 0.99f, 1.0f);
+            Assert.Equal(log.Blends.OrderByDescending(b => b), log.Blends);
             CombatScene.AssertNoErrors();
         }
     }

@@ -42,6 +42,11 @@ public class LevelOutTests
             CombatScene.RunUntil(() => CombatScene.InState<GameState_Level_Out>(), 60, "the fight ends");
             Assert.True(CombatEncounter.Instance.EncounterCompleteContext.Success);
             Assert.True(levelOut.IsRunning);
+            // The narrator's voice blends back into the world's space as the level goes.
+            float blend = Voice.Instance.Source.spatialBlend;
+            EngineLoop.RunFrames(10);
+            Assert.InRange(blend, 0.0f, 0.99f);
+            Assert.True(Voice.Instance.Source.spatialBlend > blend);
 
             CombatScene.RunUntil(() => CombatScene.InState<GameState_Map>(), 3000, "the game is back on the map");
             Assert.False(levelOut.IsRunning);
