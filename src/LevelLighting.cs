@@ -174,7 +174,6 @@ public class LevelLighting : MonoBehaviour
         m_fogColor = RenderSettings.fogColor;
         m_reflectionIntensity = RenderSettings.reflectionIntensity;
 
-        SceneLightScale = m_sceneLightScale;
         GlobalSpecular = m_globalSpecular;
         GlobalTint = m_globalTint;
         GlobalSpecColor = m_globalSpecColor;
@@ -196,6 +195,8 @@ public class LevelLighting : MonoBehaviour
                 }
             }
         }
+
+        SceneLightScale = m_sceneLightScale;
     }
 
     private List<Renderer> m_transitionModelRenderers = new List<Renderer>();

@@ -22,7 +22,7 @@ public class CameraTests
         }
     }
 
-    private static PlayerCamera MakePlayerCamera(Vector3 a_position)
+    internal static PlayerCamera MakePlayerCamera(Vector3 a_position)
     {
         GameObject go = new GameObject("player camera");
         go.SetActive(false);

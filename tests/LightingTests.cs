@@ -82,4 +82,26 @@ public class LightingTests
         EngineLoop.RunFrames(40);
         Assert.Equal(0f, lantern.Light.intensity, 3);
     }
+
+    [Fact]
+    public void ALoadedLevelsLightingGivesThePlayerCameraTheHeightFogOfTheLevelsDefaultCamera()
+    {
+        TestEngine.Fresh();
+        GameObject cameraPrefab = EngineLoop.CreatePrefab("LevelCamera");
+        cameraPrefab.AddComponent<Camera>();
+        Color mist = new Color(0.2f, 0.4f, 0.6f, 1f);
+        cameraPrefab.AddComponent<DistanceAndHeightFog>().heightFogColor = mist;
+        CameraDefinition definition = cameraPrefab.AddComponent<CameraDefinition>();
+        DistanceAndHeightFog liveFog = CameraTests.MakePlayerCamera(Vector3.zero).gameObject.AddComponent<DistanceAndHeightFog>();
+
+        GameObject levelObject = new GameObject("level");
+        levelObject.SetActive(false);
+        TestEngine.Set(levelObject.AddComponent<Level>(), "m_defaultCameraPrefab", definition);
+        LevelLighting lighting = levelObject.AddComponent<LevelLighting>();
+        TestEngine.Set(lighting, "m_sceneLightScale", 0.5f);
+        levelObject.SetActive(true);
+        EngineLoop.RunFrame();
+
+        Assert.Equal(mist * 0.5f, liveFog.heightFogColor);
+    }
 }
