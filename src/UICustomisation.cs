@@ -315,9 +315,8 @@ public class UICustomisation : MonoBehaviour, ICardSetHolder
             // active slots at spacing 100 (400 < 600) becomes spacing 150, with a span of 150 * 3
             // = 450.
             m_gridSpacing.x = m_totalGridSize / activeSlots;
-            totalGridSize = m_gridSpacing.x * (activeSlots - 1);
-
         }
+        totalGridSize = m_gridSpacing.x * (activeSlots - 1);
 
         // Shifting left by half the span centres the row. With the numbers above, the slots land
         // at x = -225, -75, 75 and 225.

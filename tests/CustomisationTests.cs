@@ -162,6 +162,9 @@ public class CustomisationTests
             CardTableScene.Press(p => Input.SetKey(KeyCode.Return, p));
             CombatScene.RunUntil(() => selection.HoveredObject != null && selection.HoveredObject.name == "Gender", 3000, "the customisation's slots are up");
             Assert.True(CombatScene.InState<GameState_Customisation>());
+            // The slots stand in a row centred on their grid.
+            Transform[] row = selection.HoveredObject.transform.parent.Cast<Transform>().Where(t => t.gameObject.activeSelf && !t.GetComponent<UISelectable>().IsFallthrough).ToArray();
+            Assert.Equal(0f, row[0].localPosition.x + row[row.Length - 1].localPosition.x, 3);
 
             // The colour slot (the fourth), and its second card in the carousel.
             for (int i = 0; i < 3; i++)
