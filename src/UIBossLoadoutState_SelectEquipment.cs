@@ -110,9 +110,6 @@ public class UIBossLoadoutState_SelectEquipment : UIBossLoadoutState
 	/// </summary>
 	private void Inspect(UISelectable a_selectable)
 	{
-		MenuManager.Instance.Push(Loadout.InspectMenu);
-		UI2D.Instance.PrimaryNavBar.ClearF2Button();
-
 		var card = a_selectable.GetComponent<Card>();
 		if (card == null)
 		{
@@ -124,6 +121,9 @@ public class UIBossLoadoutState_SelectEquipment : UIBossLoadoutState
 
 			card = container.Cards[0];
 		}
+
+		MenuManager.Instance.Push(Loadout.InspectMenu);
+		UI2D.Instance.PrimaryNavBar.ClearF2Button();
 
 		var params_ = new CardZoom.ZoomData()
 		{
