@@ -26,6 +26,24 @@ public class CardTaskTests
         a_task.ExecuteAction(Agent.Make(a_agent), a_board, null, r => a_result.Add(r));
     }
 
+    /// <summary>A player with a saved run of the challenge "first".</summary>
+    private static void SavedRun()
+    {
+        Fentera.Data.ProfileData profile = new Fentera.Data.ProfileData();
+        profile.ChallengeData.Add(new Fentera.Data.ChallengeData { Id = "first", TimesAttempted = 1 });
+        CardTableScene.SavedRun(profile);
+        CardTableScene.Fresh(CardTableScene.Collection(profile));
+        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+    }
+
+    /// <summary>The saved run taken up from the start screen, on the map of the card table.</summary>
+    private static void ContinueToTheMap()
+    {
+        CardTableScene.Boot();
+        CardTableScene.Choose("Continue");
+        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+    }
+
     [Fact]
     public void AddCardToContainerSendsTheCardToTheDefaultDeckOfItsKindAndEndsWhenItArrives()
     {
@@ -171,11 +189,7 @@ public class CardTaskTests
     [Fact]
     public void RemovingMoreMonsterCardsByChoiceThanTheTableHoldsEndsOnceEveryOfferedCardIsTaken()
     {
-        Fentera.Data.ProfileData profile = new Fentera.Data.ProfileData();
-        profile.ChallengeData.Add(new Fentera.Data.ChallengeData { Id = "first", TimesAttempted = 1 });
-        CardTableScene.SavedRun(profile);
-        CardTableScene.Fresh(CardTableScene.Collection(profile));
-        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        SavedRun();
         // A wolf: its spawner brings a creature of the Norse.
         CreatureRefLink norse = new CreatureRefLink();
         norse.Set(CardTableScene.Content("creaturerefs", AdventureScene.Prefab<CreatureRef>("norse", c =>
@@ -195,10 +209,7 @@ public class CardTaskTests
         TestEngine.Set(template, "m_refLink", wolfRef);
         AISpawner spawner = AdventureScene.Prefab<AISpawnerSimple>("wolf spawner", sp => TestEngine.Set(sp, "m_templates", new[] { template }));
         MonsterCard prefab = CardTableScene.CardPrefab<MonsterCard>("wolf", c => TestEngine.Set(c, "m_aiSpawner", spawner));
-        // The saved run taken up from the start screen, on the map of the card table.
-        CardTableScene.Boot();
-        CardTableScene.Choose("Continue");
-        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        ContinueToTheMap();
         // One wolf on the table, and the task asks the player to discard two monsters.
         Card wolf = Card.Create(prefab, DeckManager.Instance.EnemyContainer);
         RemoveMonsterCardTask task = new RemoveMonsterCardTask();
@@ -219,15 +230,9 @@ public class CardTaskTests
     [Fact]
     public void AddToDeckRunAgainZoomsItsCardAgainAndAddsItOnConfirm()
     {
-        Fentera.Data.ProfileData profile = new Fentera.Data.ProfileData();
-        profile.ChallengeData.Add(new Fentera.Data.ChallengeData { Id = "first", TimesAttempted = 1 });
-        CardTableScene.SavedRun(profile);
-        CardTableScene.Fresh(CardTableScene.Collection(profile));
-        CardTableScene.ChallengeSet(CardTableScene.ChallengeCardPrefab("first"));
+        SavedRun();
         ModifierCard blessing = CardTableScene.CardPrefab<ModifierCard>("blessing");
-        CardTableScene.Boot();
-        CardTableScene.Choose("Continue");
-        CardTableScene.RunUntil(CardTableScene.OnTheMap, 30f);
+        ContinueToTheMap();
         AddToDeckTask task = new AddToDeckTask { m_cardPrefabs = new[] { new CardLink(blessing) } };
         CardContainer deck = DeckManager.Instance.GetDefaultContainer(blessing.CardType);
         CardZoom zoom = UI3D.Instance.CardZoom;
